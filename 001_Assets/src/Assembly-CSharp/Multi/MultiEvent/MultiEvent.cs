@@ -1,0 +1,8 @@
+using UniRx;
+
+public class MultiEvent : EventContext
+{
+	public MultiEvent()
+	{
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class MinMaxRangeAttribute : PropertyAttribute
+{
+    public float minLimit;
+    public float maxLimit;
+
+    public MinMaxRangeAttribute(float minLimit, float maxLimit)
+    {
+        this.minLimit = minLimit;
+        this.maxLimit = maxLimit;
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UniRx;
+using API;
+
+public class GuildBattleArtEditPageBase : Page
+{
+	protected Promises.Deferred FetchGuildBattleArt()
+	{
+		var deferred = new Promises.Deferred();
+		Requester.StartWith(new GuildArtListRequest())
+			.Done(res =>
+			{
+				var response = (GuildArtListResponse)res;
+				SingletonMonoBehaviour<API.UserService>.Instance.PrepareGuildBattleArtCore(response.ArtList);
+				SingletonMonoBehaviour<API.UserService>.Instance.PrepareArtUnitsFromResponses(response.ArtList);
+				deferred.Resolve();
+			})
+			.Fail(e =>
+			{
+				deferred.Reject();
+			});
+		return deferred;
+	}
+}

@@ -1,0 +1,5 @@
+public class BattleParty : PartyGeneric<BattleUnit> { }
+
+public class HeroParty : PartyGeneric<BattleHeroUnit> { }
+
+public class MonsterParty : PartyGeneric<BattleMonsterUnit> { }

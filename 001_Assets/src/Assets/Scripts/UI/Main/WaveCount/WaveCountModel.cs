@@ -1,0 +1,58 @@
+using UnityEngine;
+using UniRx;
+using System;
+
+public class WaveCountModel : MonoBehaviour {
+	public	UISprite	totalCountSprite;
+	public	UISprite	currentCountSprite;
+
+	private Subject<Unit>	onPlayFinish	= new Subject<Unit>();
+
+	private Animation	animation;
+
+	public IObservable<Unit> OnPlayFinishAsObservable() {
+		return this.onPlayFinish;
+	}
+
+	public static WaveCountModel Instantiate( string path, string parentPath ) {
+		GameObject	resource	= Resources.Load<GameObject>( path );
+		GameObject	instance	= GameObject.Instantiate( resource ) as GameObject;
+		Transform	instanceTransform	= instance.transform;
+		instanceTransform.parent		= GameObject.Find( parentPath ).transform;
+		instanceTransform.localScale	= Vector3.one;
+		return instance.GetComponent<WaveCountModel>();
+	}
+
+	private void Awake() {
+		GameObject	totalCount	= transform.Find( "GameObject/count/totalCount" ).gameObject;
+		totalCountSprite	= totalCount.GetComponent<UISprite>();
+
+		GameObject	currentCount	= transform.Find( "GameObject/count/currentCount" ).gameObject;
+		currentCountSprite	= currentCount.GetComponent<UISprite>();
+
+		animation	= GetComponent<Animation>();
+		animation.Stop();
+
+		gameObject.SetActive( false );
+	}
+
+	public IObservable<Unit>  PlayAsObservable( int currentCount, int totalCount ) {
+		return Observable.Create<Unit> (
+					observer => {
+						gameObject.SetActive( true );
+						this.totalCountSprite.spriteName	= string.Format( "wave_{0}", totalCount );
+						this.currentCountSprite.spriteName	= string.Format( "wave_{0}", currentCount );
+
+						return animation.PlayOnceAsObservable()
+							.Finally( () => OnFinish() )
+							.Subscribe( observer );
+					}
+				);
+	}
+
+	private void OnFinish() {
+		animation.Stop();
+		this.gameObject.SetActive( false );
+		this.onPlayFinish.OnNext( Unit.Default );
+	}
+}

@@ -1,0 +1,2 @@
+public class GuildBattleUIBase : GuildBattleMonoBehaviour {
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class MultiLobbyPage : Page
+{
+    private int questId;
+
+    private UILabel statusLabel;
+    private UIButton questStartButton;
+}

@@ -1,0 +1,4 @@
+public interface IPunObservable
+{
+	void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info);
+}

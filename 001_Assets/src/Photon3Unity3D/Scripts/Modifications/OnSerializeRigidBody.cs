@@ -1,0 +1,9 @@
+    /// <summary>
+    /// Defines which values are being synchronized for a RigidBody (and how).
+    /// </summary>
+    public enum OnSerializeRigidBody
+    {
+        OnlyVelocity,
+        OnlyAngularVelocity,
+        All,
+    }

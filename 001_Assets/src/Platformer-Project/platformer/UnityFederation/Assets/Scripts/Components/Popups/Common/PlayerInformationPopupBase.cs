@@ -1,0 +1,42 @@
+using UnityEngine;
+using UniRx;
+using System;
+using Promises;
+
+public class PlayerInformationPopupBase : PopupComponent
+{
+	protected PlayerInformation playerInformation;
+	
+	public Promise Open(PlayerInformation playerInformation) {
+		this.playerInformation = playerInformation;
+		return Open();
+	}
+	
+	protected IObservable<Unit> UpdatePlayerInformation(string newName, string newMessage) {
+		return Observable.Create<Unit>(observer => {
+			API.UpdatePlayerInformationRequest request = new API.UpdatePlayerInformationRequest();
+			request.Name = newName;
+			request.Message = newMessage;
+			
+			API.Requester requester = new API.Requester();
+            requester.Add(request).Done(res => {
+				API.UpdatePlayerInformationResponse response = (API.UpdatePlayerInformationResponse)res;
+				User user = SingletonMonoBehaviour<UserService>.Instance.Player;
+				if (user.Name != newName) {
+					user.Name = newName;
+					user.NameUpdatableAt = response.NameUpdatableAt;
+				}
+				if (user.Message != newMessage) {
+					user.Message = newMessage;
+				}
+				
+				observer.OnNext(Unit.Default);
+                observer.OnCompleted();
+			}).Fail(res => {
+				Debug.Log(((API.ErrorResponse)res).Message);
+			});
+			requester.Start();
+			return null;
+		});
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+//アニメーション終了のハンドリング
+public interface IAnimatorExitHandler:IEventSystemHandler{
+	void OnAnimatorExit(Animator animator);
+}

@@ -1,0 +1,5 @@
+public interface ITabView
+{
+	void OnActivateTab();
+	void OnDeactivateTab();
+}

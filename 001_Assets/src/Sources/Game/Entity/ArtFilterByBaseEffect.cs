@@ -1,0 +1,8 @@
+public enum ArtFilterByBaseEffect
+{
+	None,		// なし.
+	HealBP,		// BP回復.
+	GPUp,		// GP獲得量UP.
+	PointUp,	// ポイントアップ.
+	BonusUp,	// ドロップするボーナスアップ.
+}

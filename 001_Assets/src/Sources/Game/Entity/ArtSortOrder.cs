@@ -1,0 +1,5 @@
+public enum ArtSortOrder
+{
+	ASC,
+	DESC,
+}

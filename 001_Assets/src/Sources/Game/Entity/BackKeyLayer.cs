@@ -1,0 +1,9 @@
+using UnityEngine;
+
+//port from adx2
+public enum BackKeyLayer
+{
+	Default,
+	Loading,
+	Popup,
+}

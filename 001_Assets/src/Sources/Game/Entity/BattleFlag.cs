@@ -1,0 +1,7 @@
+using System;
+
+[Flags]
+public enum BattleFlag
+{
+	RealmBonus	= 1 << 0
+}

@@ -1,0 +1,5 @@
+public interface IDamageStore
+{
+	BattleSnapshot Snapshot { get; }
+	DamageFrame CurrentFrame { get; }
+}

@@ -1,0 +1,9 @@
+public enum ChainReticleType
+{
+	Normal,
+	Fast,
+	Slow,
+	Acceleration,
+	ChangeUp,
+	Overlap,
+}

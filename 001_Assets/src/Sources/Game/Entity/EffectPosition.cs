@@ -1,0 +1,8 @@
+public enum EffectPosition
+{
+	Center,
+	Bottom,
+
+	ContainerCenter,
+	ContainerBottom,
+}

@@ -1,0 +1,7 @@
+public enum LoadingType
+{
+	Communication,
+	Scene,
+	Tips,
+	Download
+}

@@ -1,0 +1,6 @@
+public enum MessageWindowPosition
+{
+	Top,
+	Center,
+	Bottom,
+}

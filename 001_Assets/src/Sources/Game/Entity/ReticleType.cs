@@ -1,0 +1,7 @@
+using System;
+
+public enum ReticleType
+{
+	Fix,		//固定位置
+	Random,		//ランダム位置
+}

@@ -1,0 +1,10 @@
+public interface IUnitAbilityEffect
+{
+	AbilityTiming TimingId { get; }
+	UnitTargetType TargetType { get; }
+
+	BattleParamKeyMap ParamMap { get; }
+
+	string StatusEffectName { get; }
+	SpritePath StatusEffectIconPath { get; }
+}

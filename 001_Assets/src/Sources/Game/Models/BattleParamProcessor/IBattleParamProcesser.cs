@@ -1,0 +1,4 @@
+public interface IBattleParamProcesser
+{
+	void Execute(IDamageStore damageStore, BattleUnit sourceUnit, BattleUnit targetUnit);
+}

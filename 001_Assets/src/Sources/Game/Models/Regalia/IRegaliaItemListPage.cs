@@ -1,0 +1,7 @@
+public interface IRegaliaItemListPage
+{
+	/// <summary>
+	/// アイテムリストを片付ける
+	/// </summary>
+	void CleanupItemList();
+}

@@ -1,0 +1,4 @@
+public interface IStampSelectObserver
+{
+	void OnClickStamp(StampSelectItem stamp);
+}

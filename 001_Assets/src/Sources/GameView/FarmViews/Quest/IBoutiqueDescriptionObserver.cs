@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IBoutiqueDescriptionObserver
+{
+	void OnTradeClick(ItemTrade itemTrade, bool isPrimary);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IBoutiqueListItemSelectObserver
+{
+	void OnListItemClick(ItemTrade item, Transform target);
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace API {
+	public class GuildSubscriptionConsumeResponse : Response {
+		public GuildSubscriptionConsumeResponse() {
+		}
+		public bool Result { get; private set; }
+		
+		public override void FromHash(Dictionary<string, object> hash)
+		{
+			base.FromHash(hash);
+			this.Result = (bool)hash["a"];
+		}
+	}
+}

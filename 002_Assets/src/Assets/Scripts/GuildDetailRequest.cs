@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using MsgPack;
+
+namespace API
+{
+	public class GuildDetailRequest : Request
+	{
+		public GuildDetailRequest()
+		{
+			Endpoint = "guild_detail";
+		}
+
+		public int Id { get; set; }
+
+		public override Dictionary<string, object> ToHash()
+		{
+			Dictionary<string, object> hash = new Dictionary<string, object>();
+			hash.Add("a", (int)Id);
+			return hash;
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using MsgPack.Serialization;
+using System.Collections.Generic;
+
+namespace API
+{
+	public class GuildGrantSubMasterResponse : Response
+	{
+		public GuildGrantSubMasterResponse() {}
+
+		public bool Result { get; private set; }
+
+		public override void FromHash(Dictionary<string, object> hash)
+		{
+			base.FromHash(hash);
+
+			Result = (bool)(hash["a"]);
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+namespace API
+{
+	public class SearchGuildsResponse : Response
+	{
+		public List<GuildResponse> Guilds { get; private set; }
+
+		public SearchGuildsResponse ()
+		{
+		}
+
+		public override void FromHash (Dictionary<string,object> hash)
+		{
+			base.FromHash (hash);
+
+			Guilds = new List<GuildResponse> ();
+			foreach (var guilds in (List<object>)hash["a"]) {
+				var t_guilds = new GuildResponse ();
+				t_guilds.FromHash ((Dictionary<string,object>)guilds);
+				Guilds.Add (t_guilds);
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace API
+{
+	public class ApplyMissionsResponse : Response
+	{
+		public bool Result { get; private set; }
+
+		public override void FromHash(Dictionary<string, object> hash)
+		{
+			base.FromHash(hash);
+			this.Result = (bool)hash["a"];
+		}
+	}
+}

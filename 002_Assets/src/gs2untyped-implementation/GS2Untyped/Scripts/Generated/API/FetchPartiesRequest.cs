@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+using MsgPack;
+using Untyped = GS2.Untyped;
+using GS2.Client.Version.Version20150401;
+using Protocol = GS2.Core.Protocol;
+
+namespace API
+{
+	public class FetchPartiesRequest:Request
+	{
+		public FetchPartiesRequest()
+		{
+			Endpoint = "fetch_parties";
+			CachedPartyIds = new List<object>();
+		}
+		public List<object> CachedPartyIds { get; set; }
+		public override Dictionary<string, object> ToHash()
+		{
+			var result = new Dictionary<string, object>();
+			result.Add("a", CachedPartyIds);
+			return result;
+		}
+	}
+}

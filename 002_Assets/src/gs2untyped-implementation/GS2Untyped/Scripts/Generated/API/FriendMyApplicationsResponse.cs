@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+using MsgPack;
+using Untyped = GS2.Untyped;
+using GS2.Client.Version.Version20150401;
+using Protocol = GS2.Core.Protocol;
+
+namespace API
+{
+	public class FriendMyApplicationsResponse:Response
+	{
+		public FriendMyApplicationsResponse()
+		{
+		}
+		public List<FriendApplicationResponse> MyApplications { get; private set; }
+		public override void FromHash(Dictionary<string, object> hash)
+		{
+			base.FromHash(hash);
+			MyApplications = new List<FriendApplicationResponse>();
+			foreach (var myApplication in (List<object>)hash["a"])
+			{
+				var instance = new FriendApplicationResponse();
+				instance.FromHash((Dictionary<string, object>)myApplication);
+				MyApplications.Add(instance);
+			}
+		}
+	}
+}

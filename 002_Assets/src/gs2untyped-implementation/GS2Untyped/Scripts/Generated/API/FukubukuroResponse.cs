@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+using MsgPack;
+using Untyped = GS2.Untyped;
+using GS2.Client.Version.Version20150401;
+using Protocol = GS2.Core.Protocol;
+
+namespace API
+{
+	public class FukubukuroResponse:Response
+	{
+		public FukubukuroResponse()
+		{
+		}
+		public int BeginAt { get; private set; }
+		public string Bgm { get; private set; }
+		public int EndAt { get; private set; }
+		public int Id { get; private set; }
+		public string Name { get; private set; }
+		public override void FromHash(Dictionary<string, object> hash)
+		{
+			base.FromHash(hash);
+			BeginAt = (int)hash["a"];
+			Bgm = (string)hash["b"];
+			EndAt = (int)hash["c"];
+			Id = (int)hash["d"];
+			Name = (string)hash["e"];
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+using MsgPack;
+using Untyped = GS2.Untyped;
+using GS2.Client.Version.Version20150401;
+using Protocol = GS2.Core.Protocol;
+
+namespace API
+{
+	public class GachaBadgeInfoResponse:Response
+	{
+		public GachaBadgeInfoResponse()
+		{
+		}
+		public int EndAt { get; private set; }
+		public int Id { get; private set; }
+		public override void FromHash(Dictionary<string, object> hash)
+		{
+			base.FromHash(hash);
+			EndAt = (int)hash["a"];
+			Id = (int)hash["b"];
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+using MsgPack;
+using Untyped = GS2.Untyped;
+using GS2.Client.Version.Version20150401;
+using Protocol = GS2.Core.Protocol;
+
+namespace API
+{
+	public class GachaDetailRequest:Request
+	{
+		public int Id { get; set; }
+		public GachaDetailRequest()
+		{
+			Endpoint = "gacha_detail";
+		}
+		public override Dictionary<string, object> ToHash()
+		{
+			var result = new Dictionary<string, object>();
+			result.Add("a", Id);
+			return result;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace API {
+    public class UpdateInformationBadgeResponse : Response {
+
+        public bool Result { get; private set; }
+
+        public override void FromHash(Dictionary<string, object> hash) {
+            base.FromHash(hash);
+            Result = (bool)hash["a"];
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace API {
+    public class UseUnlockPartnerItemResponse : Response {
+
+        public List<UpdateInfoResponse> Updates { get; private set; }
+
+        public override void FromHash(Dictionary<string, object> hash) {
+            base.FromHash(hash);
+            Updates = new List<UpdateInfoResponse>();
+            foreach (var h in (List<object>)hash["a"]) {
+                var r = new UpdateInfoResponse();
+                r.FromHash((Dictionary<string, object>)h);
+                Updates.Add(r);
+            }
+        }
+    }
+}
