@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MsgPack;
 
 namespace API {
     public class BattleInformationBaseResponse: Response {

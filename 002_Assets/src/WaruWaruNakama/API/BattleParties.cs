@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MsgPack;
 
 namespace API {
     public class BattlePartiesRequest: Request {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MsgPack.Serialization;
 
 public class UnitAdjustScene : MonoBehaviour
 {

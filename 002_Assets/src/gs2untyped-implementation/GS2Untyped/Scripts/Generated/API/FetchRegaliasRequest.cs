@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 
-using MsgPack;
-using Untyped = GS2.Untyped;
-using GS2.Client.Version.Version20150401;
-using Protocol = GS2.Core.Protocol;
 
 namespace API
 {
