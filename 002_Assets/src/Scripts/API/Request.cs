@@ -14,7 +14,7 @@ namespace API
 			return new Dictionary<string, object>();
 		}
 
-		public Promise<Response, Response> StartWith(LoadingManager.Param param = null, bool canRetry = false) {
+		public Promise<Response> StartWith(LoadingManager.Param param = null, bool canRetry = false) {
 			return Requester.StartWith(this, param, canRetry);
 		}
 
