@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using Promises;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>The game's engine loop and the server stand-in, shared by every test.</summary>
+	public sealed class GameFixture : IDisposable
+	{
+		public GameServer.Server Server { get; private set; }
+
+		public string DataPath { get; private set; }
+
+		public static string RepositoryRoot
+		{
+			get {
+				var dir = new DirectoryInfo(AppContext.BaseDirectory);
+				while (!File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj"))) {
+					dir = dir.Parent;
+				}
+				return dir.FullName;
+			}
+		}
+
+		public GameFixture()
+		{
+			Server = new GameServer.Server();
+			Server.Start();
+			DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataPath);
+			Reset();
+		}
+
+		public void Reset()
+		{
+			Host.Start(DataPath, Path.Combine(RepositoryRoot, "001_Assets"), Path.Combine(RepositoryRoot, "002_Assets"));
+			Setting.Instance.ApiHost = "127.0.0.1:" + Server.Port;
+		}
+
+		public static void Wait(Promise promise, float seconds = 10)
+		{
+			Assert.True(Host.RunUntil(() => !promise.IsPending, seconds), "the promise did not settle");
+		}
+
+		public void Dispose()
+		{
+			Server.Dispose();
+			Directory.Delete(DataPath, true);
+		}
+	}
+
+	[CollectionDefinition("Game")]
+	public class GameCollection : ICollectionFixture<GameFixture>
+	{
+	}
+}
