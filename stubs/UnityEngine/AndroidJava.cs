@@ -1,0 +1,66 @@
+// Stand-in for UnityEngine: the Android Java bridge. The Android runtime is absent: calls do nothing.
+using System;
+
+namespace UnityEngine
+{
+	public delegate void AndroidJavaRunnable();
+
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args)
+		{
+		}
+
+		public void Call(string methodName, params object[] args)
+		{
+		}
+
+		public T Call<T>(string methodName, params object[] args)
+		{
+			return Nothing<T>();
+		}
+
+		public void CallStatic(string methodName, params object[] args)
+		{
+		}
+
+		public T CallStatic<T>(string methodName, params object[] args)
+		{
+			return Nothing<T>();
+		}
+
+		public T Get<T>(string fieldName)
+		{
+			return Nothing<T>();
+		}
+
+		public T GetStatic<T>(string fieldName)
+		{
+			return Nothing<T>();
+		}
+
+		// Java objects come back as inert objects, everything else as its default.
+		static T Nothing<T>()
+		{
+			if (typeof(T) == typeof(AndroidJavaObject)) {
+				return (T)(object)new AndroidJavaObject("");
+			}
+			if (typeof(T) == typeof(AndroidJavaClass)) {
+				return (T)(object)new AndroidJavaClass("");
+			}
+			return default(T);
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className)
+			: base(className)
+		{
+		}
+	}
+}
