@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: AssetBundle (its assets are blank placeholders) and Hash128.
+// Stand-in for UnityEngine: AssetBundle (its assets are blank placeholders).
 namespace UnityEngine
 {
 	public class AssetBundle : Object
@@ -16,25 +16,5 @@ namespace UnityEngine
 	public class AssetBundleRequest : AsyncOperation
 	{
 		public Object[] allAssets { get; internal set; }
-	}
-
-	public struct Hash128
-	{
-		readonly string hex;
-
-		Hash128(string hex)
-		{
-			this.hex = hex;
-		}
-
-		public static Hash128 Parse(string hashString)
-		{
-			return new Hash128((hashString ?? "").ToLowerInvariant());
-		}
-
-		public override string ToString()
-		{
-			return (hex ?? "").PadRight(32, '0');
-		}
 	}
 }
