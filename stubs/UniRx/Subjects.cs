@@ -1,0 +1,195 @@
+// Stand-in for UniRx: Subject, AsyncSubject and connectable (published) streams.
+using System;
+using System.Collections.Generic;
+
+namespace UniRx
+{
+	public interface ISubject<T> : IObserver<T>, IObservable<T>
+	{
+	}
+
+	public interface IConnectableObservable<T> : IObservable<T>
+	{
+		IDisposable Connect();
+	}
+
+	// Keeps the subscribed observers; a subscription removes its observer when disposed.
+	public abstract class SubjectBase<T> : ISubject<T>, IDisposable
+	{
+		protected readonly List<IObserver<T>> observers = new List<IObserver<T>>();
+		protected bool isStopped;
+		protected Exception error;
+		protected bool isDisposed;
+
+		public bool HasObservers { get { return observers.Count > 0; } }
+
+		protected IObserver<T>[] Snapshot() {
+			return observers.ToArray();
+		}
+
+		public abstract void OnNext(T value);
+		public abstract void OnError(Exception error);
+		public abstract void OnCompleted();
+		protected abstract void Replay(IObserver<T> observer);
+
+		public IDisposable Subscribe(IObserver<T> observer) {
+			if (isDisposed) {
+				throw new ObjectDisposedException(GetType().Name);
+			}
+			if (isStopped) {
+				Replay(observer);
+				return Disposable.Empty;
+			}
+			observers.Add(observer);
+			return Disposable.Create(() => observers.Remove(observer));
+		}
+
+		public void Dispose() {
+			isDisposed = true;
+			observers.Clear();
+		}
+	}
+
+	public class Subject<T> : SubjectBase<T>
+	{
+		public override void OnNext(T value) {
+			if (isStopped) {
+				return;
+			}
+			foreach (var o in Snapshot()) {
+				o.OnNext(value);
+			}
+		}
+
+		public override void OnError(Exception error) {
+			if (isStopped) {
+				return;
+			}
+			isStopped = true;
+			this.error = error;
+			var list = Snapshot();
+			observers.Clear();
+			foreach (var o in list) {
+				o.OnError(error);
+			}
+		}
+
+		public override void OnCompleted() {
+			if (isStopped) {
+				return;
+			}
+			isStopped = true;
+			var list = Snapshot();
+			observers.Clear();
+			foreach (var o in list) {
+				o.OnCompleted();
+			}
+		}
+
+		protected override void Replay(IObserver<T> observer) {
+			if (error != null) {
+				observer.OnError(error);
+			} else {
+				observer.OnCompleted();
+			}
+		}
+	}
+
+	// Gives only the last value, when the source completes (also to later subscribers).
+	public class AsyncSubject<T> : SubjectBase<T>
+	{
+		T lastValue;
+		bool hasValue;
+
+		public bool HasValue { get { return hasValue; } }
+		public bool IsCompleted { get { return isStopped; } }
+
+		public T Value {
+			get {
+				if (!isStopped) {
+					throw new InvalidOperationException("AsyncSubject is not completed yet");
+				}
+				if (error != null) {
+					throw error;
+				}
+				return lastValue;
+			}
+		}
+
+		public override void OnNext(T value) {
+			if (isStopped) {
+				return;
+			}
+			hasValue = true;
+			lastValue = value;
+		}
+
+		public override void OnError(Exception error) {
+			if (isStopped) {
+				return;
+			}
+			isStopped = true;
+			this.error = error;
+			var list = Snapshot();
+			observers.Clear();
+			foreach (var o in list) {
+				o.OnError(error);
+			}
+		}
+
+		public override void OnCompleted() {
+			if (isStopped) {
+				return;
+			}
+			isStopped = true;
+			var list = Snapshot();
+			observers.Clear();
+			foreach (var o in list) {
+				Replay(o);
+			}
+		}
+
+		protected override void Replay(IObserver<T> observer) {
+			if (error != null) {
+				observer.OnError(error);
+				return;
+			}
+			if (hasValue) {
+				observer.OnNext(lastValue);
+			}
+			observer.OnCompleted();
+		}
+	}
+
+	// A source shared through one subject, subscribed to the source on Connect.
+	internal sealed class ConnectableObservable<T> : IConnectableObservable<T>
+	{
+		readonly IObservable<T> source;
+		readonly ISubject<T> subject;
+		IDisposable connection;
+
+		public ConnectableObservable(IObservable<T> source, ISubject<T> subject) {
+			this.source = source;
+			this.subject = subject;
+		}
+
+		public IDisposable Connect() {
+			if (connection == null) {
+				var inner = new SingleAssignmentDisposable();
+				connection = inner;
+				inner.Disposable = source.Subscribe(subject);
+				return Disposable.Create(() => {
+					inner.Dispose();
+					if (connection == inner) {
+						connection = null;
+					}
+				});
+			}
+			return connection;
+		}
+
+		public IDisposable Subscribe(IObserver<T> observer) {
+			return subject.Subscribe(observer);
+		}
+	}
+}
