@@ -16,9 +16,9 @@ namespace Promises
 		object failValue;
 		List<Action> waiting = new List<Action>();
 
-		public bool IsPending { get { return state == Pending; } }
-		public bool IsResolved { get { return state == Resolved; } }
-		public bool IsRejected { get { return state == Rejected; } }
+		internal bool IsPending { get { return state == Pending; } }
+		internal bool IsResolved { get { return state == Resolved; } }
+		internal bool IsRejected { get { return state == Rejected; } }
 
 		internal object Value { get { return value; } }
 		internal object FailValue { get { return failValue; } }

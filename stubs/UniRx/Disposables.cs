@@ -44,7 +44,7 @@ namespace UniRx
 		}
 	}
 
-	public sealed class BooleanDisposable : ICancelable
+	internal sealed class BooleanDisposable : ICancelable
 	{
 		public bool IsDisposed { get; private set; }
 
@@ -83,7 +83,7 @@ namespace UniRx
 		}
 	}
 
-	public sealed class SerialDisposable : ICancelable
+	internal sealed class SerialDisposable : ICancelable
 	{
 		IDisposable current;
 

@@ -1,0 +1,10 @@
+// Stand-in for UniRx: FrameCountType, which frame loop a frame-counting operator counts.
+namespace UniRx
+{
+	public enum FrameCountType
+	{
+		Update,
+		FixedUpdate,
+		EndOfFrame
+	}
+}
