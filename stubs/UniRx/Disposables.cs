@@ -1,4 +1,4 @@
-// Stand-in for UniRx: Disposable, CompositeDisposable, SingleAssignmentDisposable, CancellationToken.
+// Stand-in for UniRx: Disposable, CompositeDisposable, StableCompositeDisposable, SingleAssignmentDisposable, CancellationToken.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -182,6 +182,13 @@ namespace UniRx
 
 		IEnumerator IEnumerable.GetEnumerator() {
 			return GetEnumerator();
+		}
+	}
+
+	public static class StableCompositeDisposable
+	{
+		public static ICancelable Create(IDisposable disposable1, IDisposable disposable2) {
+			return new CompositeDisposable(disposable1, disposable2);
 		}
 	}
 
