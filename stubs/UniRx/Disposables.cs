@@ -203,12 +203,6 @@ namespace UniRx
 		}
 
 		public bool IsCancellationRequested { get { return source != null && source.IsDisposed; } }
-
-		public void ThrowIfCancellationRequested() {
-			if (IsCancellationRequested) {
-				throw new OperationCanceledException();
-			}
-		}
 	}
 
 	public static partial class DisposableExtensions

@@ -39,13 +39,6 @@ namespace UniRx
 			});
 		}
 
-		public static IObservable<T> Throw<T>(Exception error) {
-			return Create<T>(observer => {
-				observer.OnError(error);
-				return Disposable.Empty;
-			});
-		}
-
 		public static IObservable<T> FromEvent<T>(Action<Action<T>> addHandler, Action<Action<T>> removeHandler) {
 			return Create<T>(observer => {
 				Action<T> handler = observer.OnNext;

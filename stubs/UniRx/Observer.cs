@@ -47,13 +47,6 @@ namespace UniRx
 		}
 	}
 
-	public static class Observer
-	{
-		public static IObserver<T> Create<T>(Action<T> onNext, Action<Exception> onError = null, Action onCompleted = null) {
-			return new AnonymousObserver<T>(onNext, onError, onCompleted);
-		}
-	}
-
 	public static class ObservableExtensions
 	{
 		public static IDisposable Subscribe<T>(this IObservable<T> source) {

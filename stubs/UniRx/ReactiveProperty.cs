@@ -4,19 +4,9 @@ using System.Collections.Generic;
 
 namespace UniRx
 {
-	public interface IReadOnlyReactiveProperty<T> : IObservable<T>
-	{
-		T Value { get; }
-	}
-
-	public interface IReactiveProperty<T> : IReadOnlyReactiveProperty<T>
-	{
-		new T Value { get; set; }
-	}
-
 	// Subscribers get the current value at once, then every change.
 	[Serializable]
-	public class ReactiveProperty<T> : IReactiveProperty<T>, IDisposable
+	public class ReactiveProperty<T> : IObservable<T>, IDisposable
 	{
 		T value;
 		readonly Subject<T> changes = new Subject<T>();

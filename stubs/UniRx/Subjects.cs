@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UniRx
 {
-	public interface ISubject<T> : IObserver<T>, IObservable<T>
+	internal interface ISubject<T> : IObserver<T>, IObservable<T>
 	{
 	}
 
@@ -20,8 +20,6 @@ namespace UniRx
 		protected bool isStopped;
 		protected Exception error;
 		protected bool isDisposed;
-
-		public bool HasObservers { get { return observers.Count > 0; } }
 
 		protected IObserver<T>[] Snapshot() {
 			return observers.ToArray();
@@ -100,21 +98,6 @@ namespace UniRx
 	{
 		T lastValue;
 		bool hasValue;
-
-		public bool HasValue { get { return hasValue; } }
-		public bool IsCompleted { get { return isStopped; } }
-
-		public T Value {
-			get {
-				if (!isStopped) {
-					throw new InvalidOperationException("AsyncSubject is not completed yet");
-				}
-				if (error != null) {
-					throw error;
-				}
-				return lastValue;
-			}
-		}
 
 		public override void OnNext(T value) {
 			if (isStopped) {

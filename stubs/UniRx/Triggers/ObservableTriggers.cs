@@ -52,8 +52,6 @@ namespace UniRx.Triggers
 		readonly CompositeDisposable disposables = new CompositeDisposable();
 		bool destroyed;
 
-		public bool IsCalledOnDestroy { get { return destroyed; } }
-
 		void OnDestroy() {
 			destroyed = true;
 			disposables.Dispose();
