@@ -1,0 +1,188 @@
+// Stand-in for the game server: the dispatch table (endpoint -> handler) and the response shapes shared by handlers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	static partial class Handlers
+	{
+		public static readonly Dictionary<string, Func<Call, Dictionary<string, object>, Dictionary<string, object>>> Table =
+			new Dictionary<string, Func<Call, Dictionary<string, object>, Dictionary<string, object>>> {
+				{ "sign_up", SignUp },
+				{ "check_migration", CheckMigration },
+				{ "migrate_with_code", MigrateWithCode },
+				{ "login", Login },
+				{ "common", Common },
+				{ "update_device_token", UpdateDeviceToken },
+				{ "tutorial_current", TutorialCurrent },
+				{ "quest_resume", QuestResume },
+				{ "gacha_info", GachaInfo },
+				{ "item_list", ItemList },
+				{ "fetch_regalias", FetchRegalias },
+				{ "fetch_regalia_consts", FetchRegaliaConsts },
+				{ "asset_infos", AssetInfos },
+				{ "guild_status", GuildStatus },
+				{ "pool_bonus", PoolBonus },
+				{ "user_topic_list", UserTopicList },
+				{ "event_list", EventList },
+				{ "banner_list", BannerList },
+				{ "read_tips", ReadTips },
+				{ "mypage_animation_asset_name", MypageAnimationAssetName },
+				{ "mypage_special_bgm", MypageSpecialBgm },
+				{ "fetch_fukubukuros", FetchFukubukuros },
+				{ "available_stamps", AvailableStamps },
+				{ "available_bg_music_items", AvailableBgMusicItems },
+			};
+
+		// The endpoints answered on api/signup, without an account.
+		public static readonly HashSet<string> WithoutAccount = new HashSet<string> { "sign_up", "check_migration", "migrate_with_code" };
+
+		// Request fields.
+
+		static string Str(Dictionary<string, object> request, string key) {
+			object value;
+			return request.TryGetValue(key, out value) ? value as string : null;
+		}
+
+		static int Int(Dictionary<string, object> request, string key) {
+			object value;
+			if (!request.TryGetValue(key, out value) || value == null || value is string) {
+				return 0;
+			}
+			return Convert.ToInt32(value);
+		}
+
+		static bool Bool(Dictionary<string, object> request, string key) {
+			object value;
+			return request.TryGetValue(key, out value) && value is bool && (bool)value;
+		}
+
+		// Response shapes: the keys that the game's API.XxxResponse.FromHash reads.
+
+		static Dictionary<string, object> Map(params object[] pairs) {
+			var map = new Dictionary<string, object>(pairs.Length / 2);
+			for (int i = 0; i < pairs.Length; i += 2) {
+				map[(string)pairs[i]] = pairs[i + 1];
+			}
+			return map;
+		}
+
+		static List<object> List<T>(IEnumerable<T> items, Func<T, object> shape) {
+			return items == null ? new List<object>() : items.Select(shape).ToList();
+		}
+
+		static Dictionary<string, object> UserShape(Player p) {
+			var user = Map(
+				"a", p.ChatUnitId,
+				"b", p.Coin,
+				"c", ConfigurationShape(p.Configuration),
+				"d", p.Exp,
+				"e", p.FreeGachaPoint,
+				"f", p.Id,
+				"g", false,
+				"h", p.LastQuestId,
+				"i", 0,
+				"j", 0,
+				"k", p.Locale,
+				"l", p.MainStoryAreaId,
+				"m", p.MaxFriend,
+				"n", p.MaxStamina,
+				"o", p.MaxUnit,
+				"p", p.Message,
+				"q", p.Name,
+				"r", p.NextExp,
+				"s", p.Number,
+				"t", p.PartyId,
+				"u", 0,
+				"v", p.Rank,
+				"w", p.RealmId,
+				"x", p.Stamina,
+				"y", p.StaminaUpdatedAt,
+				"z", p.TimeZone,
+				"aa", p.TutorialStep,
+				"ab", WalletShape(p),
+				"ac", 0,
+				"ad", 0,
+				"ae", 0,
+				"am", p.MaxRegalia);
+			if (p.Degree != null) {
+				user["al"] = Map("a", p.Degree.AssetName, "b", p.Degree.Id, "c", p.Degree.Name);
+			}
+			var party = p.CurrentParty;
+			var leader = party == null ? null : p.FindUnit(party.LeaderId);
+			if (leader != null) {
+				user["ak"] = UnitShape(leader);
+			}
+			return user;
+		}
+
+		static Dictionary<string, object> ConfigurationShape(Configuration c) {
+			return Map(
+				"a", c.AutoBattle,
+				"b", c.AutoSkill,
+				"c", c.AutoSphere,
+				"d", c.BgmVolume,
+				"e", c.EnergySaving,
+				"f", c.PoolNotification,
+				"g", c.ReduceEffect,
+				"h", c.SoundVolume,
+				"i", c.StaminaNotification,
+				"j", c.VoiceVolume);
+		}
+
+		// API.WalletResponse: FreeCount, PayCount.
+		static Dictionary<string, object> WalletShape(Player p) {
+			return Map("a", p.FreeStone, "b", p.PayStone);
+		}
+
+		// API.UserUnitResponse.
+		static Dictionary<string, object> UnitShape(Unit u) {
+			return Map("id", u.Id);
+		}
+
+		static Dictionary<string, object> PartyShape(Party party) {
+			return Map("a", party.Id, "b", party.LeaderId, "c", party.MemberIds.Cast<object>().ToList());
+		}
+
+		static Dictionary<string, object> ChapterShape(Chapter c) {
+			return Map(
+				"a", c.Id,
+				"b", Map("a", false, "b", c.Id, "c", c.Name, "d", c.Type),
+				"c", c.Status);
+		}
+
+		static Dictionary<string, object> AreaShape(Area a) {
+			return Map(
+				"a", new List<object>(),
+				"b", a.AchievementPersent,
+				"c", new List<object>(),
+				"d", a.Id,
+				"e", Map("a", a.ChapterId, "b", a.DisplayOrder, "c", a.Id, "d", false, "e", a.Last, "f", a.Name, "h", a.NamePrefix),
+				"f", a.Status);
+		}
+
+		static Dictionary<string, object> StageShape(Stage s) {
+			var master = Map(
+				"b", s.AreaId,
+				"c", s.BattleBgId,
+				"e", s.BossAttributeId,
+				"f", s.BossName,
+				"g", s.DropArtId,
+				"h", s.Id,
+				"i", s.Last,
+				"j", s.MaskId,
+				"k", s.Name,
+				"m", List(s.Quests, q => Map("a", q.Cost, "b", q.DifficultTypeId, "c", q.Id, "d", s.Id, "e", q.WaveCount)));
+			return Map("a", s.Id, "b", master, "d", s.Status, "e", new Dictionary<string, object>());
+		}
+
+		static Dictionary<string, object> ItemShape(Item item) {
+			return Map(
+				"a", item.Count,
+				"b", item.Id,
+				"c", Map("b", item.Name, "c", State.Plain(item.Params)),
+				"d", item.Type);
+		}
+	}
+}
