@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine: Application (data folder, quit and URL requests kept for the host).
 namespace UnityEngine
 {
+	public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
+
 	public static class Application
 	{
 		public static string persistentDataPath { get; internal set; } = "";
@@ -26,6 +28,12 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			LastOpenedURL = url;
+		}
+
+		// A plain device gives no advertising identifier: the request is not started.
+		public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
+		{
+			return false;
 		}
 
 		internal static void ResetState()

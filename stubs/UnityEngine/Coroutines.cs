@@ -102,7 +102,7 @@ namespace UnityEngine
 				throw new NullReferenceException("routine is null");
 			}
 			if (owner.destroyed || !owner.gameObject.activeInHierarchy || Engine.IsAsset(owner.gameObject)) {
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
 			var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };

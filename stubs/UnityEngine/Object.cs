@@ -113,8 +113,8 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			Transform t = Cloner.TransformOf(target);
-			if (t != null) {
-				Engine.MoveToDontDestroy(t.root.gameObject);
+			if (t != null && t.parent == null) {
+				Engine.MoveToDontDestroy(t.gameObject);
 			}
 		}
 
