@@ -1,13 +1,10 @@
 // Stand-in for UnityEngine: Camera, the projection between world, viewport and screen (nothing is rendered).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		static readonly List<Camera> cameras = new List<Camera>();
-
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
@@ -17,17 +14,11 @@ namespace UnityEngine
 		public int cullingMask = -1;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
-		public Camera()
-		{
-			cameras.Add(this);
-		}
-
 		// The first enabled camera tagged "MainCamera".
 		public static Camera main {
 			get {
-				cameras.RemoveAll(c => c == null);
-				foreach (Camera c in cameras) {
-					if (c.isActiveAndEnabled && c.tag == "MainCamera") {
+				foreach (Camera c in FindObjectsOfType<Camera>()) {
+					if (c.enabled && c.CompareTag("MainCamera")) {
 						return c;
 					}
 				}

@@ -32,22 +32,24 @@ namespace UnityEngine
 		static readonly List<Vector2> pendingTaps = new List<Vector2>();
 		static readonly List<KeyCode> pendingKeys = new List<KeyCode>();
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+		static int syncedFrame = -1;
 		static bool mouseDown;
 		static bool mouseUp;
 		static bool mouseHeld;
+		static Vector3 pointer;
 		static Touch[] currentTouches = new Touch[0];
 
-		public static Vector3 mousePosition { get; private set; }
+		public static Vector3 mousePosition { get { Sync(); return pointer; } }
 
-		public static Touch[] touches { get { return (Touch[])currentTouches.Clone(); } }
-		public static int touchCount { get { return currentTouches.Length; } }
+		public static Touch[] touches { get { Sync(); return (Touch[])currentTouches.Clone(); } }
+		public static int touchCount { get { Sync(); return currentTouches.Length; } }
 
-		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
-		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetMouseButtonDown(int button) { Sync(); return button == 0 && mouseDown; }
+		public static bool GetMouseButtonUp(int button) { Sync(); return button == 0 && mouseUp; }
+		public static bool GetMouseButton(int button) { Sync(); return button == 0 && mouseHeld; }
+		public static bool GetKeyDown(KeyCode key) { Sync(); return keysDown.Contains(key); }
 
-		// Host side: a tap at a screen point (down on the next frame, up on the one after).
+		// Host side: a tap at a screen point; it goes down in the next frame that reads input and up in a later one.
 		internal static void Tap(Vector2 screenPosition)
 		{
 			pendingTaps.Add(screenPosition);
@@ -59,9 +61,13 @@ namespace UnityEngine
 			pendingKeys.Add(key);
 		}
 
-		// Host side: called once at the start of each frame.
-		internal static void NextFrame()
+		// The state of a new frame: what was pressed is released, then the next pending press goes down.
+		static void Sync()
 		{
+			if (syncedFrame == Time.frameCount) {
+				return;
+			}
+			syncedFrame = Time.frameCount;
 			keysDown.Clear();
 			if (pendingKeys.Count > 0) {
 				keysDown.Add(pendingKeys[0]);
@@ -73,14 +79,14 @@ namespace UnityEngine
 			if (mouseHeld) {
 				mouseHeld = false;
 				mouseUp = true;
-				currentTouches = new Touch[] { new Touch { fingerId = 0, position = mousePosition, phase = TouchPhase.Ended } };
+				currentTouches = new Touch[] { new Touch { fingerId = 0, position = pointer, phase = TouchPhase.Ended } };
 			}
 			else if (pendingTaps.Count > 0) {
-				mousePosition = pendingTaps[0];
+				pointer = pendingTaps[0];
 				pendingTaps.RemoveAt(0);
 				mouseDown = true;
 				mouseHeld = true;
-				currentTouches = new Touch[] { new Touch { fingerId = 0, position = mousePosition, phase = TouchPhase.Began } };
+				currentTouches = new Touch[] { new Touch { fingerId = 0, position = pointer, phase = TouchPhase.Began } };
 			}
 		}
 	}

@@ -5,10 +5,13 @@ namespace UnityEngine
 {
 	public abstract class Collider : Component
 	{
+		[SerializeField]
 		bool enabledValue = true;
+		[SerializeField]
+		bool isTriggerValue;
 
 		public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
-		public bool isTrigger { get; set; }
+		public bool isTrigger { get { return isTriggerValue; } set { isTriggerValue = value; } }
 
 		// The collider's shape in its own transform's space.
 		protected abstract Bounds LocalBounds { get; }
@@ -25,8 +28,10 @@ namespace UnityEngine
 			if (!frame.ToLocal(ray.origin, out localOrigin) || !frame.ToLocal(ray.origin + ray.direction, out localEnd)) {
 				return false;
 			}
+			// As in Unity, a ray that starts inside the collider does not hit it.
+			Bounds local = LocalBounds;
 			float localDistance;
-			if (!LocalBounds.IntersectRay(new Ray(localOrigin, localEnd - localOrigin), out localDistance)) {
+			if (local.Contains(localOrigin) || !local.IntersectRay(new Ray(localOrigin, localEnd - localOrigin), out localDistance)) {
 				return false;
 			}
 			Vector3 localHit = localOrigin + (localEnd - localOrigin).normalized * localDistance;
@@ -44,15 +49,23 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
+		[SerializeField]
+		Vector3 centerValue;
+		[SerializeField]
+		Vector3 sizeValue = Vector3.one;
+
+		public Vector3 center { get { return centerValue; } set { centerValue = value; } }
+		public Vector3 size { get { return sizeValue; } set { sizeValue = value; } }
 
 		protected override Bounds LocalBounds { get { return new Bounds(center, size); } }
 	}
 
 	public abstract class Collider2D : Behaviour
 	{
-		public Vector2 offset { get; set; }
+		[SerializeField]
+		Vector2 offsetValue;
+
+		public Vector2 offset { get { return offsetValue; } set { offsetValue = value; } }
 
 		protected abstract bool ContainsLocal(Vector2 localPoint);
 
@@ -70,7 +83,10 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size { get; set; } = Vector2.one;
+		[SerializeField]
+		Vector2 sizeValue = Vector2.one;
+
+		public Vector2 size { get { return sizeValue; } set { sizeValue = value; } }
 
 		protected override bool ContainsLocal(Vector2 p)
 		{

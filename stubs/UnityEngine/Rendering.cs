@@ -48,6 +48,12 @@ namespace UnityEngine
 		public Shader shader;
 		public int renderQueue = -1;
 
+		// The blank material that the engine makes for a missing asset.
+		Material()
+			: this(Shader.Find("Standard"))
+		{
+		}
+
 		public Material(Shader shader)
 		{
 			this.shader = shader;
@@ -94,6 +100,12 @@ namespace UnityEngine
 		Color[] pixels;
 		int texWidth;
 		int texHeight;
+
+		// The blank texture that the engine makes for a missing asset (4x4, as Unity's built-in blank textures).
+		Texture2D()
+			: this(4, 4)
+		{
+		}
 
 		public Texture2D(int width, int height)
 			: this(width, height, TextureFormat.RGBA32, true)
@@ -221,6 +233,7 @@ namespace UnityEngine
 
 	public abstract class Renderer : Component
 	{
+		[SerializeField]
 		bool enabledValue = true;
 		bool ownsMaterial;
 
