@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace API
+{
+    public class WaitingUserResponse : Response
+    {
+        public override void FromHash(Dictionary<string, object> hash)
+        {
+            base.FromHash(hash);
+        }
+    }
+}
