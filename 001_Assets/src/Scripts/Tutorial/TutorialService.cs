@@ -628,7 +628,7 @@ public class TutorialService : SingletonMonoBehaviour<TutorialService>
 		SaveStep(step).Subscribe(_ =>
 		{
 			SingletonMonoBehaviour<LoadingManager>.Instance.Show(LoadingType.Scene);
-			AppController.SwitchAndUnloadController("MyPageController", parameter);
+			AppController.SwitchAndUnloadController("MyPageController", parameter, null);
 		}).AddTo(this);
 	}
 

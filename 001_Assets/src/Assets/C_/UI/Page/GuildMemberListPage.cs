@@ -33,7 +33,7 @@ public class GuildMemberListPage : Page
             eventResources.Dispose();
         }
         eventResources = new CompositeDisposable();
-        UseBGM(Page.PageBgm.GuildBgm);
+        UseBGM(PageBgm.GuildBgm);
         HideHeader();
         UseGuildHeader(false, guild);
         UseGuildSubHeader("メンバー一覧");

@@ -18,7 +18,7 @@ public class DemoQuestAreaSelectPage : Page
 	public override void Prepare()
 	{
 		this.UseQuestBackground(1, true);
-		this.UseBGM(Page.PageBgm.MyPage);
+		this.UseBGM(PageBgm.MyPage);
 		this.UseQuestSubHeader(ChapterType.Demo);
 		this.HideSubFooter();
 		this.PrepareAssetBundle().Done(delegate()

@@ -242,7 +242,7 @@ public class RoomListPage : ObservablePage {
 				} else if (stage.Area.Chapter.IsMainStory) {
 					useBg = true;
 					UseQuestBackground(stage.Area, true);
-					UseBGM(Page.PageBgm.MyPage);
+					UseBGM(PageBgm.MyPage);
 				}
 			}
 		}
@@ -250,7 +250,7 @@ public class RoomListPage : ObservablePage {
 		// それ以外はマルチバナー表示
 		if (!useBg) {
 			UseBackground("Quest/MultiBG");
-			UseBGM(Page.PageBgm.MultiBgm);
+			UseBGM(PageBgm.MultiBgm);
 		}
 
 	}

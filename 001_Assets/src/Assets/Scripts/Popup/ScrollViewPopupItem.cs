@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// スクロールビューのポップアップに並ぶ項目
+/// </summary>
+public class ScrollViewPopupItem : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// VariableScrollViewに並ぶ項目の基底
+/// </summary>
+public class ScrollViewItem : MonoBehaviour {
+}
