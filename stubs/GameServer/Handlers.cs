@@ -72,7 +72,7 @@ namespace GameServer
 			return items == null ? new List<object>() : items.Select(shape).ToList();
 		}
 
-		static Dictionary<string, object> UserShape(Player p) {
+		static Dictionary<string, object> UserShape(Seed seed, Player p) {
 			var user = Map(
 				"a", p.ChatUnitId,
 				"b", p.Coin,
@@ -112,7 +112,7 @@ namespace GameServer
 			var party = p.CurrentParty;
 			var leader = party == null ? null : p.FindUnit(party.LeaderId);
 			if (leader != null) {
-				user["ak"] = UnitShape(leader);
+				user["ak"] = UnitShape(seed, leader);
 			}
 			return user;
 		}
@@ -136,9 +136,88 @@ namespace GameServer
 			return Map("a", p.FreeStone, "b", p.PayStone);
 		}
 
-		// API.UserUnitResponse.
-		static Dictionary<string, object> UnitShape(Unit u) {
-			return Map("id", u.Id);
+		// API.UserUnitResponse (optional Dressup "i" left out).
+		static Dictionary<string, object> UnitShape(Seed seed, Unit u) {
+			var master = seed.UnitMaster(u.MasterId);
+			return Map(
+				"a", new List<object>(),
+				"b", u.Atk,
+				"c", u.AwakeCount,
+				"d", 0,
+				"e", new List<object>(),
+				"f", 0,
+				"g", u.CreatedAt,
+				"h", false,
+				"j", new List<object>(),
+				"k", u.Exp,
+				"l", u.Favorite,
+				"m", u.Hp,
+				"n", u.Id,
+				"o", u.Level,
+				"p", UnitMasterShape(master),
+				"q", 0,
+				"r", u.NextExp,
+				"s", new List<object>(),
+				"t", new List<object>(),
+				"u", new List<object>(),
+				"v", SkillShape(master.Skill),
+				"w", 0,
+				"x", u.SkillLevel,
+				"y", 0,
+				"z", 0,
+				"aa", u.TotalExp,
+				"ab", 0);
+		}
+
+		// API.UnitMasterDataResponse (optional BaseEffect "k" and LeaderSkill "q" left out).
+		static Dictionary<string, object> UnitMasterShape(UnitMaster m) {
+			return Map(
+				"a", new List<object>(),
+				"b", SkillShape(m.Skill),
+				"c", m.AddSellPrice,
+				"d", m.Id,
+				"e", 0,
+				"f", new List<object>(),
+				"g", 0,
+				"h", m.AttributeId,
+				"i", m.AwakeLimit,
+				"j", m.BaseAtk,
+				"l", m.BaseHp,
+				"m", new List<object>(),
+				"n", m.GroupId,
+				"o", m.Id,
+				"p", m.Kana,
+				"r", m.MaxAtk,
+				"s", m.MaxHp,
+				"t", m.MaxLevel,
+				"u", 0,
+				"v", m.Name,
+				"w", 0,
+				"x", m.RarityId,
+				"y", m.RealmId,
+				"z", m.Sellable,
+				"aa", m.SeriesId,
+				"ab", m.SpeciesId,
+				"ac", m.Speed,
+				"ad", 0,
+				"ae", m.TypeId,
+				"af", new List<object>());
+		}
+
+		// API.UnitActiveSkillResponse.
+		static Dictionary<string, object> SkillShape(Skill s) {
+			return Map(
+				"a", 0,
+				"b", 0,
+				"c", new List<object>(),
+				"d", new List<object>(),
+				"e", s.Description,
+				"f", s.MaxGauge,
+				"g", s.MaxLevel,
+				"h", 0,
+				"i", s.Name,
+				"j", 0,
+				"k", 0);
 		}
 
 		static Dictionary<string, object> PartyShape(Party party) {

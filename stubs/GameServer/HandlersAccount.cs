@@ -91,8 +91,8 @@ namespace GameServer
 				"e", List(player.Parties, PartyShape),
 				"f", call.State.Seed.ServerVersion,
 				"g", List(player.Stages, StageShape),
-				"h", List(player.Units, UnitShape),
-				"i", UserShape(player));
+				"h", List(player.Units, u => UnitShape(call.State.Seed, u)),
+				"i", UserShape(call.State.Seed, player));
 		}
 
 		// CommonRequest: a ClientVersion, b ServerVersion.
@@ -147,7 +147,7 @@ namespace GameServer
 			return Map(
 				"a", new List<object>(),
 				"b", player.TutorialStep,
-				"c", List(units, UnitShape));
+				"c", List(units, u => UnitShape(call.State.Seed, u)));
 		}
 
 		// QuestResumeRequest: a QuestId, b QuestSessionId, c GameType. QuestResumeResponse: a RetryCount.

@@ -81,9 +81,20 @@ namespace GameServer
 				"e", 0);
 		}
 
-		// UserTopicListResponse: a Topics.
+		// UserTopicListResponse: a UserTopics (UserTopicResponse: a Index, b Mute, c Topic).
 		static Dictionary<string, object> UserTopicList(Call call, Dictionary<string, object> request) {
-			return Map("a", List(call.Player.Topics, t => Map("a", t.Id, "b", t.Name, "c", t.Status)));
+			return Map("a", List(call.Player.Topics, t => Map(
+				"a", t.Index,
+				"b", t.Mute,
+				"c", Map(
+					"a", t.DataId,
+					"b", t.Follower,
+					"c", Map("a", t.GenreId),
+					"d", t.Id,
+					"e", true,
+					"g", t.Name,
+					"h", t.Index,
+					"i", t.ShortName))));
 		}
 
 		// EventListResponse: a Events.
@@ -124,7 +135,7 @@ namespace GameServer
 		static Dictionary<string, object> ReadTips(Call call, Dictionary<string, object> request) {
 			int size = Int(request, "a");
 			var tips = call.State.Seed.Tips;
-			return Map("a", List(size > 0 ? tips.Take(size) : tips, t => Map("a", t.Body, "b", t.Id, "c", t.Title)));
+			return Map("a", List(size > 0 ? tips.Take(size) : tips, t => Map("a", t.Category, "b", t.Id, "c", t.Message, "d", t.Title)));
 		}
 
 		// MypageAnimationAssetNameResponse: a AssetName, b BeginAt, c EndAt.

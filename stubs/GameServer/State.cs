@@ -130,6 +130,7 @@ namespace GameServer
 		public int StaminaRecoverySeconds;
 		public int PoolZeruPerLevel;
 		public Player NewPlayer;
+		public List<UnitMaster> UnitMasters;
 		public List<Account> Accounts;
 		public List<Gacha> Gachas;
 		public List<Banner> Banners;
@@ -140,6 +141,10 @@ namespace GameServer
 		public MypageAsset MypageAnimation;
 		public MypageAsset MypageBgm;
 		public RegaliaConsts RegaliaConsts;
+
+		public UnitMaster UnitMaster(int id) {
+			return UnitMasters.First(m => m.Id == id);
+		}
 	}
 
 	public sealed class Account
@@ -230,17 +235,48 @@ namespace GameServer
 	{
 		public string Id;
 		public int MasterId;
-		public string Name;
 		public int Level;
 		public int Exp;
 		public int NextExp;
 		public int TotalExp;
 		public int Hp;
 		public int Atk;
-		public int Skill;
 		public int SkillLevel;
+		public int AwakeCount;
 		public bool Favorite;
 		public int CreatedAt;
+	}
+
+	public sealed class UnitMaster
+	{
+		public int Id;
+		public string Name;
+		public string Kana;
+		public int RarityId;
+		public int AttributeId;
+		public int TypeId;
+		public int GroupId;
+		public int RealmId;
+		public int SeriesId;
+		public int SpeciesId;
+		public int BaseHp;
+		public int BaseAtk;
+		public int MaxHp;
+		public int MaxAtk;
+		public int MaxLevel;
+		public int Speed;
+		public int AwakeLimit;
+		public bool Sellable;
+		public int AddSellPrice;
+		public Skill Skill;
+	}
+
+	public sealed class Skill
+	{
+		public string Name;
+		public string Description;
+		public int MaxGauge;
+		public int MaxLevel;
 	}
 
 	public sealed class Party
@@ -305,8 +341,13 @@ namespace GameServer
 	public sealed class Topic
 	{
 		public int Id;
+		public int Index;
+		public int GenreId;
+		public int DataId;
 		public string Name;
-		public int Status;
+		public string ShortName;
+		public int Follower;
+		public bool Mute;
 	}
 
 	public sealed class QuestSession
@@ -385,8 +426,9 @@ namespace GameServer
 	public sealed class Tip
 	{
 		public int Id;
+		public int Category;
 		public string Title;
-		public string Body;
+		public string Message;
 	}
 
 	public sealed class MypageAsset
