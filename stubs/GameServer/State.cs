@@ -27,6 +27,7 @@ namespace GameServer
 			state.Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json);
 			state.lastNumber = state.Seed.FirstPlayerNumber;
 			foreach (var account in state.Seed.Accounts) {
+				account.Player.StaminaUpdatedAt = Now();
 				state.players.Add(account.Player);
 				state.clients[account.ClientId] = new Client { Id = account.ClientId, Secret = account.Secret, Player = account.Player };
 			}
