@@ -12,7 +12,7 @@ namespace API
 		{
 			get
 			{
-				return AbilityResponse.LoadFromMaster("masters/ability_description", this.Id);
+				return this.LoadFromMaster("masters/ability_description", this.Id);
 			}
 		}
 
