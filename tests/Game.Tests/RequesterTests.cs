@@ -72,6 +72,9 @@ namespace Game.Tests
 			Exception raised = null;
 			API.Requester.StartWithAsObservable<API.QuestResumeResponse>(new API.QuestResumeRequest { QuestSessionId = "none" })
 				.Subscribe(_ => { }, e => raised = e);
+			Assert.True(UnityEngine.Host.RunUntil(() => Popup.Instance.IsOpen, 10), "the error popup did not show");
+			Assert.Null(raised);
+			Popup.Instance.GetButton(Popup.ButtonType.OK).SendMessage("OnClick");
 			Assert.True(UnityEngine.Host.RunUntil(() => raised != null, 10));
 			Assert.IsType<API.ErrorResponseException>(raised);
 			Assert.NotEqual(0, ((API.ErrorResponseException)raised).Response.Code);
