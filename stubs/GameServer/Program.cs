@@ -1,10 +1,14 @@
-// Stand-in for the game server: command line entry (port from args[0], default 8080; stops on `quit` or end of input).
+// Stand-in for the game server: command line entry (port from args[0], default 8080).
 using System;
+using System.IO;
+using System.Threading;
 
 namespace GameServer
 {
 	static class Program
 	{
+		// Runs until killed; when standard input is a pipe or a file, also until it ends or reads `quit`.
+		// A terminal or /dev/null is not read, so that `GameServer &` keeps running.
 		static int Main(string[] args) {
 			int port = 8080;
 			if (args.Length > 0 && !int.TryParse(args[0], out port)) {
@@ -14,11 +18,24 @@ namespace GameServer
 			using (var server = new Server()) {
 				server.Start(port);
 				Console.WriteLine("GameServer listening on http://127.0.0.1:" + server.Port + "/");
-				string line;
-				while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
+				if (Console.IsInputRedirected && !IsDevNull()) {
+					string line;
+					while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
+					}
+				} else {
+					Thread.Sleep(Timeout.Infinite);
 				}
 			}
 			return 0;
+		}
+
+		static bool IsDevNull() {
+			try {
+				var target = File.ResolveLinkTarget("/proc/self/fd/0", false);
+				return target != null && target.FullName == "/dev/null";
+			} catch (Exception) {
+				return false;
+			}
 		}
 	}
 }
