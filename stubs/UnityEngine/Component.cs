@@ -38,24 +38,9 @@ namespace UnityEngine
 			set { owner.tag = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return owner.tag == tag;
-		}
-
 		public T GetComponent<T>()
 		{
 			return owner.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return owner.GetComponent(type);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return owner.GetComponents<T>();
 		}
 
 		public T GetComponentInChildren<T>()
@@ -81,26 +66,6 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
 		{
 			owner.GetComponentsInChildren(includeInactive, result);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			owner.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			owner.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, options);
 		}
 	}
 

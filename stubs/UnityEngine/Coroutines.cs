@@ -15,8 +15,6 @@ namespace UnityEngine
 		internal enum Wait { NextFrame, Seconds, EndOfFrame, Routine, Condition }
 
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
-		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal Wait wait;
@@ -72,19 +70,12 @@ namespace UnityEngine
 		}
 	}
 
+	// Loads here finish at once.
 	public class AsyncOperation : YieldInstruction
 	{
-		internal Func<bool> doneWhen;
-
 		public bool isDone {
-			get { return doneWhen == null || doneWhen(); }
+			get { return true; }
 		}
-
-		public float progress {
-			get { return isDone ? 1f : 0f; }
-		}
-
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	internal static class Coroutines
@@ -96,7 +87,7 @@ namespace UnityEngine
 			running.Clear();
 		}
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) {
 				throw new NullReferenceException("routine is null");
@@ -105,7 +96,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			running.Add(co);
 			Advance(co);
@@ -239,20 +230,6 @@ namespace UnityEngine
 		internal static void Stop(MonoBehaviour owner, Coroutine co)
 		{
 			if (co != null && co.owner == owner) {
-				Kill(co);
-			}
-		}
-
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine co in running.Where(c => c.owner == owner && c.routine == routine).ToArray()) {
-				Kill(co);
-			}
-		}
-
-		internal static void Stop(MonoBehaviour owner, string methodName)
-		{
-			foreach (Coroutine co in running.Where(c => c.owner == owner && c.methodName == methodName).ToArray()) {
 				Kill(co);
 			}
 		}

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine: GameObject (components, active flags, tags, lookup, messages).
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -27,13 +26,6 @@ namespace UnityEngine
 			Engine.AddRoot(this, Engine.ActiveScene);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) {
-				AddComponent(t);
-			}
-		}
-
 		public Transform transform {
 			get { return transformComponent; }
 		}
@@ -45,10 +37,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 
 		public string tag { get; set; } = "Untagged";
-
-		public Scene scene {
-			get { return new Scene(transform.root.gameObject.sceneData); }
-		}
 
 		public bool activeSelf {
 			get { return activeSelfFlag; }
@@ -87,11 +75,6 @@ namespace UnityEngine
 			activeSelfFlag = value;
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
-
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponent(typeof(T));
@@ -107,7 +90,7 @@ namespace UnityEngine
 			return (T)(object)GetComponent(typeof(T));
 		}
 
-		public Component GetComponent(Type type)
+		internal Component GetComponent(Type type)
 		{
 			Component c = FindOwn(type);
 			if (c == null && placeholder && Placeholders.CanAdd(type)) {
@@ -210,11 +193,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine: MonoBehaviour (script components with coroutines and Invoke).
-using System;
 using System.Collections;
 using System.Reflection;
 
@@ -13,23 +12,17 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			return Coroutines.Start(this, routine, null);
+			return Coroutines.Start(this, routine);
 		}
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = Messages.Find(GetType(), methodName, value != null ? 1 : 0);
+			MethodInfo m = Messages.Find(GetType(), methodName, 0);
 			if (m == null) {
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			object result = m.Invoke(this, value != null ? new object[] { value } : null);
-			return Coroutines.Start(this, result as IEnumerator, methodName);
+			return Coroutines.Start(this, m.Invoke(this, null) as IEnumerator);
 		}
 
 		public void StopCoroutine(Coroutine routine)
@@ -37,39 +30,14 @@ namespace UnityEngine
 			Coroutines.Stop(this, routine);
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.Stop(this, routine);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			Coroutines.Stop(this, methodName);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Coroutines.StopAll(this);
-		}
-
 		public void Invoke(string methodName, float time)
 		{
 			Engine.AddInvoke(this, methodName, time);
 		}
 
-		public void CancelInvoke()
-		{
-			Engine.CancelInvoke(this, null);
-		}
-
 		public void CancelInvoke(string methodName)
 		{
 			Engine.CancelInvoke(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

@@ -120,20 +120,10 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object
 		{
-			return (T)FindObjectOfType(typeof(T));
+			return (T)FindAll(typeof(T)).FirstOrDefault();
 		}
 
-		public static Object FindObjectOfType(Type type)
-		{
-			return FindObjectsOfType(type).FirstOrDefault();
-		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			return FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
+		static Object[] FindAll(Type type)
 		{
 			var found = new List<Object>();
 			foreach (GameObject go in Engine.AllGameObjects()) {

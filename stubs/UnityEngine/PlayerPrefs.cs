@@ -42,28 +42,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public static void SetInt(string key, int value)
-		{
-			Values[key] = "i:" + value.ToString(CultureInfo.InvariantCulture);
-		}
-
-		public static int GetInt(string key, int defaultValue = 0)
-		{
-			string s;
-			return TryGet(key, "i:", out s) ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			Values[key] = "f:" + value.ToString("R", CultureInfo.InvariantCulture);
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			string s;
-			return TryGet(key, "f:", out s) ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-		}
-
 		public static void SetString(string key, string value)
 		{
 			Values[key] = "s:" + value;
@@ -73,21 +51,6 @@ namespace UnityEngine
 		{
 			string s;
 			return TryGet(key, "s:", out s) ? s : defaultValue;
-		}
-
-		public static bool HasKey(string key)
-		{
-			return Values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			Values.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
 		}
 
 		public static void Save()

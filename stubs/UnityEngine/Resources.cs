@@ -124,7 +124,8 @@ namespace UnityEngine
 
 		public static ResourceRequest LoadAsync(string path)
 		{
-			return new ResourceRequest { asset = Load(path) };
+			Load(path);
+			return new ResourceRequest();
 		}
 
 		public static void UnloadAsset(Object assetToUnload)
@@ -139,7 +140,6 @@ namespace UnityEngine
 
 	public class ResourceRequest : AsyncOperation
 	{
-		public Object asset { get; internal set; }
 	}
 
 	public class TextAsset : Object

@@ -51,7 +51,7 @@ namespace UnityEngine
 			return b == 0f ? 0f : a / b;
 		}
 
-		public Transform root {
+		internal Transform root {
 			get {
 				Transform t = this;
 				while (t.parentTransform != null) {
@@ -88,16 +88,6 @@ namespace UnityEngine
 			foreach (Transform child in children.ToArray()) {
 				child.SetParent(null, true);
 			}
-		}
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentTransform) {
-				if (ReferenceEquals(t, p)) {
-					return true;
-				}
-			}
-			return false;
 		}
 
 		public Transform Find(string n)
@@ -152,12 +142,7 @@ namespace UnityEngine
 			set { localRotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 eulerAngles {
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 lossyScale {
+		internal Vector3 lossyScale {
 			get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
 		}
 
@@ -172,14 +157,14 @@ namespace UnityEngine
 			return TransformPoint(new Vector3(x, y, z));
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 p)
+		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 inParent = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(localRotation) * (inParent - localPosition);
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
 
-		public Vector3 InverseTransformVector(Vector3 v)
+		Vector3 InverseTransformVector(Vector3 v)
 		{
 			Vector3 inParent = parentTransform == null ? v : parentTransform.InverseTransformVector(v);
 			Vector3 r = Quaternion.Inverse(localRotation) * inParent;

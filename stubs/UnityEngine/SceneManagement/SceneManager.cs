@@ -27,16 +27,6 @@ namespace UnityEngine.SceneManagement
 			get { return data != null && data.loaded; }
 		}
 
-		public bool IsValid()
-		{
-			return data != null;
-		}
-
-		public GameObject[] GetRootGameObjects()
-		{
-			return data == null ? new GameObject[0] : data.roots.ToArray();
-		}
-
 		internal SceneData Data {
 			get { return data; }
 		}
@@ -55,16 +45,6 @@ namespace UnityEngine.SceneManagement
 			Engine.AtEndOfFrame(() => Engine.LoadPlaceholderScene(sceneName, mode == LoadSceneMode.Additive));
 		}
 
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-		{
-			bool done = false;
-			Engine.AtEndOfFrame(() => {
-				Engine.LoadPlaceholderScene(sceneName, mode == LoadSceneMode.Additive);
-				done = true;
-			});
-			return new AsyncOperation { doneWhen = () => done };
-		}
-
 		[System.Obsolete("use SceneManager.UnloadSceneAsync")]
 		public static bool UnloadScene(string sceneName)
 		{
@@ -74,11 +54,6 @@ namespace UnityEngine.SceneManagement
 			}
 			Engine.UnloadNow(scene);
 			return true;
-		}
-
-		public static Scene GetActiveScene()
-		{
-			return new Scene(Engine.ActiveScene);
 		}
 
 		public static Scene GetSceneByName(string name)
