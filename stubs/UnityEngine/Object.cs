@@ -34,12 +34,19 @@ namespace UnityEngine
 			return ReferenceEquals(o, null) || o.destroyed;
 		}
 
+		// A destroyed object equals null; two references are equal only when they are the same object.
 		public static bool operator ==(Object a, Object b)
 		{
-			bool an = IsNull(a);
-			bool bn = IsNull(b);
-			if (an || bn) {
-				return an && bn;
+			bool an = ReferenceEquals(a, null);
+			bool bn = ReferenceEquals(b, null);
+			if (an && bn) {
+				return true;
+			}
+			if (an) {
+				return b.destroyed;
+			}
+			if (bn) {
+				return a.destroyed;
 			}
 			return ReferenceEquals(a, b);
 		}
@@ -56,11 +63,10 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			Object o = other as Object;
-			if (o == null && other != null) {
+			if (other != null && !(other is Object)) {
 				return false;
 			}
-			return this == o;
+			return this == (Object)other;
 		}
 
 		public override int GetHashCode()

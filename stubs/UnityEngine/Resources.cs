@@ -42,11 +42,17 @@ namespace UnityEngine
 					continue;
 				}
 				foreach (string file in Directory.GetFiles(d)) {
-					if (!file.EndsWith(".meta") && (Path.GetFileNameWithoutExtension(file) == stem || Path.GetFileName(file) == stem)) {
+					if (IsAssetFile(file) && (Path.GetFileNameWithoutExtension(file) == stem || Path.GetFileName(file) == stem)) {
 						yield return file;
 					}
 				}
 			}
+		}
+
+		// Scripts and Unity's .meta files lying in Resources folders are not loadable assets.
+		static bool IsAssetFile(string file)
+		{
+			return !file.EndsWith(".meta") && !file.EndsWith(".cs");
 		}
 
 		static TextAsset ReadText(string file)
@@ -109,7 +115,7 @@ namespace UnityEngine
 			string[] files = FindFiles(path).ToArray();
 			if (files.Length == 0) {
 				files = folders.Select(f => Path.Combine(f, path)).Where(Directory.Exists)
-					.SelectMany(d => Directory.GetFiles(d)).Where(f => !f.EndsWith(".meta")).ToArray();
+					.SelectMany(d => Directory.GetFiles(d)).Where(IsAssetFile).ToArray();
 			}
 			if (files.Length == 0) {
 				return new[] { Load(path) };
