@@ -60,8 +60,13 @@ namespace UnityEngine
 
 		internal static void ResetState()
 		{
-			foreach (SceneData s in Scenes.ToArray()) {
-				foreach (GameObject go in s.roots.ToArray()) {
+			// Objects made by OnDestroy handlers are destroyed too, in further passes.
+			for (int pass = 0; pass < 10; pass++) {
+				GameObject[] roots = Scenes.SelectMany(s => s.roots).ToArray();
+				if (roots.Length == 0) {
+					break;
+				}
+				foreach (GameObject go in roots) {
 					DestroyNow(go);
 				}
 			}

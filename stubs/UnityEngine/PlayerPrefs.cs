@@ -18,7 +18,7 @@ namespace UnityEngine
 		static Dictionary<string, string> Values {
 			get {
 				if (values == null) {
-					values = File.Exists(FilePath)
+					values = Application.persistentDataPath.Length > 0 && File.Exists(FilePath)
 						? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath))
 						: new Dictionary<string, string>();
 				}
