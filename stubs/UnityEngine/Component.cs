@@ -38,6 +38,11 @@ namespace UnityEngine
 			set { owner.tag = value; }
 		}
 
+		public bool CompareTag(string tag)
+		{
+			return owner.tag == tag;
+		}
+
 		public T GetComponent<T>()
 		{
 			return owner.GetComponent<T>();

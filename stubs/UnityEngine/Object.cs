@@ -129,6 +129,11 @@ namespace UnityEngine
 			return (T)FindAll(typeof(T)).FirstOrDefault();
 		}
 
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			return FindAll(typeof(T)).Cast<T>().ToArray();
+		}
+
 		static Object[] FindAll(Type type)
 		{
 			var found = new List<Object>();
