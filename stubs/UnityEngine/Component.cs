@@ -72,6 +72,16 @@ namespace UnityEngine
 		{
 			owner.GetComponentsInChildren(includeInactive, result);
 		}
+
+		public void SendMessage(string methodName)
+		{
+			owner.SendMessage(methodName);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			owner.SendMessage(methodName, value);
+		}
 	}
 
 	public class Behaviour : Component

@@ -90,7 +90,7 @@ namespace UnityEngine
 			return (T)(object)GetComponent(typeof(T));
 		}
 
-		internal Component GetComponent(Type type)
+		public Component GetComponent(Type type)
 		{
 			Component c = FindOwn(type);
 			if (c == null && placeholder && Placeholders.CanAdd(type)) {

@@ -90,6 +90,16 @@ namespace UnityEngine
 			}
 		}
 
+		public bool IsChildOf(Transform p)
+		{
+			for (Transform t = this; t != null; t = t.parentTransform) {
+				if (ReferenceEquals(t, p)) {
+					return true;
+				}
+			}
+			return false;
+		}
+
 		public Transform Find(string n)
 		{
 			Transform t = this;
@@ -157,7 +167,7 @@ namespace UnityEngine
 			return TransformPoint(new Vector3(x, y, z));
 		}
 
-		internal Vector3 InverseTransformPoint(Vector3 p)
+		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 inParent = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(localRotation) * (inParent - localPosition);
