@@ -43,7 +43,9 @@ namespace Game.Tests
 
 		public static void Wait(Promise promise, float seconds = 10)
 		{
-			Assert.True(Host.RunUntil(() => !promise.IsPending, seconds), "the promise did not settle");
+			var settled = false;
+			promise.Always(() => settled = true);
+			Assert.True(Host.RunUntil(() => settled, seconds), "the promise did not settle");
 		}
 
 		public void Dispose()

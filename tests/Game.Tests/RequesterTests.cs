@@ -18,7 +18,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Signs a new client up the way Initializer.SignUpCore and UpdateAccount do.</summary>
-		public static void SignUp()
+		internal static void SignUp()
 		{
 			var clientId = Account.Instance.GenerateGuid();
 			var requester = new API.Requester { Endpoint = "api/signup", ClientId = clientId };
@@ -45,10 +45,10 @@ namespace Game.Tests
 			API.ItemListResponse items = null;
 			requester.Add(new API.LoginRequest()).Done(res => login = (API.LoginResponse)res);
 			requester.Add(new API.ItemListRequest()).Done(res => items = (API.ItemListResponse)res);
-			var batch = requester.StartWithoutCommon();
-			GameFixture.Wait(batch);
+			var resolved = false;
+			GameFixture.Wait(requester.StartWithoutCommon().Done(() => resolved = true));
 
-			Assert.True(batch.IsResolved);
+			Assert.True(resolved);
 			Assert.False(string.IsNullOrEmpty(login.User.Name));
 			Assert.NotEmpty(login.Units);
 			Assert.False(string.IsNullOrEmpty(login.Units[0].Id));

@@ -18,7 +18,22 @@ public class Popup : SingletonMonoBehaviour<Popup> {
 		public Deferred Deferred;
 	}
 
+	private static readonly string PREFAB_PATH = "Prefabs/Popup/Popup";
+
 	private readonly List<Request> requests = new List<Request>();
+
+	private GameObject window;
+
+	private GameObject Window {
+		get {
+			if (window == null) {
+				window = (GameObject)Instantiate(Resources.Load<GameObject>(PREFAB_PATH));
+				window.name = "Window";
+				window.transform.SetParent(transform, false);
+			}
+			return window;
+		}
+	}
 
 	public Promise Message(string message, string title = null) {
 		return Enqueue(message, title, false);
@@ -41,7 +56,7 @@ public class Popup : SingletonMonoBehaviour<Popup> {
 	}
 
 	public UIButton GetButton(ButtonType type) {
-		return transform.Find(type == ButtonType.OK ? "Window/OKButton" : "Window/CancelButton").GetComponent<UIButton>();
+		return Window.transform.Find(type == ButtonType.OK ? "OKButton" : "CancelButton").GetComponent<UIButton>();
 	}
 
 	public bool IsOpen {
@@ -70,7 +85,7 @@ public class Popup : SingletonMonoBehaviour<Popup> {
 	}
 
 	private void Refresh() {
-		var view = transform.Find("Window").gameObject;
+		var view = Window;
 		if (requests.Count == 0) {
 			view.SetActive(false);
 			return;
