@@ -10,29 +10,14 @@ public class EventDelegate
 {
 	public delegate void Callback();
 
+	// One argument of a method called by name: the value set, else the object (or its component of the expected type).
 	[Serializable]
 	public class Parameter
 	{
 		public UnityEngine.Object obj;
-		public string field;
-		public Type expectedType = typeof(void);
+		internal Type expectedType = typeof(void);
 		object valueField;
 		bool valueSet;
-
-		public Parameter()
-		{
-		}
-
-		public Parameter(UnityEngine.Object obj, string field)
-		{
-			this.obj = obj;
-			this.field = field;
-		}
-
-		public Parameter(object value)
-		{
-			this.value = value;
-		}
 
 		public object value {
 			get {
@@ -42,139 +27,62 @@ public class EventDelegate
 				if (obj == null) {
 					return null;
 				}
-				object source = obj;
-				if (obj is GameObject && expectedType != null && typeof(Component).IsAssignableFrom(expectedType)) {
-					source = ((GameObject)obj).GetComponent(expectedType);
-				} else if (obj is Component && expectedType == typeof(GameObject)) {
-					source = ((Component)obj).gameObject;
+				if (obj is GameObject && typeof(Component).IsAssignableFrom(expectedType)) {
+					return ((GameObject)obj).GetComponent(expectedType);
 				}
-				if (string.IsNullOrEmpty(this.field) || source == null) {
-					return source;
+				if (obj is Component && expectedType == typeof(GameObject)) {
+					return ((Component)obj).gameObject;
 				}
-				const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-				FieldInfo f = source.GetType().GetField(this.field, flags);
-				if (f != null) {
-					return f.GetValue(source);
-				}
-				PropertyInfo p = source.GetType().GetProperty(this.field, flags);
-				return p == null ? null : p.GetValue(source, null);
+				return obj;
 			}
 			set {
 				valueField = value;
 				valueSet = true;
 			}
 		}
-
-		public Type type {
-			get { return expectedType; }
-		}
 	}
 
-	MonoBehaviour targetField;
-	string methodNameField;
+	MonoBehaviour target;
+	string methodName;
 	Callback callback;
 	MethodInfo method;
 	public Parameter[] parameters;
 	public bool oneShot;
 
-	public EventDelegate()
-	{
-	}
-
 	public EventDelegate(Callback call)
 	{
-		Set(call);
-	}
-
-	public EventDelegate(MonoBehaviour target, string methodName)
-	{
-		Set(target, methodName);
-	}
-
-	public MonoBehaviour target {
-		get { return targetField; }
-		set {
-			targetField = value;
-			callback = null;
-			Bind();
-		}
-	}
-
-	public string methodName {
-		get { return methodNameField; }
-		set {
-			methodNameField = value;
-			callback = null;
-			Bind();
-		}
-	}
-
-	public bool isValid {
-		get { return callback != null || (targetField != null && method != null); }
-	}
-
-	public bool isEnabled {
-		get {
-			if (callback != null) {
-				return true;
-			}
-			return targetField != null && targetField.enabled;
-		}
-	}
-
-	public void Set(Callback call)
-	{
-		Clear();
 		callback = call;
 		if (call != null) {
-			targetField = call.Target as MonoBehaviour;
-			methodNameField = call.Method.Name;
+			target = call.Target as MonoBehaviour;
+			methodName = call.Method.Name;
 		}
 	}
 
-	public void Set(MonoBehaviour target, string methodName)
+	// Calls target.methodName (public or not); parameters gets one slot for each argument of the method.
+	public EventDelegate(MonoBehaviour target, string methodName)
 	{
-		Clear();
-		targetField = target;
-		methodNameField = methodName;
-		Bind();
-	}
-
-	public void Clear()
-	{
-		targetField = null;
-		methodNameField = null;
-		callback = null;
-		method = null;
-		parameters = null;
-	}
-
-	// Finds the named method on the target and makes one parameter slot for each of its arguments.
-	void Bind()
-	{
-		method = null;
-		if (callback != null || targetField == null || string.IsNullOrEmpty(methodNameField)) {
+		this.target = target;
+		this.methodName = methodName;
+		if (target == null || string.IsNullOrEmpty(methodName)) {
 			return;
 		}
-		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-		for (Type t = targetField.GetType(); t != null && method == null; t = t.BaseType) {
-			foreach (MethodInfo m in t.GetMethods(flags | BindingFlags.DeclaredOnly)) {
-				if (m.Name == methodNameField && !m.IsGenericMethodDefinition) {
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		for (Type t = target.GetType(); t != null && method == null; t = t.BaseType) {
+			foreach (MethodInfo m in t.GetMethods(flags)) {
+				if (m.Name == methodName && !m.IsGenericMethodDefinition) {
 					method = m;
 					break;
 				}
 			}
 		}
 		if (method == null) {
-			Debug.LogError("Could not find method '" + methodNameField + "' on " + targetField.GetType());
+			Debug.LogError("Could not find method '" + methodName + "' on " + target.GetType());
 			return;
 		}
 		ParameterInfo[] infos = method.GetParameters();
-		Parameter[] old = parameters;
 		parameters = new Parameter[infos.Length];
 		for (int i = 0; i < infos.Length; i++) {
-			parameters[i] = old != null && i < old.Length && old[i] != null ? old[i] : new Parameter();
-			parameters[i].expectedType = infos[i].ParameterType;
+			parameters[i] = new Parameter { expectedType = infos[i].ParameterType };
 		}
 	}
 
@@ -184,7 +92,7 @@ public class EventDelegate
 			callback();
 			return true;
 		}
-		if (targetField == null || method == null) {
+		if (target == null || method == null) {
 			return false;
 		}
 		object[] args = null;
@@ -193,31 +101,29 @@ public class EventDelegate
 			for (int i = 0; i < parameters.Length; i++) {
 				object v = parameters[i].value;
 				Type pt = parameters[i].expectedType;
-				if (v == null && pt != null && pt.IsValueType && pt != typeof(void)) {
+				if (v == null && pt.IsValueType && pt != typeof(void)) {
 					v = Activator.CreateInstance(pt);
 				}
 				args[i] = v;
 			}
 		}
 		try {
-			method.Invoke(targetField, args);
+			method.Invoke(target, args);
 		} catch (TargetInvocationException e) {
 			ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
 		}
 		return true;
 	}
 
+	// Equal to another delegate (or a Callback) that calls the same method on the same object.
 	public override bool Equals(object obj)
 	{
-		if (obj == null) {
-			return !isValid;
-		}
 		if (obj is Callback) {
 			Callback cb = (Callback)obj;
 			if (callback != null) {
 				return callback.Equals(cb);
 			}
-			return ReferenceEquals(targetField, cb.Target) && methodNameField == cb.Method.Name;
+			return ReferenceEquals(target, cb.Target) && methodName == cb.Method.Name;
 		}
 		EventDelegate other = obj as EventDelegate;
 		if (other == null) {
@@ -229,20 +135,12 @@ public class EventDelegate
 		if (callback != null || other.callback != null) {
 			return callback != null && callback.Equals(other.callback);
 		}
-		return ReferenceEquals(targetField, other.targetField) && methodNameField == other.methodNameField;
+		return ReferenceEquals(target, other.target) && methodName == other.methodName;
 	}
 
 	public override int GetHashCode()
 	{
-		return methodNameField == null ? 0 : methodNameField.GetHashCode();
-	}
-
-	public override string ToString()
-	{
-		if (targetField != null) {
-			return targetField.GetType().Name + "/" + methodNameField;
-		}
-		return methodNameField == null ? "[delegate]" : "[delegate] " + methodNameField;
+		return methodName == null ? 0 : methodName.GetHashCode();
 	}
 
 	// Runs every delegate of the list; one-shot delegates are taken out after they ran.
@@ -272,19 +170,6 @@ public class EventDelegate
 		}
 	}
 
-	public static bool IsValid(List<EventDelegate> list)
-	{
-		if (list == null) {
-			return false;
-		}
-		foreach (EventDelegate del in list) {
-			if (del != null && del.isValid) {
-				return true;
-			}
-		}
-		return false;
-	}
-
 	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null) {
@@ -310,6 +195,7 @@ public class EventDelegate
 		return Add(list, callback, false);
 	}
 
+	// Adds the callback unless the list has it already (then that one is returned).
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
 	{
 		if (list == null) {
@@ -324,39 +210,6 @@ public class EventDelegate
 		del.oneShot = oneShot;
 		list.Add(del);
 		return del;
-	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev)
-	{
-		Add(list, ev, ev.oneShot);
-	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
-	{
-		if (list == null) {
-			return;
-		}
-		foreach (EventDelegate existing in list) {
-			if (existing != null && existing.Equals(ev)) {
-				return;
-			}
-		}
-		ev.oneShot = oneShot;
-		list.Add(ev);
-	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) {
-			return false;
-		}
-		for (int i = 0; i < list.Count; i++) {
-			if (list[i] != null && list[i].Equals(callback)) {
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
 	}
 
 	public static bool Remove(List<EventDelegate> list, EventDelegate ev)

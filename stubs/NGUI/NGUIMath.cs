@@ -1,33 +1,16 @@
-// Stand-in for NGUI: NGUIMath (pivot offsets and the bounds of widgets under a transform).
+// Stand-in for NGUI: NGUIMath (the bounds of the widgets under a transform).
 using UnityEngine;
 
 public static class NGUIMath
 {
-	// The pivot as a fraction of the size, measured from the bottom-left corner.
-	public static Vector2 GetPivotOffset(UIWidget.Pivot pv)
-	{
-		Vector2 v = Vector2.zero;
-		if (pv == UIWidget.Pivot.Top || pv == UIWidget.Pivot.Center || pv == UIWidget.Pivot.Bottom) {
-			v.x = 0.5f;
-		} else if (pv == UIWidget.Pivot.TopRight || pv == UIWidget.Pivot.Right || pv == UIWidget.Pivot.BottomRight) {
-			v.x = 1f;
-		}
-		if (pv == UIWidget.Pivot.Left || pv == UIWidget.Pivot.Center || pv == UIWidget.Pivot.Right) {
-			v.y = 0.5f;
-		} else if (pv == UIWidget.Pivot.TopLeft || pv == UIWidget.Pivot.Top || pv == UIWidget.Pivot.TopRight) {
-			v.y = 1f;
-		}
-		return v;
-	}
-
-	// The bounds, in relativeTo's space, of the active widgets in content and under it (skipping the subtrees in skip).
-	public static Bounds CalculateRelativeWidgetBounds(Transform relativeTo, Transform content, params Transform[] skip)
+	// The bounds, in relativeTo's space, of the enabled active widgets in content and under it (skipping the subtree of skip).
+	internal static Bounds CalculateRelativeWidgetBounds(Transform relativeTo, Transform content, Transform skip = null)
 	{
 		bool any = false;
 		Vector3 min = Vector3.zero;
 		Vector3 max = Vector3.zero;
 		foreach (UIWidget w in content.GetComponentsInChildren<UIWidget>()) {
-			if (!w.enabled || Skipped(w.transform, skip)) {
+			if (!w.enabled || (skip != null && w.transform.IsChildOf(skip))) {
 				continue;
 			}
 			foreach (Vector3 corner in w.worldCorners) {
@@ -43,18 +26,8 @@ public static class NGUIMath
 			}
 		}
 		if (!any) {
-			return new Bounds(content == relativeTo ? Vector3.zero : relativeTo.InverseTransformPoint(content.position), Vector3.zero);
+			return new Bounds(relativeTo.InverseTransformPoint(content.position), Vector3.zero);
 		}
 		return new Bounds((min + max) * 0.5f, max - min);
-	}
-
-	static bool Skipped(Transform t, Transform[] skip)
-	{
-		foreach (Transform s in skip) {
-			if (s != null && t.IsChildOf(s)) {
-				return true;
-			}
-		}
-		return false;
 	}
 }

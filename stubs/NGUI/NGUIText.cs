@@ -11,13 +11,13 @@ public static class NGUIText
 	}
 
 	// Half-width characters take half the font size, others the full size.
-	public static float GlyphWidth(char c, int fontSize)
+	internal static float GlyphWidth(char c, int fontSize)
 	{
 		return c < 0x80 || (c >= 0xFF61 && c <= 0xFF9F) ? fontSize / 2f : fontSize;
 	}
 
 	// Length of an encoding tag such as [ff0000], [-], [b] or [/b] starting at index, or 0.
-	public static int MarkupLength(string text, int index)
+	internal static int MarkupLength(string text, int index)
 	{
 		if (text[index] != '[') {
 			return 0;

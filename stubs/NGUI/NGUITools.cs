@@ -3,12 +3,7 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	// A new empty child, or a copy of prefab, placed at the parent's origin on the parent's layer.
-	public static GameObject AddChild(GameObject parent)
-	{
-		return AddChild(parent, (GameObject)null);
-	}
-
+	// A copy of prefab (or a new empty object) placed at the parent's origin on the parent's layer.
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
 		GameObject go = prefab == null ? new GameObject() : (GameObject)Object.Instantiate(prefab);
@@ -23,13 +18,6 @@ public static class NGUITools
 		return go;
 	}
 
-	public static T AddChild<T>(GameObject parent) where T : Component
-	{
-		GameObject go = AddChild(parent);
-		go.name = typeof(T).Name;
-		return go.AddComponent<T>();
-	}
-
 	public static T AddMissingComponent<T>(this GameObject go) where T : Component
 	{
 		T existing = FindExisting<T>(go);
@@ -37,7 +25,7 @@ public static class NGUITools
 	}
 
 	// The component the object already carries (a placeholder does not make one up).
-	public static T FindExisting<T>(GameObject go)
+	internal static T FindExisting<T>(GameObject go)
 	{
 		T[] found = go.GetComponents<T>();
 		return found.Length > 0 ? found[0] : default(T);
@@ -68,12 +56,7 @@ public static class NGUITools
 
 	public static T FindInParents<T>(GameObject go) where T : Component
 	{
-		return go == null ? null : FindInParents<T>(go.transform);
-	}
-
-	public static T FindInParents<T>(Transform t) where T : Component
-	{
-		for (; t != null; t = t.parent) {
+		for (Transform t = go == null ? null : go.transform; t != null; t = t.parent) {
 			T c = FindExisting<T>(t.gameObject);
 			if (c != null) {
 				return c;
@@ -92,7 +75,7 @@ public static class NGUITools
 	}
 
 	// The first enabled camera whose culling mask holds the layer.
-	public static Camera FindCameraForLayer(int layer)
+	internal static Camera FindCameraForLayer(int layer)
 	{
 		int mask = 1 << layer;
 		foreach (Camera c in Object.FindObjectsOfType<Camera>()) {

@@ -4,9 +4,8 @@ using UnityEngine;
 
 public class TypewriterEffect : MonoBehaviour
 {
-	public static TypewriterEffect current;
+	const int CharsPerSecond = 20;
 
-	public int charsPerSecond = 20;
 	public bool keepFullDimensions;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 	UILabel label;
@@ -47,7 +46,7 @@ public class TypewriterEffect : MonoBehaviour
 		if (label != null) {
 			label.text = fullText;
 		}
-		Notify();
+		EventDelegate.Execute(onFinished);
 	}
 
 	void OnEnable()
@@ -69,7 +68,7 @@ public class TypewriterEffect : MonoBehaviour
 		if (reset) {
 			Capture();
 		}
-		int target = charsPerSecond > 0 ? Mathf.FloorToInt((RealTime.time - startTime) * charsPerSecond) : fullText.Length;
+		int target = Mathf.FloorToInt((RealTime.time - startTime) * CharsPerSecond);
 		while (shown < fullText.Length && shown < target) {
 			int skip = NGUIText.MarkupLength(fullText, shown);
 			shown += skip > 0 ? skip : 1;
@@ -82,7 +81,7 @@ public class TypewriterEffect : MonoBehaviour
 		}
 		if (shown >= fullText.Length) {
 			active = false;
-			Notify();
+			EventDelegate.Execute(onFinished);
 		}
 	}
 
@@ -93,16 +92,5 @@ public class TypewriterEffect : MonoBehaviour
 		fullText = label == null ? "" : label.text;
 		shown = 0;
 		startTime = RealTime.time;
-	}
-
-	void Notify()
-	{
-		TypewriterEffect previous = current;
-		current = this;
-		try {
-			EventDelegate.Execute(onFinished);
-		} finally {
-			current = previous;
-		}
 	}
 }

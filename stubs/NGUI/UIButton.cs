@@ -21,11 +21,10 @@ public class UIButtonColor : UIWidgetContainer
 	Color defaultColorValue;
 	bool defaultColorCached;
 	State stateValue = State.Normal;
+	readonly Color disabledColor = Color.grey;
 
 	public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
 	public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
-	public Color disabledColor = Color.grey;
-	public float duration = 0.2f;
 
 	// The object whose widget takes the state colors; the button's own object unless set.
 	public GameObject tweenTarget {
@@ -45,11 +44,6 @@ public class UIButtonColor : UIWidgetContainer
 			defaultColorCached = true;
 			defaultColorValue = value;
 		}
-	}
-
-	public State state {
-		get { return stateValue; }
-		set { SetState(value, false); }
 	}
 
 	public virtual bool isEnabled {

@@ -15,9 +15,7 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 delta;
 		public GameObject pressed;
-		public GameObject current;
 	}
 
 	public static List<UICamera> list = new List<UICamera>();

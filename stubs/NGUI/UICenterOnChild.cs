@@ -22,7 +22,7 @@ public class UICenterOnChild : MonoBehaviour
 	}
 
 	// Centers on the active child nearest to the panel's center.
-	public void Recenter()
+	void Recenter()
 	{
 		UIPanel panel = FindPanel();
 		if (panel == null) {

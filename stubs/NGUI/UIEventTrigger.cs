@@ -4,21 +4,12 @@ using UnityEngine;
 
 public class UIEventTrigger : MonoBehaviour
 {
-	public static UIEventTrigger current;
-
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	public void OnClick()
 	{
-		if (!enabled) {
-			return;
-		}
-		UIEventTrigger previous = current;
-		current = this;
-		try {
+		if (enabled) {
 			EventDelegate.Execute(onClick);
-		} finally {
-			current = previous;
 		}
 	}
 }

@@ -57,12 +57,6 @@ public class UIGrid : UIWidgetContainer
 		return list;
 	}
 
-	public Transform GetChild(int index)
-	{
-		List<Transform> list = GetChildList();
-		return index < list.Count ? list[index] : null;
-	}
-
 	public void AddChild(Transform child)
 	{
 		AddChild(child, true);

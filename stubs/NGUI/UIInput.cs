@@ -1,4 +1,4 @@
-// Stand-in for NGUI: UIInput (a text field; the value shows on its label and changes run onChange, Submit runs onSubmit).
+// Stand-in for NGUI: UIInput (a text field; the value shows on its label and changes run onChange).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,13 +15,10 @@ public class UIInput : MonoBehaviour
 		Filename
 	}
 
-	public static UIInput current;
-
 	public UILabel label;
 	public Validation validation = Validation.None;
 	public int characterLimit;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	[SerializeField] protected string mValue = "";
 	[SerializeField] protected string mDefaultText = "";
 
@@ -38,7 +35,7 @@ public class UIInput : MonoBehaviour
 			}
 			mValue = v;
 			UpdateLabel();
-			Run(onChange);
+			EventDelegate.Execute(onChange);
 		}
 	}
 
@@ -50,26 +47,10 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
-	public void Submit()
-	{
-		Run(onSubmit);
-	}
-
 	void UpdateLabel()
 	{
 		if (label != null) {
 			label.text = string.IsNullOrEmpty(mValue) ? mDefaultText : mValue;
-		}
-	}
-
-	void Run(List<EventDelegate> list)
-	{
-		UIInput previous = current;
-		current = this;
-		try {
-			EventDelegate.Execute(list);
-		} finally {
-			current = previous;
 		}
 	}
 }

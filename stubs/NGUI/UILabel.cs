@@ -10,8 +10,6 @@ public class UILabel : UIWidget
 	[SerializeField] bool mApplyGradient;
 	[SerializeField] Color mGradientTop = Color.white;
 	[SerializeField] Color mGradientBottom = new Color(0.7f, 0.7f, 0.7f);
-	[SerializeField] int mMaxLineCount;
-	[SerializeField] int mSpacingY;
 
 	public string text {
 		get { return mText; }
@@ -43,23 +41,8 @@ public class UILabel : UIWidget
 		set { mGradientBottom = value; }
 	}
 
-	public int maxLineCount {
-		get { return mMaxLineCount; }
-		set { mMaxLineCount = Mathf.Max(value, 0); }
-	}
-
-	public int spacingY {
-		get { return mSpacingY; }
-		set { mSpacingY = value; }
-	}
-
-	// Breaks text into lines that fit the label's width; false when the lines do not fit its height or line limit.
+	// Breaks text into lines that fit the label's width; false when the lines do not fit its height.
 	public bool Wrap(string text, out string final)
-	{
-		return Wrap(text, out final, mHeight);
-	}
-
-	public bool Wrap(string text, out string final, int height)
 	{
 		if (string.IsNullOrEmpty(text)) {
 			final = "";
@@ -95,10 +78,6 @@ public class UILabel : UIWidget
 			lineWidth += w;
 		}
 		final = sb.ToString();
-		if (mMaxLineCount > 0 && lines > mMaxLineCount) {
-			return false;
-		}
-		int lineHeight = mFontSize + mSpacingY;
-		return lines * lineHeight - mSpacingY <= height;
+		return lines * mFontSize <= mHeight;
 	}
 }

@@ -13,18 +13,12 @@ public class UIPanel : UIRect
 
 	public Clipping clipping = Clipping.None;
 	[SerializeField] float mAlpha = 1f;
-	[SerializeField] int mDepth;
 	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
 	[SerializeField] Vector2 mClipOffset = Vector2.zero;
 
 	public override float alpha {
 		get { return mAlpha; }
 		set { mAlpha = Mathf.Clamp01(value); }
-	}
-
-	public int depth {
-		get { return mDepth; }
-		set { mDepth = value; }
 	}
 
 	// Center (x, y) and size (z, w) of the clipping rectangle before the offset.
@@ -39,7 +33,7 @@ public class UIPanel : UIRect
 	}
 
 	// The visible rectangle in the panel's space: the clip region moved by the offset, or the screen when not clipping.
-	public Vector4 finalClipRegion {
+	internal Vector4 finalClipRegion {
 		get {
 			Vector2 size = GetViewSize();
 			if (clipping == Clipping.None) {
@@ -60,7 +54,7 @@ public class UIPanel : UIRect
 	public override Vector3[] worldCorners {
 		get {
 			Vector4 r = finalClipRegion;
-			return CornersOf(r.z, r.w, new Vector2(0.5f, 0.5f), new Vector2(r.x, r.y));
+			return CornersOf(r.x, r.y, r.z, r.w);
 		}
 	}
 }

@@ -4,18 +4,6 @@ using UnityEngine;
 
 public class UIPlayTween : MonoBehaviour
 {
-	public enum Trigger
-	{
-		OnClick,
-		Manual
-	}
-
-	public static UIPlayTween current;
-
-	public int tweenGroup;
-	public Trigger trigger = Trigger.OnClick;
-	public bool resetOnPlay;
-	public bool includeChildren;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 	GameObject target;
 	int running;
@@ -28,31 +16,22 @@ public class UIPlayTween : MonoBehaviour
 
 	public void OnClick()
 	{
-		if (trigger == Trigger.OnClick && enabled) {
+		if (enabled) {
 			Play(true);
 		}
 	}
 
+	// Plays the target's tweens forward or back; with none to play (or the target inactive) it is done at once.
 	public void Play(bool forward)
 	{
 		GameObject go = tweenTarget;
-		var tweens = new List<UITweener>();
-		if (go.activeInHierarchy) {
-			foreach (UITweener tw in includeChildren ? go.GetComponentsInChildren<UITweener>() : go.GetComponents<UITweener>()) {
-				if (tw.tweenGroup == tweenGroup) {
-					tweens.Add(tw);
-				}
-			}
-		}
-		running = tweens.Count;
+		UITweener[] tweens = go.activeInHierarchy ? go.GetComponents<UITweener>() : new UITweener[0];
+		running = tweens.Length;
 		if (running == 0) {
-			Finish();
+			EventDelegate.Execute(onFinished);
 			return;
 		}
 		foreach (UITweener tw in tweens) {
-			if (resetOnPlay) {
-				tw.tweenFactor = forward ? 0f : 1f;
-			}
 			tw.Play(forward);
 			EventDelegate.Add(tw.onFinished, OnTweenFinished, true);
 		}
@@ -61,18 +40,7 @@ public class UIPlayTween : MonoBehaviour
 	void OnTweenFinished()
 	{
 		if (--running == 0) {
-			Finish();
-		}
-	}
-
-	void Finish()
-	{
-		UIPlayTween previous = current;
-		current = this;
-		try {
 			EventDelegate.Execute(onFinished);
-		} finally {
-			current = previous;
 		}
 	}
 }

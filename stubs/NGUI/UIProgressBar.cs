@@ -6,8 +6,6 @@ public class UIProgressBar : UIWidgetContainer
 {
 	public delegate void OnDragFinished();
 
-	public static UIProgressBar current;
-
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public OnDragFinished onDragFinished;
 	public int numberOfSteps;
@@ -38,13 +36,7 @@ public class UIProgressBar : UIWidgetContainer
 			if (before == this.value) {
 				return;
 			}
-			UIProgressBar previous = current;
-			current = this;
-			try {
-				EventDelegate.Execute(onChange);
-			} finally {
-				current = previous;
-			}
+			EventDelegate.Execute(onChange);
 		}
 	}
 }

@@ -4,6 +4,7 @@ using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
 {
+	// Where one edge is tied to: a fraction of the target's size plus a pixel offset.
 	[Serializable]
 	public class AnchorPoint
 	{
@@ -11,25 +12,16 @@ public abstract class UIRect : MonoBehaviour
 		public float relative;
 		public int absolute;
 
-		public AnchorPoint()
-		{
-		}
-
 		public AnchorPoint(float relative)
 		{
 			this.relative = relative;
 		}
 
-		public void Set(float relative, float absolute)
-		{
-			this.relative = relative;
-			this.absolute = Mathf.FloorToInt(absolute + 0.5f);
-		}
-
-		public void Set(Transform target, float relative, float absolute)
+		internal void Set(Transform target, float relative, int absolute)
 		{
 			this.target = target;
-			Set(relative, absolute);
+			this.relative = relative;
+			this.absolute = absolute;
 		}
 	}
 
@@ -40,11 +32,8 @@ public abstract class UIRect : MonoBehaviour
 
 	public abstract float alpha { get; set; }
 
+	// Bottom-left, top-left, top-right, bottom-right, in world space.
 	public abstract Vector3[] worldCorners { get; }
-
-	public bool isAnchored {
-		get { return leftAnchor.target != null || rightAnchor.target != null || bottomAnchor.target != null || topAnchor.target != null; }
-	}
 
 	// The camera that draws this rect: the first enabled camera whose culling mask holds the object's layer.
 	public Camera anchorCamera {
@@ -53,45 +42,33 @@ public abstract class UIRect : MonoBehaviour
 
 	public void SetAnchor(GameObject go)
 	{
-		SetAnchor(go == null ? null : go.transform);
-	}
-
-	public void SetAnchor(Transform t)
-	{
+		Transform t = go == null ? null : go.transform;
 		leftAnchor.target = t;
 		rightAnchor.target = t;
 		bottomAnchor.target = t;
 		topAnchor.target = t;
 	}
 
+	// Ties the edges to the target's edges with pixel offsets.
 	public void SetAnchor(GameObject go, int left, int bottom, int right, int top)
 	{
-		Transform t = go == null ? null : go.transform;
-		leftAnchor.Set(t, 0f, left);
-		bottomAnchor.Set(t, 0f, bottom);
-		rightAnchor.Set(t, 1f, right);
-		topAnchor.Set(t, 1f, top);
+		SetAnchor(go, 0f, left, 0f, bottom, 1f, right, 1f, top);
 	}
 
 	public void SetAnchor(GameObject go, float left, int leftOffset, float bottom, int bottomOffset, float right, int rightOffset, float top, int topOffset)
 	{
-		SetAnchor(go == null ? null : go.transform, left, leftOffset, bottom, bottomOffset, right, rightOffset, top, topOffset);
-	}
-
-	public void SetAnchor(Transform t, float left, int leftOffset, float bottom, int bottomOffset, float right, int rightOffset, float top, int topOffset)
-	{
+		Transform t = go == null ? null : go.transform;
 		leftAnchor.Set(t, left, leftOffset);
 		bottomAnchor.Set(t, bottom, bottomOffset);
 		rightAnchor.Set(t, right, rightOffset);
 		topAnchor.Set(t, top, topOffset);
 	}
 
-	// Corners of a w x h rectangle placed by pivot around the transform, in world space:
-	// bottom-left, top-left, top-right, bottom-right.
-	protected Vector3[] CornersOf(float w, float h, Vector2 pivot, Vector2 offset)
+	// Corners of a w x h rectangle centered on (x, y) of the transform's space, in world space.
+	protected Vector3[] CornersOf(float x, float y, float w, float h)
 	{
-		float x0 = offset.x - pivot.x * w;
-		float y0 = offset.y - pivot.y * h;
+		float x0 = x - w / 2f;
+		float y0 = y - h / 2f;
 		float x1 = x0 + w;
 		float y1 = y0 + h;
 		Transform t = transform;

@@ -3,9 +3,8 @@ using UnityEngine;
 
 public class UIRoot : MonoBehaviour
 {
-	public int manualHeight = 720;
-
+	// The height the UI is laid out for, in virtual pixels.
 	public int activeHeight {
-		get { return manualHeight; }
+		get { return 720; }
 	}
 }

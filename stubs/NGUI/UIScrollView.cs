@@ -14,7 +14,6 @@ public class UIScrollView : MonoBehaviour
 	}
 
 	public Movement movement = Movement.Horizontal;
-	public float scrollWheelFactor = 0.25f;
 	public UIProgressBar verticalScrollBar;
 	public OnDragNotification onDragStarted;
 
@@ -22,24 +21,20 @@ public class UIScrollView : MonoBehaviour
 		get { return GetComponent<UIPanel>(); }
 	}
 
-	public bool canMoveHorizontally {
+	internal bool canMoveHorizontally {
 		get { return movement == Movement.Horizontal || movement == Movement.Unrestricted; }
 	}
 
-	public bool canMoveVertically {
+	internal bool canMoveVertically {
 		get { return movement == Movement.Vertical || movement == Movement.Unrestricted; }
 	}
 
 	// The bounds of the content's widgets in the scroll view's space.
-	public Bounds bounds {
+	internal Bounds bounds {
 		get {
 			Transform bar = verticalScrollBar == null ? null : verticalScrollBar.transform;
 			return NGUIMath.CalculateRelativeWidgetBounds(transform, transform, bar);
 		}
-	}
-
-	public bool shouldMoveHorizontally {
-		get { return canMoveHorizontally && bounds.size.x > panel.GetViewSize().x; }
 	}
 
 	public bool shouldMoveVertically {
@@ -123,10 +118,10 @@ public class UIScrollView : MonoBehaviour
 		return transform.localPosition != before;
 	}
 
-	// A turn of the wheel: moves the content by delta steps along its axis.
+	// A turn of the wheel: moves the content by 25 pixels a step along its axis.
 	public void Scroll(float delta)
 	{
-		float step = delta * scrollWheelFactor * 100f;
+		float step = delta * 25f;
 		Vector3 offset = Vector3.zero;
 		if (canMoveVertically) {
 			offset.y = -step;
@@ -139,7 +134,7 @@ public class UIScrollView : MonoBehaviour
 	}
 
 	// Moves the content and shifts the clip region back by the same amount.
-	public void MoveRelative(Vector3 relative)
+	internal void MoveRelative(Vector3 relative)
 	{
 		transform.localPosition = transform.localPosition + relative;
 		UIPanel p = panel;

@@ -4,15 +4,11 @@ using UnityEngine;
 
 public class UIToggle : UIWidgetContainer
 {
-	public static UIToggle current;
-
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	public bool startsActive;
 	bool state;
-	bool stateSet;
 
 	public bool value {
-		get { return stateSet ? state : startsActive; }
+		get { return state; }
 		set { Set(value, true); }
 	}
 
@@ -21,21 +17,13 @@ public class UIToggle : UIWidgetContainer
 		Set(state, true);
 	}
 
-	// Changes the value; when notify is set and the value changed, runs onChange with UIToggle.current set to this toggle.
+	// Changes the value; runs onChange when the value changed and notify is set.
 	public void Set(bool state, bool notify)
 	{
-		bool old = value;
+		bool old = this.state;
 		this.state = state;
-		stateSet = true;
-		if (old == state || !notify) {
-			return;
-		}
-		UIToggle previous = current;
-		current = this;
-		try {
+		if (old != state && notify) {
 			EventDelegate.Execute(onChange);
-		} finally {
-			current = previous;
 		}
 	}
 

@@ -11,44 +11,17 @@ public class UITweener : MonoBehaviour
 		PingPong
 	}
 
-	public static UITweener current;
-
 	public Style style = Style.Once;
 	public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
-	public bool ignoreTimeScale = true;
-	public float delay;
 	public float duration = 1f;
-	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 	float factor;
 	float direction = 1f;
-	bool started;
-	float startTime;
 
-	public float tweenFactor {
-		get { return factor; }
-		set { factor = Mathf.Clamp01(value); }
-	}
-
-	float Now {
-		get { return ignoreTimeScale ? RealTime.time : Time.time; }
-	}
-
-	float Delta {
-		get { return ignoreTimeScale ? RealTime.deltaTime : Time.deltaTime; }
-	}
-
+	// Steps by the real time that passed (tweens ignore the time scale).
 	protected virtual void Update()
 	{
-		if (!started) {
-			started = true;
-			startTime = Now + delay;
-			return;
-		}
-		if (Now < startTime) {
-			return;
-		}
-		factor += duration > 0f ? direction * Delta / duration : direction * 1000f;
+		factor += duration > 0f ? direction * RealTime.deltaTime / duration : direction * 1000f;
 		if (style == Style.Loop) {
 			if (factor > 1f) {
 				factor -= Mathf.Floor(factor);
@@ -67,19 +40,13 @@ public class UITweener : MonoBehaviour
 			factor = Mathf.Clamp01(factor);
 			Sample(factor, true);
 			enabled = false;
-			UITweener previous = current;
-			current = this;
-			try {
-				EventDelegate.Execute(onFinished);
-			} finally {
-				current = previous;
-			}
+			EventDelegate.Execute(onFinished);
 			return;
 		}
 		Sample(factor, false);
 	}
 
-	public void Sample(float factor, bool isFinished)
+	void Sample(float factor, bool isFinished)
 	{
 		float f = Mathf.Clamp01(factor);
 		OnUpdate(animationCurve != null ? animationCurve.Evaluate(f) : f, isFinished);
@@ -106,23 +73,16 @@ public class UITweener : MonoBehaviour
 	}
 
 	// Runs the tween toward the end (forward) or back toward the start, from where it is now.
-	public virtual void Play(bool forward)
+	public void Play(bool forward)
 	{
 		direction = forward ? 1f : -1f;
-		started = false;
 		enabled = true;
 	}
 
 	public void ResetToBeginning()
 	{
-		started = false;
 		factor = direction < 0f ? 1f : 0f;
 		Sample(factor, false);
-	}
-
-	public void SetOnFinished(EventDelegate.Callback del)
-	{
-		EventDelegate.Set(onFinished, del);
 	}
 
 	public void SetOnFinished(EventDelegate del)
@@ -131,11 +91,6 @@ public class UITweener : MonoBehaviour
 	}
 
 	public void AddOnFinished(EventDelegate.Callback del)
-	{
-		EventDelegate.Add(onFinished, del);
-	}
-
-	public void AddOnFinished(EventDelegate del)
 	{
 		EventDelegate.Add(onFinished, del);
 	}

@@ -1,23 +1,11 @@
-// Stand-in for NGUI: UIWidget (size, color, alpha, depth and pivot of a drawable element).
+// Stand-in for NGUI: UIWidget (size, color, alpha and depth of a drawable element centered on its transform).
 using UnityEngine;
 
 public class UIWidget : UIRect
 {
-	public enum Pivot
-	{
-		TopLeft,
-		Top,
-		TopRight,
-		Left,
-		Center,
-		Right,
-		BottomLeft,
-		Bottom,
-		BottomRight
-	}
+	const int MinSize = 2;
 
 	[SerializeField] protected Color mColor = Color.white;
-	[SerializeField] protected Pivot mPivot = Pivot.Center;
 	[SerializeField] protected int mWidth = 100;
 	[SerializeField] protected int mHeight = 100;
 	[SerializeField] protected int mDepth;
@@ -37,54 +25,22 @@ public class UIWidget : UIRect
 		set { mDepth = value; }
 	}
 
-	public virtual int minWidth {
-		get { return 2; }
-	}
-
-	public virtual int minHeight {
-		get { return 2; }
-	}
-
 	public int width {
 		get { return mWidth; }
-		set { mWidth = Mathf.Max(value, minWidth); }
+		set { mWidth = Mathf.Max(value, MinSize); }
 	}
 
 	public int height {
 		get { return mHeight; }
-		set { mHeight = Mathf.Max(value, minHeight); }
-	}
-
-	public Pivot pivot {
-		get { return mPivot; }
-		set { mPivot = value; }
-	}
-
-	// The pivot as a fraction of the size, measured from the bottom-left corner.
-	public Vector2 pivotOffset {
-		get { return NGUIMath.GetPivotOffset(mPivot); }
+		set { mHeight = Mathf.Max(value, MinSize); }
 	}
 
 	public Vector2 localSize {
 		get { return new Vector2(mWidth, mHeight); }
 	}
 
-	public Vector3[] localCorners {
-		get {
-			Vector2 po = pivotOffset;
-			float x0 = -po.x * mWidth;
-			float y0 = -po.y * mHeight;
-			return new[] {
-				new Vector3(x0, y0, 0f),
-				new Vector3(x0, y0 + mHeight, 0f),
-				new Vector3(x0 + mWidth, y0 + mHeight, 0f),
-				new Vector3(x0 + mWidth, y0, 0f)
-			};
-		}
-	}
-
 	public override Vector3[] worldCorners {
-		get { return CornersOf(mWidth, mHeight, pivotOffset, Vector2.zero); }
+		get { return CornersOf(0f, 0f, mWidth, mHeight); }
 	}
 
 	public void SetDimensions(int w, int h)
@@ -93,16 +49,15 @@ public class UIWidget : UIRect
 		height = h;
 	}
 
-	// Places the widget so that it covers the rectangle (x, y, w, h) of its parent's space.
+	// Places the widget so that it covers the rectangle from (x, y) of size w x h in its parent's space.
 	public void SetRect(float x, float y, float w, float h)
 	{
-		Vector2 po = pivotOffset;
 		width = Mathf.RoundToInt(w);
 		height = Mathf.RoundToInt(h);
-		Vector3 pos = transform.localPosition;
-		transform.localPosition = new Vector3(x + po.x * w, y + po.y * h, pos.z);
+		transform.localPosition = new Vector3(x + w / 2f, y + h / 2f, transform.localPosition.z);
 	}
 
+	// Snaps the position to whole pixels.
 	public virtual void MakePixelPerfect()
 	{
 		Vector3 pos = transform.localPosition;

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class UIWrapContent : MonoBehaviour
 {
-	public int itemSize = 100;
+	const int itemSize = 100;
 
 	bool Horizontal {
 		get {

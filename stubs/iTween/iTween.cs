@@ -7,31 +7,22 @@ public class iTween : MonoBehaviour
 {
 	public enum EaseType
 	{
-		easeInQuad,
-		easeOutQuad,
 		easeInOutQuad,
 		easeInQuart,
-		easeOutQuart,
 		easeInOutQuart,
 		easeInQuint,
-		easeOutQuint,
-		easeInOutQuint,
 		easeInSine,
 		easeOutSine,
 		easeInOutSine,
-		easeInExpo,
 		easeOutExpo,
-		easeInOutExpo,
 		linear,
 		easeInBack,
-		easeOutBack,
-		easeInOutBack
+		easeOutBack
 	}
 
 	public enum LoopType
 	{
 		none,
-		loop,
 		pingPong
 	}
 
@@ -55,11 +46,9 @@ public class iTween : MonoBehaviour
 	bool running;
 	bool begun;
 	bool reverse;
-	Vector4 from;
-	Vector4 to;
+	Vector3 from;
+	Vector3 to;
 	bool intValues;
-	bool vectorValues;
-	bool colorValues;
 
 	// Pairs of key and value; keys are matched without regard to case.
 	public static Hashtable Hash(params object[] args)
@@ -170,12 +159,7 @@ public class iTween : MonoBehaviour
 		if (!done) {
 			return;
 		}
-		switch (loopType) {
-		case LoopType.loop:
-			elapsed = 0f;
-			Apply(Ease(easeType, 0f));
-			return;
-		case LoopType.pingPong:
+		if (loopType == LoopType.pingPong) {
 			elapsed = 0f;
 			reverse = !reverse;
 			return;
@@ -192,63 +176,37 @@ public class iTween : MonoBehaviour
 		switch (kind) {
 		case Kind.Move: {
 			Vector3 start = isLocal ? t.localPosition : t.position;
-			Vector3 end = start;
-			object pos = args["position"];
-			if (pos is Transform) {
-				end = isLocal ? ((Transform)pos).localPosition : ((Transform)pos).position;
-			} else if (pos is Vector3) {
-				end = (Vector3)pos;
-			}
-			end = Axes(end);
 			from = start;
-			to = end;
+			to = Axes(args["position"] is Vector3 ? (Vector3)args["position"] : start);
 			break;
 		}
 		case Kind.MoveBy: {
-			Vector3 amount = args["amount"] is Vector3 ? (Vector3)args["amount"] : Vector3.zero;
-			amount = new Vector3(ToFloat(args["x"], amount.x), ToFloat(args["y"], amount.y), ToFloat(args["z"], amount.z));
+			Vector3 amount = new Vector3(ToFloat(args["x"], 0f), ToFloat(args["y"], 0f), ToFloat(args["z"], 0f));
 			from = t.position;
 			to = t.position + t.rotation * amount;
 			break;
 		}
 		case Kind.Scale: {
-			Vector3 end = t.localScale;
-			object s = args["scale"];
-			if (s is Transform) {
-				end = ((Transform)s).localScale;
-			} else if (s is Vector3) {
-				end = (Vector3)s;
-			}
 			from = t.localScale;
-			to = Axes(end);
+			to = Axes(args["scale"] is Vector3 ? (Vector3)args["scale"] : t.localScale);
 			break;
 		}
 		case Kind.Rotate: {
-			Vector3 start = isLocal ? t.localEulerAngles : t.eulerAngles;
-			Vector3 end = start;
-			object r = args["rotation"];
-			if (r is Transform) {
-				end = isLocal ? ((Transform)r).localEulerAngles : ((Transform)r).eulerAngles;
-			} else if (r is Vector3) {
-				end = (Vector3)r;
-			}
-			end = Axes(end);
+			Vector3 start = isLocal ? t.localEulerAngles : t.rotation.eulerAngles;
+			Vector3 end = Axes(start);
 			from = start;
 			to = new Vector3(ShortAngle(start.x, end.x), ShortAngle(start.y, end.y), ShortAngle(start.z, end.z));
 			break;
 		}
 		case Kind.Value:
-			from = ToVector(args["from"]);
-			to = ToVector(args["to"]);
+			from = new Vector3(ToFloat(args["from"], 0f), 0f, 0f);
+			to = new Vector3(ToFloat(args["to"], 0f), 0f, 0f);
 			intValues = args["from"] is int && args["to"] is int;
-			vectorValues = args["from"] is Vector3 || args["from"] is Vector2;
-			colorValues = args["from"] is Color;
 			break;
 		}
 		if (args.ContainsKey("speed")) {
 			float speed = ToFloat(args["speed"], 0f);
-			Vector4 d = to - from;
-			float distance = (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w);
+			float distance = Vector3.Distance(from, to);
 			time = speed > 0f ? distance / speed : 0f;
 		}
 	}
@@ -271,7 +229,7 @@ public class iTween : MonoBehaviour
 
 	void Apply(float e)
 	{
-		Vector4 v = from + (to - from) * e;
+		Vector3 v = from + (to - from) * e;
 		Transform t = transform;
 		switch (kind) {
 		case Kind.Move:
@@ -291,7 +249,7 @@ public class iTween : MonoBehaviour
 			if (isLocal) {
 				t.localEulerAngles = v;
 			} else {
-				t.eulerAngles = v;
+				t.rotation = Quaternion.Euler(v);
 			}
 			break;
 		}
@@ -303,20 +261,11 @@ public class iTween : MonoBehaviour
 			return;
 		}
 		if (kind != Kind.Value) {
-			Call(args["onupdate"], args["onupdatetarget"], args["onupdateparams"], false);
+			Call(args["onupdate"], args["onupdatetarget"], null, false);
 			return;
 		}
-		Vector4 v = from + (to - from) * e;
-		object value;
-		if (colorValues) {
-			value = new Color(v.x, v.y, v.z, v.w);
-		} else if (vectorValues) {
-			value = (Vector3)v;
-		} else if (intValues) {
-			value = Mathf.RoundToInt(v.x);
-		} else {
-			value = v.x;
-		}
+		float v = from.x + (to.x - from.x) * e;
+		object value = intValues ? (object)Mathf.RoundToInt(v) : v;
 		Call(args["onupdate"], args["onupdatetarget"], value, true);
 	}
 
@@ -336,21 +285,6 @@ public class iTween : MonoBehaviour
 		} else {
 			go.SendMessage(name, SendMessageOptions.DontRequireReceiver);
 		}
-	}
-
-	static Vector4 ToVector(object o)
-	{
-		if (o is Vector3) {
-			return (Vector3)o;
-		}
-		if (o is Vector2) {
-			return (Vector2)o;
-		}
-		if (o is Color) {
-			Color c = (Color)o;
-			return new Vector4(c.r, c.g, c.b, c.a);
-		}
-		return new Vector4(ToFloat(o, 0f), 0f, 0f, 0f);
 	}
 
 	static float ToFloat(object o, float fallback)
@@ -381,52 +315,22 @@ public class iTween : MonoBehaviour
 	{
 		const float back = 1.70158f;
 		switch (type) {
-		case EaseType.easeInQuad: return In(t, 2);
-		case EaseType.easeOutQuad: return Out(t, 2);
 		case EaseType.easeInOutQuad: return InOut(t, 2);
-		case EaseType.easeInQuart: return In(t, 4);
-		case EaseType.easeOutQuart: return Out(t, 4);
+		case EaseType.easeInQuart: return (float)Math.Pow(t, 4);
 		case EaseType.easeInOutQuart: return InOut(t, 4);
-		case EaseType.easeInQuint: return In(t, 5);
-		case EaseType.easeOutQuint: return Out(t, 5);
-		case EaseType.easeInOutQuint: return InOut(t, 5);
+		case EaseType.easeInQuint: return (float)Math.Pow(t, 5);
 		case EaseType.easeInSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
 		case EaseType.easeOutSine: return (float)Math.Sin(t * Math.PI / 2);
 		case EaseType.easeInOutSine: return (float)(1 - Math.Cos(t * Math.PI)) / 2f;
-		case EaseType.easeInExpo: return t <= 0f ? 0f : (float)Math.Pow(2, 10 * (t - 1));
 		case EaseType.easeOutExpo: return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
-		case EaseType.easeInOutExpo:
-			if (t <= 0f || t >= 1f) {
-				return t <= 0f ? 0f : 1f;
-			}
-			return t < 0.5f ? (float)Math.Pow(2, 20 * t - 10) / 2f : (2f - (float)Math.Pow(2, -20 * t + 10)) / 2f;
 		case EaseType.easeInBack: return t * t * ((back + 1f) * t - back);
 		case EaseType.easeOutBack: {
 			float u = t - 1f;
 			return u * u * ((back + 1f) * u + back) + 1f;
 		}
-		case EaseType.easeInOutBack: {
-			const float s = back * 1.525f;
-			if (t < 0.5f) {
-				float u = 2f * t;
-				return u * u * ((s + 1f) * u - s) / 2f;
-			}
-			float w = 2f * t - 2f;
-			return (w * w * ((s + 1f) * w + s) + 2f) / 2f;
-		}
 		default:
 			return t;
 		}
-	}
-
-	static float In(float t, int power)
-	{
-		return (float)Math.Pow(t, power);
-	}
-
-	static float Out(float t, int power)
-	{
-		return 1f - (float)Math.Pow(1f - t, power);
 	}
 
 	static float InOut(float t, int power)
