@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine: the Android Java bridge. The Android runtime is absent: calls do nothing.
+// Stand-in for UnityEngine: the Android Java bridge. The Android runtime is absent: calls do nothing,
+// except the game's billing plugin, which answers as a store with no purchase made.
 using System;
 
 namespace UnityEngine
@@ -7,12 +8,36 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
+		static readonly string PURCHASE_PLUGIN = "jp.co.beltedor.plugins.purchase.PurchasePlugin";
+
+		readonly string className;
+
 		public AndroidJavaObject(string className, params object[] args)
 		{
+			this.className = className;
 		}
+
+		string receiver;
 
 		public void Call(string methodName, params object[] args)
 		{
+			if (className != PURCHASE_PLUGIN) {
+				return;
+			}
+			if (methodName == "prepare") {
+				receiver = (string)args[0];
+				Answer("OnComplete", string.Empty);
+			} else if (methodName == "purchase") {
+				Answer("OnFail", "5");
+			}
+		}
+
+		void Answer(string method, string value)
+		{
+			var target = GameObject.Find(receiver);
+			if (target != null) {
+				target.SendMessage(method, value);
+			}
 		}
 
 		public T Call<T>(string methodName, params object[] args)

@@ -1,0 +1,165 @@
+// Does the engine's part at run time: loads the title scene as a placeholder with the scene's own
+// components, then runs frames and reads commands (show, tap, send, wait, quit) from standard input.
+using System;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+	public static class Program
+	{
+		static int Main(string[] args)
+		{
+			var root = FindRoot();
+			var dataPath = args.Length > 0 ? args[0] : Path.Combine(root, ".data");
+			Directory.CreateDirectory(dataPath);
+			Host.Start(dataPath, Path.Combine(root, "001_Assets"), Path.Combine(root, "002_Assets"));
+			LoadTitle();
+
+			string line;
+			while (!Application.QuitRequested && (line = Console.ReadLine()) != null) {
+				if (!Run(line.Trim())) {
+					break;
+				}
+			}
+			return 0;
+		}
+
+		public static void LoadTitle()
+		{
+			SceneManager.LoadScene("Title");
+			var app = new GameObject("App");
+			app.AddComponent<Initializer>();
+			app.AddComponent<PurchasePlugin>();
+			app.AddComponent<PushNotificationPlugin>();
+			app.AddComponent<PushNotificationService>();
+			var title = GameObject.Find("Title/UI/TitleManager").AddComponent<TitleManager>();
+			Host.Step();
+			title.Prepare();
+			title.Regist();
+			Host.Run(0.5f);
+		}
+
+		static bool Run(string line)
+		{
+			var words = line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) {
+				return true;
+			}
+			switch (words[0]) {
+			case "show":
+				Console.Write(Show(words.Length > 1 ? Find(words[1]) : null));
+				break;
+			case "tap":
+				Send(words, 1, "OnClick", null);
+				break;
+			case "send":
+				Send(words, 3, words.Length > 2 ? words[2] : null, words.Length > 3 ? words[3] : null);
+				break;
+			case "wait":
+				Host.Run(words.Length > 1 ? float.Parse(words[1]) : 1f);
+				break;
+			case "quit":
+				return false;
+			default:
+				Console.WriteLine("commands: show [path] | tap <path> | send <path> <Method> [arg] | wait <seconds> | quit");
+				break;
+			}
+			return true;
+		}
+
+		static void Send(string[] words, int count, string method, string arg)
+		{
+			var target = words.Length > 1 ? Find(words[1]) : null;
+			if (target == null || method == null) {
+				Console.WriteLine("not found: " + (words.Length > 1 ? words[1] : string.Empty));
+				return;
+			}
+			if (arg == null) {
+				target.SendMessage(method, SendMessageOptions.DontRequireReceiver);
+			} else {
+				target.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
+			}
+			Host.Run(0.5f);
+		}
+
+		static GameObject Find(string path)
+		{
+			var names = path.Trim('/').Split('/');
+			foreach (var rootObject in Host.RootObjects) {
+				if (rootObject.name != names[0]) {
+					continue;
+				}
+				var current = rootObject.transform;
+				for (var i = 1; current != null && i < names.Length; i++) {
+					Transform next = null;
+					for (var c = 0; c < current.childCount; c++) {
+						if (current.GetChild(c).name == names[i]) {
+							next = current.GetChild(c);
+							break;
+						}
+					}
+					current = next;
+				}
+				if (current != null) {
+					return current.gameObject;
+				}
+			}
+			return null;
+		}
+
+		public static string Show(GameObject from)
+		{
+			var text = new StringBuilder();
+			if (from != null) {
+				Show(from.transform, 0, text);
+			} else {
+				foreach (var rootObject in Host.RootObjects) {
+					Show(rootObject.transform, 0, text);
+				}
+			}
+			return text.ToString();
+		}
+
+		static void Show(Transform node, int depth, StringBuilder text)
+		{
+			if (!node.gameObject.activeSelf) {
+				return;
+			}
+			text.Append(' ', depth * 2).Append(node.name);
+			var label = Get<UILabel>(node);
+			if (label != null && !string.IsNullOrEmpty(label.text)) {
+				text.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+			}
+			var button = Get<UIButton>(node);
+			if (button != null) {
+				text.Append(button.isEnabled ? " [button]" : " [button, disabled]");
+			}
+			text.Append('\n');
+			for (var i = 0; i < node.childCount; i++) {
+				Show(node.GetChild(i), depth + 1, text);
+			}
+		}
+
+		static T Get<T>(Transform node) where T : Component
+		{
+			foreach (var component in node.gameObject.GetComponents<Component>()) {
+				if (component is T) {
+					return (T)component;
+				}
+			}
+			return null;
+		}
+
+		static string FindRoot()
+		{
+			var dir = new DirectoryInfo(AppContext.BaseDirectory);
+			while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj"))) {
+				dir = dir.Parent;
+			}
+			return dir != null ? dir.FullName : Directory.GetCurrentDirectory();
+		}
+	}
+}
