@@ -46,8 +46,8 @@ public class EventRankingList : MonoBehaviour {
 		disposables.Clear();
 	}
 	
-	public IObservable<Unit> FetchAssetBundles() {
-		return Observable.Create<Unit>((observer) => {
+	public IObservable<UniRx.Unit> FetchAssetBundles() {
+		return Observable.Create<UniRx.Unit>((observer) => {
 				WillFetchAssetBundles();
 				return ResourceService.Instance.FetchAsObservable().Subscribe(observer);
 			});

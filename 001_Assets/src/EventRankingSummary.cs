@@ -61,7 +61,7 @@ public class EventRankingSummary : MonoBehaviour {
 		LazyLoadUtility.LazyLoad(tierNameSprite, spritePath);
 	}
 
-	public IObservable<Unit> OnClickRankingAsObservable() {
+	public IObservable<UniRx.Unit> OnClickRankingAsObservable() {
 		return rankingButton.OnClickAsObservable();
 	}
 }

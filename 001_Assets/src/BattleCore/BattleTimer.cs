@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
@@ -15,7 +16,7 @@ public class BattleTimer : System.IDisposable
         Apply();
     }
 
-    public UniRx.IObservable<BattleTimer> OnChangeSetting
+    public IObservable<BattleTimer> OnChangeSetting
     {
         get { return onChangeSetting; }
     }

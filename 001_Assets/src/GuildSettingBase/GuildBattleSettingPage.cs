@@ -264,13 +264,13 @@ public partial class GuildBattleSettingPage : Page
         SlideOutAll().Done(() => Disable() );
     }
     
-    public override IObservable<Unit> OnReadyTeardownAsObservable()
+    public override IObservable<UniRx.Unit> OnReadyTeardownAsObservable()
     {
-        return Observable.Create<Unit>(observer =>
+        return Observable.Create<UniRx.Unit>(observer =>
         {
             if (!editable || !edited)
             {
-                observer.OnNext(Unit.Default);
+                observer.OnNext(UniRx.Unit.Default);
                 observer.OnCompleted();
                 return null;
             }
@@ -278,12 +278,12 @@ public partial class GuildBattleSettingPage : Page
             SaveSetting()
                 .Done(() =>
                 {
-                    observer.OnNext(Unit.Default);
+                    observer.OnNext(UniRx.Unit.Default);
                     observer.OnCompleted();
                 })
                 .Fail(() =>
                 {
-                    observer.OnNext(Unit.Default);
+                    observer.OnNext(UniRx.Unit.Default);
                     observer.OnError(new Exception());
                 });
             

@@ -13,10 +13,10 @@ public class GuildSettingPopupBase : PopupComponent
         return Open();
     }
 
-    protected IObservable<Unit> UpdateGuildSetting(string newName, Guild.PlayStyle newPlayStyle, bool newNeedAuth,
+    protected IObservable<UniRx.Unit> UpdateGuildSetting(string newName, Guild.PlayStyle newPlayStyle, bool newNeedAuth,
                                                    string newMemo, bool newRecruiting)
     {
-        return Observable.Create<Unit>(observer =>
+        return Observable.Create<UniRx.Unit>(observer =>
         {
             API.Requester requester = new API.Requester();
             API.GuildUpdateSettingRequest request = new API.GuildUpdateSettingRequest();
@@ -54,7 +54,7 @@ public class GuildSettingPopupBase : PopupComponent
                     SingletonMonoBehaviour<UserService>.Instance.Guild.Memo = newMemo;
                 }
                 
-                observer.OnNext(Unit.Default);
+                observer.OnNext(UniRx.Unit.Default);
                 observer.OnCompleted();
             }).Fail(res =>
             {

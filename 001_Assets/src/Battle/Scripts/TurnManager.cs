@@ -28,7 +28,7 @@ public class TurnManager : BattleMonoBehaviour
     //イベント
     private Subject<int> onEnterWave = new Subject<int>();
     private Subject<int> onExitChainTurn = new Subject<int>();
-    private Subject<Unit> onChangeTurnOrderSubject = new Subject<Unit>();
+    private Subject<UniRx.Unit> onChangeTurnOrderSubject = new Subject<UniRx.Unit>();
 
 
     public static TurnManager Instance
@@ -171,7 +171,7 @@ public class TurnManager : BattleMonoBehaviour
         LatestTurnId = turn.Id;
         CurrentTurnId.SetValueAndForceNotify(turn.Id);
 
-        onChangeTurnOrderSubject.OnNext(Unit.Default);
+        onChangeTurnOrderSubject.OnNext(UniRx.Unit.Default);
     }
 
 
@@ -693,7 +693,7 @@ public class TurnManager : BattleMonoBehaviour
 
     public void NotifyChangeTurnOrder()
     {
-        onChangeTurnOrderSubject.OnNext(Unit.Default);
+        onChangeTurnOrderSubject.OnNext(UniRx.Unit.Default);
     }
 
     private void OnUpdateTurnList(IEnumerable<Turn> turns)

@@ -135,7 +135,7 @@ public class HeadQuarter : Photon.MonoBehaviour {
     }
 
 	// すべてのクライアント間でReadyになったかどうかを同期する
-	public IObservable<Unit> SyncReadyAsObservable(Phase phase) {
+	public IObservable<UniRx.Unit> SyncReadyAsObservable(Phase phase) {
 		int ready = (int)phase;
 		return PhotonPropertyUtil.SyncCustomProperty("battle.ready", ready);
 	}
@@ -146,7 +146,7 @@ public class HeadQuarter : Photon.MonoBehaviour {
     }
 
     // すべてのクライアント間でBattle.SecretCodeを共有する
-    public IObservable<Unit> SynchronizeSecretCodeAsync() {
+    public IObservable<UniRx.Unit> SynchronizeSecretCodeAsync() {
         return Observable.FromCoroutine(() => SynchronizeSecretCode());
     }
 
@@ -601,7 +601,7 @@ public class HeadQuarter : Photon.MonoBehaviour {
         snap.Apply (this.Battle);
     }
 
-    public IObservable<Unit> ApplyRealmBonusAsync() {
+    public IObservable<UniRx.Unit> ApplyRealmBonusAsync() {
 
         this.Battle.SetBattleFlag(BattleFlag.RealmBonus);
 
@@ -628,7 +628,7 @@ public class HeadQuarter : Photon.MonoBehaviour {
         .ContinueWith(command => command.ExecuteAsync());
     }
 
-    public IObservable<Unit> ApplyMoveWaveAbilityEffectAsync() {
+    public IObservable<UniRx.Unit> ApplyMoveWaveAbilityEffectAsync() {
         return SendSynchronizeCommandAsync(() => {
             WaveIntervalCommand command = new WaveIntervalCommand();
 
@@ -672,7 +672,7 @@ public class HeadQuarter : Photon.MonoBehaviour {
             buffer.ReadCustomTypeList<DamageFrame> (DamageFrameList);
         }
 
-        public IObservable<Unit> ExecuteAsync() {
+        public IObservable<UniRx.Unit> ExecuteAsync() {
             return Observable.FromCoroutine(() => ExecuteCoroutine());
         }
 
@@ -699,7 +699,7 @@ public class HeadQuarter : Photon.MonoBehaviour {
 
     // すべてのクライアントが揃ってから一斉に発行する
     public interface ISynchronizeCommand : ICustomType {
-        IObservable<Unit> ExecuteAsync ();
+        IObservable<UniRx.Unit> ExecuteAsync ();
 
         IEnumerator ExecuteCoroutine ();
     }

@@ -72,7 +72,7 @@ public class MessageWindowService : SingletonMonoBehaviour<MessageWindowService>
 
   SimpleMessageWindow window;
   MessageReader reader;
-  Subject<Unit> onNext = new Subject<Unit>();
+  Subject<UniRx.Unit> onNext = new Subject<UniRx.Unit>();
 
   string currentStill;
 
@@ -80,12 +80,12 @@ public class MessageWindowService : SingletonMonoBehaviour<MessageWindowService>
   // public methods.
   //
 
-  public IObservable<Unit> Play(List<API.SimpleMessageParagraphResponse> paragraphs) {
+  public IObservable<UniRx.Unit> Play(List<API.SimpleMessageParagraphResponse> paragraphs) {
     return this.Play(paragraphs, MessageWindowPosition.Top);
   }
 
-  public IObservable<Unit> Play(List<API.SimpleMessageParagraphResponse> paragraphs, MessageWindowPosition position) {
-    return Observable.Create<Unit>((observer) => {
+  public IObservable<UniRx.Unit> Play(List<API.SimpleMessageParagraphResponse> paragraphs, MessageWindowPosition position) {
+    return Observable.Create<UniRx.Unit>((observer) => {
       // create window instance.
       var obj = NGUITools.AddChild(this.gameObject, this.WindowPrefab);
       this.window = obj.GetComponent<SimpleMessageWindow>();
@@ -185,7 +185,7 @@ public class MessageWindowService : SingletonMonoBehaviour<MessageWindowService>
 
   void PressBackKey() {
     // skip.
-    this.onNext.OnNext(Unit.Default);
+    this.onNext.OnNext(UniRx.Unit.Default);
   }
 
   void HideStill() {
@@ -203,7 +203,7 @@ public class MessageWindowService : SingletonMonoBehaviour<MessageWindowService>
     SingletonMonoBehaviour<BackKeyService>.Instance.RemoveHandler(this.PressBackKey);
   }
 
-  IObservable<Unit> WillFetchAssets() {
+  IObservable<UniRx.Unit> WillFetchAssets() {
     var withFace = this.reader.ParagraphList.Where(p => p.CharacterId > 0).Select(p => p.CharacterSpritePath).Distinct();
     var withVoice = this.reader.ParagraphList.Where(p => !string.IsNullOrEmpty(p.Voice)).Select(p => p.VoicePath).Distinct();
     var withStill = this.reader.ParagraphList.Where(p => !string.IsNullOrEmpty(p.Still)).Select(p => p.Still).Distinct();
@@ -224,14 +224,14 @@ public class MessageWindowService : SingletonMonoBehaviour<MessageWindowService>
 
   public void OnTap() {
     if (this.window == null) {
-      this.onNext.OnNext(Unit.Default);
+      this.onNext.OnNext(UniRx.Unit.Default);
       return;
     }
 
     if (this.window.IsPlaying) {
       this.window.Stop();
     } else {
-      this.onNext.OnNext(Unit.Default);
+      this.onNext.OnNext(UniRx.Unit.Default);
     }
   }
 

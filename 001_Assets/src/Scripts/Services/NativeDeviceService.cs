@@ -19,18 +19,18 @@ public class NativeDeviceService : SingletonMonoBehaviour<NativeDeviceService> {
     PlatformId = string.Empty;
   }
 
-  public IObservable<Unit> LoadAsync() {
-    return Observable.Create<Unit>(observer => {
+  public IObservable<UniRx.Unit> LoadAsync() {
+    return Observable.Create<UniRx.Unit>(observer => {
       Initialize();
       LoadPlatformId();
       LoadAdvertisingId();
       return Observable
         .FromCoroutine(() => WaitLoading())
         .Subscribe(_ => {
-          observer.OnNext(Unit.Default);
+          observer.OnNext(UniRx.Unit.Default);
           observer.OnCompleted();
         }, e => {
-          observer.OnNext(Unit.Default);
+          observer.OnNext(UniRx.Unit.Default);
           observer.OnCompleted();
         });
     });

@@ -293,7 +293,7 @@ public class UnitSortPopup : PopupComponent
     /**
      * OnChangeの取得
      */
-    public UniRx.IObservable<UniRx.Unit> OnChangeAsObservable()
+    public IObservable<UniRx.Unit> OnChangeAsObservable()
     {
         return onChange.AsObservable();
     }

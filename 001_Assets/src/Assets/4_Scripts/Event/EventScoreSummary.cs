@@ -59,7 +59,7 @@ public class EventScoreSummary : MonoBehaviour
 		}
 	}
 
-	public IObservable<Unit> OnClickPointDetailAsObservable()
+	public IObservable<UniRx.Unit> OnClickPointDetailAsObservable()
 	{
 		return detailButton.OnClickAsObservable();
 	}

@@ -50,12 +50,12 @@ public class PaginationItem : MonoBehaviour
 		nextButton.isEnabled = false;
 	}
 
-	public IObservable<Unit> OnClickBackAsObservable()
+	public IObservable<UniRx.Unit> OnClickBackAsObservable()
 	{
 		return backButton.OnClickAsObservable();
 	}
 
-	public IObservable<Unit> OnClickNextAsObservable()
+	public IObservable<UniRx.Unit> OnClickNextAsObservable()
 	{
 		return nextButton.OnClickAsObservable();
 	}

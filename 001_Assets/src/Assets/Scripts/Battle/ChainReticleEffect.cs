@@ -81,7 +81,7 @@ public class ChainReticleEffect : MonoBehaviour
 	#endregion
 
 	#region Fields
-	private Subject<Unit> onChainHit;
+	private Subject<UniRx.Unit> onChainHit;
 
 	[SerializeField]
 	private Animator animator;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
@@ -41,9 +42,9 @@ public class EventBonusListPopup : ScrollViewPopupBase<EventBonusListItem>
 	{
 	}
 
-	public UniRx.IObservable<UniRx.Unit> FetchAssetBundles(EventContext context)
+	public IObservable<UniRx.Unit> FetchAssetBundles(EventContext context)
 	{
-		return UniRx.Observable.Create(delegate(UniRx.IObserver<UniRx.Unit> observer)
+		return UniRx.Observable.Create(delegate(IObserver<UniRx.Unit> observer)
 		{
 			WillFetchAssetBundles(context);
 			return SingletonMonoBehaviour<ResourceService>.Instance.FetchAsObservable().Subscribe(observer);

@@ -49,12 +49,12 @@ public class EventInformation : MonoBehaviour
 		}
 	}
 
-	public UniRx.IObservable<UniRx.Unit> OnClickDetailAsObservable()
+	public IObservable<UniRx.Unit> OnClickDetailAsObservable()
 	{
 		return detailButton.OnClickAsObservable();
 	}
 
-	public UniRx.IObservable<UniRx.Unit> OnClickBonusUnitAsObservable()
+	public IObservable<UniRx.Unit> OnClickBonusUnitAsObservable()
 	{
 		return bonusUnitButton.OnClickAsObservable();
 	}

@@ -232,9 +232,9 @@ public class BattleEffectManager : SingletonMonoBehaviour<BattleEffectManager> {
 		return this.ShowEffectOnUI(EFFECT_INFO_MAP[type].FileName, position, isLocal);
 	}
 
-	public IObservable<Unit> PlayTrailAnimation(float time, Vector3 from, Vector3 to)
+	public IObservable<UniRx.Unit> PlayTrailAnimation(float time, Vector3 from, Vector3 to)
 	{
-		return Observable.Create<Unit>(observer => 
+		return Observable.Create<UniRx.Unit>(observer => 
 		{
 			GameObject trailTemplate = Resources.Load<GameObject>(TRAIL_PATH);
 			GameObject trailObject = SingletonMonoBehaviour<ObjectPoolService>.Instance.GetGameObject(trailTemplate, this.l4Transform);
@@ -251,7 +251,7 @@ public class BattleEffectManager : SingletonMonoBehaviour<BattleEffectManager> {
 			}, () => 
 			{
 				this.Release(trailObject);
-				observer.OnNext(Unit.Default);
+				observer.OnNext(UniRx.Unit.Default);
 				observer.OnCompleted();
 			});
 		});

@@ -290,7 +290,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
     {
         // 結果送信中~正常送信orエラー停止まで実行
         bool isClear = battleResult == BattleResult.Win;
-        ObservableYieldInstruction<Unit> requestEnumerator = null;
+        ObservableYieldInstruction<UniRx.Unit> requestEnumerator = null;
         if (Battle.Type == global::Battle.GameType.GuildBattle)
         {
             requestEnumerator = RequestGuildBattleResultAsObservable(battleResult).ToYieldInstruction();
@@ -310,7 +310,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         QuestProgressData.DeletePrefs();
     }
 
-    IObservable<Unit> RequestQuestResultAsObservable(BattleResult battleResult)
+    IObservable<UniRx.Unit> RequestQuestResultAsObservable(BattleResult battleResult)
     {
         bool isClear = battleResult == BattleResult.Win;
 
@@ -410,7 +410,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         return requester.StartAsObservable();
     }
 
-    IObservable<Unit> RequestGuildBattleResultAsObservable(BattleResult battleResult)
+    IObservable<UniRx.Unit> RequestGuildBattleResultAsObservable(BattleResult battleResult)
     {
         bool isClear = battleResult == BattleResult.Win;
 
@@ -460,7 +460,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
     // end request result
 
 
-    IObservable<Unit> RequestQuestResultAsync(BattleResult result)
+    IObservable<UniRx.Unit> RequestQuestResultAsync(BattleResult result)
     {
         return Observable.FromCoroutine(() => RequestQuestResultCoroutine(result));
     }
@@ -677,7 +677,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         }
     }
 
-    IObservable<Unit> WaitDestroyUnitAsObservable(UnitType type)
+    IObservable<UniRx.Unit> WaitDestroyUnitAsObservable(UnitType type)
     {
         return this
             .UpdateAsObservable()
@@ -690,7 +690,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
             .Publish().RefCount();
     }
 
-    IObservable<Unit> PlayQuestClearAnimationAsync()
+    IObservable<UniRx.Unit> PlayQuestClearAnimationAsync()
     {
         foreach (var actor in UnitManager.HeroParty.LiveUnits)
         {
@@ -845,22 +845,22 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         }
     }
 
-    IObservable<Unit> PlayFeverAnimation()
+    IObservable<UniRx.Unit> PlayFeverAnimation()
     {
         // AUTO用（負荷軽減用）
         if (Battle.IsTutorial && Battle.QuestId == TutorialService.FirstTutorialQuestId)
         {
-            return Observable.Return(Unit.Default);
+            return Observable.Return(UniRx.Unit.Default);
         }
         if (Battle.IsSkipFever)
         {
-            return Observable.Return(Unit.Default);
+            return Observable.Return(UniRx.Unit.Default);
         }
 
         Fever.Mode mode = Battle.QuestProgressData.FeverMode;
         if (mode == Fever.Mode.None)
         {
-            return Observable.Return(Unit.Default);
+            return Observable.Return(UniRx.Unit.Default);
         }
 
         GameObject layer4 = this.UILayer.layer4.gameObject;

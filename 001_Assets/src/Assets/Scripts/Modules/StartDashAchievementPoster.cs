@@ -1,3 +1,4 @@
+using System;
 using UniRx;
 using UnityEngine;
 
@@ -119,9 +120,9 @@ public class StartDashAchievementPoster : MonoBehaviour
 		button.enabled = false;
 	}
 
-	public UniRx.IObservable<UniRx.Unit> PlayClearedStampAnimationAsObservable()
+	public IObservable<UniRx.Unit> PlayClearedStampAnimationAsObservable()
 	{
-		UniRx.IObservable<UniRx.Unit> result = Animator.PlayAsObservable("StartDashAchievementClear");
+		IObservable<UniRx.Unit> result = Animator.PlayAsObservable("StartDashAchievementClear");
 		IsStamped = true;
 		DisableButton();
 		return result;

@@ -248,9 +248,9 @@ public class UnitDetailPageBase : ChangeablePage
 		});
 	}
 
-	public override UniRx.IObservable<UniRx.Unit> OnReadyTeardownAsObservable()
+	public override IObservable<UniRx.Unit> OnReadyTeardownAsObservable()
 	{
-		UniRx.IObservable<UniRx.Unit> completed = Observable.Create<UniRx.Unit>(requestObserver => {
+		IObservable<UniRx.Unit> completed = Observable.Create<UniRx.Unit>(requestObserver => {
       
 			requestObserver.OnNext(UniRx.Unit.Default);
 			return Disposable.Empty;
@@ -262,7 +262,7 @@ public class UnitDetailPageBase : ChangeablePage
 			buttonName = UIButton.current.name;
 		}
 
-		UniRx.IObservable<UniRx.Unit> savePartnerChange = Observable.Create<UniRx.Unit>(requestObserver => {
+		IObservable<UniRx.Unit> savePartnerChange = Observable.Create<UniRx.Unit>(requestObserver => {
 
 			if (partnerChange.isChanged == true) {
 
@@ -1235,7 +1235,7 @@ public class UnitDetailPageBase : ChangeablePage
 		}
 	}
 
-	private UniRx.IObservable<UniRx.Unit> ExecuteSavePartner()
+	private IObservable<UniRx.Unit> ExecuteSavePartner()
 	{
 		return Observable.Create<UniRx.Unit>(observer =>
 		{

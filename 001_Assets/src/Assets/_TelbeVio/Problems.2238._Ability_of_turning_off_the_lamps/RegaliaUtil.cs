@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using API;
@@ -16,7 +17,7 @@ public static class RegaliaUtil
     //==========================================
 
     // 装備変更をリクエスト
-    public static UniRx.IObservable<UniRx.Unit> EquipRegalia(Unit unit, int index, Regalia regalia)
+    public static IObservable<UniRx.Unit> EquipRegalia(Unit unit, int index, Regalia regalia)
     {
         return UniRx.Observable.Create<UniRx.Unit>(observer =>
         {

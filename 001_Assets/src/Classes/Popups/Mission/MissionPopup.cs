@@ -355,9 +355,9 @@ public class MissionPopup : PopupComponent
         UpdateTabBadge();
     }
 
-    public IObservable<Unit> PlayGetBonusAnimationAsObservable(Mission mission)
+    public IObservable<UniRx.Unit> PlayGetBonusAnimationAsObservable(Mission mission)
     {
-        return Observable.Create<Unit>(observer =>
+        return Observable.Create<UniRx.Unit>(observer =>
         {
             var missionBonusItemTransform = transform.Find("MissionBonusItem");
             if (missionBonusItemTransform == null)
@@ -387,7 +387,7 @@ public class MissionPopup : PopupComponent
                 }
                 else
                 {
-                    observer.OnNext(Unit.Default);
+                    observer.OnNext(UniRx.Unit.Default);
                     observer.OnCompleted();
                 }
             });

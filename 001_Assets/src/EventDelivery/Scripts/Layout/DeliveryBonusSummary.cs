@@ -73,17 +73,17 @@ public class DeliveryBonusSummary : MonoBehaviour
         PrepareDeliveryButton();
     }
 
-    public IObservable<Unit> OnClickSingleDeliveryAsObservable()
+    public IObservable<UniRx.Unit> OnClickSingleDeliveryAsObservable()
     {
         return singleDeliveryButton.OnClickAsObservable ();
     }
 
-    public IObservable<Unit> OnClickMultiDeliveryAsObservable()
+    public IObservable<UniRx.Unit> OnClickMultiDeliveryAsObservable()
     {
         return multiDeliveryButton.OnClickAsObservable ();
     }
 
-    public IObservable<Unit> OnClickDeliveryDetailAsObservable()
+    public IObservable<UniRx.Unit> OnClickDeliveryDetailAsObservable()
     {
         return detailButton.OnClickAsObservable ();
     }

@@ -43,9 +43,9 @@ public class DeliveryEventBonusListPopup : ScrollViewPopupBase<DeliveryEventBonu
     {
     }
 
-    public IObservable<Unit> FetchAssetBundles(EventContext context)
+    public IObservable<UniRx.Unit> FetchAssetBundles(EventContext context)
     {
-        return Observable.Create<Unit>(
+        return Observable.Create<UniRx.Unit>(
             observer => 
             {
                 WillFetchAssetBundles(context);

@@ -74,7 +74,7 @@ public class GuildBattleService : SingletonMonoBehaviour<GuildBattleService>
 				fetchBattlesRequest.LastSystemMessageId = SingletonMonoBehaviour<GuildBattle>.Instance.Fetch.LastSystemMessageId;
 			}
 		}
-		fetchBattlesRequest.StartWithAsObservable(null).Subscribe(delegate(API.FetchBattlesResponse response)
+		fetchBattlesRequest.StartWithAsObservable<API.FetchBattlesResponse>(null).Subscribe(delegate(API.FetchBattlesResponse response)
 		{
 			SingletonMonoBehaviour<GuildBattle>.Instance.UpdateFromFetchBattlesResponse(response);
 			if (BattleId != null && BattleId != SingletonMonoBehaviour<GuildBattle>.Instance.Fetch.BattleId)
@@ -128,7 +128,7 @@ public class GuildBattleService : SingletonMonoBehaviour<GuildBattleService>
 	public IObservable<UniRx.Unit> RequestBattleInformation()
 	{
 		API.BattleInformationsRequest request = new API.BattleInformationsRequest();
-		return Observable.Create((IObserver<UniRx.Unit> observer) => request.StartWithAsObservable().Subscribe(delegate(API.BattleInformationsResponse res)
+		return Observable.Create((IObserver<UniRx.Unit> observer) => request.StartWithAsObservable<API.BattleInformationsResponse>().Subscribe(delegate(API.BattleInformationsResponse res)
 		{
 			API.BattleInformationsResponse res2 = res;
 			SingletonMonoBehaviour<GuildBattle>.Instance.UpdateFromBattleInformationsResponse(res2);
@@ -146,7 +146,7 @@ public class GuildBattleService : SingletonMonoBehaviour<GuildBattleService>
 	public IObservable<UniRx.Unit> RequestBattleConsts()
 	{
 		API.BattleConstsRequest request = new API.BattleConstsRequest();
-		return Observable.Create((IObserver<UniRx.Unit> observer) => request.StartWithAsObservable().Subscribe(delegate(API.BattleConstsResponse res)
+		return Observable.Create((IObserver<UniRx.Unit> observer) => request.StartWithAsObservable<API.BattleConstsResponse>().Subscribe(delegate(API.BattleConstsResponse res)
 		{
 			API.BattleConstsResponse response = res;
 			SingletonMonoBehaviour<GuildBattle>.Instance.UpdateFromBattleConstResponse(response);
@@ -225,7 +225,7 @@ public class GuildBattleService : SingletonMonoBehaviour<GuildBattleService>
 	public IObservable<UniRx.Unit> RequestBattleUseAbility()
 	{
 		API.BattleUseAbilityRequest request = new API.BattleUseAbilityRequest();
-		return Observable.Create((IObserver<UniRx.Unit> observer) => request.StartWithAsObservable().Subscribe(delegate(API.BattleUseAbilityResponse res)
+		return Observable.Create((IObserver<UniRx.Unit> observer) => request.StartWithAsObservable<API.BattleUseAbilityResponse>().Subscribe(delegate(API.BattleUseAbilityResponse res)
 		{
 			SingletonMonoBehaviour<GuildBattle>.Instance.UpdateFromBattleUseAbilityResponse(res);
 			observer.OnNext(UniRx.Unit.Default);

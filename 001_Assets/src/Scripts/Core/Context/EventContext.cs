@@ -705,7 +705,7 @@ public class EventContext
         var req = new API.EventUserStatusRequest();
         req.EventId = EventId;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.EventUserStatusResponse>(req).Subscribe(response =>
         {
             UserData.Point = response.Point;
             UserData.Ranking = response.Rank;
@@ -735,7 +735,7 @@ public class EventContext
         var req = new API.EventPointBonusesRequest();
         req.EventId = EventId;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.EventPointBonusesResponse>(req).Subscribe(response =>
         {
             PointBonusList = response.PointBonuses;
         });
@@ -757,7 +757,7 @@ public class EventContext
         var req = new API.EventRankingBonusRangesRequest();
         req.EventId = EventId;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.EventRankingBonusRangesResponse>(req).Subscribe(response =>
         {
             RankingBonusRangeList = new List<RankingBonusRange>(response.RankingBonusRanges.Count);
             foreach (var responseBonus in response.RankingBonusRanges)
@@ -785,7 +785,7 @@ public class EventContext
         var req = new API.EventPickupBonusesRequest();
         req.EventId = EventId;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.EventPickupBonusesResponse>(req).Subscribe(response =>
         {
             var userService = SingletonMonoBehaviour<UserService>.Instance;
 
@@ -809,7 +809,7 @@ public class EventContext
         var req = new API.EventSelfRankingsRequest();
         req.EventId = EventId;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.EventSelfRankingsResponse>(req).Subscribe(response =>
         {
             RankingList = response.Rankings;
             RankingsPerPage = response.ItemsPerPage;
@@ -836,7 +836,7 @@ public class EventContext
         req.EventId = EventId;
         req.Rank = rank;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.EventRankingsResponse>(req).Subscribe(response =>
         {
             RankingList = response.Rankings;
             RankingsPerPage = response.ItemsPerPage;
@@ -1036,7 +1036,7 @@ public class EventContext
         var req = new API.EventDeliveryBonusesRequest();
         req.EventId = EventId;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.EventDeliveryBonusesResponse>(req).Subscribe(response =>
         {
             DeliveryBonusList = response.DeliveryBonuses;
         });
@@ -1058,7 +1058,7 @@ public class EventContext
         var req = new API.EventUserDeliveryStatusRequest();
         req.EventId = EventId;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.EventUserDeliveryStatusResponse>(req).Subscribe(response =>
         {
             UserDeliveryData.Point = response.Point;
             UserDeliveryData.DeliveredCount = response.DeliveredCount;
@@ -1087,7 +1087,7 @@ public class EventContext
         var req = new API.DeliveryEventSummaryRequest();
         req.EventId = EventId;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.DeliveryEventSummaryResponse>(req).Subscribe(response =>
         {
 
             DeliverySummary.DeliveryItemId = response.DeliveryItemId;
@@ -1115,7 +1115,7 @@ public class EventContext
         req.EventId = EventId;
         req.Count = count;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.ExecuteDeliveryResponse>(req).Subscribe(response =>
         {
             var units = SingletonMonoBehaviour<UserService>.Instance.AddUnitsFromResponses(response.NewUnits);
             SingletonMonoBehaviour<UserService>.Instance.UpdateItemsFromResponses(response.NewItems);
@@ -1148,7 +1148,7 @@ public class EventContext
         var req = new API.DeliveryGachaDetailRequest();
         req.EventId = EventId;
 
-        requester.AddRequest(req).Subscribe(response =>
+        requester.AddRequest<API.DeliveryGachaDetailResponse>(req).Subscribe(response =>
         {
             DeliveryGachaLineupList = response.Lineups;
         });
@@ -1212,7 +1212,7 @@ public class EventContext
             req.EventId = EventId;
             req.StoryId = storyId;
 
-            var dispo1 = API.Requester.StartWithAsObservable(req)
+            var dispo1 = API.Requester.StartWithAsObservable<API.ReadDeliveryStoryResponse>(req)
                 .Subscribe(
                     response =>
                     {

@@ -695,7 +695,7 @@ public class QuestResultPage : Page
 
         SlideIn(resultPart).Done(delegate
         {
-            UniRx.IObservable<UniRx.Unit> subscription =
+            IObservable<UniRx.Unit> subscription =
                 Observable.FromCoroutine(StartArtAnimation);
             subscription.Subscribe(_ =>
             {
@@ -751,7 +751,7 @@ public class QuestResultPage : Page
     /// <summary>
     /// マウスボタン or タッチイベントが発生したら何かする
     /// </summary>
-    private UniRx.IObservable<Int64> MouseDownOnceStream()
+    private IObservable<Int64> MouseDownOnceStream()
     {
         return Observable.EveryUpdate().Where(_ => Input.GetMouseButtonDown(0)).First();
     }
@@ -759,7 +759,7 @@ public class QuestResultPage : Page
     /// <summary>
     /// オヤの数だけ演出を行う。
     /// </summary>
-    private UniRx.IObservable<UniRx.Unit> PlayArtEggAnimation(int index)
+    private IObservable<UniRx.Unit> PlayArtEggAnimation(int index)
     {
         var eggDropArtIcon = dropArtPartList[index];
         return eggDropArtIcon.Play();

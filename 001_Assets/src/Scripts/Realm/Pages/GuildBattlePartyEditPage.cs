@@ -74,7 +74,7 @@ public class GuildBattlePartyEditPage : GuildBattlePartyEditPageBase {
 		});
 	}
 
-	public override UniRx.IObservable<UniRx.Unit> OnReadyTeardownAsObservable() {
+	public override IObservable<UniRx.Unit> OnReadyTeardownAsObservable() {
 		return UniRx.Observable.Create<UniRx.Unit>(observer => {
 			if (PartyEditPage.willSave && SingletonMonoBehaviour<UserService>.Instance.Guild.IsGuildBattleEdit) {
 				SaveEditedParties().Always(() => {

@@ -28,7 +28,7 @@ public class RoomSearchPage : PopupComponent
 		return popup;
 	}
 
-	public UniRx.IObservable<RoomSearchPage> OpenAsync(RoomSearchCondition condition)
+	public IObservable<RoomSearchPage> OpenAsync(RoomSearchCondition condition)
 	{
 		var observable = OnCloseAsObservable().Take(1).Select(_ => this).PublishLast().RefCount();
 		Condition = condition;

@@ -545,7 +545,7 @@ public class UnitManager : BattleMonoBehaviour
 	/// 自機を再生させる。
 	/// HP回復、死亡解除、行動ゲージを0.0fに設定する
 	/// </summary>
-	public UniRx.IObservable<UniRx.Unit> ReviveHeros()
+	public IObservable<UniRx.Unit> ReviveHeros()
 	{
 		return UniRx.Observable.Create<UniRx.Unit>(observer =>
 										  {

@@ -770,13 +770,13 @@ public class CallCategoryPage : Page
 		return this.gachaInterfaceMap[this.activeTabId].Master.Id == gacha.Interface.Master.Id;
 	}
 
-	public static UniRx.IObservable<Unit> PlayGachaAnimation(GachaAnimationFacade gachaAnimationFacade)
+	public static IObservable<UniRx.Unit> PlayGachaAnimation(GachaAnimationFacade gachaAnimationFacade)
 	{
-		return Observable.Create<Unit>(observer =>
+		return Observable.Create<UniRx.Unit>(observer =>
 		{
 			Action onPreparingAtArbitraryTimingEnded = () =>
 			{
-				observer.OnNext(Unit.Default);
+				observer.OnNext(UniRx.Unit.Default);
 				observer.OnCompleted();
 				SingletonMonoBehaviour<LoadingManager>.Instance.Show(LoadingType.Scene);
 			};
@@ -786,7 +786,7 @@ public class CallCategoryPage : Page
 				.FromCoroutine(gachaAnimationFacade.Play, false)
 				.Subscribe(_ =>
 				{
-					observer.OnNext(Unit.Default);
+					observer.OnNext(UniRx.Unit.Default);
 					observer.OnCompleted();
 				});
 			return null;

@@ -70,12 +70,12 @@ public class ChangeablePage: Page {
 		});
 	}
 		
-	private static IObservable<Unit> BeforePageChange() {
-		return Observable.Create<Unit> (observer => {
+	private static IObservable<UniRx.Unit> BeforePageChange() {
+		return Observable.Create<UniRx.Unit> (observer => {
 			current.OnReadyTeardownAsObservable ().Subscribe (_ => {
 				stack.Push (current);
 				current.Teardown ();
-				observer.OnNext (Unit.Default);
+				observer.OnNext (UniRx.Unit.Default);
 			}, e => {
 				if(Debug.isDebugBuild) {
 					Debug.LogError(e);

@@ -1013,15 +1013,15 @@ public class MyPageManager : MonoBehaviour
             });
     }
 
-    private IObservable<Unit> WillTeardownIfPageHasCurrent(Page page)
+    private IObservable<UniRx.Unit> WillTeardownIfPageHasCurrent(Page page)
     {
-        return Observable.Create<Unit>((observer) =>
+        return Observable.Create<UniRx.Unit>((observer) =>
         {
             if (Page.current != null)
             {
                 Page.current.Teardown();
                 Page.current = null;
-                observer.OnNext(Unit.Default);
+                observer.OnNext(UniRx.Unit.Default);
             }
 
             return Disposable.Empty;
@@ -1089,12 +1089,12 @@ public class MyPageManager : MonoBehaviour
         }
     }
 
-    public IObservable<Unit> ShowAwake(int unitMasterId)
+    public IObservable<UniRx.Unit> ShowAwake(int unitMasterId)
     {
         return ShowAwake(unitMasterId, true);
     }
 
-    public IObservable<Unit> ShowAwake(int unitMasterId, bool autoHide)
+    public IObservable<UniRx.Unit> ShowAwake(int unitMasterId, bool autoHide)
     {
         var awake = GameObject.Find("L4").transform.Find("MyPageAwake").GetComponent<MyPageAwake>();
         return awake.Show(unitMasterId, autoHide);

@@ -113,7 +113,7 @@ public class IonaAnimation : GachaAnimationBase
         base.Teardown();
     }
 
-    public override UniRx.IObservable<UniRx.Unit> Play()
+    public override IObservable<UniRx.Unit> Play()
     {
         if (type == Type.Cutin && cutinType == CutinType.None)
         {

@@ -95,7 +95,7 @@ public class BattleUILayer : BattleLayer {
         stampSelect.Hide();
     }
 
-    public IObservable<Unit> PlayGameOverAsync()
+    public IObservable<UniRx.Unit> PlayGameOverAsync()
     {
         SingletonMonoBehaviour<AudioService>.Instance.StopBGM();
 

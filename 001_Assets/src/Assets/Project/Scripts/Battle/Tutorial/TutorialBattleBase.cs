@@ -153,9 +153,9 @@ public abstract class TutorialBattleBase
 					.Subscribe(observer);
 			});
 	}
-	protected IObservable<Unit> WaitSphereActivateAsObservable()
+	protected IObservable<UniRx.Unit> WaitSphereActivateAsObservable()
 	{
-		return Observable.Create<Unit>(observer =>
+		return Observable.Create<UniRx.Unit>(observer =>
 			{
 				TurnManager.Pause(false);
 				//Sphereアイコンにガイド座標表示

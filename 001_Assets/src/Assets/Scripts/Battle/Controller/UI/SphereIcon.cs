@@ -163,7 +163,7 @@ public class SphereIcon : BattleMonoBehaviour
 		Destroy(gameObject);
 	}
 
-	IObservable<Unit> SpawnActorAsync(SphereActivateCommand command)
+	IObservable<UniRx.Unit> SpawnActorAsync(SphereActivateCommand command)
 	{
 		var spherePaticlePrefab = Resources.Load<GameObject>("Battle/Prefabs/Game/SphereBullet");
 		var parent = SingletonMonoBehaviour<BattleManager>.Instance.transform.Find("Tasks");
@@ -194,7 +194,7 @@ public class SphereIcon : BattleMonoBehaviour
 		animator.Play("SphereCanUse");
 	}
 
-	IObservable<Unit> PlayActivateAnimation()
+	IObservable<UniRx.Unit> PlayActivateAnimation()
 	{
 		// Animatorではすぐ再生できないので、enable
 		animator.enabled = true;

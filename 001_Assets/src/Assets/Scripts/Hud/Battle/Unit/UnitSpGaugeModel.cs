@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 public class UnitSpGaugeModel : SliderGaugeModel
@@ -12,7 +13,7 @@ public class UnitSpGaugeModel : SliderGaugeModel
 
 	private UniRx.Subject<UniRx.Unit> onValueChanged = new UniRx.Subject<UniRx.Unit>();
 
-	public UniRx.IObservable<UniRx.Unit> OnValueChanged()
+	public IObservable<UniRx.Unit> OnValueChanged()
 	{
 		return this.onValueChanged;
 	}

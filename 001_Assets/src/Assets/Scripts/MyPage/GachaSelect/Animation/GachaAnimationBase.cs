@@ -37,9 +37,9 @@ public class GachaAnimationBase: SsWithChromaPackMaskBase
         base.Teardown();
     }
 
-    public virtual IObservable<Unit> Play()
+    public virtual IObservable<UniRx.Unit> Play()
     {
-        return new Subject<Unit>();
+        return new Subject<UniRx.Unit>();
     }
 
     public void Show()
@@ -58,17 +58,17 @@ public class GachaAnimationBase: SsWithChromaPackMaskBase
         }
     }
 
-    protected IObservable<Unit> PlayCore(int animationIndex)
+    protected IObservable<UniRx.Unit> PlayCore(int animationIndex)
     {
         return PlayCore(animationIndex, -1);
     }
 
-    protected IObservable<Unit> PlayCore(int animationIndex, int frameInitial)
+    protected IObservable<UniRx.Unit> PlayCore(int animationIndex, int frameInitial)
     {
-        var observable = new Subject<Unit>();
+        var observable = new Subject<UniRx.Unit>();
 
         this.ssPartsRoot.FunctionPlayEnd = (Script_SpriteStudio_Root _, GameObject __) => {
-            observable.OnNext(Unit.Default);
+            observable.OnNext(UniRx.Unit.Default);
             observable.OnCompleted();
             return true;
         };

@@ -110,7 +110,7 @@ public class GachaMultipleAnimation : GachaAnimationBase
         base.Teardown();
     }
 
-    public override IObservable<Unit> Play()
+    public override IObservable<UniRx.Unit> Play()
     {
         return PlayCore(this.animationIndex);
     }

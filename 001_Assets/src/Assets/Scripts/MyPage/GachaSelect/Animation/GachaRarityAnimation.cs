@@ -40,7 +40,7 @@ public class GachaRarityAnimation : GachaAnimationBase
         base.Teardown();
     }
 
-    public override IObservable<Unit> Play()
+    public override IObservable<UniRx.Unit> Play()
     {
         return PlayCore(this.animationIndex);
     }

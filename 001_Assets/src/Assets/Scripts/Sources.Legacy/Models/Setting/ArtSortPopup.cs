@@ -261,7 +261,7 @@ public class ArtSortPopup : PopupComponent
         }
     }
 
-    public UniRx.IObservable<UniRx.Unit> OnChangeAsObservable()
+    public IObservable<UniRx.Unit> OnChangeAsObservable()
     {
         return onChange.AsObservable();
     }

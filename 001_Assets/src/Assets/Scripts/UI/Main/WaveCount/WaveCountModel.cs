@@ -6,11 +6,11 @@ public class WaveCountModel : MonoBehaviour {
 	public	UISprite	totalCountSprite;
 	public	UISprite	currentCountSprite;
 
-	private Subject<Unit>	onPlayFinish	= new Subject<Unit>();
+	private Subject<UniRx.Unit>	onPlayFinish	= new Subject<UniRx.Unit>();
 
 	private Animation	animation;
 
-	public IObservable<Unit> OnPlayFinishAsObservable() {
+	public IObservable<UniRx.Unit> OnPlayFinishAsObservable() {
 		return this.onPlayFinish;
 	}
 
@@ -36,8 +36,8 @@ public class WaveCountModel : MonoBehaviour {
 		gameObject.SetActive( false );
 	}
 
-	public IObservable<Unit>  PlayAsObservable( int currentCount, int totalCount ) {
-		return Observable.Create<Unit> (
+	public IObservable<UniRx.Unit>  PlayAsObservable( int currentCount, int totalCount ) {
+		return Observable.Create<UniRx.Unit> (
 					observer => {
 						gameObject.SetActive( true );
 						this.totalCountSprite.spriteName	= string.Format( "wave_{0}", totalCount );
@@ -53,6 +53,6 @@ public class WaveCountModel : MonoBehaviour {
 	private void OnFinish() {
 		animation.Stop();
 		this.gameObject.SetActive( false );
-		this.onPlayFinish.OnNext( Unit.Default );
+		this.onPlayFinish.OnNext( UniRx.Unit.Default );
 	}
 }

@@ -412,7 +412,7 @@ public class UnitEvolutionPage : Page
         requester.Start();
     }
 
-    private UniRx.IObservable<UniRx.Unit> ShowAwakePopup(bool hasEvolutionUnit)
+    private IObservable<UniRx.Unit> ShowAwakePopup(bool hasEvolutionUnit)
     {
         return Observable.Create<UniRx.Unit>(observer =>
         {

@@ -642,8 +642,8 @@ public class MyPage : Page {
         AudioService.Instance.StopVoice(previousVoiceId);
       }
     };
-    System.Func<string, IObservable<Unit>> getPlayVoice = (string name) => {
-      return Observable.Create<Unit>(observer => {
+    System.Func<string, IObservable<UniRx.Unit>> getPlayVoice = (string name) => {
+      return Observable.Create<UniRx.Unit>(observer => {
         previousVoiceId = name;
         AudioService.Instance.PlayVoice(name);
         observer.OnCompleted();
@@ -663,7 +663,7 @@ public class MyPage : Page {
     getItemTween.ResetToBeginning();
     balloonTween.ResetToBeginning();
     overlayTween.ResetToBeginning();
-    var observableList = new List<IObservable<Unit>> {
+    var observableList = new List<IObservable<UniRx.Unit>> {
       actorTween.PlayOnceAsObservable(),
       getItemTween.PlayOnceAsObservable(),
       balloonTween.PlayOnceAsObservable(),

@@ -234,9 +234,9 @@ public class RegaliaCompositePage : ObservablePage
 		UpdateCompositeInfo();
 	}
 
-	private IObservable<Unit> RequestCompositeAsync()
+	private IObservable<UniRx.Unit> RequestCompositeAsync()
 	{
-		return Observable.Create<Unit>(observer => {
+		return Observable.Create<UniRx.Unit>(observer => {
 			var request = new API.RegaliaCompositeRequest();
 
 			request.RegaliaId = compositeInfo.Regalia.Id;
@@ -251,7 +251,7 @@ public class RegaliaCompositePage : ObservablePage
 				UserService.Instance.UpdateRegaliaFromResponse(response.UpdateRegalias);
 				UserService.Instance.RemoveRegalias(response.RemoveRegaliaIds);
 
-				observer.OnNext(Unit.Default);
+				observer.OnNext(UniRx.Unit.Default);
 				observer.OnCompleted();
 			}, e => {
 				observer.OnError(e);

@@ -20,8 +20,8 @@ public class FieldTapListener : MonoBehaviour
 
     Subject<UnitActor> onTapCharacterSubject;
     Subject<UnitActor> onLongTapCharacterSubject;
-    Subject<Unit> onTapFieldSubject;
-    Subject<Unit> onLongTapFieldSubject;
+    Subject<UniRx.Unit> onTapFieldSubject;
+    Subject<UniRx.Unit> onLongTapFieldSubject;
 
     public IObservable<UnitActor> OnTapCharacter()
     {
@@ -33,14 +33,14 @@ public class FieldTapListener : MonoBehaviour
         return onLongTapCharacterSubject ?? (onLongTapCharacterSubject = new Subject<UnitActor>());
     }
 
-    public IObservable<Unit> OnTapField()
+    public IObservable<UniRx.Unit> OnTapField()
     {
-        return onTapFieldSubject ?? (onTapFieldSubject = new Subject<Unit>());
+        return onTapFieldSubject ?? (onTapFieldSubject = new Subject<UniRx.Unit>());
     }
 
-    public IObservable<Unit> OnLongTapField()
+    public IObservable<UniRx.Unit> OnLongTapField()
     {
-        return onLongTapFieldSubject ?? (onLongTapFieldSubject = new Subject<Unit>());
+        return onLongTapFieldSubject ?? (onLongTapFieldSubject = new Subject<UniRx.Unit>());
     }
 
     void Update()
@@ -83,7 +83,7 @@ public class FieldTapListener : MonoBehaviour
             case Type.Field:
                 if (onTapFieldSubject != null)
                 {
-                    onTapFieldSubject.OnNext(Unit.Default);
+                    onTapFieldSubject.OnNext(UniRx.Unit.Default);
                 }
                 break;
         }
@@ -105,7 +105,7 @@ public class FieldTapListener : MonoBehaviour
             case Type.Field:
                 if (onLongTapFieldSubject != null)
                 {
-                    onLongTapFieldSubject.OnNext(Unit.Default);
+                    onLongTapFieldSubject.OnNext(UniRx.Unit.Default);
                 }
                 break;
         }

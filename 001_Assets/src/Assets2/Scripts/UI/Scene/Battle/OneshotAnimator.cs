@@ -7,16 +7,16 @@ public class OneshotAnimator : MonoBehaviour
     [SerializeField]
     private Animator animator;
 
-    public IObservable<Unit> PlayOneshot()
+    public IObservable<UniRx.Unit> PlayOneshot()
     {
-        return Observable.Create<Unit>((observer) =>
+        return Observable.Create<UniRx.Unit>((observer) =>
             {
                 gameObject.SetActive(true);
                 return this.UpdateAsObservable().Subscribe(_ =>
                     {
                         if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f)
                         {
-                            observer.OnNext(Unit.Default);
+                            observer.OnNext(UniRx.Unit.Default);
                             observer.OnCompleted();
                         }
                     });

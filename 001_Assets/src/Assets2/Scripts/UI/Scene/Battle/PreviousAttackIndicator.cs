@@ -19,9 +19,9 @@ public class SkillSelectOverlay : MonoBehaviour
         }
     }
 
-    public IObservable<Unit> PlayAsObservable(float duration)
+    public IObservable<UniRx.Unit> PlayAsObservable(float duration)
     {
-        return Observable.Create<Unit>(observer =>
+        return Observable.Create<UniRx.Unit>(observer =>
         {
             this.gameObject.SetActive(true);
             this.startTime = Time.unscaledTime;
@@ -33,7 +33,7 @@ public class SkillSelectOverlay : MonoBehaviour
                 .Finally(() => { this.gameObject.SetActive(false); })
                 .Subscribe(t => { this.slider.value = Mathf.Max(1.0f - t, 0.0f); }, () =>
                     {
-                        observer.OnNext(Unit.Default);
+                        observer.OnNext(UniRx.Unit.Default);
                         observer.OnCompleted();
                     });
         });

@@ -95,7 +95,7 @@ public class RoomListPage : ObservablePage {
 	private System.Collections.IEnumerator PrepareRoomListAsCoroutine() {
 		var multiRoomRequest = condition.CreateRoomListRequest();
 
-		var messageResponse = multiRoomRequest.StartWithAsObservable().ToYieldInstruction();
+		var messageResponse = multiRoomRequest.StartWithAsObservable<API.MultiRoomListResponse>().ToYieldInstruction();
 
 		yield return messageResponse;
 

@@ -10,8 +10,8 @@ public class UserTopicService : SingletonMonoBehaviour<UserTopicService>
 {
     #region Private
     CompositeDisposable eventResources = null;
-    IConnectableObservable<Unit> onFirstFetch; // 初回のフェッチの受信のObservable
-    IConnectableObservable<Unit> onFetch; // フェッチの受信のObservable
+    IConnectableObservable<UniRx.Unit> onFirstFetch; // 初回のフェッチの受信のObservable
+    IConnectableObservable<UniRx.Unit> onFetch; // フェッチの受信のObservable
     #endregion
 
     #region Public
@@ -38,7 +38,7 @@ public class UserTopicService : SingletonMonoBehaviour<UserTopicService>
         if (Debug.isDebugBuild) Debug.Log("Start Subscription");
         eventResources = new CompositeDisposable();
 
-        onFetch = Observable.Create<Unit>(observer =>
+        onFetch = Observable.Create<UniRx.Unit>(observer =>
         {
             var d = new CompositeDisposable();
             Disposable.Create(StopSubscribe).AddTo(d);
@@ -54,7 +54,7 @@ public class UserTopicService : SingletonMonoBehaviour<UserTopicService>
         onFirstFetch.Connect().AddTo(eventResources);
     }
 
-    void StartSubscribeCore(IObserver<Unit> observer, CompositeDisposable d)
+    void StartSubscribeCore(IObserver<UniRx.Unit> observer, CompositeDisposable d)
     {
         if (StoryService.Instance.IsPlayingStory)
         {
@@ -91,7 +91,7 @@ public class UserTopicService : SingletonMonoBehaviour<UserTopicService>
                     }
                 });
 
-                if (!d.IsDisposed) observer.OnNext(Unit.Default); // NOTE Unitは特に何も入らない使われ方想定
+                if (!d.IsDisposed) observer.OnNext(UniRx.Unit.Default); // NOTE Unitは特に何も入らない使われ方想定
             })
             .Always(() =>
             {
@@ -127,9 +127,9 @@ public class UserTopicService : SingletonMonoBehaviour<UserTopicService>
 
     #region 購読用メソッド
 
-    public IObservable<Unit> OnFetchAsObservable() => onFetch.AsObservable();
+    public IObservable<UniRx.Unit> OnFetchAsObservable() => onFetch.AsObservable();
 
-    public IObservable<Unit> OnFirstFetchAsObservable() => onFirstFetch.AsObservable();
+    public IObservable<UniRx.Unit> OnFirstFetchAsObservable() => onFirstFetch.AsObservable();
 
     #endregion
 

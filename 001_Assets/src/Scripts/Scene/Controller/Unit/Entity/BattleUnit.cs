@@ -219,7 +219,7 @@ public class BattleUnit : Unit
 
     public SyncParameter PreviousSnapshot { get { return previousSnapshot; } }
 
-	public UniRx.IObservable<BattleUnit> OnUpdateAilmentsAsObservable()
+	public IObservable<BattleUnit> OnUpdateAilmentsAsObservable()
 	{
 		if(onUpdateAilments == null)
 		{

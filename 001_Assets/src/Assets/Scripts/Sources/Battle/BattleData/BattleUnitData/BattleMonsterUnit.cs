@@ -126,7 +126,7 @@ public class BattleMonsterUnit : BattleUnit
         }
     }
 
-    public UniRx.IObservable<int> OnChangeSpAsObservable()
+    public IObservable<int> OnChangeSpAsObservable()
     {
         return Observable.FromEvent<int>(
             h => this.spDelegate += h,

@@ -5,54 +5,54 @@ using UnityEngine;
 
 public class ObservablePage : Page
 {
-    private Subject<Unit> onPrepare;
-    private Subject<Unit> onTeardown;
-    private Subject<Unit> onActivate;
-    private Subject<Unit> onSlideInAll;
-    private Subject<Unit> onSlideOutAll;
-    private Subject<Unit> onWillFetchResource;
-    private Subject<IObserver<Unit>> onTeardownRequest;
+    private Subject<UniRx.Unit> onPrepare;
+    private Subject<UniRx.Unit> onTeardown;
+    private Subject<UniRx.Unit> onActivate;
+    private Subject<UniRx.Unit> onSlideInAll;
+    private Subject<UniRx.Unit> onSlideOutAll;
+    private Subject<UniRx.Unit> onWillFetchResource;
+    private Subject<IObserver<UniRx.Unit>> onTeardownRequest;
 
     private bool hasStopped = true;
 
     private LoadingManager.Param assetBundleLoadingParam = LoadingManager.Param.Default;
 
-    public IObservable<Unit> OnPrepareAsObservable()
+    public IObservable<UniRx.Unit> OnPrepareAsObservable()
     {
-        return onPrepare ?? (onPrepare = new Subject<Unit>());
+        return onPrepare ?? (onPrepare = new Subject<UniRx.Unit>());
     }
 
-    public IObservable<Unit> OnTeardownAsObservable()
+    public IObservable<UniRx.Unit> OnTeardownAsObservable()
     {
-        return onTeardown ?? (onTeardown = new Subject<Unit>());
+        return onTeardown ?? (onTeardown = new Subject<UniRx.Unit>());
     }
 
-    public IObservable<Unit> OnActivateAsObservable()
+    public IObservable<UniRx.Unit> OnActivateAsObservable()
     {
-        return onActivate ?? (onActivate = new Subject<Unit>());
+        return onActivate ?? (onActivate = new Subject<UniRx.Unit>());
     }
 
-    public IObservable<Unit> OnSlideInAllAsObservable()
+    public IObservable<UniRx.Unit> OnSlideInAllAsObservable()
     {
-        return onSlideInAll ?? (onSlideInAll = new Subject<Unit>());
+        return onSlideInAll ?? (onSlideInAll = new Subject<UniRx.Unit>());
     }
 
-    public IObservable<Unit> OnSlideOutAllAsObservable()
+    public IObservable<UniRx.Unit> OnSlideOutAllAsObservable()
     {
-        return onSlideOutAll ?? (onSlideOutAll = new Subject<Unit>());
+        return onSlideOutAll ?? (onSlideOutAll = new Subject<UniRx.Unit>());
     }
 
     /// <summary>
     /// アセットバンドル貸出前にリソースがフェッチされるようになった時に発火
     /// </summary>
-    public IObservable<Unit> OnWillFetchResourceAsObservable()
+    public IObservable<UniRx.Unit> OnWillFetchResourceAsObservable()
     {
-        return onWillFetchResource ?? (onWillFetchResource = new Subject<Unit>());
+        return onWillFetchResource ?? (onWillFetchResource = new Subject<UniRx.Unit>());
     }
 
-    public IObservable<IObserver<Unit>> OnTeardownRequestAsObservable()
+    public IObservable<IObserver<UniRx.Unit>> OnTeardownRequestAsObservable()
     {
-        return onTeardownRequest ?? (onTeardownRequest = new Subject<IObserver<Unit>>());
+        return onTeardownRequest ?? (onTeardownRequest = new Subject<IObserver<UniRx.Unit>>());
     }
 
     public sealed override void Prepare()
@@ -87,7 +87,7 @@ public class ObservablePage : Page
 
         if (onPrepare != null)
         {
-            onPrepare.OnNext(Unit.Default);
+            onPrepare.OnNext(UniRx.Unit.Default);
         }
 
         Prepared();
@@ -95,7 +95,7 @@ public class ObservablePage : Page
         PrepareAssetBundle(assetBundleLoadingParam).Done(() =>
             {
                 if (onActivate != null)
-                    onActivate.OnNext(Unit.Default);
+                    onActivate.OnNext(UniRx.Unit.Default);
 
                 // パーツの数が0の場合、Promiseを使えないので特例として直接後処理を呼ぶ
                 if (parts.Count == 0)
@@ -103,7 +103,7 @@ public class ObservablePage : Page
                     UpdateNavigationPanels();
                     if (onSlideInAll != null)
                     {
-                        onSlideInAll.OnNext(Unit.Default);
+                        onSlideInAll.OnNext(UniRx.Unit.Default);
                     }
                 }
                 else
@@ -114,7 +114,7 @@ public class ObservablePage : Page
                         hasStopped = true;
                         if (onSlideInAll != null)
                         {
-                            onSlideInAll.OnNext(Unit.Default);
+                            onSlideInAll.OnNext(UniRx.Unit.Default);
                         }
 
                         SingletonMonoBehaviour<PerformanceService>.Instance.RestituteEnergy(this);
@@ -133,7 +133,7 @@ public class ObservablePage : Page
 
         if (onTeardown != null)
         {
-            onTeardown.OnNext(Unit.Default);
+            onTeardown.OnNext(UniRx.Unit.Default);
         }
 
         if (!IsAssetBundleLoaded)
@@ -165,7 +165,7 @@ public class ObservablePage : Page
             hasStopped = true;
             if (onSlideOutAll != null)
             {
-                onSlideOutAll.OnNext(Unit.Default);
+                onSlideOutAll.OnNext(UniRx.Unit.Default);
             }
         });
     }
@@ -174,13 +174,13 @@ public class ObservablePage : Page
     {
         if (onWillFetchResource != null)
         {
-            onWillFetchResource.OnNext(Unit.Default);
+            onWillFetchResource.OnNext(UniRx.Unit.Default);
         }
     }
 
-    public sealed override IObservable<Unit> OnReadyTeardownAsObservable()
+    public sealed override IObservable<UniRx.Unit> OnReadyTeardownAsObservable()
     {
-        return Observable.Create<Unit>(observer =>
+        return Observable.Create<UniRx.Unit>(observer =>
         {
             var disposable = new SingleAssignmentDisposable();
 
@@ -188,7 +188,7 @@ public class ObservablePage : Page
             {
                 if (!disposable.IsDisposed)
                 {
-                    observer.OnNext(Unit.Default);
+                    observer.OnNext(UniRx.Unit.Default);
                     observer.OnCompleted();
                 }
             }

@@ -284,7 +284,7 @@ public class GachaRunAnimation : GachaAnimationBase {
 		base.Teardown ();
 	}
 
-	public override IObservable<Unit> Play ()
+	public override IObservable<UniRx.Unit> Play ()
 	{
 		return PlayCore (animationIndex);
 	}

@@ -65,7 +65,7 @@ public class GachaStartAnimation : GachaAnimationBase
         return PARENT_DIR + "/" + path;
     }
 
-	public override IObservable<Unit> Play ()
+	public override IObservable<UniRx.Unit> Play ()
 	{
 		return base.PlayCore(animationIndex);
 	}

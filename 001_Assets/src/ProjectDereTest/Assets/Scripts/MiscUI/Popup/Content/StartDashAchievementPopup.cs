@@ -278,7 +278,7 @@ public class StartDashAchievementPopup : PopupComponent
 		yield return new WaitForSeconds(STAMP_ANIMATION_INTERVAL);
 		// しっくりくる調整してたら(0.2)秒くらいまでは遅らせやすい模様
 		Invoke("PlayStampSoundEffect", AUTO_TAB_CHANGE_INTERVAL);
-		var observableList = new List<UniRx.IObservable<UniRx.Unit>>();
+		var observableList = new List<IObservable<UniRx.Unit>>();
 		foreach (var poster in shouldPressStampPosters)
 		{
 			observableList.Add(poster.PlayClearedStampAnimationAsObservable());

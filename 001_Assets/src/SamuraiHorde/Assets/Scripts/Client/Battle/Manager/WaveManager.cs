@@ -28,10 +28,10 @@ public class WaveManager : BattleMonoBehaviour
     {
     }
 
-    private IObservable<Unit> SyncWavePhase(WavePhase phase)
+    private IObservable<UniRx.Unit> SyncWavePhase(WavePhase phase)
     {
         int number = Battle.WaveIndex * 10 + (int)phase;
-        IObservable<Unit> obs = PhotonPropertyUtil.SyncCustomProperty(BattleRoomProperty.WavePhase, number);
+        IObservable<UniRx.Unit> obs = PhotonPropertyUtil.SyncCustomProperty(BattleRoomProperty.WavePhase, number);
 
         return obs;
     }
@@ -42,7 +42,7 @@ public class WaveManager : BattleMonoBehaviour
         this.TurnManager.SpawnTurnOrderNav(UnitType.Hero, this.Battle.HeroParty);
     }
 
-    public IObservable<Unit> PrepareWaveAsObservable(int waveIndex)
+    public IObservable<UniRx.Unit> PrepareWaveAsObservable(int waveIndex)
     {
         return Observable.FromCoroutine(() => PrepareWaveCoroutine(waveIndex));
     }

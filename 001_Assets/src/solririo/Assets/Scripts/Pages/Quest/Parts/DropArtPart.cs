@@ -45,7 +45,7 @@ public class DropArtPart : MonoBehaviour
 		base.gameObject.SetActive(true);
 	}
 
-	public IObservable<Unit> Play()
+	public IObservable<UniRx.Unit> Play()
 	{
 		this.animator.enabled = true;
 		return animator.PlayDefaultAsObservable();

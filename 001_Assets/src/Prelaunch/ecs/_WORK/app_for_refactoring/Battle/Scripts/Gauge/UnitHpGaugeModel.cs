@@ -15,7 +15,7 @@ public class UnitHpGaugeModel : SliderGaugeModel
 
 	public UnitHpGaugeModel() { }
 
-	public UniRx.IObservable<UniRx.Unit> OnValueChanged()
+	public IObservable<UniRx.Unit> OnValueChanged()
 	{
 		return onValueChanged;
 	}

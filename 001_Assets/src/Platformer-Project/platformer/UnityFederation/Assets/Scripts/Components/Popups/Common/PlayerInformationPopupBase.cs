@@ -12,8 +12,8 @@ public class PlayerInformationPopupBase : PopupComponent
 		return Open();
 	}
 	
-	protected IObservable<Unit> UpdatePlayerInformation(string newName, string newMessage) {
-		return Observable.Create<Unit>(observer => {
+	protected IObservable<UniRx.Unit> UpdatePlayerInformation(string newName, string newMessage) {
+		return Observable.Create<UniRx.Unit>(observer => {
 			API.UpdatePlayerInformationRequest request = new API.UpdatePlayerInformationRequest();
 			request.Name = newName;
 			request.Message = newMessage;
@@ -30,7 +30,7 @@ public class PlayerInformationPopupBase : PopupComponent
 					user.Message = newMessage;
 				}
 				
-				observer.OnNext(Unit.Default);
+				observer.OnNext(UniRx.Unit.Default);
                 observer.OnCompleted();
 			}).Fail(res => {
 				Debug.Log(((API.ErrorResponse)res).Message);
