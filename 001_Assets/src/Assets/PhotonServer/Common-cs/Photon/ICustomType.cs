@@ -1,0 +1,9 @@
+namespace Photon
+{
+    public interface ICustomType
+    {
+        void Serialize(CustomTypeBuffer buffer);
+
+        void Deserialize(CustomTypeBuffer buffer);
+    }
+}

@@ -1,0 +1,100 @@
+// Stand-in for Photon PUN: PhotonView RPCs (run at once on this client for targets that include it), PunRPC, PhotonTargets, PhotonMessageInfo, PhotonStream.
+using System;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using UnityEngine;
+
+public class PhotonView : UnityEngine.MonoBehaviour
+{
+	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
+	{
+		if (target == PhotonTargets.Others) {
+			return;
+		}
+		Execute(methodName, parameters);
+	}
+
+	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
+	{
+		if (targetPlayer == null) {
+			Debug.LogError("RPC " + methodName + ": target player is null");
+			return;
+		}
+		if (targetPlayer.isLocal) {
+			Execute(methodName, parameters);
+		}
+	}
+
+	void Execute(string methodName, object[] parameters)
+	{
+		parameters = parameters ?? new object[0];
+		var info = new PhotonMessageInfo(PhotonNetwork.player, this);
+		foreach (UnityEngine.MonoBehaviour behaviour in GetComponents<UnityEngine.MonoBehaviour>()) {
+			for (Type type = behaviour.GetType(); type != null && type != typeof(UnityEngine.MonoBehaviour); type = type.BaseType) {
+				foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (method.Name != methodName || !method.IsDefined(typeof(PunRPC), true)) {
+						continue;
+					}
+					object[] args = Arguments(method.GetParameters(), parameters, info);
+					if (args == null) {
+						continue;
+					}
+					try {
+						method.Invoke(behaviour, args);
+					} catch (TargetInvocationException e) {
+						ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+					}
+					return;
+				}
+			}
+		}
+		Debug.LogError("PhotonView on " + gameObject.name + " has no method \"" + methodName + "\" marked with [PunRPC] that takes " + parameters.Length + " arguments");
+	}
+
+	static object[] Arguments(ParameterInfo[] declared, object[] given, PhotonMessageInfo info)
+	{
+		bool withInfo = declared.Length == given.Length + 1 && declared[declared.Length - 1].ParameterType == typeof(PhotonMessageInfo);
+		if (declared.Length != given.Length && !withInfo) {
+			return null;
+		}
+		var args = new object[declared.Length];
+		for (int i = 0; i < given.Length; i++) {
+			Type wanted = declared[i].ParameterType;
+			if (given[i] == null ? wanted.IsValueType : !wanted.IsInstanceOfType(given[i])) {
+				return null;
+			}
+			args[i] = given[i];
+		}
+		if (withInfo) {
+			args[given.Length] = info;
+		}
+		return args;
+	}
+}
+
+public class PunRPC : Attribute
+{
+}
+
+public enum PhotonTargets
+{
+	All,
+	Others,
+}
+
+public struct PhotonMessageInfo
+{
+	public PhotonMessageInfo(PhotonPlayer sender, PhotonView view)
+	{
+		this.sender = sender;
+		photonView = view;
+	}
+
+	public PhotonPlayer sender { get; private set; }
+
+	public PhotonView photonView { get; private set; }
+}
+
+public class PhotonStream
+{
+}
