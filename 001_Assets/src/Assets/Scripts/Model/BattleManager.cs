@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
+using CodeStage.AntiCheat.Detectors;
 
 /// <summary>
 /// 戦闘演出における一連のゲーム進行を管理する

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Photon;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// 計測関連。

@@ -3,6 +3,7 @@ using API;
 using System;
 using System.Linq;
 using UnityEngine;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 public class BattleRegulation
 {

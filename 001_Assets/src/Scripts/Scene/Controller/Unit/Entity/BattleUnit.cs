@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System;
 using UniLinq;
 using UniRx;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 public class BattleUnit : Unit
 {
