@@ -1,4 +1,4 @@
-// Stand-in for CodeStage Anti-Cheat Toolkit: ObscuredCheatDetector; managed memory here is never patched from outside, so no cheat is ever detected.
+// Stand-in for CodeStage Anti-Cheat Toolkit: ObscuredCheatDetector (nothing is tampered with on the stand-in device).
 namespace CodeStage.AntiCheat.Detectors
 {
 	public static class ObscuredCheatDetector
