@@ -48,6 +48,11 @@ namespace UnityEngine
 			return owner.GetComponent<T>();
 		}
 
+		public T[] GetComponents<T>()
+		{
+			return owner.GetComponents<T>();
+		}
+
 		public T GetComponentInChildren<T>()
 		{
 			return owner.GetComponentInChildren<T>(false);

@@ -134,6 +134,11 @@ namespace UnityEngine
 			return FindAll(typeof(T)).Cast<T>().ToArray();
 		}
 
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			return FindAll(type);
+		}
+
 		static Object[] FindAll(Type type)
 		{
 			var found = new List<Object>();

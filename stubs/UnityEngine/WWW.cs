@@ -15,6 +15,11 @@ namespace UnityEngine
 		byte[] data = new byte[0];
 		string errorText;
 
+		public WWW(string url)
+			: this(url, null, null)
+		{
+		}
+
 		// A POST when postData is given, else a GET.
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
