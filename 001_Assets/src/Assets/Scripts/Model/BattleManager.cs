@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
+using CodeStage.AntiCheat.Detectors;
 
 /// <summary>
 /// 戦闘演出における一連のゲーム進行を管理する
@@ -290,7 +291,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
     {
         // 結果送信中~正常送信orエラー停止まで実行
         bool isClear = battleResult == BattleResult.Win;
-        ObservableYieldInstruction<Unit> requestEnumerator = null;
+        ObservableYieldInstruction<UniRx.Unit> requestEnumerator = null;
         if (Battle.Type == global::Battle.GameType.GuildBattle)
         {
             requestEnumerator = RequestGuildBattleResultAsObservable(battleResult).ToYieldInstruction();
@@ -310,7 +311,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         QuestProgressData.DeletePrefs();
     }
 
-    IObservable<Unit> RequestQuestResultAsObservable(BattleResult battleResult)
+    IObservable<UniRx.Unit> RequestQuestResultAsObservable(BattleResult battleResult)
     {
         bool isClear = battleResult == BattleResult.Win;
 
@@ -410,7 +411,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         return requester.StartAsObservable();
     }
 
-    IObservable<Unit> RequestGuildBattleResultAsObservable(BattleResult battleResult)
+    IObservable<UniRx.Unit> RequestGuildBattleResultAsObservable(BattleResult battleResult)
     {
         bool isClear = battleResult == BattleResult.Win;
 
@@ -460,7 +461,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
     // end request result
 
 
-    IObservable<Unit> RequestQuestResultAsync(BattleResult result)
+    IObservable<UniRx.Unit> RequestQuestResultAsync(BattleResult result)
     {
         return Observable.FromCoroutine(() => RequestQuestResultCoroutine(result));
     }
@@ -677,7 +678,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         }
     }
 
-    IObservable<Unit> WaitDestroyUnitAsObservable(UnitType type)
+    IObservable<UniRx.Unit> WaitDestroyUnitAsObservable(UnitType type)
     {
         return this
             .UpdateAsObservable()
@@ -690,7 +691,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
             .Publish().RefCount();
     }
 
-    IObservable<Unit> PlayQuestClearAnimationAsync()
+    IObservable<UniRx.Unit> PlayQuestClearAnimationAsync()
     {
         foreach (var actor in UnitManager.HeroParty.LiveUnits)
         {
@@ -845,22 +846,22 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         }
     }
 
-    IObservable<Unit> PlayFeverAnimation()
+    IObservable<UniRx.Unit> PlayFeverAnimation()
     {
         // AUTO用（負荷軽減用）
         if (Battle.IsTutorial && Battle.QuestId == TutorialService.FirstTutorialQuestId)
         {
-            return Observable.Return(Unit.Default);
+            return Observable.Return(UniRx.Unit.Default);
         }
         if (Battle.IsSkipFever)
         {
-            return Observable.Return(Unit.Default);
+            return Observable.Return(UniRx.Unit.Default);
         }
 
         Fever.Mode mode = Battle.QuestProgressData.FeverMode;
         if (mode == Fever.Mode.None)
         {
-            return Observable.Return(Unit.Default);
+            return Observable.Return(UniRx.Unit.Default);
         }
 
         GameObject layer4 = this.UILayer.layer4.gameObject;
