@@ -1,12 +1,9 @@
 using UnityEngine;
 
-using ModestTree;
-using Zenject;
 
 using System;
 using System.Collections.Generic;
 
-using Ninja.WebSocketSharp;
 using UniLinq;
 using UniRx;
 using Promises;
