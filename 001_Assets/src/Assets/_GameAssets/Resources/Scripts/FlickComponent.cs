@@ -32,9 +32,12 @@ public class FlickComponent : MonoBehaviour {
 	/// </summary>
 	public bool IsTouchChanged { get; private set; }
 
-	public void Prepare(List<GameObject> targets, Camera camera) {
+	/// <summary>
+	/// cameraを省くとメインカメラを使う
+	/// </summary>
+	public void Prepare(List<GameObject> targets, Camera camera = null) {
 		this.targets = targets;
-		targetCamera = camera;
+		targetCamera = camera != null ? camera : Camera.main;
 	}
 
 	public Vector3 GetTouchPoint() {
