@@ -23,11 +23,11 @@ public class PopupComponent : MonoBehaviour {
 	/// <summary>
 	/// ポップアップを用意する(開くのはOpen)
 	/// 親の下に同じ名前のポップアップがあればそれを使う
-	/// 親を省くとマイページのL5、なければ共通UIのポップアップ置き場に置く
+	/// 親を省くとマイページのL5(マイページでなければ画面のL5)に置く
 	/// </summary>
 	public static T PreparePopupPrefab<T>(string path, string name, GameObject parent = null) where T : PopupComponent {
 		if (parent == null) {
-			parent = Page.manager != null ? Page.manager.L5Object : CommonUI.Instance.Popup.gameObject;
+			parent = Page.manager != null ? Page.manager.L5Object : GameObject.Find("L5");
 		}
 
 		var parentTransform = parent.transform;
