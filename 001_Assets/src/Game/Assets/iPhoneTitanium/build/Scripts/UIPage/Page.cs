@@ -820,6 +820,15 @@ public class Page : MonoBehaviour
         UpdateNavigationPanelsIfCurrent();
     }
 
+    /// <summary>
+    /// ギルドヘッダーの表示をギルドの今の内容に合わせる
+    /// </summary>
+    public void PrepareGuildHeader(Guild guild)
+    {
+        headerGuild = guild;
+        UpdateNavigationPanelsIfCurrent();
+    }
+
     public void UseFooter(FooterPosition position)
     {
         footerPosition = position;
