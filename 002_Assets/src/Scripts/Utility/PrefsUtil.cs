@@ -1,0 +1,274 @@
+using System;
+using System.Buffers;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using MessagePack;
+using UnityEngine;
+
+/// <summary>
+/// 端末保存データ (PlayerPrefs) の読み書き
+/// 値は MessagePack にして PlayerPrefs に文字列で保存する
+/// </summary>
+public class PrefsUtil : Singleton<PrefsUtil> {
+	private static readonly string GACHA_NEW_KEY                      = "GachaNew";
+	private static readonly string FAVORITE_STAMP_KEY                 = "FavoriteStamp";
+	private static readonly string FAVORITE_STAMP_SETTING_MISSION_KEY = "FavoriteStampSettingMission";
+
+	/// <summary>
+	/// 区分ごとの保存領域
+	/// </summary>
+	public class Store {
+		private readonly string prefix;
+
+		public Store(string name) {
+			prefix = string.IsNullOrEmpty(name) ? "Prefs/" : "Prefs/" + name + "/";
+		}
+
+		public object GetObjectValue(string key) {
+			var text = PlayerPrefs.GetString(prefix + key, null);
+			if (string.IsNullOrEmpty(text)) {
+				return null;
+			}
+			try {
+				return Unpack(Convert.FromBase64String(text));
+			} catch (FormatException) {
+				return null;
+			} catch (MessagePackSerializationException) {
+				return null;
+			}
+		}
+
+		public void Set(string key, object value) {
+			if (value == null) {
+				Delete(key);
+				return;
+			}
+			PlayerPrefs.SetString(prefix + key, Convert.ToBase64String(Pack(value)));
+		}
+
+		public bool ContainsKey(string key) {
+			return PlayerPrefs.HasKey(prefix + key);
+		}
+
+		public void Delete(string key) {
+			PlayerPrefs.DeleteKey(prefix + key);
+		}
+
+		public void Save() {
+			PlayerPrefs.Save();
+		}
+	}
+
+	private readonly Store common = new Store(null);
+
+	public PrefsUtil() {
+		QuestData = new Store("Quest");
+		EventData = new Store("Event");
+	}
+
+	/// <summary>中断したクエストの保存領域</summary>
+	public Store QuestData { get; private set; }
+
+	/// <summary>並び順などの設定の保存領域 (Get/Set と同じ領域)</summary>
+	public Store SaveData {
+		get { return common; }
+	}
+
+	/// <summary>イベントの既読などの保存領域</summary>
+	public Store EventData { get; private set; }
+
+	public object Get(string key) {
+		return common.GetObjectValue(key);
+	}
+
+	public int GetInt(string key, int defaultValue) {
+		var value = common.GetObjectValue(key);
+		return value is int ? (int)value : defaultValue;
+	}
+
+	public string GetString(string key) {
+		return common.GetObjectValue(key) as string ?? string.Empty;
+	}
+
+	public Dictionary<string, T> GetDictionary<T>(string key) {
+		var hash = common.GetObjectValue(key) as Dictionary<string, object>;
+		if (hash == null) {
+			return null;
+		}
+		var result = new Dictionary<string, T>(hash.Count);
+		foreach (var pair in hash) {
+			if (pair.Value is T) {
+				result[pair.Key] = (T)pair.Value;
+			} else if (pair.Value == null) {
+				result[pair.Key] = default(T);
+			}
+		}
+		return result;
+	}
+
+	public void Set(string key, object value) {
+		common.Set(key, value);
+	}
+
+	public void Set<T>(string key, Dictionary<string, T> value) {
+		common.Set(key, value);
+	}
+
+	public void Delete(string key) {
+		common.Delete(key);
+	}
+
+	public void Save() {
+		common.Save();
+	}
+
+	#region ガチャの New 表示
+	private Dictionary<string, bool> gachaNewMap;
+
+	private Dictionary<string, bool> GachaNewMap {
+		get {
+			if (gachaNewMap == null) {
+				gachaNewMap = GetDictionary<bool>(GACHA_NEW_KEY) ?? new Dictionary<string, bool>();
+			}
+			return gachaNewMap;
+		}
+	}
+
+	/// <summary>
+	/// まだ見ていないガチャか
+	/// </summary>
+	public bool IsGachaNew(int gachaId) {
+		bool isNew;
+		return !GachaNewMap.TryGetValue(gachaId.ToString(), out isNew) || isNew;
+	}
+
+	public void SetGachaNew(int gachaId, bool isNew) {
+		GachaNewMap[gachaId.ToString()] = isNew;
+	}
+
+	public void SaveGachaNew() {
+		Set<bool>(GACHA_NEW_KEY, GachaNewMap);
+		Save();
+	}
+	#endregion
+
+	#region お気に入りスタンプ
+	public void SaveFavoriteStampData(List<object> stampIds) {
+		Set(FAVORITE_STAMP_KEY, stampIds);
+		Save();
+	}
+
+	/// <summary>
+	/// 保存したお気に入りスタンプの並び (未保存なら null)
+	/// </summary>
+	public List<int> GetFavoriteStampData() {
+		var list = common.GetObjectValue(FAVORITE_STAMP_KEY) as List<object>;
+		return list == null ? null : list.OfType<int>().ToList();
+	}
+
+	public void ClearFavoriteStampData() {
+		Delete(FAVORITE_STAMP_KEY);
+		Save();
+	}
+
+	public bool GetFavoriteStampSettingMissionFlag() {
+		return GetInt(FAVORITE_STAMP_SETTING_MISSION_KEY, 0) == 1;
+	}
+
+	public void SetFavoriteStampSettingMissionFlag() {
+		Set(FAVORITE_STAMP_SETTING_MISSION_KEY, 1);
+		Save();
+	}
+
+	public void ClearFavoriteStampSettingMissionFlag() {
+		Delete(FAVORITE_STAMP_SETTING_MISSION_KEY);
+	}
+	#endregion
+
+	#region MessagePack
+	private static byte[] Pack(object value) {
+		var buffer = new ArrayBufferWriter<byte>();
+		var writer = new MessagePackWriter(buffer);
+		Write(ref writer, value);
+		writer.Flush();
+		return buffer.WrittenSpan.ToArray();
+	}
+
+	private static void Write(ref MessagePackWriter writer, object value) {
+		if (value == null) {
+			writer.WriteNil();
+		} else if (value is string) {
+			writer.Write((string)value);
+		} else if (value is bool) {
+			writer.Write((bool)value);
+		} else if (value is byte[]) {
+			writer.Write((byte[])value);
+		} else if (value is float) {
+			writer.Write((float)value);
+		} else if (value is double) {
+			writer.Write((double)value);
+		} else if (value is IDictionary) {
+			var map = (IDictionary)value;
+			writer.WriteMapHeader(map.Count);
+			foreach (DictionaryEntry pair in map) {
+				writer.Write(pair.Key.ToString());
+				Write(ref writer, pair.Value);
+			}
+		} else if (value is IEnumerable) {
+			var items = ((IEnumerable)value).Cast<object>().ToList();
+			writer.WriteArrayHeader(items.Count);
+			foreach (var item in items) {
+				Write(ref writer, item);
+			}
+		} else {
+			writer.Write(Convert.ToInt64(value));
+		}
+	}
+
+	private static object Unpack(byte[] bytes) {
+		var reader = new MessagePackReader(bytes);
+		return Read(ref reader);
+	}
+
+	private static object Read(ref MessagePackReader reader) {
+		switch (reader.NextMessagePackType) {
+		case MessagePackType.Nil:
+			reader.ReadNil();
+			return null;
+		case MessagePackType.Boolean:
+			return reader.ReadBoolean();
+		case MessagePackType.Integer:
+			var number = reader.ReadInt64();
+			if (number >= int.MinValue && number <= int.MaxValue) {
+				return (int)number;
+			}
+			return number;
+		case MessagePackType.Float:
+			return (float)reader.ReadDouble();
+		case MessagePackType.String:
+			return reader.ReadString();
+		case MessagePackType.Binary:
+			return reader.ReadBytes().Value.ToArray();
+		case MessagePackType.Array:
+			var count = reader.ReadArrayHeader();
+			var list = new List<object>(count);
+			for (var i = 0; i < count; i++) {
+				list.Add(Read(ref reader));
+			}
+			return list;
+		case MessagePackType.Map:
+			var size = reader.ReadMapHeader();
+			var hash = new Dictionary<string, object>(size);
+			for (var i = 0; i < size; i++) {
+				var key = Read(ref reader);
+				hash[key == null ? string.Empty : key.ToString()] = Read(ref reader);
+			}
+			return hash;
+		default:
+			reader.Skip();
+			return null;
+		}
+	}
+	#endregion
+}
