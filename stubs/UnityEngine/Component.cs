@@ -48,11 +48,6 @@ namespace UnityEngine
 			return owner.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return owner.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return owner.GetComponents<T>();
@@ -91,16 +86,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			owner.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, options);
 		}
 	}
 

@@ -51,7 +51,7 @@ namespace UnityEngine
 			return b == 0f ? 0f : a / b;
 		}
 
-		public Transform root {
+		internal Transform root {
 			get {
 				Transform t = this;
 				while (t.parentTransform != null) {
@@ -147,17 +147,17 @@ namespace UnityEngine
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
-		public Vector3 localEulerAngles {
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 eulerAngles {
 			get { return rotation.eulerAngles; }
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 lossyScale {
+		public Vector3 localEulerAngles {
+			get { return localRotation.eulerAngles; }
+			set { localRotation = Quaternion.Euler(value); }
+		}
+
+		internal Vector3 lossyScale {
 			get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
 		}
 
@@ -179,7 +179,7 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
 
-		public Vector3 InverseTransformVector(Vector3 v)
+		Vector3 InverseTransformVector(Vector3 v)
 		{
 			Vector3 inParent = parentTransform == null ? v : parentTransform.InverseTransformVector(v);
 			Vector3 r = Quaternion.Inverse(localRotation) * inParent;

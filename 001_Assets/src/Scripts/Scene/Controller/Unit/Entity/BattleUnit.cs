@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System;
 using UniLinq;
 using UniRx;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 public class BattleUnit : Unit
 {
@@ -219,7 +220,7 @@ public class BattleUnit : Unit
 
     public SyncParameter PreviousSnapshot { get { return previousSnapshot; } }
 
-	public UniRx.IObservable<BattleUnit> OnUpdateAilmentsAsObservable()
+	public IObservable<BattleUnit> OnUpdateAilmentsAsObservable()
 	{
 		if(onUpdateAilments == null)
 		{
