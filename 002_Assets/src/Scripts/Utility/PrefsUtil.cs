@@ -26,7 +26,7 @@ public class PrefsUtil : Singleton<PrefsUtil> {
 		}
 
 		public object GetObjectValue(string key) {
-			var text = PlayerPrefs.GetString(prefix + key, null);
+			var text = PlayerPrefs.GetString(prefix + key, string.Empty);
 			if (string.IsNullOrEmpty(text)) {
 				return null;
 			}
@@ -39,6 +39,11 @@ public class PrefsUtil : Singleton<PrefsUtil> {
 			}
 		}
 
+		public T Get<T>(string key) {
+			var value = GetObjectValue(key);
+			return value is T ? (T)value : default(T);
+		}
+
 		public void Set(string key, object value) {
 			if (value == null) {
 				Delete(key);
@@ -48,11 +53,12 @@ public class PrefsUtil : Singleton<PrefsUtil> {
 		}
 
 		public bool ContainsKey(string key) {
-			return PlayerPrefs.HasKey(prefix + key);
+			return !string.IsNullOrEmpty(PlayerPrefs.GetString(prefix + key, string.Empty));
 		}
 
+		// 空の文字列は消したものとして扱う
 		public void Delete(string key) {
-			PlayerPrefs.DeleteKey(prefix + key);
+			PlayerPrefs.SetString(prefix + key, string.Empty);
 		}
 
 		public void Save() {

@@ -39,7 +39,7 @@ public static class CheatChecker {
 	private static bool IsRooted() {
 		foreach (var path in ROOTED_PATHS) {
 			if (Exists(path)) {
-				Debug.LogWarning("rooted device: " + path);
+				Debug.Log("rooted device: " + path);
 				return true;
 			}
 		}
@@ -49,7 +49,7 @@ public static class CheatChecker {
 	private static bool IsJailbroken() {
 		foreach (var path in JAILBROKEN_PATHS) {
 			if (Exists(path)) {
-				Debug.LogWarning("jailbroken device: " + path);
+				Debug.Log("jailbroken device: " + path);
 				return true;
 			}
 		}

@@ -25,10 +25,10 @@ public class SoundEffectComponent : MonoBehaviour {
 		if (button == null) {
 			return;
 		}
-		EventDelegate.Add(button.onClick, new EventDelegate(this, "OnClickSoundEffect"));
+		EventDelegate.Add(button.onClick, PlaySE);
 	}
 
-	public void OnClickSoundEffect() {
+	public void PlaySE() {
 		if (beforeAction != null) {
 			beforeAction();
 		}

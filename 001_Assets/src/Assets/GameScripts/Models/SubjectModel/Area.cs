@@ -84,6 +84,11 @@ public class Area
         get { return this.Chapter.IsWeekQuest; }
     }
 
+    public bool IsDemo
+    {
+        get { return this.Chapter.IsDemo; }
+    }
+
     /// <summary>
     /// エリアの最初のステージ
     /// </summary>
