@@ -274,7 +274,7 @@ public class PartySelectPage : PartySelectPageBase
     /// </summary>
     public void OnQuestStartClick()
     {
-        SingletonMonoBehaviour<UserService>.Instance.FetchAllUnits().Done(_ => {
+        SingletonMonoBehaviour<UserService>.Instance.FetchAllUnits().Done(() => {
             if (SingletonMonoBehaviour<UserService>.Instance.IsUnitListExceeded)
             {
                 SelectPopup.UnitLimitAlertPopup();

@@ -79,7 +79,7 @@ public class QuestInfoPopup : PopupComponent {
 			return popup;
 		}
 
-		SingletonMonoBehaviour<UserService>.Instance.FetchAllUnits ().Done (delegate(object _obj) {
+		SingletonMonoBehaviour<UserService>.Instance.FetchAllUnits ().Done (delegate() {
 			var request = new QuestInfosRequest ();
 			request.StageId = stageId;
 			request.DifficultTypeId = tabDifficultTypeId;

@@ -176,7 +176,7 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 
 	public override void Prepare()
 	{
-		UseGuildHeader(false, SingletonMonoBehaviour<API.UserService>.Instance.Guild);
+		UseGuildHeader(false, SingletonMonoBehaviour<UserService>.Instance.Guild);
 		UseBackground("Mypage/GuildCategoryBG_1");
 		UseGuildSubHeader("防衛アート設定");
 		PrepareSharedArtListButton();
@@ -508,7 +508,7 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 		var deferred = new Promises.Deferred();
 
 		// 管理者じゃなかったら保存処理はしない
-		if (!SingletonMonoBehaviour<API.UserService>.Instance.Guild.IsGuildBattleEdit)
+		if (!SingletonMonoBehaviour<UserService>.Instance.Guild.IsGuildBattleEdit)
 		{
 			deferred.Resolve();
 			return deferred.Promise();
@@ -523,19 +523,19 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 			.Done(res =>
 			{
 				var response = (API.SaveGuildArtsResponse)res;
-				SingletonMonoBehaviour<API.UserService>.Instance.UpdateFromResponse(response.Updates);
-				SingletonMonoBehaviour<API.UserService>.Instance.PrepareGuildBattleArtCore(response.ArtList);
-				SingletonMonoBehaviour<API.UserService>.Instance.PrepareArtUnitsFromResponses(response.ArtList);
+				SingletonMonoBehaviour<UserService>.Instance.UpdateFromResponse(response.Updates);
+				SingletonMonoBehaviour<UserService>.Instance.PrepareGuildBattleArtCore(response.ArtList);
+				SingletonMonoBehaviour<UserService>.Instance.PrepareArtUnitsFromResponses(response.ArtList);
 
 				List<API.UserUnitResponse> artUserUnitList = new List<API.UserUnitResponse>();
 				foreach (var art in response.ArtList)
 				{
-					if (art.UserId == SingletonMonoBehaviour<API.UserService>.Instance.Player.Id)
+					if (art.UserId == SingletonMonoBehaviour<UserService>.Instance.Player.Id)
 					{
 						artUserUnitList.Add(art.UserUnit);
 					}
 				}
-				SingletonMonoBehaviour<API.UserService>.Instance.UpdateUnitsFromResponses(artUserUnitList);
+				SingletonMonoBehaviour<UserService>.Instance.UpdateUnitsFromResponses(artUserUnitList);
 
 				deferred.Resolve();
 			})
@@ -554,8 +554,8 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 
 		int index = ChangeablePage.guildBattleArtChange.baseIndex;
 		// ギルドバトル編集状態じゃなかったら作らない
-		if (SingletonMonoBehaviour<API.UserService>.Instance.PlayerAsGuildMember.IsNormal
-			|| !SingletonMonoBehaviour<API.UserService>.Instance.Guild.IsGuildBattleEdit
+		if (SingletonMonoBehaviour<UserService>.Instance.PlayerAsGuildMember.IsNormal
+			|| !SingletonMonoBehaviour<UserService>.Instance.Guild.IsGuildBattleEdit
 			|| index == 0)
 		{
 			return result;

@@ -11,8 +11,8 @@ public class GuildBattleArtEditPageBase : Page
 			.Done(res =>
 			{
 				var response = (GuildArtListResponse)res;
-				SingletonMonoBehaviour<API.UserService>.Instance.PrepareGuildBattleArtCore(response.ArtList);
-				SingletonMonoBehaviour<API.UserService>.Instance.PrepareArtUnitsFromResponses(response.ArtList);
+				SingletonMonoBehaviour<UserService>.Instance.PrepareGuildBattleArtCore(response.ArtList);
+				SingletonMonoBehaviour<UserService>.Instance.PrepareArtUnitsFromResponses(response.ArtList);
 				deferred.Resolve();
 			})
 			.Fail(e =>

@@ -140,7 +140,7 @@ public class QuestSelectPage : StageQuestSelectPageBase {
 
     private void OnMultiListItemClick(API.QuestMasterDataResponse quest)
     {
-        SingletonMonoBehaviour<UserService>.Instance.FetchAllUnits().Done(_ => {
+        SingletonMonoBehaviour<UserService>.Instance.FetchAllUnits().Done(() => {
             if (SingletonMonoBehaviour<UserService>.Instance.IsUnitListExceeded) {
                 SelectPopup.UnitLimitAlertPopup();
                 return;

@@ -717,7 +717,7 @@ public class MyPage : Page {
   /// おこづかいクリック
   /// </summary>
   public void OnPoolBonusClick() {
-    if (UserService.Instance.PoolBonus.Status != PoolBonusState.Wait) {
+    if (UserService.Instance.PoolBonus.Status != PoolBonusState.Nothing) {
       API.Requester.StartWith(new API.ReceivePoolBonusRequest()).Done(res => {
         var response = res as API.ReceivePoolBonusResponse;
         var items = new List<Item>();
@@ -755,7 +755,7 @@ public class MyPage : Page {
     Transform poolBonusButtonTransform = PoolBonusTransform.Find("PoolBonus");
     Transform poolBonusGetButtonTransform = PoolBonusTransform.Find("PoolBonusGet");
     Transform levelTransform = null;
-    if (poolBonusState == PoolBonusState.Wait || poolBonusState == PoolBonusState.Receivable) {
+    if (poolBonusState == PoolBonusState.Nothing || poolBonusState == PoolBonusState.Receivable) {
       poolBonusButtonTransform.gameObject.SetActive(true);
       poolBonusGetButtonTransform.gameObject.SetActive(false);
       poolBonusTransform.gameObject.SetActive(true);

@@ -171,7 +171,7 @@ public class RoomListPage : ObservablePage {
 	private void OnClickListItem(MultiRoom multiRoom) {
 
 		SingletonMonoBehaviour<UserService>.Instance.FetchAllUnits()
-			.Done(_ => {
+			.Done(() => {
 				// 確認
 				if (SingletonMonoBehaviour<UserService>.Instance.IsUnitListExceeded) {
 					SelectPopup.UnitLimitAlertPopup();
