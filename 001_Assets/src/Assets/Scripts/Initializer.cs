@@ -2,9 +2,6 @@ using Promises;
 using UnityEngine;
 using System;
 using UniRx;
-using SGLib;
-using MTokenLib;
-using SMMO;
 using System.Linq;
 using UnityEngine.SceneManagement;
 
