@@ -1,5 +1,5 @@
 using API;
-using Battle;
+using static Battle;
 using UnityEngine;
 using System;
 using System.Linq;

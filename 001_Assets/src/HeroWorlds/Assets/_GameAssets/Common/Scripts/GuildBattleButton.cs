@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using Guild;
+using static Guild;
 
 // ギルドバトルボタンビュークラス
 public class GuildBattleButton : MonoBehaviour {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Unit.Attribute;
+using static Unit.Attribute;
 
 /// <summary>
 /// フィールド効果の個別コンテンツを保存するクラス.

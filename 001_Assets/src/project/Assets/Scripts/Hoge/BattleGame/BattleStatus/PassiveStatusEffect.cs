@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Transla;
-using Unit.Attribute;
+using static Unit.Attribute;
 
 /// <summary>
 /// パッシブの効果反映クラス.

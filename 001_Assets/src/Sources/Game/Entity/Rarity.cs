@@ -1,0 +1,5 @@
+public enum Rarity
+{
+	PrismRare	= 4,
+	Starry		= 5,
+}

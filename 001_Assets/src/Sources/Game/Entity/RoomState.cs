@@ -1,0 +1,5 @@
+public enum RoomState
+{
+	Waiting,	// 募集中.
+	Playing,	// バトル中.
+}

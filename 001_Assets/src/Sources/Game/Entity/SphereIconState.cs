@@ -1,0 +1,5 @@
+public enum SphereIconState
+{
+	Default,
+	Ready,
+}

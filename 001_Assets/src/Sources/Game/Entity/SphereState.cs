@@ -1,0 +1,5 @@
+public enum SphereState
+{
+	Lock,	// チャージ中.
+	Ready,	// 使用可能.
+}

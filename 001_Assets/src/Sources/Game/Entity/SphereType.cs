@@ -1,0 +1,4 @@
+public enum SphereType
+{
+	None	= 0,
+}

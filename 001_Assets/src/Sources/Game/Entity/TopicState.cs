@@ -1,0 +1,6 @@
+public enum TopicState
+{
+	None			= 0,
+	Success			= 1,
+	MissingGuild	= 2,	// ギルドが見つからない.
+}

@@ -1,0 +1,5 @@
+public enum UnitFilterBySpec
+{
+	Normal,		// 通常ユニット.
+	Art,		// アート.
+}

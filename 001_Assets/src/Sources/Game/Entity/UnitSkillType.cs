@@ -1,0 +1,4 @@
+public enum UnitSkillType
+{
+	None	= 0,
+}

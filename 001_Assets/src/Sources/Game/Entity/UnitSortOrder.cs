@@ -1,0 +1,5 @@
+public enum UnitSortOrder
+{
+	ASC,
+	DESC,
+}

@@ -1,0 +1,6 @@
+public enum UnitType
+{
+	Hero,		// 味方ユニット.
+	Monster,	// 敵.
+	Dummy,		// 空き枠.
+}

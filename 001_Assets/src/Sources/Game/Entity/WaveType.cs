@@ -1,0 +1,5 @@
+public enum WaveType
+{
+	NORMAL	= 1,
+	BOSS	= 2,
+}
