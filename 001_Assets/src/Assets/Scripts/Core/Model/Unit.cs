@@ -336,6 +336,15 @@ public class Unit
 		return new Unit(this);
 	}
 
+	/// <summary>
+	/// マイページなどで減らした表示用のHPを戻す.
+	/// </summary>
+	public void Refresh()
+	{
+		Hp = MaxHp;
+		Sp = 0;
+	}
+
 	//----------------------------------------------------
 	// 基本情報.
 
