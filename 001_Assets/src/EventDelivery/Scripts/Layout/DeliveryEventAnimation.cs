@@ -6,7 +6,7 @@ using Story;
 using UniLinq;
 using UnityEngine;
 using UniRx;
-using DeliveryEvent;
+using static DeliveryEvent;
 
 public class DeliveryEventAnimation
 {
