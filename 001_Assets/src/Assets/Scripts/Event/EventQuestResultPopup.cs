@@ -181,7 +181,7 @@ public class EventQuestResultPopup : PopupComponent
 		yield return MouseDownStream().ToYieldInstruction();
 	}
 
-	public IObservable<UniRx.Unit> MouseDownStream()
+	public System.IObservable<UniRx.Unit> MouseDownStream()
 	{
 		return this.UpdateAsObservable().Where((UniRx.Unit _) => Input.GetMouseButtonDown(0)).Take(1);
 	}
