@@ -48,7 +48,7 @@ public class RealmSelectPage : Page
 				carouselCenterOnChild.CenterOn(centerTransform);
 
                 // ページが表示されたらレルム変更ボタン活性化
-                PageManager manager = Page.manager;
+                MyPageManager manager = Page.manager;
                 manager.EnableOtherButtons("4_realm");
 
                 leftArrowButton.enabled = true;

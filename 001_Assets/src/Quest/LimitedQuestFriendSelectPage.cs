@@ -1,4 +1,3 @@
-using Network;
 using Promises;
 using System.Collections.Generic;
 using UnityEngine;
@@ -6,7 +5,7 @@ using UniLinq;
 
 public class LimitedQuestFriendSelectPage : Page
 {
-	private Network.API.QuestMasterDataResponse quest;
+	private API.QuestMasterDataResponse quest;
 	private Stage stage;
 
 	private List<NonPlayerCharacter> npcList;

@@ -1,11 +1,8 @@
-using Helper;
-using Network;
 using Promises;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Util;
 
 public class LimitedQuestAreaSelectPage : StageQuestSelectPageBase
 {

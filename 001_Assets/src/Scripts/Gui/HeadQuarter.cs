@@ -1,13 +1,11 @@
 using System;
 using UnityEngine;
-using Multiplay;
 using System.Collections.Generic;
 using System.Collections;
 using System.Security.Cryptography;
 using Photon;
 using UniRx;
 using UniLinq;
-using Common.Battle;
 
 public class HeadQuarter : Photon.MonoBehaviour {
 
@@ -210,7 +208,7 @@ public class HeadQuarter : Photon.MonoBehaviour {
 
     public void GuardResultRequest(UnitActor actor, ShieldModel.Result result)
     {
-        if (result == ShieldModel.Result.NONE)
+        if (result == ShieldModel.Result.Untouched)
         {
             return;
         }
@@ -225,7 +223,7 @@ public class HeadQuarter : Photon.MonoBehaviour {
 
     public void GuardPlayerResultRequest(int playerId, ShieldModel.Result result)
     {
-        if (result == ShieldModel.Result.NONE)
+        if (result == ShieldModel.Result.Untouched)
         {
             return;
         }

@@ -1,10 +1,8 @@
-using NGUI.Extension;
 using UniLinq;
 using UniRx;
 using UnityEngine;
 using System;
 using API;
-using BusinessCommons;
 
 public class DeliveryBonusSummary : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UniLinq;
-using BusinessCommons;
 
 public class DeliveryEventBonusListItem : ScrollViewPopupItem
 {

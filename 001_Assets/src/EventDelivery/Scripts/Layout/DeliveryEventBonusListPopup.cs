@@ -2,7 +2,6 @@ using System;
 using API;
 using UniRx;
 using UnityEngine;
-using BusinessCommons;
 
 public class DeliveryEventBonusListPopup : ScrollViewPopupBase<DeliveryEventBonusListItem>
 {

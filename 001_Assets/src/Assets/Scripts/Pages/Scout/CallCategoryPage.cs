@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
-using SRPG;
 using UnityEngine;
 
 public class CallCategoryPage : Page
@@ -247,7 +246,7 @@ public class CallCategoryPage : Page
 
 	public bool PrepareGachaInterfaceMap()
 	{
-		var gachaInterfaces = GachaUtil.PrepareGachaInterfaces();
+		var gachaInterfaces = GachaUtil.PrepareGachaInterfaces(false);
 		int candidateTabId = 2;
 		this.gachaInterfaceMap = new Dictionary<int, GachaInterface>();
 		this.newTabs = new HashSet<int>();
