@@ -60,7 +60,7 @@ public class GachaController : AppController
 
 	public void SwitchMyPage(List<GachaResult> gachaResults)
 	{
-		MyPageController.ParamType paramType = parameter.IsTicket ? MyPageController.ParamType.GACHA_TICKET : MyPageController.ParamType.GACHA;
+		MyPageController.ParamType paramType = parameter.IsTicket ? MyPageController.ParamType.GachaTicketResult : MyPageController.ParamType.GachaResult;
 		var param = new Dictionary<string, object>();
 		param.Add("paramType", paramType);
 		param.Add("gachaResults", gachaResults);
