@@ -6,6 +6,9 @@ using UnityEngine;
 /// </summary>
 public class AilmentHelper
 {
+	static readonly float POISON_DAMAGE_RATE = 0.05f;
+	static readonly float REGENERATION_HEAL_RATE = 0.05f;
+
 	public AilmentHelper(BattleUnit unit)
 	{
 		Unit = unit;
@@ -76,6 +79,52 @@ public class AilmentHelper
 		}
 		if (AilmentList.RemoveAll(ailment => ailment.IsOver) > 0) {
 			Unit.RaiseUpdateAilmentsEvent();
+		}
+	}
+
+	/// <summary>
+	/// 睡眠・麻痺で手番を飛ばす時はその状態異常を返す.
+	/// </summary>
+	public Ailment CheckTurnSkip()
+	{
+		foreach (var ailment in AilmentList) {
+			if (ailment.Series != AilmentSeries.Sleep && ailment.Series != AilmentSeries.Paralyze) {
+				continue;
+			}
+			float rate = ailment.ParamMap.ContainsKey(BattleParamKey.Rate) ? ailment.ParamMap.Rate : 1f;
+			if (BattleUtil.IsHit(rate)) {
+				return ailment;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// 行動の後に起こる毒のダメージと再生の回復を計算してコマンドに積む.
+	/// </summary>
+	public void CreatePostDamage(TurnActionCommand command)
+	{
+		if (Unit.CurrentHp <= 0) {
+			return;
+		}
+
+		foreach (var ailment in AilmentList.ToArray()) {
+			if (ailment.Series == AilmentSeries.Poison) {
+				float rate = ailment.ParamMap.ContainsKey(BattleParamKey.DmgPerTargetMax) ? ailment.ParamMap.DmgPerTargetMax : POISON_DAMAGE_RATE;
+				var damage = Damage.EnduranceDamage(Unit);
+				damage.Amount = Mathf.Min(Mathf.Max(Mathf.CeilToInt(Unit.CurrentMaxHp * rate), 1), ailment.ParamMap.DmgLimit);
+				damage.AppearanceType = DamageAppearanceType.Poison;
+				damage.EffectType = EffectType.Poison;
+				Unit.RegisterSnapshot(command.Snapshot);
+				Unit.DamageHpInServer(Unit, damage);
+				command.PostDamageList.Add(damage);
+			} else if (ailment.Series == AilmentSeries.Regeneration) {
+				float rate = ailment.ParamMap.ContainsKey(BattleParamKey.HealPerMax) ? ailment.ParamMap.HealPerMax : REGENERATION_HEAL_RATE;
+				var heal = Damage.Heal(Unit, BattleUtil.ComputeHealPerMaxAmount(Unit, rate));
+				Unit.RegisterSnapshot(command.Snapshot);
+				Unit.HealHpInServer(Unit, heal);
+				command.PostDamageList.Add(heal);
+			}
 		}
 	}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnitLayer = GameLayer.Battle.Unit;
 using UniLinq;
 
 public class UnitManager : BattleMonoBehaviour
@@ -529,7 +528,7 @@ public class UnitManager : BattleMonoBehaviour
 	{
 		Vector3 position = Vector3.zero;
 
-		if (unit.Type == UnitLayer.Type.Hero)
+		if (unit.Type == UnitType.Hero)
 		{
 			position = HERO_POSITION_MAP[unit.PositionId];
 		}

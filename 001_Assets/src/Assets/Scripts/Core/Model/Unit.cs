@@ -858,14 +858,14 @@ public class Unit
 		Status = state;
 	}
 
-	protected void RaiseHpEvent(int value)
+	public void RaiseHpEvent(int value)
 	{
 		if (hpDelegate != null) {
 			hpDelegate(value);
 		}
 	}
 
-	protected void RaiseSpEvent(int value)
+	public void RaiseSpEvent(int value)
 	{
 		if (spDelegate != null) {
 			spDelegate(value);

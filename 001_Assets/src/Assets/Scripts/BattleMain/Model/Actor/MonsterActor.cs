@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 using UniRx;
-using BattleActorController;
 using System.Collections;
 using Promises;
-using WarGlobal;
 using System.Linq;
 
 public class MonsterActor : UnitActorGeneric<BattleMonsterUnit>

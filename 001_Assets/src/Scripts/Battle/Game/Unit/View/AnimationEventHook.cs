@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// アニメーションの開始・終了のイベントを受けてフックを呼ぶ.
+/// クリップのイベントが来ない時は、Animator のステートが最後まで進んだ時点で終了とする.
+/// </summary>
+public class AnimationEventHook : MonoBehaviour
+{
+	public Action onStartHook;
+	public Action onFinishHook;
+
+	Animator animator;
+	int watchingStateHash;
+	bool isFinishNotified = true;
+
+	void Awake()
+	{
+		animator = GetComponent<Animator>();
+	}
+
+	/// <summary>アニメーションイベント: 開始.</summary>
+	public void OnAnimationStart()
+	{
+		if (onStartHook != null) {
+			onStartHook();
+		}
+	}
+
+	/// <summary>アニメーションイベント: 終了.</summary>
+	public void OnAnimationFinish()
+	{
+		isFinishNotified = true;
+		if (onFinishHook != null) {
+			onFinishHook();
+		}
+	}
+
+	void Update()
+	{
+		if (animator == null || !animator.isActiveAndEnabled) {
+			return;
+		}
+		var stateInfo = animator.GetCurrentAnimatorStateInfo(0);
+		if (stateInfo.shortNameHash != watchingStateHash) {
+			watchingStateHash = stateInfo.shortNameHash;
+			isFinishNotified = false;
+			OnAnimationStart();
+		}
+		if (!isFinishNotified && stateInfo.normalizedTime >= 1f) {
+			OnAnimationFinish();
+		}
+	}
+}
