@@ -143,7 +143,7 @@ namespace GameServer
 		static Dictionary<string, object> TutorialCurrent(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var party = player.CurrentParty;
-			IEnumerable<Unit> units = party == null ? Enumerable.Empty<Unit>() : party.MemberIds.Select(player.FindUnit).Where(u => u != null);
+			IEnumerable<Unit> units = party == null ? Enumerable.Empty<Unit>() : new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null);
 			return Map(
 				"a", new List<object>(),
 				"b", player.TutorialStep,
