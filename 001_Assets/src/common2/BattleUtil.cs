@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UniLinq;
-using MasterDataTable;
 
 public struct DamageArgs 
 {

@@ -11,11 +11,11 @@ public class Battle
 {
     public enum GameType
     {
-        Solo        = 1,    // ソロ.
-        Multi       = 2,    // マルチ.
-        GuildBattle = 3,    // ギルドバトル.
-        Story       = 4,    // ストーリー.
-        Advance     = 5,    // 挑戦クエスト.
+        Solo        = 0,    // ソロ.
+        Multi       = 1,    // マルチ.
+        GuildBattle = 2,    // ギルドバトル.
+        Story       = 3,    // ストーリー.
+        Advance     = 4,    // 挑戦クエスト.
     }
 
     public enum UnitGenre

@@ -18,6 +18,12 @@ public enum TutorialMessageId
 	BattleSkill2		= 32,
 	BattleSkill3		= 33,
 	BattleSkill4		= 34,
+	BattleGuard1		= 41,
+	BattleGuard2		= 42,
+	BattleGuard3		= 43,
+	BattleWait1			= 51,
+	BattleSphere1		= 61,
+	BattleSphere2		= 62,
 
 	// 個別チュートリアル(100 + IndividualTutorialData.HashKey).
 	LogTutorial			= 101,

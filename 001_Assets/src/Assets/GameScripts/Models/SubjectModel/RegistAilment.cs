@@ -1,7 +1,6 @@
 using Photon;
 using System;
 
-using MasterDataTable;
 
 /**
  * 異常抵抗力システムの状態を表すデータクラスです。

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using API;
-using MasterDataTable;
 using Extensions;
 using UnityEngine;
 

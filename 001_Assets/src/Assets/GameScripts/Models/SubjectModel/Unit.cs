@@ -5,19 +5,6 @@ using System.Collections.Generic;
 using UniRx;
 using RangeAbout;
 
-using SkillEffect = MasterDataTable.SkillEffect;
-using SkillEffectDetail = MasterDataTable.SkillEffectDetail;
-using SkillEffectLog = MasterDataTable.SkillEffectLog;
-using SkillEffectRandomLogSet = MasterDataTable.SkillEffectRandomLogSet;
-using AilmentSeries = MasterDataTable.AilmentSeries;
-using AilmentMaster = MasterDataTable.AilmentMaster;
-using UnitParameter = MasterDataTable.UnitParameter;
-using UnitAbility = MasterDataTable.UnitAbility;
-using StatusEffectTableAnalyzer = MasterDataTable.StatusEffectTableAnalyzer;
-using StatusEffectsTargetType = MasterDataTable.StatusEffectsTargetType;
-using StatusEffectType = MasterDataTable.StatusEffectType;
-using StatusEffect = MasterDataTable.StatusEffect;
-using SkillCategoryGroupId = MasterDataTable.SkillCategoryGroupId;
 
 public class UnitRestriction
 {
