@@ -1,3 +1,4 @@
+using System;
 using UniLinq;
 using UnityEngine;
 using UniRx;

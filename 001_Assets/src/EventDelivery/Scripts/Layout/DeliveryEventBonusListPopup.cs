@@ -1,3 +1,4 @@
+using System;
 using API;
 using UniRx;
 using UnityEngine;

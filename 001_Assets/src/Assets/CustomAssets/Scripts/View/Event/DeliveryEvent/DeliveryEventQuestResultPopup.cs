@@ -1,3 +1,5 @@
+using System;
+using Object = UnityEngine.Object;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
