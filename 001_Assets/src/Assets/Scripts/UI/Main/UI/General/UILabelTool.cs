@@ -6,7 +6,7 @@ public static class UILabelTool {
 	private static readonly string	BAN_HEADS	= "、。）」』！？ぁぃぅぇぉっゃゅょゎァィゥェォッャュョヮヵヶ";
 	private static readonly string	BAN_TAILS	= "（「『";
 
-	public static bool Wrap(UILabel label) {
+	public static bool Wrap(this UILabel label) {
 		string oldText = label.text;
 		string wrapedText = string.Empty;
 		if( ! label.Wrap( label.text, out wrapedText ) ) {
