@@ -1,4 +1,3 @@
-using Grabacr07;
 using Promises;
 using UnityEngine;
 

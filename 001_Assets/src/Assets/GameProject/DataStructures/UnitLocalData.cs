@@ -1,5 +1,4 @@
 using System;
-using Grabacr07;
 using UnityEngine;
 
 /// <summary>

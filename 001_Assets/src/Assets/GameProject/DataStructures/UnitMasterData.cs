@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Grabacr07;
 
 /// <summary>
 /// ヒーロー/モンスターマスターデータのパラメータ保管用クラス

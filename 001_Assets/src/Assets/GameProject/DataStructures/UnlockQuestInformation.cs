@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Grabacr07;
 using UnityEngine;
 
 public  class UnlockQuestInformation

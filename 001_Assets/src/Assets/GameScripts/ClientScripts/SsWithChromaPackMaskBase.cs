@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using Extensions;
 using UniRx;
-using RangeAbout;
 
 public class SsWithChromaPackMaskBase
 {

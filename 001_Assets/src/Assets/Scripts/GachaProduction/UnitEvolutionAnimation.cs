@@ -1,8 +1,5 @@
-using Extension;
 using UnityEngine;
-using DataModel;
 using Promises;
-using cyranex.controls;
 
 public class UnitEvolutionAnimation : MonoBehaviour
 {

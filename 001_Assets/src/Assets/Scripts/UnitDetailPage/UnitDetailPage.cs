@@ -1,10 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Gaia.Extension.Linq;
-using Extension;
-using DataModel;
-using Unity.Linq;
-using DataModel.Linq;
 
 public class UnitDetailPage : UnitDetailPageBase {
     public static void Show(Unit unit)

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UniRx;
 
-using Extensions;
 
 /// <summary>
 /// 状態異常のエフェクト

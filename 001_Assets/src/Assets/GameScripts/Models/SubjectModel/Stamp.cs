@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using API;
 using MasterDataTable;
-using Extensions;
 using UnityEngine;
 
 public class Stamp

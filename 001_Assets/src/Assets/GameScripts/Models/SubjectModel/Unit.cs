@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UniRx;
-using RangeAbout;
 
 using SkillEffect = MasterDataTable.SkillEffect;
 using SkillEffectDetail = MasterDataTable.SkillEffectDetail;

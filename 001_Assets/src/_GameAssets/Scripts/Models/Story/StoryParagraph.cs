@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using API;
-using Extensions;
 
 namespace Story
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using Extensions;
 using UniRx;
 using UnityEngine;
 
