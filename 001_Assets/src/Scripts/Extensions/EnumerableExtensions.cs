@@ -58,16 +58,15 @@ public static class EnumerableExtensions
     /// <summary>
     /// selector の値が最小の要素 (同じ値なら先のもの)
     /// </summary>
-    public static T MinBy<T, TKey>(this IEnumerable<T> source, Func<T, TKey> selector)
+    public static T MinBy<T>(this IEnumerable<T> source, Func<T, IComparable> selector)
     {
-        Comparer<TKey> comparer = Comparer<TKey>.Default;
         bool found = false;
         T min = default(T);
-        TKey minKey = default(TKey);
+        IComparable minKey = null;
         foreach (T item in source)
         {
-            TKey key = selector(item);
-            if (!found || comparer.Compare(key, minKey) < 0)
+            IComparable key = selector(item);
+            if (!found || key.CompareTo(minKey) < 0)
             {
                 min = item;
                 minKey = key;
