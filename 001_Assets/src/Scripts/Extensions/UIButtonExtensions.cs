@@ -28,14 +28,6 @@ public static class UIButtonExtensions
     }
 
     /// <summary>
-    /// タップで決定音を鳴らしてから流れるストリーム
-    /// </summary>
-    public static IObservable<UniRx.Unit> OnClickWithSoundAsObservable(this UIButton button)
-    {
-        return button.OnClickAsObservable().Do(_ => SoundEffect.PlaySE(SingletonMonoBehaviour<AudioService>.Instance, SoundEffect.Key.EnterSmall));
-    }
-
-    /// <summary>
     /// onClick を action だけにする
     /// </summary>
     public static void SetOnClick(this UIButton button, Action action)
@@ -50,14 +42,5 @@ public static class UIButtonExtensions
     {
         button.isEnabled = enabled;
         button.SetState(enabled ? UIButtonColor.State.Normal : UIButtonColor.State.Disabled, immediate);
-    }
-
-    /// <summary>
-    /// 押し続けている間くり返し action を呼ぶ
-    /// </summary>
-    public static void SetOnHoldPress(this UIButton button, Action action)
-    {
-        var holdPress = button.gameObject.AddMissingComponent<HoldPressComponent>();
-        EventDelegate.Set(holdPress.onHoldPress, () => action());
     }
 }
