@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using API;
-using Extensions;
 using UnityEngine;
 
 public class Stamp
