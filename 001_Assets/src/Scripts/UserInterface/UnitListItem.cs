@@ -99,6 +99,11 @@ public class UnitListItem : MonoBehaviour
 
     private void Awake()
     {
+        var ownButton = GetComponent<UIButton>();
+        if (ownButton != null)
+        {
+            button = ownButton;
+        }
         IsSelectable = true;
         EventDelegate.Add(Button.onClick, OnClick);
     }

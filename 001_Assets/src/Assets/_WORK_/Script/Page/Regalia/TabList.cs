@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// ページ内のタブの並び
+/// </summary>
+public class TabList : MonoBehaviour
+{
+}
