@@ -38,7 +38,7 @@ public class MyPageController : AppController
 
         ResourceService.Instance.WillFetchMaster();
 
-        CampaignService.Instance.StartSubscribe().Always((_) =>
+        CampaignService.Instance.StartSubscribe().Always(() =>
         {
             completion(true);
 
