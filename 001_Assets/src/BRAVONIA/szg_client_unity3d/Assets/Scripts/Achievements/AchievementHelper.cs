@@ -1,46 +1,61 @@
-using System.Linq;
+using System.Collections.Generic;
 using UniRx;
 
 /// <summary>
-/// プレイの進み具合に応じてプラットフォームの実績を解除する.
+/// プラットフォーム (Google Play ゲーム / Game Center) の実績を解除する
 /// </summary>
 public static class AchievementHelper
 {
-	// プラットフォームの実績ID.
-	public static readonly string TUTORIAL_ACHIEVEMENT_ID = "achievement_tutorial_finished";
-	public static readonly string CHAPTER_CLEAR_ACHIEVEMENT_ID_FORMAT = "achievement_chapter{0}_clear";
+	/// <summary>
+	/// チュートリアルを終えた
+	/// </summary>
+	public static readonly string TUTORIAL_ACHIEVEMENT_ID = "achievement_tutorial";
 
 	/// <summary>
-	/// チュートリアル完了の実績.
+	/// ランク到達 (ランク → 実績ID)
 	/// </summary>
+	public static readonly Dictionary<int, string> RANK_ACHIEVEMENT_IDS = new Dictionary<int, string>
+	{
+		{ 10, "achievement_rank_10" },
+		{ 30, "achievement_rank_30" },
+		{ 50, "achievement_rank_50" },
+		{ 100, "achievement_rank_100" },
+	};
+
 	public static void UnlockTutorialAchievement()
 	{
 		Unlock(TUTORIAL_ACHIEVEMENT_ID);
 	}
 
 	/// <summary>
-	/// ログイン時、ユーザーの状態から達成済みの実績をまとめて送る（送り済みでも解除は変わらない）.
+	/// ログインしたプレイヤーが達成している実績を解除する
 	/// </summary>
 	public static void UnlockAchievements(UserService userService)
 	{
-		if (userService.Player != null && userService.Player.TutorialStep == TutorialStep.Finished)
+		var player = userService.Player;
+		if (player == null)
 		{
-			UnlockTutorialAchievement();
+			return;
 		}
 
-		var clearedChapters = userService.ChapterMap.Values
-			.Where(chapter => chapter.IsMainStory && chapter.IsClear)
-			.OrderBy(chapter => chapter.Id);
-		foreach (var chapter in clearedChapters)
+		if (!player.IsTutorial)
 		{
-			Unlock(string.Format(CHAPTER_CLEAR_ACHIEVEMENT_ID_FORMAT, chapter.Id));
+			Unlock(TUTORIAL_ACHIEVEMENT_ID);
+		}
+
+		foreach (var pair in RANK_ACHIEVEMENT_IDS)
+		{
+			if (player.Rank >= pair.Key)
+			{
+				Unlock(pair.Value);
+			}
 		}
 	}
 
-	static void Unlock(string achievementId)
+	private static void Unlock(string achievementId)
 	{
 		SingletonMonoBehaviour<SocialPlatformService>.Instance
 			.SendUnlockAchievementAsObservable(achievementId)
-			.Subscribe();
+			.Subscribe(_ => { });
 	}
 }
