@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 
 // クエスト開始の手続き（リクエスト作成、レスポンスの反映、バトルへ渡すパラメータ、AP確認と回復）
