@@ -45,11 +45,11 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 		{
 			if (SingletonMonoBehaviour<UserService>.Instance.PlayerAsGuildMember.IsMaster)
 			{
-				return API.Guild.MAX_MASTER_ART_SHARE_COUNT;
+				return Guild.MAX_MASTER_ART_SHARE_COUNT;
 			}
 			else
 			{
-				return API.Guild.MAX_ART_SHARE_COUNT;
+				return Guild.MAX_ART_SHARE_COUNT;
 			}
 		}
 	}
@@ -204,7 +204,7 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 					Enable();
 					PrepareArtList();
 					PrepareSelectedArtList();
-					SlideInAll().Done(() => SingletonMonoBehaviour<API.PerformanceService>.Instance.RestituteEnergy(this));
+					SlideInAll().Done(() => SingletonMonoBehaviour<PerformanceService>.Instance.RestituteEnergy(this));
 				});
 			})
 			.Fail(() =>
@@ -230,7 +230,7 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 					PrepareArtList();
 					PrepareSelectedArtList();
 					ScrollViewTransform.GetComponent<UIScrollView>().ResetPosition();
-					SlideInAll().Done(() => SingletonMonoBehaviour<API.PerformanceService>.Instance.RestituteEnergy(this));
+					SlideInAll().Done(() => SingletonMonoBehaviour<PerformanceService>.Instance.RestituteEnergy(this));
 				});
 			});
 		}
@@ -308,7 +308,7 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 		}
 
 		// nullの奴を入れる
-		for (int j = 1; j <= API.Guild.MAX_BASE_ART_COUNT; j++)
+		for (int j = 1; j <= Guild.MAX_BASE_ART_COUNT; j++)
 		{
 			if (!artMap.ContainsKey(j))
 			{
@@ -360,7 +360,7 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 		float height = 0f;
 		Transform baseTrasform = ArtInfoTransform.Find("ArtList");
 		float artInfoHeight = ArtEditPrefab.GetComponent<BoxCollider>().size.y;
-		for (int i = 1; i <= API.Guild.MAX_BASE_ART_COUNT; i++)
+		for (int i = 1; i <= Guild.MAX_BASE_ART_COUNT; i++)
 		{
 			Vector3 artInfoOffset = new Vector3(0, height);
 			Transform artInfo = baseTrasform.Find(i.ToString());

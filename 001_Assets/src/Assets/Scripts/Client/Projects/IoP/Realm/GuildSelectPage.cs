@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UniLinq;
 using API;
-using Elements;
 using UnityEngine;
 using UniRx;
 

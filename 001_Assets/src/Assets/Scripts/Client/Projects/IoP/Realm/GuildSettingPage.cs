@@ -1,7 +1,6 @@
 using System;
 using UniRx;
 using UniRx.Triggers;
-using Elements;
 using UnityEngine;
 
 /// <summary>

@@ -45,7 +45,7 @@ public class AuthorityManagementListItem : MonoBehaviour
 
         Action updateItemView = () =>
         {
-            if (member.Role != GuildMemberRole.Member)
+            if (member.Role != GuildMemberRole.Normal)
             {
                 nameLabel.text = String.Format("{0}({1})", name, member.RoleDisplayString);
             }
@@ -71,7 +71,7 @@ public class AuthorityManagementListItem : MonoBehaviour
         Action<bool> changeButtonEnabled = immediate =>
         {
             var selfRole = self.Role;
-            if (selfRole == GuildMemberRole.Member || isSelfItem)
+            if (selfRole == GuildMemberRole.Normal || isSelfItem)
             {
                 banButton.SetEnabled(false, immediate);
                 changeMasterButton.SetEnabled(false, immediate);
@@ -148,7 +148,7 @@ public class AuthorityManagementListItem : MonoBehaviour
                 var requester = new API.Requester();
                 requester.Add(request).Done(res =>
                 {
-                    member.Role = request.Grant ? GuildMemberRole.SubMaster : GuildMemberRole.Member;
+                    member.Role = request.Grant ? GuildMemberRole.SubMaster : GuildMemberRole.Normal;
                     updateItemView();
                     this.parentPage.OnUpdateListItem();
                 });

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using API;
-using Elements;
 using UniRx;
 using UniRx.Triggers;
 
