@@ -218,7 +218,7 @@ public class ItemTradesPage : Page
             foreach (var itemTrade in pair.Value)
             {
                 Item.WillFetchAssetBundle((ItemType)itemTrade.Item.TypeId, itemTrade.Item.ChildMasterId, (Dictionary<string, object>)itemTrade.Item.Params);
-                if (itemTrade.Item.TypeId == (int)ItemType.UnitChild)
+                if (itemTrade.Item.TypeId == (int)ItemType.Unit)
                 {
                     var unitMaster = itemTrade.UnitMaster;
                     ResourceService.Instance.WillFetch(Unit.GetMedalPath(unitMaster.Id), (int)ResourceType.Picture);

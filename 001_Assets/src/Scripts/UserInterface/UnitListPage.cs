@@ -1481,7 +1481,7 @@ public class UnitListPage : UnitListPageBase
             // Addの場合は末尾に追加
             // Changeの場合はインデックスに該当するIDを置き換え
 
-            if (change.changeType == PartnerChangeType.Add) 
+            if (change.changeType == ChangeablePage.PartnerChange.Type.NEW) 
             {
                 baseUnit.PartnerIds.Add (unitId);
             } 

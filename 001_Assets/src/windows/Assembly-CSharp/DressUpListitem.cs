@@ -71,7 +71,7 @@ public class DressUpListItem : DressUpController
     void PrepareView(Unit unit, DressUpListItemModel model)
     {
         equipableTypeIcon.spriteName = model.Entity.IconName;
-        var sprite = Item.FindSprite(ItemType.DressupItem, model.Entity.Id);
+        var sprite = Item.FindSprite(ItemType.DressupItem, model.Entity.Id, null);
         itemIcon.sprite2D = sprite;
 
         var overlayType = CurrentOverlayType(unit, model);

@@ -30,7 +30,7 @@ public class DressUpPreviewItem : MonoBehaviour
         itemIcon.gameObject.SetActive(item != null);
         if (item != null)
         {
-            var sprite = Item.FindSprite(ItemType.DressupItem, item.Id);
+            var sprite = Item.FindSprite(ItemType.DressupItem, item.Id, null);
             itemIcon.sprite2D = sprite;
         }
     }

@@ -135,7 +135,7 @@ using UnityEngine;
                 {
                     DressUpPreview.TeardownMotion();
                     DressUpSelect.TeardownView();
-                    page.Prepare(ActualItemTradesPage.TradeSource.MedalDressUpPage, 3); // Prepareが自動で呼ばれないため
+                    page.Prepare(ItemTradesPage.MEDAL_PAGE_ID, 3); // Prepareが自動で呼ばれないため
                 });
         }
     }

@@ -45,7 +45,7 @@ public class PartnerIcon : MonoBehaviour
 		}
 		if (hasPartner || isOpen)
 		{
-			var partnerChangeType = hasPartner ? ChangeablePage.PartnerChange.Type.CHANGE : ChangeablePage.PartnerChange.Type.SELECT;
+			var partnerChangeType = hasPartner ? ChangeablePage.PartnerChange.Type.EXCHANGE : ChangeablePage.PartnerChange.Type.NEW;
 			this.EnablePartnerClick(base.transform, partnerChangeType);
 		}
 	}

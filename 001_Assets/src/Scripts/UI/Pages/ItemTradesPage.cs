@@ -391,11 +391,11 @@ public class ItemTradeItem : MonoBehaviour
 
     private bool IsUnit(ItemTrade itemTrade)
     {
-        return itemTrade.Item.TypeId == (int)ItemType.UNIT;
+        return itemTrade.Item.TypeId == (int)ItemType.Unit;
     }
     private bool IsDressupItem(ItemTrade itemTrade)
     {
-        return itemTrade.Item.TypeId == (int)ItemType.DRESSUP;
+        return itemTrade.Item.TypeId == (int)ItemType.DressupItem;
     }
     private bool IsDressupItemWithSecondaryItem(ItemTrade itemTrade)
     {

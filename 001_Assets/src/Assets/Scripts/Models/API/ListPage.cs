@@ -1225,7 +1225,7 @@ public class ListPage : ListPageBase
 				partnerChange.isChanged = true;
 			}
 		} else {
-			if (partnerChange.changeType == ChangeablePage.PartnerType.Add) {
+			if (partnerChange.changeType == ChangeablePage.PartnerChange.Type.NEW) {
 				baseUnit.PartnerIds.Add(unitId);
 			} else {
 				baseUnit.PartnerIds[partnerIdsIndex] = unitId;

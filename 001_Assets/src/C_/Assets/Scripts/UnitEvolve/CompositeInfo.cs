@@ -270,7 +270,7 @@ public class CompositeInfo
     {
         var materialMap = new Dictionary<int, Item>();
 #pragma warning disable 0429
-        var itemType = compositeType == UnitCompositionPage.CompositeType.Level ? ItemType.UnitComposition : ItemType.SkillComposition;
+        var itemType = compositeType == UnitCompositionPage.CompositeType.Level ? ItemType.UnitCompositeMaterial : ItemType.UnitSkillMaterial;
 #pragma warning restore 0429
         foreach (var item in SingletonMonoBehaviour<UserService>.Instance.ItemList)
         {

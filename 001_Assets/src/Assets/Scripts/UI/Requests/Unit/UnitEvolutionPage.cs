@@ -444,7 +444,7 @@ public class UnitEvolutionPage : Page
         }
         foreach (API.PresentResponse reward in rewards)
         {
-            if (reward.ItemTypeId == (int)ItemTypeId.Badge)
+            if (reward.ItemTypeId == (int)ItemType.ExchangeableItem)
             {
                 var message = string.Format("進化させなかった分の覚醒数を{0}{1}枚に交換しプレゼントボックスに送りました。",
                     reward.Name, reward.Count);

@@ -47,7 +47,7 @@ public class BoutiqueDescription : MonoBehaviour
 		}
 		dateText.text = string.Format("所持数×{0}", itemHaveCount);
 
-		iconSprite.sprite2D = Item.FindSprite(ItemType.DressupItem, itemTrade.Item.ChildMasterId);
+		iconSprite.sprite2D = Item.FindSprite(ItemType.DressupItem, itemTrade.Item.ChildMasterId, null);
 
 		if (itemTrade.EndAt > TimeTools.NowServerTime)
 		{

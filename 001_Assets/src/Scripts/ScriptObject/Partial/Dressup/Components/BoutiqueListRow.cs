@@ -38,7 +38,7 @@ public class BoutiqueListRow : MonoBehaviour
 		var partsType = (DressupEquipableType)(int)((Dictionary<string, object>)itemTrade.ItemMaster.Params)["parts_type"];
 		partTypeSprite.spriteName = DressupItem.GetIconName(partsType);
 
-		var sprite = Item.FindSprite(ItemType.DressupItem, itemTrade.Item.ChildMasterId);
+		var sprite = Item.FindSprite(ItemType.DressupItem, itemTrade.Item.ChildMasterId, null);
 		itemIconSprite.sprite2D = sprite;
 		overlay.SetActive(false);
 

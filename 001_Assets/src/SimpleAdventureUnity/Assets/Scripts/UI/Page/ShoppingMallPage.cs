@@ -107,21 +107,21 @@ public class ShoppingMallPage : Page
 	{
 		Page.stack.Push(this);
 		this.Teardown();
-		ItemTradesPage.Show(ItemTradesPage.TradeMode.Medal);
+		ItemTradesPage.Show(ItemTradesPage.MEDAL_PAGE_ID);
 	}
 	
 	public void OnMultiMedalTap()
 	{
 		Page.stack.Push(this);
 		this.Teardown();
-		ItemTradesPage.Show(ItemTradesPage.TradeMode.MultiMedal);
+		ItemTradesPage.Show(ItemTradesPage.MULTI_MEDAL_PAGE_ID);
 	}	
 
 	public void OnGuildMedalTap()
 	{
 		Page.stack.Push(this);
 		this.Teardown();
-		ItemTradesPage.Show(ItemTradesPage.TradeMode.GuildMedal);
+		ItemTradesPage.Show(ItemTradesPage.GUILD_MEDAL_PAGE_ID);
 	}
 	
 	public void OnEventTap()

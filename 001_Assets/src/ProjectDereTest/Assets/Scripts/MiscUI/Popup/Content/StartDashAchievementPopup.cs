@@ -212,10 +212,9 @@ public class StartDashAchievementPopup : PopupComponent
 		{
 			yield return new WaitForSeconds(OPEN_REVIEW_POPUP_INTERVAL);
 			SoundEffect.PlaySE(SingletonMonoBehaviour<AudioService>.Instance, SoundEffect.Key.Cancel);
-			Close().Done(() => {
-				var reviewPopup = PreparePopupPrefab<ReviewPopup>("Common/Prefabs", "ReviewPopup");
-				reviewPopup.Open();
-			});
+			Close();
+			var reviewPopup = PreparePopupPrefab<ReviewPopup>("Common/Prefabs", "ReviewPopup");
+			reviewPopup.Open();
 		}
 		
 		InvisibleOverlay.Instance.Hide();
@@ -490,7 +489,7 @@ public class StartDashAchievementPopup : PopupComponent
 	{
 		CloseAndTeardownPage();
 
-		ItemTradesPage.Show(BoxCategory.SpecailMedal, SpecialMedalTabSegmentIndex.Multi);
+		ItemTradesPage.Show(ItemTradesPage.MULTI_MEDAL_PAGE_ID);
 	}
 
 	public void ToOtherItemPage()
