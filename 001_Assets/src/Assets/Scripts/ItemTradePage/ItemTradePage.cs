@@ -130,7 +130,7 @@ public class ItemTrade
         {	// 着せ替えアイテム以外ならば None
             if (!IsDressupItem || ItemMaster == null || (Dictionary<string, object>)ItemMaster.Params == null || !((Dictionary<string, object>)ItemMaster.Params).ContainsKey("parts_position"))
             {
-                return DressupPositionType.None;
+                return default(DressupPositionType);
             }
             return (DressupPositionType)(int)((Dictionary<string, object>)ItemMaster.Params)["parts_position"];
         }
