@@ -38,6 +38,8 @@ namespace API
             LoadingParam = LoadingManager.Param.Default;
         }
 
+        public bool HasError { get; private set; }
+
         public bool HasRequest
         {
             get { return entries.Count > 0; }
@@ -213,6 +215,7 @@ namespace API
                 }
             }
 
+            HasError = firstError != null;
             Action settle = () => {
                 for (var i = 0; i < batch.Count; i++)
                 {
@@ -253,8 +256,9 @@ namespace API
             Popup.Instance.Message(message, title).Always(then);
         }
 
-        private static void Reject(List<Entry> batch, ErrorResponse error, Deferred deferred)
+        private void Reject(List<Entry> batch, ErrorResponse error, Deferred deferred)
         {
+            HasError = true;
             foreach (var entry in batch)
             {
                 entry.Deferred.Reject(error);

@@ -3,5 +3,7 @@ public enum LoadingType
 	Communication,
 	Scene,
 	Tips,
-	Download
+	Download,
+	QuestLoading,
+	TutorialLoading
 }
