@@ -804,6 +804,8 @@ public class Unit
 
 	public string LocalDataPath { get { return string.Format("Units/LocalData/{0}", MasterId); } }
 
+	public string GachaUpAssetBundlePath { get { return GetGachaUpPath(MasterId).ToLower(); } }
+
 	public string MotionAssetBundlePath { get { return string.Format("units/motion/{0}", MasterId); } }
 
 	public string SkinMotionAssetBundlePath(int motionIndex)

@@ -5,7 +5,7 @@ using UniRx;
 using UnityEngine;
 
 /// <summary>
-/// お気に入りスタンプの選択パネル(A〜Eのタブに10個ずつ).
+/// お気に入りスタンプの選択パネル(A〜Eのタブに10個ずつ、お気に入りの並び順).
 /// </summary>
 public class StampSelectModel : MonoBehaviour, IStampSelectObserver
 {
@@ -40,7 +40,12 @@ public class StampSelectModel : MonoBehaviour, IStampSelectObserver
 
 	void Prepare()
 	{
-		var stamps = SingletonMonoBehaviour<UserService>.Instance.AvailableStamps.Take(FAVORITE_STAMP_COUNT).ToList();
+		var userService = SingletonMonoBehaviour<UserService>.Instance;
+		var stamps = userService.AvailableStampIds
+			.Where(id => userService.StampMap.ContainsKey(id))
+			.Take(FAVORITE_STAMP_COUNT)
+			.Select(id => userService.StampMap[id])
+			.ToList();
 		for (int i = 0; i < gridList.Count; i++) {
 			gridList[i].Prepare(this, stamps.Skip(i * STAMP_COUNT_PER_TAB).Take(STAMP_COUNT_PER_TAB));
 		}
