@@ -13,7 +13,7 @@ public class BattleController : AppController
     public override void OnLSWillResume(object parameterObject, Action<bool> completion)
     {
         var parameter = (Dictionary<string, object>)parameterObject;
-        questProgressData = (QuestProgressData)parameter[QuestStartHelper.QUEST_PROGRESS_DATA_KEY];
+        questProgressData = (QuestProgressData)parameter[QuestStartKey.QuestProgressData];
 
         SingletonMonoBehaviour<PerformanceService>.Instance.WasteEnergy(this);
 
