@@ -1,7 +1,7 @@
+using System;
 using API;
 using UniRx;
 using UnityEngine;
-using BusinessCommons;
 
 public class DeliveryEventBonusListPopup : ScrollViewPopupBase<DeliveryEventBonusListItem>
 {
