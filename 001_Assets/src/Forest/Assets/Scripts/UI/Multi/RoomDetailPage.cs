@@ -280,7 +280,7 @@ public class RoomDetailPage : ObservablePage {
 			return;
 		}
 		if (!QuestStartHelper.HasEnoughStamina(RoomModel.Quest)) {
-			QuestStartHelper.ConfirmCureStamina(this);
+			Popup.Instance.Message("クエストを実行するAPが足りません。");
 			return;
 		}
 
