@@ -39,7 +39,7 @@ public class GuildBattleGuildData
 
     public GuildBattleAreaData GetArea(GuildBattle.AreaType areaType)
     {
-        if (areaType == GuildBattle.AreaType.Unknown)
+        if (areaType == GuildBattle.AreaType.None)
         {
             return null;
         }

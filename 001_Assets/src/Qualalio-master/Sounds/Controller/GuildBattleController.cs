@@ -116,9 +116,9 @@ public class GuildBattleController : AppController
 	private IEnumerator TutorialPopupCoroutine()
 	{
 		//バトル説明ポップアップを表示
-		if (HowToPlayPopup.IsShow(HowToPlayPopup.TutorialTypes.GuildBattle))
+		if (HowToPlayPopup.IsShow((int)HowToPlayPopup.ScreenIds.GuildBattle))
 		{
-			yield return HowToPlayPopup.WaitForPopupClose(HowToPlayPopup.TutorialTypes.GuildBattle, Manager.UILayer.L5Transform.gameObject);
+			yield return HowToPlayPopup.WaitForPopupClose((int)HowToPlayPopup.ScreenIds.GuildBattle, Manager.UILayer.L5Transform.gameObject);
 		}
 	}
 

@@ -135,7 +135,7 @@ public class GuildBattleRewardListPage : Page {
 		UILabel cautionLabel = transform.Find("Caution").GetComponent<UILabel>();
 
 		switch (tabNo) {
-		case (int)BonusCategory.All:
+		case (int)BonusCategory.Win:
 			cautionLabel.text = bonusList.BonusCaution;
 			break;
 		case (int)BonusCategory.Weekly:

@@ -22,7 +22,7 @@ public class StoryController : AppController
 
 	public override void OnLSResume()
 	{
-		LoadingManager.Instance.Show(!questProgressData.IsTutorial ? LoadingType.QuestLoading : LoadingType.TutorialLoading);
+		LoadingManager.Instance.Show(!questProgressData.IsTutorial ? LoadingType.Tips : LoadingType.Scene);
 		ShowRootView();
 
 		if (!questProgressData.HasBattleProgressData)

@@ -273,7 +273,7 @@ public class GuildBattleFooter : GuildBattleUIBase
         }
 
         // エリア選択しているかチェック
-        if (SingletonMonoBehaviour<GuildBattle>.Instance.CurrentSelectArea == GuildBattle.AreaType.NONE) {
+        if (SingletonMonoBehaviour<GuildBattle>.Instance.CurrentSelectArea == GuildBattle.AreaType.None) {
             Popup.Instance.Message("拠点を選択してください");
             return;
         }

@@ -85,7 +85,7 @@ public class ArchivedStoryPage : ArchivedStoryPageBase
 					story.UnlockItem != null);
 				if (unlockSty != null) {
 					API.ItemMasterResponse item = unlockSty.UnlockItem.Item;
-					Item.WillFetchAssetBundle((ItemType)item.TypeId, item.ChildMasterId);
+					Item.WillFetchAssetBundle((ItemType)item.TypeId, item.ChildMasterId, null);
 				}
 				PrepareAssetBundle().Done(() => {
 					Enable();

@@ -24,7 +24,7 @@ public class GuildBattleTargetMarkerEffect : MonoBehaviour {
         if(madeTargetMarker != null) {
             Destroy(madeTargetMarker);
         }
-        if(area == GuildBattle.AreaType.Invalid) {
+        if(area == GuildBattle.AreaType.None) {
             return;
         }
 
@@ -34,7 +34,7 @@ public class GuildBattleTargetMarkerEffect : MonoBehaviour {
     }
 
     private Vector3 GetAreaPosition(GuildBattle.AreaType area) {
-        if(area == GuildBattle.AreaType.Invalid) {
+        if(area == GuildBattle.AreaType.None) {
             return Vector3.zero;
         }
         return AREA_POSITIONS[(int)area - 1];
