@@ -46,7 +46,7 @@ public class GuildMemberListItem : MonoBehaviour
         memberStatusTransform.gameObject.SetActive(true);
 
         var name = this.member.Name;
-        if (member.Role != GuildMember.RoleTypeMember)
+        if (member.Role != GuildMemberRole.Normal)
         {
             name = string.Format("{0}({1})", name, this.member.RoleDisplayString);
         }
