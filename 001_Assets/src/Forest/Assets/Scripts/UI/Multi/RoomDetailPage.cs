@@ -140,19 +140,21 @@ public class RoomDetailPage : ObservablePage {
 	}
 
 	private void OnEnterRoom() {
-		RoomModel.IsLocalUserJoined = true;
 		RoomModel.RoomState = RoomState.Waiting;
-
-		PhotonPropertyUtil.SetPlayerCustomProperty("IsReady", false, false);
-		PhotonPropertyUtil.SetPlayerCustomProperty(RoomPropertyKey.SelectedUnitIds, RoomModel.SelectedUnitIds, true);
-		if (RoomModel.IsHost) {
-			RoomModel.AddPlayer(PhotonNetwork.player);
-		}
 
 		matchingItem.Prepare();
 		partyItem.Prepare();
 		readyButton.gameObject.SetActive(!RoomModel.IsHost);
 		startButton.gameObject.SetActive(RoomModel.IsHost);
+
+		PhotonPropertyUtil.SetPlayerCustomProperty("IsReady", false, false);
+		PhotonPropertyUtil.SetPlayerCustomProperty(RoomPropertyKey.SelectedUnitIds, RoomModel.SelectedUnitIds, true);
+
+		// ここから先はPhotonの通知で表示を更新する
+		RoomModel.IsLocalUserJoined = true;
+		if (RoomModel.IsHost) {
+			RoomModel.AddPlayer(PhotonNetwork.player);
+		}
 
 		RefreshView();
 	}
