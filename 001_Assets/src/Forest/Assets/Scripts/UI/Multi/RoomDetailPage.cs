@@ -282,7 +282,7 @@ public class RoomDetailPage : ObservablePage {
 			return;
 		}
 		if (!QuestStartHelper.HasEnoughStamina(RoomModel.Quest)) {
-			Popup.Instance.Message("クエストを実行するAPが足りません。");
+			QuestStartHelper.ConfirmCureStamina(this);
 			return;
 		}
 
