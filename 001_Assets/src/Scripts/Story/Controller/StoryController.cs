@@ -22,7 +22,7 @@ public class StoryController : AppController
 
 	public override void OnLSResume()
 	{
-		LoadingManager.Instance.Show(!questProgressData.IsTutorial ? LoadingType.Tips : LoadingType.Scene);
+		LoadingManager.Instance.Show(!questProgressData.IsTutorial ? LoadingType.QuestLoading : LoadingType.TutorialLoading);
 		ShowRootView();
 
 		if (!questProgressData.HasBattleProgressData)
