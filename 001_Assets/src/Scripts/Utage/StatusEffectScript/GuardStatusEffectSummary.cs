@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public class GuardStatusEffectSummary : StatusEffectSummary<GuardStatusEffect>
+public class GuardStatusEffectSummary : StatusEffectSummary<GuardStatusEffectContent>
 {
 	public GuardStatusEffectSummary()
 	{
@@ -33,7 +33,7 @@ public class GuardStatusEffectSummary : StatusEffectSummary<GuardStatusEffect>
 	#endregion
 
 	/// <summary> 初期化 </summary>
-	public void Initialize()
+	public override void Initialize()
 	{
 		GuardBoostRate = 0f;
 
@@ -47,9 +47,9 @@ public class GuardStatusEffectSummary : StatusEffectSummary<GuardStatusEffect>
 		SpChargeValue = 0;
 	}
 
-	public void Aggregate(List<StatusEffectContent> statusEffects)
+	public override void Aggregate(List<GuardStatusEffectContent> statusEffects)
 	{
-		CacheStatusEffects(statusEffects, false);
+		CacheStatusEffects(new List<StatusEffectContent>(statusEffects), false);
 		Initialize();
 
 		foreach (var statusEffec in StatusEffectList)

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public class KillingStatusEffectSummary : StatusEffectSummary<KillingStatusEffect>
+public class KillingStatusEffectSummary : StatusEffectSummary<KillingStatusEffectContent>
 {
 	/// <summary> コンストラクタ </summary>
 	public KillingStatusEffectSummary()
@@ -18,15 +18,15 @@ public class KillingStatusEffectSummary : StatusEffectSummary<KillingStatusEffec
 	#endregion
 
 	/// <summary> 初期化 </summary>
-	public void Initialize()
+	public override void Initialize()
 	{
 		HealPerMaxHp = 0;
 		AilmentList.Clear();
 	}
 
-	public void Aggregate(List<StatusEffectContent> statusEffects)
+	public override void Aggregate(List<KillingStatusEffectContent> statusEffects)
 	{
-		CacheStatusEffects(statusEffects, false);
+		CacheStatusEffects(new List<StatusEffectContent>(statusEffects), false);
 		Initialize();
 
 		foreach (var statusEffec in StatusEffectList)

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public class MoveWaveStatusEffectSummary : StatusEffectSummary<MoveWaveStatusEffect>
+public class MoveWaveStatusEffectSummary : StatusEffectSummary<MoveWaveStatusEffectContent>
 {
 	/// <summary> コンストラクタ </summary>
 	public MoveWaveStatusEffectSummary()
@@ -9,13 +9,13 @@ public class MoveWaveStatusEffectSummary : StatusEffectSummary<MoveWaveStatusEff
 	}
 
 	/// <summary> 初期化 </summary>
-	public void Initialize()
+	public override void Initialize()
 	{
 	}
 
-	public void Aggregate(List<StatusEffectContent> statusEffects)
+	public override void Aggregate(List<MoveWaveStatusEffectContent> statusEffects)
 	{
-		CacheStatusEffects(statusEffects, false);
+		CacheStatusEffects(new List<StatusEffectContent>(statusEffects), false);
 		Initialize();
 	}
 }

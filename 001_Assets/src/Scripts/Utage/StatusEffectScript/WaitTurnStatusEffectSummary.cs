@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public class WaitTurnStatusEffectSummary : StatusEffectSummary<WaitTurnStatusEffect>
+public class WaitTurnStatusEffectSummary : StatusEffectSummary<WaitTurnStatusEffectContent>
 {
 	/// <summary> コンストラクタ </summary>
 	public WaitTurnStatusEffectSummary()
@@ -9,13 +9,13 @@ public class WaitTurnStatusEffectSummary : StatusEffectSummary<WaitTurnStatusEff
 	}
 
 	/// <summary> 初期化 </summary>
-	public void Initialize()
+	public override void Initialize()
 	{
 	}
 
-	public void Aggregate(List<StatusEffectContent> statusEffects)
+	public override void Aggregate(List<WaitTurnStatusEffectContent> statusEffects)
 	{
-		CacheStatusEffects(statusEffects, false);
+		CacheStatusEffects(new List<StatusEffectContent>(statusEffects), false);
 		Initialize();
 	}
 }
