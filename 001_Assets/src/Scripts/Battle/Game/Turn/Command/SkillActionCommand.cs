@@ -51,7 +51,7 @@ public class SkillActionCommand : PlayerTurnActionCommand {
         unit.CurrentSp = 0;
 
         // スキル効果
-        var targets = SourceActor.UnitManager.GetSkillTargets(SourceUnit, mainTargetUnit.Unit, skill.TargetType);
+        var targets = SourceActor.UnitManager.GetSkillTargets(SourceUnit, mainTargetUnit.Unit, skill.TargetType, skill.BaseParamList[0]);
 
         if (targets.Count() <= 0) {
             targets = Enumerable.Repeat<BattleUnit>(mainTargetUnit.Unit, 1);

@@ -354,7 +354,7 @@ public class BattleUnit : Unit
     {
         get
         {
-            return BattleUtil.ComputeBaseAttack(this);
+            return BattleUtil.ComputeBaseAttack(this, 0);
         }
     }
 
@@ -362,7 +362,7 @@ public class BattleUnit : Unit
     {
         get
         {
-            return BattleUtil.ComputeBaseAttackAdditionalRate(this);
+            return BattleUtil.ComputeBaseAttackAdditionalRate(this, 0);
         }
     }
 
