@@ -34,9 +34,9 @@ public class SphereManager : BattleMonoBehaviour
 		get { return !IsLock && Battle.SphereStore.Local.SphereList.Any(sphere => sphere.IsReady); }
 	}
 
-	public IObservable<SphereActivateCommand> OnSphereActivatedAsObservable()
+	public IObservable<UniRx.Unit> OnSphereActivatedAsObservable()
 	{
-		return onSphereActivated;
+		return onSphereActivated.AsUnitObservable();
 	}
 
 	public void Prepare()
