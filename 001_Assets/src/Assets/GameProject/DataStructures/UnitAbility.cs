@@ -78,7 +78,7 @@ public class UnitAbility : IUnitAbilityEffect {
     } }
 
     public SpritePath StatusEffectIconPath { get {
-        return new SpritePath(SpriteName);
+        return new SpritePath(SpriteName, null);
     } }
 
     public UnitTargetType TargetType { get { return (UnitTargetType)this.Ability.TargetId; } }
