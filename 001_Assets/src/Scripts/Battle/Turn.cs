@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Photon;
-using Gameparts;
 
 public class Turn : ICustomType, IComparable<Turn> {
 	public Turn() {
