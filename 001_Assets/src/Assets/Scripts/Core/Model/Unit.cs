@@ -660,6 +660,21 @@ public class Unit
 		return PartnerIds[index];
 	}
 
+	/// <summary>
+	/// パートナー枠ごとの所持ユニット(見つからない枠は null).
+	/// </summary>
+	public List<Unit> PartnerInstances
+	{
+		get
+		{
+			var unitMap = SingletonMonoBehaviour<UserService>.Instance.UnitMap;
+			return PartnerIds.Select(id => {
+				Unit partner;
+				return id != null && unitMap.TryGetValue(id, out partner) ? partner : null;
+			}).ToList();
+		}
+	}
+
 	public bool IsPartyMember { get { return BelongingStatus == BelongingType.PARTY; } }
 
 	public bool IsPartner { get { return BelongingStatus == BelongingType.PARTNER; } }
@@ -732,6 +747,8 @@ public class Unit
 	public int MaxRegaliaCount { get; protected set; }
 
 	public bool CanUnlockRegalia { get { return IsHuman && MaxRegaliaCount < MAX_REGALIA_COUNT; } }
+
+	public bool RegaliaEquiped { get { return RegaliaIds.Any(id => !string.IsNullOrEmpty(id)); } }
 
 	/// <summary>
 	/// 装備枠ごとのレリクス(空き枠は null).
