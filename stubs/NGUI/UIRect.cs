@@ -64,6 +64,15 @@ public abstract class UIRect : MonoBehaviour
 		topAnchor.Set(t, top, topOffset);
 	}
 
+	// Nothing is laid out, so anchors need no refresh.
+	public void ResetAnchors()
+	{
+	}
+
+	public void UpdateAnchors()
+	{
+	}
+
 	// Corners of a w x h rectangle centered on (x, y) of the transform's space, in world space.
 	protected Vector3[] CornersOf(float x, float y, float w, float h)
 	{

@@ -24,6 +24,12 @@ public class UISprite : UIBasicSprite
 public class UI2DSprite : UIBasicSprite
 {
 	[SerializeField] Sprite mSprite;
+	[SerializeField] Shader mShader;
+
+	public Shader shader {
+		get { return mShader ?? (mShader = Shader.Find("Unlit/Transparent Colored")); }
+		set { mShader = value; }
+	}
 
 	public Sprite sprite2D {
 		get { return mSprite; }
