@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using API;
+using UniRx;
 using UnityEngine;
 
 public abstract class GachaBannerManager : InfiniteBannerManager

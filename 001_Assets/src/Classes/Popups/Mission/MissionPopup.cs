@@ -328,7 +328,7 @@ public class MissionPopup : PopupComponent
     {
         var request = new API.ApplyMissionsRequest()
         {
-            MissionIds = missions.Select(mission => mission.Id).ToList()
+            MissionIds = missions.Select(mission => (object)mission.Id).ToList()
         };
 
         API.Requester.StartWith(request).Done(res =>

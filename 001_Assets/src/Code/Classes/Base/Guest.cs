@@ -18,9 +18,9 @@ public class Guest : Companion {
             message: response.Message,
             rank: response.Rank,
             loggedAt: response.LoggedAt,
-            leaderUnit: response.LeaderUnit,
-            helperUnit: response.HelperUnit,
-            degree: response.Degree
+            leaderUnitResponse: response.LeaderUnit,
+            helperUnitResponse: response.HelperUnit,
+            degreeResponse: response.Degree
     ) {
         Type = Types.Guest;
     }

@@ -30,6 +30,18 @@ public class GachaInterface {
         get { return string.Format("Sprites/Call/Banner/{0}", Master.BannerId); }
     }
 
+    public string InformationBannerPath {
+        get { return GetInformationBannerPath(Master.BannerId); }
+    }
+
+    public string HomeBannerPath {
+        get { return string.Format("Sprites/Call/HomeBanner/{0}", Master.BannerId); }
+    }
+
+    public static string GetInformationBannerPath(int bannerId) {
+        return string.Format("Sprites/Call/InformationBanner/{0}", bannerId);
+    }
+
     public string TabItemPath {
         get { return string.Format("Sprites/Call/SmallBanner/{0}", Master.BannerId); }
     }

@@ -105,7 +105,7 @@ public class EventContext
         {
             get
             {
-                return new SpritePath(TierName);
+                return new SpritePath(TierName, null);
             }
         }
 

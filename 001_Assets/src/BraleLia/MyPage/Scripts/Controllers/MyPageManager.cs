@@ -361,7 +361,7 @@ public class MyPageManager : MonoBehaviour
                 {
                     var pageFrom = (CallTicketPage.InformationTo.PageFrom)((int)parameters["pageFrom"]);
                     uiId = ((int)parameters["activeGachaUiId"]);
-                    if (pageFrom == CallTicketPage.InformationTo.PageFrom.TopGacha)
+                    if (pageFrom == CallTicketPage.InformationTo.PageFrom.CallCategoryPage)
                     {
                         showByIndirect = false;
                     }
