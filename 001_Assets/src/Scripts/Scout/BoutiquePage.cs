@@ -162,7 +162,7 @@ public class BoutiquePage : ObservablePage, IBoutiqueDescriptionObserver, IBouti
 		{
 			List<ItemTrade> values = content.Value;
 			DressupPositionType key = content.Key;
-			if (key == DressupPositionType.MyPageSkin)
+			if (key == DressupPositionType.Skin)
 			{
 				continue;
 			}
@@ -201,7 +201,7 @@ public class BoutiquePage : ObservablePage, IBoutiqueDescriptionObserver, IBouti
 			List<ItemTrade> values = content.Value;
 			DressupPositionType key = content.Key;
 			{
-				if (key == DressupPositionType.MyPageSkin)
+				if (key == DressupPositionType.Skin)
 				{
 					continue;
 				}

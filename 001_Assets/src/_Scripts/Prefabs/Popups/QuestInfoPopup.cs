@@ -287,7 +287,7 @@ public class QuestInfoPopup : PopupComponent {
 		var anchor = new Page.Anchor (0, 0, 0, 0);
 		var detailPage = Page.PreparePrefab (
 			"OtherMenu/Prefabs/PictureBook/Enemy", "EnemyDetail", Page.manager.L2Object,
-			anchor, adjustToScreen: false);
+			anchor);
 
 		var detailPageMonoBehaviour = detailPage.GetComponent<MonsterDetailPage> ();
 		detailPageMonoBehaviour.PrepareAlbum (monsterInfo.MonsterMaster.Id);

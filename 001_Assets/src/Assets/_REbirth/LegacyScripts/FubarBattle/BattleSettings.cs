@@ -1,7 +1,5 @@
 using System;
-using UI;
 using UnityEngine;
-using Wizardry.Serialization;
 
 [Serializable]
 public class BattleSettings {

@@ -2,8 +2,6 @@ using System;
 
 using UniRx;
 
-using Master;
-
 public class PlayerNameInputPage : ObservablePage {
 
   private UIInput playerNameInput;

@@ -391,26 +391,26 @@ public class ShopPage : Page
 		string message = string.Empty;
 		switch (errorCode2)
 		{
-		case PurchasePlugin.ErrorCode.GenericrError:
+		case PurchasePlugin.ErrorCode.Unexpected:
 			message = "予期しない問題で購入に失敗しました。\n課金は行われておりません。";
 			break;
-		case PurchasePlugin.ErrorCode.Restricted:
+		case PurchasePlugin.ErrorCode.FuncLimit:
 			message = "購入が制限されています。設定をご確認ください。";
 			break;
-		case PurchasePlugin.ErrorCode.MissingProduct:
+		case PurchasePlugin.ErrorCode.NoProduct:
 			message = "指定された商品が見つかりませんでした。";
 			break;
 		case PurchasePlugin.ErrorCode.InvalidProduct:
 			message = "問題のある商品が指定されました。";
 			break;
-		case PurchasePlugin.ErrorCode.ReceiptNotFound:
+		case PurchasePlugin.ErrorCode.NoReceipt:
 			message = "レシートが見つかりませんでした。\n恐れ入りますがサポートまでご連絡ください。";
 			break;
-		case PurchasePlugin.ErrorCode.ByTheUserCancel:
+		case PurchasePlugin.ErrorCode.Cancel:
 			title = "購入キャンセル";
 			message = "購入はキャンセルされました。";
 			break;
-		case PurchasePlugin.ErrorCode.PurchaseFailed:
+		case PurchasePlugin.ErrorCode.Transaction:
 			message = "購入に問題があるようです。\n恐れ入りますが設定をご確認ください。";
 			break;
 		}
