@@ -1,5 +1,4 @@
 using API;
-using AllafenFramework.Page;
 using System.Text.RegularExpressions;
 using UniRx;
 using UnityEngine;
