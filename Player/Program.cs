@@ -35,14 +35,20 @@ namespace Player
 			app.AddComponent<PurchasePlugin>();
 			app.AddComponent<PushNotificationPlugin>();
 			app.AddComponent<PushNotificationService>();
+			GameObject.Find("Title/Background").AddComponent<BackgroundManager>();
+			GameObject.Find("Title/MessageWindow").AddComponent<MessageWindowService>();
+			GameObject.Find("Title/ObjectPool").AddComponent<ObjectPoolService>();
+			GameObject.Find("Title/UI/TakeOverPopup").AddComponent<TakeOverPopup>();
+			GameObject.Find("Title/UI/TermsOfServicePopup").AddComponent<TermsOfServicePopup>();
+			GameObject.Find("Title/UI/InquiryPopup").AddComponent<InquiryPopup>();
 			var title = GameObject.Find("Title/UI/TitleManager").AddComponent<TitleManager>();
 			Host.Step();
 			title.Prepare();
 			title.Regist();
-			Host.Run(0.5f);
+			Wait(0.5f);
 		}
 
-		static bool Run(string line)
+		public static bool Run(string line)
 		{
 			var words = line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) {
@@ -59,7 +65,7 @@ namespace Player
 				Send(words, 3, words.Length > 2 ? words[2] : null, words.Length > 3 ? words[3] : null);
 				break;
 			case "wait":
-				Host.Run(words.Length > 1 ? float.Parse(words[1]) : 1f);
+				Wait(words.Length > 1 ? float.Parse(words[1]) : 1f);
 				break;
 			case "quit":
 				return false;
@@ -82,7 +88,13 @@ namespace Player
 			} else {
 				target.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
 			}
-			Host.Run(0.5f);
+			Wait(0.5f);
+		}
+
+		// Runs frames for that much game time; a reply the game waits for over HTTP holds the clock.
+		public static void Wait(float seconds)
+		{
+			Host.RunUntil(() => false, seconds);
 		}
 
 		static GameObject Find(string path)

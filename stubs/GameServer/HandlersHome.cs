@@ -83,18 +83,35 @@ namespace GameServer
 
 		// UserTopicListResponse: a UserTopics (UserTopicResponse: a Index, b Mute, c Topic).
 		static Dictionary<string, object> UserTopicList(Call call, Dictionary<string, object> request) {
-			return Map("a", List(call.Player.Topics, t => Map(
-				"a", t.Index,
-				"b", t.Mute,
-				"c", Map(
-					"a", t.DataId,
-					"b", t.Follower,
-					"c", Map("a", t.GenreId),
-					"d", t.Id,
-					"e", true,
-					"g", t.Name,
-					"h", t.Index,
-					"i", t.ShortName))));
+			return Map("a", List(call.Player.Topics, t => Map("a", t.Index, "b", t.Mute, "c", TopicShape(t))));
+		}
+
+		// FetchTopicsResponse: a Topics (the player's followed topics; no messages are kept).
+		static Dictionary<string, object> FetchTopics(Call call, Dictionary<string, object> request) {
+			return Map("a", List(call.Player.Topics, TopicShape));
+		}
+
+		// TopicResponse: a DataId, b Follower, c Genre, d Id, e IsFollow, g Name, h OrderNum, i ShortName.
+		static Dictionary<string, object> TopicShape(Topic t) {
+			return Map(
+				"a", t.DataId,
+				"b", t.Follower,
+				"c", Map("a", t.GenreId),
+				"d", t.Id,
+				"e", true,
+				"g", t.Name,
+				"h", t.Index,
+				"i", t.ShortName);
+		}
+
+		// CampaignListResponse: a QuestCampaigns, b TrainingCampaigns, c LunaStoneCampaigns (none are running).
+		static Dictionary<string, object> CampaignList(Call call, Dictionary<string, object> request) {
+			return Map("a", new List<object>(), "b", new List<object>(), "c", new List<object>());
+		}
+
+		// LoginBonusResponse: a CheckedAt, b LoginBonuses (none are offered), c BuyableLoginBonusItem.
+		static Dictionary<string, object> LoginBonus(Call call, Dictionary<string, object> request) {
+			return Map("a", State.Now(), "b", new List<object>(), "c", false);
 		}
 
 		// EventListResponse: a Events.

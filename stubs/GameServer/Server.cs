@@ -144,6 +144,7 @@ namespace GameServer
 			string name = Endpoints.Name(code);
 			Func<Call, Dictionary<string, object>, Dictionary<string, object>> handler;
 			if (name == null || !Handlers.Table.TryGetValue(name, out handler)) {
+				Console.WriteLine("no handler: " + (name ?? code));
 				return Error(404, "不明なリクエストです", "エラー");
 			}
 			if (call.Client == null && !Handlers.WithoutAccount.Contains(name)) {

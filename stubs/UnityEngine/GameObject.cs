@@ -168,6 +168,10 @@ namespace UnityEngine
 		{
 			result.Clear();
 			Collect(this, includeInactive, result);
+			if (result.Count == 0 && placeholder && Placeholders.CanAdd(typeof(T)) && typeof(T) != typeof(Component)
+				&& typeof(T) != typeof(Behaviour) && typeof(T) != typeof(MonoBehaviour)) {
+				result.Add((T)(object)AddComponent(typeof(T)));
+			}
 		}
 
 		static void Collect<T>(GameObject go, bool includeInactive, List<T> result)
