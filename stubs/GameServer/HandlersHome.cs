@@ -91,7 +91,7 @@ namespace GameServer
 			return Map("a", List(call.Player.Topics, TopicShape));
 		}
 
-		// TopicResponse: a DataId, b Follower, c Genre, d Id, e IsFollow, g Name, h OrderNum, i ShortName.
+		// TopicResponse: a DataId, b Follower, c Genre, d Id, e IsFollow, f Messages, g Name, h OrderNum, i ShortName.
 		static Dictionary<string, object> TopicShape(Topic t) {
 			return Map(
 				"a", t.DataId,
@@ -99,6 +99,7 @@ namespace GameServer
 				"c", Map("a", t.GenreId),
 				"d", t.Id,
 				"e", true,
+				"f", new List<object>(),
 				"g", t.Name,
 				"h", t.Index,
 				"i", t.ShortName);
