@@ -97,7 +97,7 @@ namespace Player
 			Host.RunUntil(() => false, seconds);
 		}
 
-		static GameObject Find(string path)
+		public static GameObject Find(string path)
 		{
 			var names = path.Trim('/').Split('/');
 			foreach (var rootObject in Host.RootObjects) {

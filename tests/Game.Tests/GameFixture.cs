@@ -41,6 +41,23 @@ namespace Game.Tests
 			Setting.Instance.ApiHost = "127.0.0.1:" + Server.Port;
 		}
 
+		/// <summary>Starts the program anew, as a relaunch would: engine, static singletons, saved data kept or not.</summary>
+		public void Relaunch(bool keepData)
+		{
+			if (!keepData) {
+				Directory.Delete(DataPath, true);
+				Directory.CreateDirectory(DataPath);
+			}
+			foreach (var type in typeof(Account).Assembly.GetTypes()) {
+				var baseType = type.BaseType;
+				if (baseType != null && baseType.IsGenericType && baseType.GetGenericTypeDefinition() == typeof(Singleton<>)) {
+					baseType.GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+				}
+			}
+			Reset();
+			Player.Program.LoadTitle();
+		}
+
 		public static void Wait(Promise promise, float seconds = 10)
 		{
 			var settled = false;
