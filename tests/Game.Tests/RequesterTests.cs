@@ -102,6 +102,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RetryAfterATransportErrorResendsTheRequest()
+		{
+			SignUp();
+			var port = game.Server.Port;
+			API.ItemListResponse items = null;
+			game.Server.Stop();
+			try {
+				API.Requester.StartWith(new API.ItemListRequest(), null, true).Done(res => items = (API.ItemListResponse)res);
+				Assert.True(UnityEngine.Host.RunUntil(() => Popup.Instance.IsOpen, 10), "the retry popup did not show");
+			} finally {
+				game.Server.Start(port);
+			}
+			Popup.Instance.GetButton(Popup.ButtonType.OK).SendMessage("OnClick");
+			Assert.True(UnityEngine.Host.RunUntil(() => items != null, 10));
+		}
+
+		[Fact]
 		public void DecodingGivesTheTypesFromHashCastsTo()
 		{
 			var buffer = new System.Buffers.ArrayBufferWriter<byte>();
