@@ -1,9 +1,7 @@
 using System;
-using System.Buffers;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using MessagePack;
 using UnityEngine;
 
 /// <summary>
@@ -31,7 +29,7 @@ public class PrefsUtil : Singleton<PrefsUtil> {
 				return null;
 			}
 			try {
-				return Unpack(Convert.FromBase64String(text));
+				return API.Requester.Unpack(Convert.FromBase64String(text));
 			} catch (FormatException) {
 				return null;
 			} catch (MessagePackSerializationException) {
@@ -49,7 +47,7 @@ public class PrefsUtil : Singleton<PrefsUtil> {
 				Delete(key);
 				return;
 			}
-			PlayerPrefs.SetString(prefix + key, Convert.ToBase64String(Pack(value)));
+			PlayerPrefs.SetString(prefix + key, Convert.ToBase64String(API.Requester.Pack(value)));
 		}
 
 		public bool ContainsKey(string key) {
@@ -189,92 +187,6 @@ public class PrefsUtil : Singleton<PrefsUtil> {
 
 	public void ClearFavoriteStampSettingMissionFlag() {
 		Delete(FAVORITE_STAMP_SETTING_MISSION_KEY);
-	}
-	#endregion
-
-	#region MessagePack
-	private static byte[] Pack(object value) {
-		var buffer = new ArrayBufferWriter<byte>();
-		var writer = new MessagePackWriter(buffer);
-		Write(ref writer, value);
-		writer.Flush();
-		return buffer.WrittenSpan.ToArray();
-	}
-
-	private static void Write(ref MessagePackWriter writer, object value) {
-		if (value == null) {
-			writer.WriteNil();
-		} else if (value is string) {
-			writer.Write((string)value);
-		} else if (value is bool) {
-			writer.Write((bool)value);
-		} else if (value is byte[]) {
-			writer.Write((byte[])value);
-		} else if (value is float) {
-			writer.Write((float)value);
-		} else if (value is double) {
-			writer.Write((double)value);
-		} else if (value is IDictionary) {
-			var map = (IDictionary)value;
-			writer.WriteMapHeader(map.Count);
-			foreach (DictionaryEntry pair in map) {
-				writer.Write(pair.Key.ToString());
-				Write(ref writer, pair.Value);
-			}
-		} else if (value is IEnumerable) {
-			var items = ((IEnumerable)value).Cast<object>().ToList();
-			writer.WriteArrayHeader(items.Count);
-			foreach (var item in items) {
-				Write(ref writer, item);
-			}
-		} else {
-			writer.Write(Convert.ToInt64(value));
-		}
-	}
-
-	private static object Unpack(byte[] bytes) {
-		var reader = new MessagePackReader(bytes);
-		return Read(ref reader);
-	}
-
-	private static object Read(ref MessagePackReader reader) {
-		switch (reader.NextMessagePackType) {
-		case MessagePackType.Nil:
-			reader.ReadNil();
-			return null;
-		case MessagePackType.Boolean:
-			return reader.ReadBoolean();
-		case MessagePackType.Integer:
-			var number = reader.ReadInt64();
-			if (number >= int.MinValue && number <= int.MaxValue) {
-				return (int)number;
-			}
-			return number;
-		case MessagePackType.Float:
-			return (float)reader.ReadDouble();
-		case MessagePackType.String:
-			return reader.ReadString();
-		case MessagePackType.Binary:
-			return reader.ReadBytes().Value.ToArray();
-		case MessagePackType.Array:
-			var count = reader.ReadArrayHeader();
-			var list = new List<object>(count);
-			for (var i = 0; i < count; i++) {
-				list.Add(Read(ref reader));
-			}
-			return list;
-		case MessagePackType.Map:
-			var size = reader.ReadMapHeader();
-			var hash = new Dictionary<string, object>(size);
-			for (var i = 0; i < size; i++) {
-				var key = Read(ref reader);
-				hash[key == null ? string.Empty : key.ToString()] = Read(ref reader);
-			}
-			return hash;
-		default:
-			reader.Skip();
-			return null;
-		}
 	}
 	#endregion
 }
