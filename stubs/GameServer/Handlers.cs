@@ -17,6 +17,7 @@ namespace GameServer
 				{ "update_device_token", UpdateDeviceToken },
 				{ "tutorial_current", TutorialCurrent },
 				{ "quest_resume", QuestResume },
+				{ "quest_start", QuestStart },
 				{ "gacha_info", GachaInfo },
 				{ "item_list", ItemList },
 				{ "fetch_regalias", FetchRegalias },

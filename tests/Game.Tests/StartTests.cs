@@ -121,6 +121,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void UnfinishedQuestIsOfferedAndDecliningDeletesIt()
+		{
+			SignUpNewPlayer();
+			var request = QuestStartHelper.CreateRequest((int)Battle.GameType.Solo, 1, 1, null);
+			var requester = new API.Requester();
+			var promise = requester.Add(request).Done(res => QuestStartHelper.CreateSoloParameter(request, (API.QuestStartResponse)res));
+			requester.Start();
+			GameFixture.Wait(promise);
+			Assert.True(QuestProgressData.IsExistsProgressData());
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal("中断したクエストがあります。再開しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/CancelButton", "wait 5");
+
+			Assert.False(QuestProgressData.IsExistsProgressData());
+			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
+		}
+
+		[Fact]
 		public void StartWhileTheServerIsDownShowsTheErrorAndRetryWorks()
 		{
 			var port = game.Server.Port;
