@@ -26,9 +26,32 @@ namespace UniRx
 		}
 
 		public abstract void OnNext(T value);
-		public abstract void OnError(Exception error);
-		public abstract void OnCompleted();
 		protected abstract void Replay(IObserver<T> observer);
+
+		public void OnError(Exception error) {
+			if (isStopped) {
+				return;
+			}
+			this.error = error;
+			Stop();
+		}
+
+		public void OnCompleted() {
+			if (isStopped) {
+				return;
+			}
+			Stop();
+		}
+
+		// Ends the stream: each observer gets what a later subscriber would (the error, or the end).
+		void Stop() {
+			isStopped = true;
+			var list = Snapshot();
+			observers.Clear();
+			foreach (var o in list) {
+				Replay(o);
+			}
+		}
 
 		public IDisposable Subscribe(IObserver<T> observer) {
 			if (isDisposed) {
@@ -59,31 +82,6 @@ namespace UniRx
 			}
 		}
 
-		public override void OnError(Exception error) {
-			if (isStopped) {
-				return;
-			}
-			isStopped = true;
-			this.error = error;
-			var list = Snapshot();
-			observers.Clear();
-			foreach (var o in list) {
-				o.OnError(error);
-			}
-		}
-
-		public override void OnCompleted() {
-			if (isStopped) {
-				return;
-			}
-			isStopped = true;
-			var list = Snapshot();
-			observers.Clear();
-			foreach (var o in list) {
-				o.OnCompleted();
-			}
-		}
-
 		protected override void Replay(IObserver<T> observer) {
 			if (error != null) {
 				observer.OnError(error);
@@ -105,31 +103,6 @@ namespace UniRx
 			}
 			hasValue = true;
 			lastValue = value;
-		}
-
-		public override void OnError(Exception error) {
-			if (isStopped) {
-				return;
-			}
-			isStopped = true;
-			this.error = error;
-			var list = Snapshot();
-			observers.Clear();
-			foreach (var o in list) {
-				o.OnError(error);
-			}
-		}
-
-		public override void OnCompleted() {
-			if (isStopped) {
-				return;
-			}
-			isStopped = true;
-			var list = Snapshot();
-			observers.Clear();
-			foreach (var o in list) {
-				Replay(o);
-			}
 		}
 
 		protected override void Replay(IObserver<T> observer) {
