@@ -16,6 +16,9 @@ namespace Player
 			var dataPath = args.Length > 0 ? args[0] : Path.Combine(root, ".data");
 			Directory.CreateDirectory(dataPath);
 			Host.Start(dataPath, Path.Combine(root, "001_Assets"), Path.Combine(root, "002_Assets"));
+			if (args.Length > 1) {
+				Setting.Instance.ApiHost = args[1];
+			}
 			LoadTitle();
 
 			string line;

@@ -1,43 +1,20 @@
-// Stand-in for the game server: the dispatch table (endpoint -> handler) and the response shapes shared by handlers.
+// Stand-in for the game server: the dispatch (endpoint -> handler) and the response shapes shared by handlers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace GameServer
 {
 	static partial class Handlers
 	{
-		public static readonly Dictionary<string, Func<Call, Dictionary<string, object>, Dictionary<string, object>>> Table =
-			new Dictionary<string, Func<Call, Dictionary<string, object>, Dictionary<string, object>>> {
-				{ "sign_up", SignUp },
-				{ "check_migration", CheckMigration },
-				{ "migrate_with_code", MigrateWithCode },
-				{ "login", Login },
-				{ "common", Common },
-				{ "update_device_token", UpdateDeviceToken },
-				{ "tutorial_current", TutorialCurrent },
-				{ "quest_resume", QuestResume },
-				{ "quest_start", QuestStart },
-				{ "gacha_info", GachaInfo },
-				{ "item_list", ItemList },
-				{ "fetch_regalias", FetchRegalias },
-				{ "fetch_regalia_consts", FetchRegaliaConsts },
-				{ "asset_infos", AssetInfos },
-				{ "guild_status", GuildStatus },
-				{ "pool_bonus", PoolBonus },
-				{ "user_topic_list", UserTopicList },
-				{ "fetch_topics", FetchTopics },
-				{ "campaign_list", CampaignList },
-				{ "login_bonus", LoginBonus },
-				{ "event_list", EventList },
-				{ "banner_list", BannerList },
-				{ "read_tips", ReadTips },
-				{ "mypage_animation_asset_name", MypageAnimationAssetName },
-				{ "mypage_special_bgm", MypageSpecialBgm },
-				{ "fetch_fukubukuros", FetchFukubukuros },
-				{ "available_stamps", AvailableStamps },
-				{ "available_bg_music_items", AvailableBgMusicItems },
-			};
+		// The handler of an endpoint is the method named after it: "receive_pool_bonus" -> ReceivePoolBonus.
+		public static Func<Call, Dictionary<string, object>, Dictionary<string, object>> Find(string name) {
+			var method = typeof(Handlers).GetMethod(string.Concat(name.Split('_').Select(w => char.ToUpperInvariant(w[0]) + w.Substring(1))),
+				BindingFlags.Static | BindingFlags.NonPublic, new[] { typeof(Call), typeof(Dictionary<string, object>) });
+			return method == null ? null : (Func<Call, Dictionary<string, object>, Dictionary<string, object>>)method.CreateDelegate(
+				typeof(Func<Call, Dictionary<string, object>, Dictionary<string, object>>));
+		}
 
 		// The endpoints answered on api/signup, without an account.
 		public static readonly HashSet<string> WithoutAccount = new HashSet<string> { "sign_up", "check_migration", "migrate_with_code" };

@@ -142,8 +142,8 @@ namespace GameServer
 
 		static Dictionary<string, object> Run(Call call, string code, Dictionary<string, object> request) {
 			string name = Endpoints.Name(code);
-			Func<Call, Dictionary<string, object>, Dictionary<string, object>> handler;
-			if (name == null || !Handlers.Table.TryGetValue(name, out handler)) {
+			var handler = name == null ? null : Handlers.Find(name);
+			if (handler == null) {
 				Console.WriteLine("no handler: " + (name ?? code));
 				return Error(404, "不明なリクエストです", "エラー");
 			}

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace GameServer
 {
@@ -24,7 +25,11 @@ namespace GameServer
 
 		public static State Load(string path) {
 			var state = new State();
-			state.Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json);
+			var seed = JsonNode.Parse(File.ReadAllText(path), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+			foreach (var part in Directory.GetFiles(Path.GetDirectoryName(path), "seed.*.json").OrderBy(f => f, StringComparer.Ordinal)) {
+				Merge(seed, JsonNode.Parse(File.ReadAllText(part), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }));
+			}
+			state.Seed = seed.Deserialize<Seed>(Json);
 			state.lastNumber = state.Seed.FirstPlayerNumber;
 			foreach (var account in state.Seed.Accounts) {
 				account.Player.StaminaUpdatedAt = Now();
@@ -32,6 +37,23 @@ namespace GameServer
 				state.clients[account.ClientId] = new Client { Id = account.ClientId, Secret = account.Secret, Player = account.Player };
 			}
 			return state;
+		}
+
+		// The seed's parts (seed.<area>.json beside seed.json): maps are merged key by key, lists are joined.
+		static void Merge(JsonNode into, JsonNode part) {
+			foreach (var entry in part.AsObject().ToList()) {
+				var value = entry.Value == null ? null : entry.Value.DeepClone();
+				var existing = into[entry.Key];
+				if (existing is JsonObject && value is JsonObject) {
+					Merge(existing, value);
+				} else if (existing is JsonArray && value is JsonArray) {
+					foreach (var item in value.AsArray().ToList()) {
+						existing.AsArray().Add(item == null ? null : item.DeepClone());
+					}
+				} else {
+					into[entry.Key] = value;
+				}
+			}
 		}
 
 		public static int Now() {
@@ -123,7 +145,7 @@ namespace GameServer
 		public Player Player;
 	}
 
-	public sealed class Seed
+	public sealed partial class Seed
 	{
 		public string ServerVersion;
 		public string MinClientVersion;
@@ -155,7 +177,7 @@ namespace GameServer
 		public Player Player;
 	}
 
-	public sealed class Player
+	public sealed partial class Player
 	{
 		public string Id;
 		public string Number;
