@@ -70,10 +70,18 @@ namespace Player
 			case "wait":
 				Wait(words.Length > 1 ? float.Parse(words[1]) : 1f);
 				break;
+			case "touch":
+				Host.Touch();
+				Wait(0.5f);
+				break;
+			case "back":
+				Host.PressKey(KeyCode.Escape);
+				Wait(0.5f);
+				break;
 			case "quit":
 				return false;
 			default:
-				Console.WriteLine("commands: show [path] | tap <path> | send <path> <Method> [arg] | wait <seconds> | quit");
+				Console.WriteLine("commands: show [path] | tap <path> | send <path> <Method> [arg] | wait <seconds> | touch | back | quit");
 				break;
 			}
 			return true;

@@ -110,11 +110,11 @@ namespace GameServer
 			var badge = Map(
 				"a", seed.Gachas.Any(g => g.Free),
 				"b", 0, "c", 0, "d", 0, "e", 0,
-				"f", false,
-				"g", false,
+				"f", IsNewInformation(player),
+				"g", IsNotifyMission(seed, player),
 				"h", 0, "i", 0, "j", 0, "k", 0,
-				"l", 0,
-				"m", 0,
+				"l", player.Presents.Count,
+				"m", StartDashAchievementCount(player),
 				"n", List(seed.Gachas, g => g.Id),
 				"o", false);
 

@@ -74,11 +74,11 @@ namespace GameServer
 		static Dictionary<string, object> PoolBonus(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			return Map(
-				"a", player.PoolLevel * call.State.Seed.PoolZeruPerLevel,
+				"a", PoolCollected(call.State.Seed, player),
 				"b", player.PoolLevel,
 				"c", 0,
 				"d", player.PoolReceivedAt,
-				"e", 0);
+				"e", PoolTillNextLevel(call.State.Seed, player));
 		}
 
 		// UserTopicListResponse: a UserTopics (UserTopicResponse: a Index, b Mute, c Topic).
@@ -108,11 +108,6 @@ namespace GameServer
 		// CampaignListResponse: a QuestCampaigns, b TrainingCampaigns, c LunaStoneCampaigns (none are running).
 		static Dictionary<string, object> CampaignList(Call call, Dictionary<string, object> request) {
 			return Map("a", new List<object>(), "b", new List<object>(), "c", new List<object>());
-		}
-
-		// LoginBonusResponse: a CheckedAt, b LoginBonuses (none are offered), c BuyableLoginBonusItem.
-		static Dictionary<string, object> LoginBonus(Call call, Dictionary<string, object> request) {
-			return Map("a", State.Now(), "b", new List<object>(), "c", false);
 		}
 
 		// EventListResponse: a Events.

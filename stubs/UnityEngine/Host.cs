@@ -50,6 +50,18 @@ namespace UnityEngine
 			return true;
 		}
 
+		// A key pressed for one frame (Escape is the Android back key).
+		public static void PressKey(KeyCode key)
+		{
+			Input.PressKey(key);
+		}
+
+		// A touch on the screen, for what waits for any tap (down in the next frame that reads input, up in a later one).
+		public static void Touch()
+		{
+			Input.Tap(Vector2.zero);
+		}
+
 		public static void Reset()
 		{
 			Engine.ResetState();

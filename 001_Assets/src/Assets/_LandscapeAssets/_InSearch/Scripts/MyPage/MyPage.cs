@@ -52,6 +52,9 @@ public class MyPage : Page {
   // 土地トランスフォーム
   private Transform realmTransform;
 
+  // パーティのユニット
+  private MyPageUnitManager unitManager;
+
   // ホームバナーリスト
   private List<HomeBanner> homeBanners;
 
@@ -373,13 +376,27 @@ public class MyPage : Page {
   private void PreparePart () {
     FooterObject.SetActive(true);
     manager.MyPagePanelWarpperTransform.gameObject.SetActive(true);
+    UnitManager.Prepare();
   }
 
   /// <summary>
   /// パーツ解放
   /// </summary>
   private void TeardownPart () {
+    UnitManager.Teardown();
     manager.MyPagePanelWarpperTransform.gameObject.SetActive(false);
+  }
+
+  /// <summary>
+  /// パーティのユニット
+  /// </summary>
+  public MyPageUnitManager UnitManager {
+    get {
+      if (unitManager == null) {
+        unitManager = GameObject.Find("L1").transform.FindComponent<MyPageUnitManager>("MyPagePanelWrapper/MyPagePanel/MyPage/Units");
+      }
+      return unitManager;
+    }
   }
 
   /// <summary>

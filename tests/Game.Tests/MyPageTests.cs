@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>The my page, driven from the Player: footer and back, bonuses, present box, missions, news.</summary>
+	[Collection("Game")]
+	public class MyPageTests
+	{
+		const string Home = "Title/L1/MyPagePanelWrapper/MyPagePanel/MyPage";
+		const string Header = "Title/Game/headerObject";
+		const string Presents = "Title/L5/PresentPopUp";
+
+		readonly GameFixture game;
+
+		public MyPageTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		static string Label(string path)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponent<UILabel>().text;
+		}
+
+		static bool Active(string path)
+		{
+			var go = Program.Find(path);
+			return go != null && go.activeInHierarchy;
+		}
+
+		static void Run(params string[] lines)
+		{
+			foreach (var line in lines) {
+				Program.Run(line);
+			}
+		}
+
+		// A new player on the my page; the day's login bonus shows first and a touch closes it.
+		void OpenMyPage()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.True(Active("Title/L5/LoginBonus/NormalLoginBonus"));
+			Run("touch", "wait 1");
+			Assert.False(Active("Title/L5/LoginBonus"));
+		}
+
+		[Fact]
+		public void FooterOpensEachPageAndBackReturnsHome()
+		{
+			OpenMyPage();
+			var units = Program.Find(Home + "/Units").GetComponentsInChildren<CharacterModel>();
+			Assert.Equal(new[] { 1001, 1002, 1003 }, units.Select(u => u.Unit.MasterId));
+			Run("back");
+			Assert.Equal("アプリケーションを終了しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/CancelButton");
+
+			var pages = new[] {
+				Tuple.Create("OnQuestTap", typeof(ChapterAreaSelectPage)), Tuple.Create("OnUnitTap", typeof(UnitCategoryPage)),
+				Tuple.Create("OnGachaTap", typeof(CallCategoryPage)), Tuple.Create("OnRealmTap", typeof(GuildSelectPage)),
+				Tuple.Create("OnMenuTap", typeof(MenuPage))
+			};
+			foreach (var page in pages) {
+				Run("send Title/Game " + page.Item1, "wait 2");
+				Assert.IsType(page.Item2, Page.current);
+				Run("back", "wait 2");
+				Assert.IsType<MyPage>(Page.current);
+			}
+
+			Run("send Title/Game OnFriendClick", "wait 2");
+			Assert.IsType<FriendMenuPage>(Page.current);
+			Assert.True(Active("Title/L3/SubFooterPanel/SubFooter/BackButtonAnchor/BackButton"));
+			Run("send Title/Game OnBackTap", "wait 2");
+			Assert.IsType<MyPage>(Page.current);
+		}
+
+		[Fact]
+		public void HeaderCountsDownTheStaminaOfATiredPlayer()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
+				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value AB12CD34EF",
+				"send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
+				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5",
+				"send Title/UI/TitleManager OnStartTap", "wait 5", "touch", "wait 1");
+
+			Assert.Equal("60/80", Label(Header + "/Stamina/StaminaNumber"));
+			var rest = Label(Header + "/Stamina/Rest");
+			Assert.StartsWith("回復まで", rest);
+			System.Threading.Thread.Sleep(1000);
+			Run("wait 1.5");
+			Assert.NotEqual(rest, Label(Header + "/Stamina/Rest"));
+		}
+
+		[Fact]
+		public void PoolBonusIsReceivedOnceItHasFilled()
+		{
+			OpenMyPage();
+			Run("tap " + Home + "/Anim/PoolBonus", "wait 2");
+			Assert.Equal("×600\nを受け取りました", Label("Title/L5/PoolBonusPopUp/PopUp/Message"));
+			Assert.Equal("1,600", Label(Header + "/RightBG/Mira"));
+
+			Run("tap Title/L5/PoolBonusPopUp/PopUp/OKButton", "wait 1", "tap " + Home + "/Anim/PoolBonus", "wait 1");
+			Assert.Equal("おさんぽLv.2", Label("Title/L5/PoolBonusBalloon/Balloon/Status/Lv"));
+			Assert.Equal("あと1,900ゼル拾うとLvUP", Label("Title/L5/PoolBonusBalloon/Balloon/Status/Next"));
+			Assert.Equal("1,600", Label(Header + "/RightBG/Mira"));
+		}
+
+		[Fact]
+		public void PresentsAreReceivedOneOrAllAndLeaveTheBox()
+		{
+			OpenMyPage();
+			Assert.Equal("4", Label(Home + "/Present/CommonBadge/Badge/Label"));
+			Run("send Title/Game OnPresentClick", "wait 2");
+			var titles = Program.Find(Presents + "/grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "TitleLabel").Select(l => l.text);
+			Assert.Equal(new[] { "ミラ x 1,000", "聖女セシリア x 1", "コールチケット x 2", "ルナストーン x 50", "ミラ x 5,000" }, titles);
+
+			Run("tap " + Presents + "/grid/PresentItem(Clone)/Button", "wait 2");
+			Assert.Equal("2,000", Label(Header + "/RightBG/Mira"));
+			Assert.Equal(4, UserService.Instance.Presents.Count);
+
+			Run("send " + Presents + " OnAllReceiveClick", "tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("7,000", Label(Header + "/RightBG/Mira"));
+			Assert.Equal("100", Label(Header + "/RightBG/LunaStone"));
+			Assert.Equal(4, UserService.Instance.UnitMap.Count);
+			Assert.Equal(3, UserService.Instance.GetItemCount(ItemType.GachaTicket, 1));
+			Assert.Equal("プレゼントボックスには何も送られていません", Label(Presents + "/messageTransform"));
+
+			Run("send " + Presents + " OnAllReceiveClick");
+			Assert.Equal("受け取れるアイテムがありません。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "send " + Presents + " OnToggleClick", "wait 1");
+			Assert.Equal(5, Program.Find(Presents + "/grid").transform.childCount);
+		}
+	}
+}
