@@ -56,13 +56,18 @@ namespace UnityEngine
 			}
 		}
 
-		// Fills each empty component or GameObject field with a placeholder child carrying that type.
+		// Fills each empty component or GameObject field with a component of that type above, or a placeholder child carrying that type.
 		internal static void Fill(Component c)
 		{
 			foreach (FieldInfo f in SerializedFields(c.GetType())) {
 				Type ft = f.FieldType;
 				bool isObject = ft == typeof(GameObject) || ft == typeof(Transform) || CanAdd(ft);
-				if (!isObject || !ReferenceEquals(f.GetValue(c), null) || InChain(c.transform, ft)) {
+				if (!isObject || !ReferenceEquals(f.GetValue(c), null) || CanAdd(ft) && InChain(c.transform, ft)) {
+					continue;
+				}
+				Component above = CanAdd(ft) ? Above(c.transform.parentTransform, ft) : null;
+				if (above != null) {
+					f.SetValue(c, above);
 					continue;
 				}
 				GameObject child = Create(f.Name, c.transform);
@@ -77,6 +82,18 @@ namespace UnityEngine
 				}
 				f.SetValue(c, value);
 			}
+		}
+
+		// A component of that type on an object above: a prefab's part refers to the prefab's own component.
+		static Component Above(Transform t, Type type)
+		{
+			for (; t != null; t = t.parentTransform) {
+				Component found = t.gameObject.FindOwn(type);
+				if (found != null) {
+					return found;
+				}
+			}
+			return null;
 		}
 
 		// True when this object or one above it was made to carry the same type (stops endless nesting).

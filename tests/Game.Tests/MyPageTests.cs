@@ -13,6 +13,7 @@ namespace Game.Tests
 		const string Home = "Title/L1/MyPagePanelWrapper/MyPagePanel/MyPage";
 		const string Header = "Title/Game/headerObject";
 		const string Presents = "Title/L5/PresentPopUp";
+		const string Missions = "Title/L5/HomeMissionPopUp";
 
 		readonly GameFixture game;
 
@@ -136,6 +137,31 @@ namespace Game.Tests
 			Assert.Equal("受け取れるアイテムがありません。", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "send " + Presents + " OnToggleClick", "wait 1");
 			Assert.Equal(5, Program.Find(Presents + "/grid").transform.childCount);
+		}
+	
+		[Fact]
+		public void AppliedMissionsSendTheirRewardsToThePresentBox()
+		{
+			OpenMyPage();
+			Assert.Equal("!", Label(Home + "/Mission/CommonBadge/Badge/Label"));
+			Run("send Title/Game OnMissionTap", "wait 2");
+			var progress = Program.Find(Missions + "/missionListView/grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "achievementLabel");
+			Assert.Equal(new[] { "達成度1/1", "達成度0/3" }, progress.Select(l => l.text));
+
+			Run("tap " + Missions + "/missionListView/grid/itemPrefab(Clone)/button", "wait 2");
+			Assert.Equal("ルナストーン×5", Label(Missions + "/MissionBonusItem/PopUp/GetItem/ItemName"));
+			Run("touch", "wait 2");
+			Assert.Equal(1, Program.Find(Missions + "/missionListView/grid").transform.childCount);
+			Run("send " + Missions + " OnAllReceiveClick");
+			Assert.Equal("達成済みのミッションがありません。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "tap " + Missions + "/MissionPopUp/Mission/OK", "wait 1");
+
+			API.Requester.StartWith(new API.ApplyMissionsRequest { MissionIds = new System.Collections.Generic.List<object> { 2 } });
+			Run("wait 2");
+			Assert.Equal("達成していないミッションの報酬は受け取れません。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "send Title/Game OnPresentClick", "wait 2");
+			Assert.Equal(new[] { "ミッション「ログインする」の報酬です。" },
+				UserService.Instance.Presents.Select(p => p.Message).Where(m => m.StartsWith("ミッション")));
 		}
 	}
 }
