@@ -85,7 +85,7 @@ namespace GameServer
 				"ab", WalletShape(p),
 				"ac", 0,
 				"ad", 0,
-				"ae", 0,
+				"ae", p.NameUpdatableAt,
 				"am", p.MaxRegalia);
 			if (p.Degree != null) {
 				user["al"] = Map("a", p.Degree.AssetName, "b", p.Degree.Id, "c", p.Degree.Name);
@@ -94,6 +94,9 @@ namespace GameServer
 			var leader = party == null ? null : p.FindUnit(party.LeaderId);
 			if (leader != null) {
 				user["ak"] = UnitShape(seed, leader);
+			}
+			if (p.HelperUnit != null) {
+				user["aj"] = UnitShape(seed, p.HelperUnit);
 			}
 			return user;
 		}

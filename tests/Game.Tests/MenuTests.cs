@@ -1,0 +1,80 @@
+using UnityEngine;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>The other menu from the my page's footer: profile, titles, configuration, password, realm, items, trades, album, stamps.</summary>
+	[Collection("Game")]
+	public class MenuTests
+	{
+		const string Menu = "Title/L2/OtherMenu";
+		const string Info = "Title/L2/PlayerInformationPanel/PlayerInformation/";
+		const string NamePopup = "Title/L5/PlayerNameEditPopup/PopUp/";
+
+		readonly GameFixture game;
+
+		public MenuTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		static string Label(string path)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponent<UILabel>().text;
+		}
+
+		static void Run(params string[] lines)
+		{
+			foreach (var line in lines) {
+				Program.Run(line);
+			}
+		}
+
+		// A new player on the other menu, then the route sent as its button would.
+		void OpenMenu(string route)
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
+				"send Title/Game OnMenuTap", "wait 2", "send " + Menu + " " + route, "wait 3");
+		}
+
+		[Fact]
+		public void ProfileRenamesTheMessageAndTheTitle()
+		{
+			OpenMenu("OnPlayerInformationTap");
+			Assert.Equal("ゲスト", Label(Info + "RightCategory/UserDetail/Name/Button/Text/Label"));
+
+			Run("tap " + Info + "RightCategory/UserDetail/Name/Button/Text", "wait 1",
+				"send " + NamePopup + "GuildName/Text set_value 騎士アルト", "tap " + NamePopup + "OK", "tap Popup/Window/OKButton", "wait 2",
+				"tap " + Info + "BottomCategory/Comment/Button/Text", "wait 1",
+				"send Title/L5/PlayerMessageEditPopup/PopUp/GuildMemo/Text set_value よろしく！", "tap Title/L5/PlayerMessageEditPopup/PopUp/OK", "wait 2",
+				"tap " + Info + "RightCategory/UserDetail/Degree/Button", "wait 2",
+				"tap Title/L5/PlayerTitleListPopup/grid/2/2", "send Title/L5/PlayerTitleListPopup OnClickOk", "wait 2");
+			Assert.Equal("騎士アルト", Label(Info + "RightCategory/UserDetail/Name/Button/Text/Label"));
+			Assert.Equal("よろしく！", Label(Info + "BottomCategory/Comment/Button/Text/Label"));
+			Assert.Equal("王国の守り手", Label(Info + "RightCategory/UserDetail/Degree/Button/BG/Text"));
+
+			Run("send Title/Game OnHomeTap", "wait 3");
+			Assert.Equal("騎士アルト", Label("Title/Game/headerObject/Name"));
+		}
+
+		[Fact]
+		public void NameChecksItsInputAndWaitsBeforeTheNextChange()
+		{
+			OpenMenu("OnPlayerInformationTap");
+			Run("tap " + Info + "RightCategory/UserDetail/Name/Button/Text", "wait 1", "tap " + NamePopup + "OK");
+			Assert.Equal("プレイヤー名が変更されていません", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton");
+			Program.Find(NamePopup + "GuildName/Text").GetComponent<UIInput>().value = string.Empty;
+			Run("tap " + NamePopup + "OK");
+			Assert.Equal("プレイヤー名を入力してください", Label("Popup/Window/Message"));
+
+			Run("tap Popup/Window/OKButton", "send " + NamePopup + "GuildName/Text set_value アルト", "tap " + NamePopup + "OK",
+				"tap Popup/Window/OKButton", "wait 2", "tap " + Info + "RightCategory/UserDetail/Name/Button/Text", "wait 1");
+			Assert.False(Program.Find(NamePopup + "OK").GetComponent<UIButton>().isEnabled);
+		}
+	}
+}
