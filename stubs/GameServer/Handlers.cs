@@ -112,7 +112,19 @@ namespace GameServer
 				"g", c.ReduceEffect,
 				"h", c.SoundVolume,
 				"i", c.StaminaNotification,
-				"j", c.VoiceVolume);
+				"j", c.VoiceVolume,
+				"k", c.AutoSpeedUp,
+				"l", c.BattleNotification1,
+				"m", c.BattleNotification2,
+				"n", c.BattleNotification3,
+				"o", c.SkillCutin,
+				"p", c.AutoSellZeruArt,
+				"q", c.QuestVoiceId,
+				"r", c.BattleTimeScale,
+				"s", c.BattleNotificationMinutesAgo,
+				"t", c.MypageBgmAssetName,
+				"u", c.MypageBgmId,
+				"v", c.BattleBgmId);
 		}
 
 		// API.WalletResponse: FreeCount, PayCount.

@@ -58,5 +58,54 @@ namespace GameServer
 		static Dictionary<string, object> DegreeShape(Degree d) {
 			return Map("a", d.AssetName, "b", d.Id, "c", d.Name);
 		}
+
+		// SystemVoiceListResponse: a Voices (SystemVoiceResponse: a Id, b Name).
+		static Dictionary<string, object> SystemVoiceList(Call call, Dictionary<string, object> request) {
+			return Map("a", List(call.State.Seed.SystemVoices, v => Map("a", v.Id, "b", v.Name)));
+		}
+
+		// UpdateConfigurationRequest (keys as ConfigurationShape, but t MypageBgmId, u BattleBgmId). The response has the same keys.
+		static Dictionary<string, object> UpdateConfiguration(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			var player = call.Player;
+			var home = seed.BgMusics.FirstOrDefault(m => m.Id == Int(request, "t") && m.Home && player.BgMusicIds.Contains(m.Id));
+			var battle = seed.BgMusics.FirstOrDefault(m => m.Id == Int(request, "u") && m.Battle && player.BgMusicIds.Contains(m.Id));
+			if (home == null || battle == null || !seed.SystemVoices.Any(v => v.Id == Int(request, "q"))) {
+				throw new ApiError(400, "選択できない項目が含まれています。");
+			}
+			var c = player.Configuration;
+			c.AutoBattle = Bool(request, "a");
+			c.AutoSkill = Bool(request, "b");
+			c.AutoSphere = Bool(request, "c");
+			c.BgmVolume = Float(request, "d");
+			c.EnergySaving = Bool(request, "e");
+			c.PoolNotification = Bool(request, "f");
+			c.ReduceEffect = Bool(request, "g");
+			c.SoundVolume = Float(request, "h");
+			c.StaminaNotification = Bool(request, "i");
+			c.VoiceVolume = Float(request, "j");
+			c.AutoSpeedUp = Bool(request, "k");
+			c.BattleNotification1 = Bool(request, "l");
+			c.BattleNotification2 = Bool(request, "m");
+			c.BattleNotification3 = Bool(request, "n");
+			c.SkillCutin = Bool(request, "o");
+			c.AutoSellZeruArt = Bool(request, "p");
+			c.QuestVoiceId = Int(request, "q");
+			c.BattleTimeScale = Float(request, "r");
+			c.BattleNotificationMinutesAgo = Int(request, "s");
+			c.MypageBgmId = home.Id;
+			c.MypageBgmAssetName = home.AssetName;
+			c.BattleBgmId = battle.Id;
+			var response = ConfigurationShape(c);
+			response.Remove("v");
+			response["t"] = c.MypageBgmId;
+			response["u"] = c.BattleBgmId;
+			return response;
+		}
+
+		static float Float(Dictionary<string, object> request, string key) {
+			object value;
+			return request.TryGetValue(key, out value) && value != null && !(value is string) ? Convert.ToSingle(value) : 0f;
+		}
 	}
 }

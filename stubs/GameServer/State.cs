@@ -240,7 +240,7 @@ namespace GameServer
 		public string AssetName;
 	}
 
-	public sealed class Configuration
+	public sealed partial class Configuration
 	{
 		public bool AutoBattle;
 		public bool AutoSkill;

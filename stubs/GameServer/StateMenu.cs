@@ -8,6 +8,7 @@ namespace GameServer
 	{
 		public int NameUpdateSeconds;
 		public List<Degree> Degrees;
+		public List<SystemVoice> SystemVoices;
 	}
 
 	public sealed partial class Player
@@ -22,5 +23,27 @@ namespace GameServer
 				return FindUnit(HelperId) ?? (party == null ? null : FindUnit(party.LeaderId));
 			}
 		}
+	}
+
+	public sealed partial class Configuration
+	{
+		public bool AutoSpeedUp;
+		public bool SkillCutin;
+		public bool AutoSellZeruArt;
+		public bool BattleNotification1;
+		public bool BattleNotification2;
+		public bool BattleNotification3;
+		public int BattleNotificationMinutesAgo;
+		public float BattleTimeScale;
+		public int QuestVoiceId = 1;
+		public int MypageBgmId = 1;
+		public string MypageBgmAssetName;
+		public int BattleBgmId = 2;
+	}
+
+	public sealed class SystemVoice
+	{
+		public int Id;
+		public string Name;
 	}
 }

@@ -26,6 +26,12 @@ namespace Game.Tests
 			return go.GetComponent<UILabel>().text;
 		}
 
+		// A tap on a child whose path has a space (the Player's commands split at spaces).
+		static void Tap(string root, string path)
+		{
+			Program.Find(root).transform.Find(path).SendMessage("OnClick");
+		}
+
 		static void Run(params string[] lines)
 		{
 			foreach (var line in lines) {
@@ -75,6 +81,28 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "send " + NamePopup + "GuildName/Text set_value アルト", "tap " + NamePopup + "OK",
 				"tap Popup/Window/OKButton", "wait 2", "tap " + Info + "RightCategory/UserDetail/Name/Button/Text", "wait 1");
 			Assert.False(Program.Find(NamePopup + "OK").GetComponent<UIButton>().isEnabled);
+		}
+	
+		[Fact]
+		public void ConfigurationSavesVoiceAndBgmOnLeavingAndKeepsThemAcrossStarts()
+		{
+			const string Sound = "Tween/Scroll View/Grid/CategorySound/Grid/";
+			OpenMenu("OnOptionTap");
+			Tap("Title/L2/Option", Sound + "VoiceSelect/Button");
+			Run("tap Title/L5/popupPrefab/Tween/ScrollView/Grid/001", "tap Title/L5/popupPrefab/Tween/OkButton");
+			Tap("Title/L2/Option", Sound + "BgmSelect/Button");
+			Run("tap Title/L5/popupPrefab/Tween/ScrollView/Grid/001", "tap Title/L5/popupPrefab/Tween/OkButton");
+			Tap("Title/L2/Option", Sound + "BattleBgmSelect/Button");
+			Run("tap Title/L5/popupPrefab/Tween/ScrollView/Grid/000", "tap Title/L5/popupPrefab/Tween/CancelButton");
+			Assert.Equal("弓使いミナ", Label("Title/L2/Option/" + Sound + "VoiceSelect/Button/label"));
+			Run("send Title/Game OnHomeTap", "wait 3");
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnMenuTap", "wait 2", "send " + Menu + " OnOptionTap", "wait 3");
+			Assert.Equal("弓使いミナ", Label("Title/L2/Option/" + Sound + "VoiceSelect/Button/label"));
+			Assert.Equal("森の調べ", Label("Title/L2/Option/" + Sound + "BgmSelect/Button/label"));
+			Assert.Equal("戦いの歌", Label("Title/L2/Option/" + Sound + "BattleBgmSelect/Button/label"));
+			Assert.Equal("bgm_mypage_002", UserService.Instance.Player.Configuration.HomeBgmAssetName);
 		}
 	}
 }
