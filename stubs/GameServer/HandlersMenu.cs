@@ -103,6 +103,16 @@ namespace GameServer
 			return response;
 		}
 
+		// SavePasswordRequest: a Password, b PasswordConfirmation. SavePasswordResponse: a Result. Kept as the MD5 the take-over sends.
+		static Dictionary<string, object> SavePassword(Call call, Dictionary<string, object> request) {
+			string password = Str(request, "a");
+			if (string.IsNullOrEmpty(password) || password != Str(request, "b")) {
+				throw new ApiError(400, "入力したパスワードが一致していません");
+			}
+			call.Player.PasswordMd5 = Crypto.Md5Hex(password);
+			return Map("a", true);
+		}
+
 		static float Float(Dictionary<string, object> request, string key) {
 			object value;
 			return request.TryGetValue(key, out value) && value != null && !(value is string) ? Convert.ToSingle(value) : 0f;

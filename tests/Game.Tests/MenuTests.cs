@@ -104,5 +104,33 @@ namespace Game.Tests
 			Assert.Equal("戦いの歌", Label("Title/L2/Option/" + Sound + "BattleBgmSelect/Button/label"));
 			Assert.Equal("bgm_mypage_002", UserService.Instance.Player.Configuration.HomeBgmAssetName);
 		}
+	
+		[Fact]
+		public void PasswordIsCheckedThenSetAndTheTakeOverUsesIt()
+		{
+			const string Setting = "Title/L2/ModelChangeSettingPanel/ModelChangeSetting/Setting/";
+			OpenMenu("OnPasswordSettingTap");
+			var code = Label(Setting + "Code/Number");
+			Run("send " + Setting + "Password1/Password/Text set_value abc", "send " + Setting + "Password2/Password/Text set_value abc",
+				"send Title/L2/ModelChangeSettingPanel OnSettingPassword");
+			Assert.Equal("パスワードは少なくとも1つの数字を含む必要があります", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "send " + Setting + "Password1/Password/Text set_value abc123",
+				"send " + Setting + "Password2/Password/Text set_value abc124", "send Title/L2/ModelChangeSettingPanel OnSettingPassword");
+			Assert.Equal("入力したパスワードが一致していません", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "send " + Setting + "Password2/Password/Text set_value abc123",
+				"send Title/L2/ModelChangeSettingPanel OnSettingPassword", "wait 2");
+			Assert.Equal("パスワードを設定しました", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.True(Program.Find(Menu).activeInHierarchy);
+
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
+				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value " + code,
+				"send Title/UI/TakeOverPopup/Window/Password set_value abc123",
+				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3");
+			Assert.Equal("引き継ぎ成功", Label("Popup/Window/Title"));
+			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal(code, Account.Instance.MigrationCode);
+		}
 	}
 }
