@@ -9,6 +9,7 @@ namespace GameServer
 	{
 		const int NameLengthLimit = 8;
 		const int MessageLengthLimit = 50;
+		const int RealmCount = 6;
 
 		// UpdatePlayerInformationRequest: a Message, b Name. UpdatePlayerInformationResponse: a NameUpdatableAt.
 		static Dictionary<string, object> UpdatePlayerInformation(Call call, Dictionary<string, object> request) {
@@ -111,6 +112,23 @@ namespace GameServer
 			}
 			call.Player.PasswordMd5 = Crypto.Md5Hex(password);
 			return Map("a", true);
+		}
+
+		// ChoiceRealmRequest: a RealmId. ChoiceRealmResponse: a Result, b Updates (UpdateInfoResponse: a Key, b Value).
+		static Dictionary<string, object> ChoiceRealm(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			int realmId = Int(request, "a");
+			if (realmId < 1 || realmId > RealmCount || realmId == player.RealmId) {
+				throw new ApiError(400, "そのレルムには変更できません。");
+			}
+			if (State.Now() < player.RealmUpdatableAt) {
+				throw new ApiError(403, "レルムはしばらく変更できません。");
+			}
+			player.RealmId = realmId;
+			player.RealmUpdatableAt = State.Now() + call.State.Seed.RealmUpdateSeconds;
+			return Map("a", true, "b", new List<object> {
+				Map("a", "realm_id", "b", player.RealmId),
+				Map("a", "realm_updatable_at", "b", player.RealmUpdatableAt) });
 		}
 
 		static float Float(Dictionary<string, object> request, string key) {

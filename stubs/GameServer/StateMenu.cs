@@ -7,6 +7,7 @@ namespace GameServer
 	public sealed partial class Seed
 	{
 		public int NameUpdateSeconds;
+		public int RealmUpdateSeconds;
 		public List<Degree> Degrees;
 		public List<SystemVoice> SystemVoices;
 	}
@@ -15,6 +16,7 @@ namespace GameServer
 	{
 		public string HelperId;
 		public int NameUpdatableAt;
+		public int RealmUpdatableAt;
 		public List<int> DegreeIds;
 
 		public Unit HelperUnit {

@@ -132,5 +132,33 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			Assert.Equal(code, Account.Instance.MigrationCode);
 		}
+	
+		// The realm carousel's right arrow, as the prefab wires it (the arrow passes itself).
+		static void NextRealm()
+		{
+			var panel = Program.Find("Title/L2/RealmSelectPanel");
+			panel.GetComponent<RealmSelectPage>().OnArrowClick(panel.transform.Find("RealmSelect/listArrow/arrowR").gameObject);
+		}
+
+		[Fact]
+		public void RealmChangesOnceThenWaits()
+		{
+			const string Realm = "Title/L2/RealmSelectPanel/RealmSelect/";
+			OpenMenu("OnChangeRealmTap");
+			Assert.Equal("現在、所属しています", Label(Realm + "Information"));
+			NextRealm();
+			Assert.Equal("スペアレルムに所属を移しますか？", Label(Realm + "Information"));
+			Run("send Title/L2/RealmSelectPanel OnExecuteButtonClick");
+			Assert.Equal("スペアレルムに変更します。よろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal(2, UserService.Instance.Player.RealmId);
+			Assert.True(Program.Find(Menu).activeInHierarchy);
+
+			Run("send " + Menu + " OnChangeRealmTap", "wait 3");
+			NextRealm();
+			Run("send Title/L2/RealmSelectPanel OnExecuteButtonClick", "tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal("レルムはしばらく変更できません。", Label("Popup/Window/Message"));
+			Assert.Equal(2, UserService.Instance.Player.RealmId);
+		}
 	}
 }
