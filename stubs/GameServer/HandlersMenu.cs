@@ -131,6 +131,26 @@ namespace GameServer
 				Map("a", "realm_updatable_at", "b", player.RealmUpdatableAt) });
 		}
 
+		// UsePlayerItemRequest: a PlayerItemId. UsePlayerItemResponse: a Updates, b BeforeStamina. AP may go up to twice its maximum.
+		static Dictionary<string, object> UsePlayerItem(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			var item = player.Items.FirstOrDefault(i => i.Type == "player_item" && i.Id == Int(request, "a") && i.Count > 0);
+			if (item == null) {
+				throw new ApiError(404, "アイテムを所持していません。");
+			}
+			int before = player.Stamina;
+			if (before >= player.MaxStamina * 2) {
+				throw new ApiError(400, "これ以上APを回復できません。");
+			}
+			item.Count--;
+			player.Stamina = Math.Min(before + Convert.ToInt32(State.Plain(item.Params["effect"])), player.MaxStamina * 2);
+			player.StaminaUpdatedAt = State.Now();
+			return Map("a", new List<object> {
+				Map("a", "stamina", "b", player.Stamina),
+				Map("a", "stamina_updated_at", "b", player.StaminaUpdatedAt),
+				Map("a", "items", "b", new List<object> { ItemShape(item) }) }, "b", before);
+		}
+
 		static float Float(Dictionary<string, object> request, string key) {
 			object value;
 			return request.TryGetValue(key, out value) && value != null && !(value is string) ? Convert.ToSingle(value) : 0f;

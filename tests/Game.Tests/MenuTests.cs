@@ -160,5 +160,31 @@ namespace Game.Tests
 			Assert.Equal("レルムはしばらく変更できません。", Label("Popup/Window/Message"));
 			Assert.Equal(2, UserService.Instance.Player.RealmId);
 		}
+	
+		[Fact]
+		public void ItemUseRecoversApAndTheCountDrops()
+		{
+			OpenMenu("OnItemListTap");
+			Run("tap Title/L2/ItemListCategoryPanel/ItemListCategory/Item", "wait 3", "tap Title/L2/ItemListPanel/ItemList/Tab/5", "wait 1");
+			var grid = Program.Find("Title/L2/ItemListPanel/ItemList/List/5").transform.Find("Scroll View/grid");
+			var small = grid.GetChild(1);
+			Assert.Equal("AP回復薬(小)", small.Find("TitleLabel").GetComponent<UILabel>().text);
+
+			small.Find("ButtonON/Button").SendMessage("OnClick");
+			Run("wait 2");
+			Assert.Equal("APを回復しました。\n\n20 → 30", Label("Popup/Window/Message"));
+			Assert.Equal("所持数ｘ1", small.Find("DateLabel").GetComponent<UILabel>().text);
+			Run("tap Popup/Window/OKButton");
+			small.Find("ButtonON/Button").SendMessage("OnClick");
+			Run("wait 2", "tap Popup/Window/OKButton");
+			Assert.Equal(2, grid.childCount);
+			Assert.Equal(40, UserService.Instance.Player.Stamina);
+
+			var large = grid.GetChild(1);
+			large.Find("ButtonON/Button").SendMessage("OnClick");
+			Run("wait 2");
+			Assert.Equal("これ以上APを回復できません。", Label("Popup/Window/Message"));
+			Assert.Equal("所持数ｘ1", large.Find("DateLabel").GetComponent<UILabel>().text);
+		}
 	}
 }

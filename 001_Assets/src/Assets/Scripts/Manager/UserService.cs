@@ -143,6 +143,13 @@ public partial class UserService : SingletonMonoBehaviour<UserService> {
 			wallet.FromHash((Dictionary<string, object>)value);
 			UpdateFromResponse(wallet);
 			break;
+		case "items":
+			UpdateItemsFromResponses(((List<object>)value).Select(hash => {
+				var item = new API.ItemResponse();
+				item.FromHash((Dictionary<string, object>)hash);
+				return item;
+			}).ToList());
+			break;
 		case "degree":
 			var degree = new API.DegreeResponse();
 			degree.FromHash((Dictionary<string, object>)value);
