@@ -85,7 +85,7 @@ namespace GameServer
 				"ab", WalletShape(p),
 				"ac", 0,
 				"ad", 0,
-				"ae", 0,
+				"ae", p.NameUpdatableAt,
 				"am", p.MaxRegalia);
 			if (p.Degree != null) {
 				user["al"] = Map("a", p.Degree.AssetName, "b", p.Degree.Id, "c", p.Degree.Name);
@@ -94,6 +94,9 @@ namespace GameServer
 			var leader = party == null ? null : p.FindUnit(party.LeaderId);
 			if (leader != null) {
 				user["ak"] = UnitShape(seed, leader);
+			}
+			if (p.HelperUnit != null) {
+				user["aj"] = UnitShape(seed, p.HelperUnit);
 			}
 			return user;
 		}
@@ -109,7 +112,19 @@ namespace GameServer
 				"g", c.ReduceEffect,
 				"h", c.SoundVolume,
 				"i", c.StaminaNotification,
-				"j", c.VoiceVolume);
+				"j", c.VoiceVolume,
+				"k", c.AutoSpeedUp,
+				"l", c.BattleNotification1,
+				"m", c.BattleNotification2,
+				"n", c.BattleNotification3,
+				"o", c.SkillCutin,
+				"p", c.AutoSellZeruArt,
+				"q", c.QuestVoiceId,
+				"r", c.BattleTimeScale,
+				"s", c.BattleNotificationMinutesAgo,
+				"t", c.MypageBgmAssetName,
+				"u", c.MypageBgmId,
+				"v", c.BattleBgmId);
 		}
 
 		// API.WalletResponse: FreeCount, PayCount.

@@ -1,0 +1,159 @@
+// Stand-in for the game server: the other menu (profile, titles, configuration, password, realm, items, trades, album, stamps).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	static partial class Handlers
+	{
+		const int NameLengthLimit = 8;
+		const int MessageLengthLimit = 50;
+		const int RealmCount = 6;
+
+		// UpdatePlayerInformationRequest: a Message, b Name. UpdatePlayerInformationResponse: a NameUpdatableAt.
+		static Dictionary<string, object> UpdatePlayerInformation(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			string message = Str(request, "a");
+			string name = Str(request, "b");
+			if (string.IsNullOrEmpty(name) || name.Length > NameLengthLimit) {
+				throw new ApiError(400, "1文字以上" + NameLengthLimit + "文字以内で入力してください。");
+			}
+			if (string.IsNullOrEmpty(message) || message.Length > MessageLengthLimit) {
+				throw new ApiError(400, "1文字以上" + MessageLengthLimit + "文字以内で入力してください。");
+			}
+			if (name != player.Name) {
+				if (State.Now() < player.NameUpdatableAt) {
+					throw new ApiError(403, "プレイヤー名はしばらく変更できません。");
+				}
+				player.Name = name;
+				player.NameUpdatableAt = State.Now() + call.State.Seed.NameUpdateSeconds;
+			}
+			player.Message = message;
+			return Map("a", player.NameUpdatableAt);
+		}
+
+		// PlayerDegreeListResponse: a DegreeList (the titles the player holds).
+		static Dictionary<string, object> PlayerDegreeList(Call call, Dictionary<string, object> request) {
+			return Map("a", List(OwnedDegrees(call), DegreeShape));
+		}
+
+		// SavePlayerDegreeRequest: a DegreeId. SavePlayerDegreeResponse: a UpdatedDegree.
+		static Dictionary<string, object> SavePlayerDegree(Call call, Dictionary<string, object> request) {
+			int id = Int(request, "a");
+			var degree = OwnedDegrees(call).FirstOrDefault(d => d.Id == id);
+			if (degree == null) {
+				throw new ApiError(404, "その称号は持っていません。");
+			}
+			call.Player.Degree = degree;
+			return Map("a", DegreeShape(degree));
+		}
+
+		static IEnumerable<Degree> OwnedDegrees(Call call) {
+			var player = call.Player;
+			var ids = player.DegreeIds ?? new List<int> { player.Degree.Id };
+			return call.State.Seed.Degrees.Where(d => ids.Contains(d.Id));
+		}
+
+		// API.DegreeResponse: a AssetName, b Id, c Name.
+		static Dictionary<string, object> DegreeShape(Degree d) {
+			return Map("a", d.AssetName, "b", d.Id, "c", d.Name);
+		}
+
+		// SystemVoiceListResponse: a Voices (SystemVoiceResponse: a Id, b Name).
+		static Dictionary<string, object> SystemVoiceList(Call call, Dictionary<string, object> request) {
+			return Map("a", List(call.State.Seed.SystemVoices, v => Map("a", v.Id, "b", v.Name)));
+		}
+
+		// UpdateConfigurationRequest (keys as ConfigurationShape, but t MypageBgmId, u BattleBgmId). The response has the same keys.
+		static Dictionary<string, object> UpdateConfiguration(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			var player = call.Player;
+			var home = seed.BgMusics.FirstOrDefault(m => m.Id == Int(request, "t") && m.Home && player.BgMusicIds.Contains(m.Id));
+			var battle = seed.BgMusics.FirstOrDefault(m => m.Id == Int(request, "u") && m.Battle && player.BgMusicIds.Contains(m.Id));
+			if (home == null || battle == null || !seed.SystemVoices.Any(v => v.Id == Int(request, "q"))) {
+				throw new ApiError(400, "選択できない項目が含まれています。");
+			}
+			var c = player.Configuration;
+			c.AutoBattle = Bool(request, "a");
+			c.AutoSkill = Bool(request, "b");
+			c.AutoSphere = Bool(request, "c");
+			c.BgmVolume = Float(request, "d");
+			c.EnergySaving = Bool(request, "e");
+			c.PoolNotification = Bool(request, "f");
+			c.ReduceEffect = Bool(request, "g");
+			c.SoundVolume = Float(request, "h");
+			c.StaminaNotification = Bool(request, "i");
+			c.VoiceVolume = Float(request, "j");
+			c.AutoSpeedUp = Bool(request, "k");
+			c.BattleNotification1 = Bool(request, "l");
+			c.BattleNotification2 = Bool(request, "m");
+			c.BattleNotification3 = Bool(request, "n");
+			c.SkillCutin = Bool(request, "o");
+			c.AutoSellZeruArt = Bool(request, "p");
+			c.QuestVoiceId = Int(request, "q");
+			c.BattleTimeScale = Float(request, "r");
+			c.BattleNotificationMinutesAgo = Int(request, "s");
+			c.MypageBgmId = home.Id;
+			c.MypageBgmAssetName = home.AssetName;
+			c.BattleBgmId = battle.Id;
+			var response = ConfigurationShape(c);
+			response.Remove("v");
+			response["t"] = c.MypageBgmId;
+			response["u"] = c.BattleBgmId;
+			return response;
+		}
+
+		// SavePasswordRequest: a Password, b PasswordConfirmation. SavePasswordResponse: a Result. Kept as the MD5 the take-over sends.
+		static Dictionary<string, object> SavePassword(Call call, Dictionary<string, object> request) {
+			string password = Str(request, "a");
+			if (string.IsNullOrEmpty(password) || password != Str(request, "b")) {
+				throw new ApiError(400, "入力したパスワードが一致していません");
+			}
+			call.Player.PasswordMd5 = Crypto.Md5Hex(password);
+			return Map("a", true);
+		}
+
+		// ChoiceRealmRequest: a RealmId. ChoiceRealmResponse: a Result, b Updates (UpdateInfoResponse: a Key, b Value).
+		static Dictionary<string, object> ChoiceRealm(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			int realmId = Int(request, "a");
+			if (realmId < 1 || realmId > RealmCount || realmId == player.RealmId) {
+				throw new ApiError(400, "そのレルムには変更できません。");
+			}
+			if (State.Now() < player.RealmUpdatableAt) {
+				throw new ApiError(403, "レルムはしばらく変更できません。");
+			}
+			player.RealmId = realmId;
+			player.RealmUpdatableAt = State.Now() + call.State.Seed.RealmUpdateSeconds;
+			return Map("a", true, "b", new List<object> {
+				Map("a", "realm_id", "b", player.RealmId),
+				Map("a", "realm_updatable_at", "b", player.RealmUpdatableAt) });
+		}
+
+		// UsePlayerItemRequest: a PlayerItemId. UsePlayerItemResponse: a Updates, b BeforeStamina. AP may go up to twice its maximum.
+		static Dictionary<string, object> UsePlayerItem(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			var item = player.Items.FirstOrDefault(i => i.Type == "player_item" && i.Id == Int(request, "a") && i.Count > 0);
+			if (item == null) {
+				throw new ApiError(404, "アイテムを所持していません。");
+			}
+			int before = player.Stamina;
+			if (before >= player.MaxStamina * 2) {
+				throw new ApiError(400, "これ以上APを回復できません。");
+			}
+			item.Count--;
+			player.Stamina = Math.Min(before + Convert.ToInt32(State.Plain(item.Params["effect"])), player.MaxStamina * 2);
+			player.StaminaUpdatedAt = State.Now();
+			return Map("a", new List<object> {
+				Map("a", "stamina", "b", player.Stamina),
+				Map("a", "stamina_updated_at", "b", player.StaminaUpdatedAt),
+				Map("a", "items", "b", new List<object> { ItemShape(item) }) }, "b", before);
+		}
+
+		static float Float(Dictionary<string, object> request, string key) {
+			object value;
+			return request.TryGetValue(key, out value) && value != null && !(value is string) ? Convert.ToSingle(value) : 0f;
+		}
+	}
+}

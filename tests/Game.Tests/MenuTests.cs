@@ -1,0 +1,190 @@
+using UnityEngine;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>The other menu from the my page's footer: profile, titles, configuration, password, realm, items, trades, album, stamps.</summary>
+	[Collection("Game")]
+	public class MenuTests
+	{
+		const string Menu = "Title/L2/OtherMenu";
+		const string Info = "Title/L2/PlayerInformationPanel/PlayerInformation/";
+		const string NamePopup = "Title/L5/PlayerNameEditPopup/PopUp/";
+
+		readonly GameFixture game;
+
+		public MenuTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		static string Label(string path)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponent<UILabel>().text;
+		}
+
+		// A tap on a child whose path has a space (the Player's commands split at spaces).
+		static void Tap(string root, string path)
+		{
+			Program.Find(root).transform.Find(path).SendMessage("OnClick");
+		}
+
+		static void Run(params string[] lines)
+		{
+			foreach (var line in lines) {
+				Program.Run(line);
+			}
+		}
+
+		// A new player on the other menu, then the route sent as its button would.
+		void OpenMenu(string route)
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
+				"send Title/Game OnMenuTap", "wait 2", "send " + Menu + " " + route, "wait 3");
+		}
+
+		[Fact]
+		public void ProfileRenamesTheMessageAndTheTitle()
+		{
+			OpenMenu("OnPlayerInformationTap");
+			Assert.Equal("ゲスト", Label(Info + "RightCategory/UserDetail/Name/Button/Text/Label"));
+
+			Run("tap " + Info + "RightCategory/UserDetail/Name/Button/Text", "wait 1",
+				"send " + NamePopup + "GuildName/Text set_value 騎士アルト", "tap " + NamePopup + "OK", "tap Popup/Window/OKButton", "wait 2",
+				"tap " + Info + "BottomCategory/Comment/Button/Text", "wait 1",
+				"send Title/L5/PlayerMessageEditPopup/PopUp/GuildMemo/Text set_value よろしく！", "tap Title/L5/PlayerMessageEditPopup/PopUp/OK", "wait 2",
+				"tap " + Info + "RightCategory/UserDetail/Degree/Button", "wait 2",
+				"tap Title/L5/PlayerTitleListPopup/grid/2/2", "send Title/L5/PlayerTitleListPopup OnClickOk", "wait 2");
+			Assert.Equal("騎士アルト", Label(Info + "RightCategory/UserDetail/Name/Button/Text/Label"));
+			Assert.Equal("よろしく！", Label(Info + "BottomCategory/Comment/Button/Text/Label"));
+			Assert.Equal("王国の守り手", Label(Info + "RightCategory/UserDetail/Degree/Button/BG/Text"));
+
+			Run("send Title/Game OnHomeTap", "wait 3");
+			Assert.Equal("騎士アルト", Label("Title/Game/headerObject/Name"));
+		}
+
+		[Fact]
+		public void NameChecksItsInputAndWaitsBeforeTheNextChange()
+		{
+			OpenMenu("OnPlayerInformationTap");
+			Run("tap " + Info + "RightCategory/UserDetail/Name/Button/Text", "wait 1", "tap " + NamePopup + "OK");
+			Assert.Equal("プレイヤー名が変更されていません", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton");
+			Program.Find(NamePopup + "GuildName/Text").GetComponent<UIInput>().value = string.Empty;
+			Run("tap " + NamePopup + "OK");
+			Assert.Equal("プレイヤー名を入力してください", Label("Popup/Window/Message"));
+
+			Run("tap Popup/Window/OKButton", "send " + NamePopup + "GuildName/Text set_value アルト", "tap " + NamePopup + "OK",
+				"tap Popup/Window/OKButton", "wait 2", "tap " + Info + "RightCategory/UserDetail/Name/Button/Text", "wait 1");
+			Assert.False(Program.Find(NamePopup + "OK").GetComponent<UIButton>().isEnabled);
+		}
+	
+		[Fact]
+		public void ConfigurationSavesVoiceAndBgmOnLeavingAndKeepsThemAcrossStarts()
+		{
+			const string Sound = "Tween/Scroll View/Grid/CategorySound/Grid/";
+			OpenMenu("OnOptionTap");
+			Tap("Title/L2/Option", Sound + "VoiceSelect/Button");
+			Run("tap Title/L5/popupPrefab/Tween/ScrollView/Grid/001", "tap Title/L5/popupPrefab/Tween/OkButton");
+			Tap("Title/L2/Option", Sound + "BgmSelect/Button");
+			Run("tap Title/L5/popupPrefab/Tween/ScrollView/Grid/001", "tap Title/L5/popupPrefab/Tween/OkButton");
+			Tap("Title/L2/Option", Sound + "BattleBgmSelect/Button");
+			Run("tap Title/L5/popupPrefab/Tween/ScrollView/Grid/000", "tap Title/L5/popupPrefab/Tween/CancelButton");
+			Assert.Equal("弓使いミナ", Label("Title/L2/Option/" + Sound + "VoiceSelect/Button/label"));
+			Run("send Title/Game OnHomeTap", "wait 3");
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnMenuTap", "wait 2", "send " + Menu + " OnOptionTap", "wait 3");
+			Assert.Equal("弓使いミナ", Label("Title/L2/Option/" + Sound + "VoiceSelect/Button/label"));
+			Assert.Equal("森の調べ", Label("Title/L2/Option/" + Sound + "BgmSelect/Button/label"));
+			Assert.Equal("戦いの歌", Label("Title/L2/Option/" + Sound + "BattleBgmSelect/Button/label"));
+			Assert.Equal("bgm_mypage_002", UserService.Instance.Player.Configuration.HomeBgmAssetName);
+		}
+	
+		[Fact]
+		public void PasswordIsCheckedThenSetAndTheTakeOverUsesIt()
+		{
+			const string Setting = "Title/L2/ModelChangeSettingPanel/ModelChangeSetting/Setting/";
+			OpenMenu("OnPasswordSettingTap");
+			var code = Label(Setting + "Code/Number");
+			Run("send " + Setting + "Password1/Password/Text set_value abc", "send " + Setting + "Password2/Password/Text set_value abc",
+				"send Title/L2/ModelChangeSettingPanel OnSettingPassword");
+			Assert.Equal("パスワードは少なくとも1つの数字を含む必要があります", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "send " + Setting + "Password1/Password/Text set_value abc123",
+				"send " + Setting + "Password2/Password/Text set_value abc124", "send Title/L2/ModelChangeSettingPanel OnSettingPassword");
+			Assert.Equal("入力したパスワードが一致していません", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "send " + Setting + "Password2/Password/Text set_value abc123",
+				"send Title/L2/ModelChangeSettingPanel OnSettingPassword", "wait 2");
+			Assert.Equal("パスワードを設定しました", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.True(Program.Find(Menu).activeInHierarchy);
+
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
+				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value " + code,
+				"send Title/UI/TakeOverPopup/Window/Password set_value abc123",
+				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3");
+			Assert.Equal("引き継ぎ成功", Label("Popup/Window/Title"));
+			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal(code, Account.Instance.MigrationCode);
+		}
+	
+		// The realm carousel's right arrow, as the prefab wires it (the arrow passes itself).
+		static void NextRealm()
+		{
+			var panel = Program.Find("Title/L2/RealmSelectPanel");
+			panel.GetComponent<RealmSelectPage>().OnArrowClick(panel.transform.Find("RealmSelect/listArrow/arrowR").gameObject);
+		}
+
+		[Fact]
+		public void RealmChangesOnceThenWaits()
+		{
+			const string Realm = "Title/L2/RealmSelectPanel/RealmSelect/";
+			OpenMenu("OnChangeRealmTap");
+			Assert.Equal("現在、所属しています", Label(Realm + "Information"));
+			NextRealm();
+			Assert.Equal("スペアレルムに所属を移しますか？", Label(Realm + "Information"));
+			Run("send Title/L2/RealmSelectPanel OnExecuteButtonClick");
+			Assert.Equal("スペアレルムに変更します。よろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal(2, UserService.Instance.Player.RealmId);
+			Assert.True(Program.Find(Menu).activeInHierarchy);
+
+			Run("send " + Menu + " OnChangeRealmTap", "wait 3");
+			NextRealm();
+			Run("send Title/L2/RealmSelectPanel OnExecuteButtonClick", "tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal("レルムはしばらく変更できません。", Label("Popup/Window/Message"));
+			Assert.Equal(2, UserService.Instance.Player.RealmId);
+		}
+	
+		[Fact]
+		public void ItemUseRecoversApAndTheCountDrops()
+		{
+			OpenMenu("OnItemListTap");
+			Run("tap Title/L2/ItemListCategoryPanel/ItemListCategory/Item", "wait 3", "tap Title/L2/ItemListPanel/ItemList/Tab/5", "wait 1");
+			var grid = Program.Find("Title/L2/ItemListPanel/ItemList/List/5").transform.Find("Scroll View/grid");
+			var small = grid.GetChild(1);
+			Assert.Equal("AP回復薬(小)", small.Find("TitleLabel").GetComponent<UILabel>().text);
+
+			small.Find("ButtonON/Button").SendMessage("OnClick");
+			Run("wait 2");
+			Assert.Equal("APを回復しました。\n\n20 → 30", Label("Popup/Window/Message"));
+			Assert.Equal("所持数ｘ1", small.Find("DateLabel").GetComponent<UILabel>().text);
+			Run("tap Popup/Window/OKButton");
+			small.Find("ButtonON/Button").SendMessage("OnClick");
+			Run("wait 2", "tap Popup/Window/OKButton");
+			Assert.Equal(2, grid.childCount);
+			Assert.Equal(40, UserService.Instance.Player.Stamina);
+
+			var large = grid.GetChild(1);
+			large.Find("ButtonON/Button").SendMessage("OnClick");
+			Run("wait 2");
+			Assert.Equal("これ以上APを回復できません。", Label("Popup/Window/Message"));
+			Assert.Equal("所持数ｘ1", large.Find("DateLabel").GetComponent<UILabel>().text);
+		}
+	}
+}
