@@ -91,7 +91,7 @@ namespace GameServer
 				user["al"] = Map("a", p.Degree.AssetName, "b", p.Degree.Id, "c", p.Degree.Name);
 			}
 			var party = p.CurrentParty;
-			var leader = party == null ? null : p.FindUnit(party.LeaderId);
+			var leader = p.FindUnit(p.LeaderUnitId) ?? (party == null ? null : p.FindUnit(party.LeaderId));
 			if (leader != null) {
 				user["ak"] = UnitShape(seed, leader);
 			}
@@ -120,7 +120,7 @@ namespace GameServer
 		// API.UserUnitResponse (optional Dressup "i" left out).
 		static Dictionary<string, object> UnitShape(Seed seed, Unit u) {
 			var master = seed.UnitMaster(u.MasterId);
-			return Map(
+			return UnitParts(seed, u, Map(
 				"a", new List<object>(),
 				"b", u.Atk,
 				"c", u.AwakeCount,
@@ -147,12 +147,12 @@ namespace GameServer
 				"y", 0,
 				"z", 0,
 				"aa", u.TotalExp,
-				"ab", 0);
+				"ab", 0));
 		}
 
 		// API.UnitMasterDataResponse (optional BaseEffect "k" and LeaderSkill "q" left out).
 		static Dictionary<string, object> UnitMasterShape(UnitMaster m) {
-			return Map(
+			return UnitMasterParts(m, Map(
 				"a", new List<object>(),
 				"b", SkillShape(m.Skill),
 				"c", m.AddSellPrice,
@@ -182,7 +182,7 @@ namespace GameServer
 				"ac", m.Speed,
 				"ad", 0,
 				"ae", m.TypeId,
-				"af", new List<object>());
+				"af", new List<object>()));
 		}
 
 		// API.UnitActiveSkillResponse.

@@ -26,7 +26,7 @@ public class UnitListItem : MonoBehaviour
     /// <summary>
     /// 選択できるか(できない時は押しても onClickDelegate を呼ばない)
     /// </summary>
-    public bool IsSelectable { get; set; }
+    public bool IsSelectable { get; set; } = true;
 
     private UIButton Button
     {
@@ -104,11 +104,10 @@ public class UnitListItem : MonoBehaviour
         {
             button = ownButton;
         }
-        IsSelectable = true;
-        EventDelegate.Add(Button.onClick, OnClick);
+        EventDelegate.Add(Button.onClick, OnItemClick);
     }
 
-    public void OnClick()
+    private void OnItemClick()
     {
         if (onClickDelegate != null && IsSelectable)
         {

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// スクロールビューの見えている範囲の外にある項目を非アクティブにする(項目の多い一覧を軽くする)
-/// 範囲はこのオブジェクトか親のUIPanelのクリップ範囲
+/// 範囲はこのオブジェクトか親のUIPanelのクリップ範囲 (UIPanelがなければ全て見える)
 /// </summary>
 public class ScrollViewItemActiveSwitcher : MonoBehaviour {
 	private List<UIWidget> itemList = new List<UIWidget>();
@@ -24,17 +24,14 @@ public class ScrollViewItemActiveSwitcher : MonoBehaviour {
 	private void UpdateActive() {
 		if (panel == null) {
 			panel = NGUITools.FindInParents<UIPanel>(gameObject);
-			if (panel == null) {
-				return;
-			}
 		}
 
-		Vector3[] panelCorners = panel.worldCorners;
+		Vector3[] panelCorners = panel == null ? null : panel.worldCorners;
 		foreach (var item in itemList) {
 			if (item == null) {
 				continue;
 			}
-			bool visible = Overlaps(item.worldCorners, panelCorners);
+			bool visible = panelCorners == null || Overlaps(item.worldCorners, panelCorners);
 			if (item.gameObject.activeSelf != visible) {
 				item.gameObject.SetActive(visible);
 			}

@@ -1,0 +1,100 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>The unit screens, reached from the my page's unit footer as a player would.</summary>
+	[Collection("Game")]
+	public class UnitTests
+	{
+		const string List = "Title/L2/UnitList";
+
+		readonly GameFixture game;
+
+		public UnitTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		static string Label(string path)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponent<UILabel>().text;
+		}
+
+		static void Run(params string[] lines)
+		{
+			foreach (var line in lines) {
+				Program.Run(line);
+			}
+		}
+
+		static UserService User
+		{
+			get { return UserService.Instance; }
+		}
+
+		// A new player on the unit menu, then the menu's entry (OnUnitListClick, OnSellClick ...).
+		void OpenUnitMenu(string entry)
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
+				"send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory " + entry, "wait 3");
+		}
+
+		// The list's items in the order shown.
+		static UnitListItem[] Items()
+		{
+			return Program.Find(List + "/grid").GetComponent<UISimpleGrid>().GetChildList()
+				.Select(t => t.GetComponent<UnitListItem>()).ToArray();
+		}
+
+		static void Tap(string unitId)
+		{
+			Items().First(i => i.unit.Id == unitId).SendMessage("OnClick");
+			Run("wait 1");
+		}
+
+		[Fact]
+		public void UnitListShowsTheUnitsAndOpensTheDetail()
+		{
+			OpenUnitMenu("OnUnitListClick");
+			Assert.Equal("ユニット一覧", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+			Assert.Equal("6/100", Label(List + "/countLabel"));
+			Assert.Equal(new[] { "u1", "u2", "u3", "u4", "u5", "u6" }, Items().Select(i => i.unit.Id).OrderBy(id => id));
+			Assert.True(Items().First(i => i.unit.Id == "u4").transform.Find("newBadge").gameObject.activeSelf);
+
+			Tap("u4");
+			const string name = "Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName";
+			Assert.Equal("見習い騎士ルカ", Label(name));
+			Assert.Equal("騎士の心得", Label("Title/L2/UnitDetail/DetailBottomAnchors/DetailBottomTween/FooterStatus/Content/SkillDetail/LeaderSkill/SkillLabel/SkillName"));
+		}
+
+		[Fact]
+		public void SellingUnitsPaysTheirPriceAndUnitsInUseCannotBeChosen()
+		{
+			OpenUnitMenu("OnSellClick");
+			const string footer = "Title/L3/FunctionFooter/Sell";
+			Tap("u1");
+			Tap("u2");
+			Assert.Equal("0 / 10", Label(footer + "/Pick/Number"));
+			Tap("u5");
+			Tap("u6");
+			Assert.Equal("2 / 10", Label(footer + "/Pick/Number"));
+			Assert.Equal("1,300", Label(footer + "/Amount/Number"));
+
+			Run("tap " + footer + "/OK");
+			Assert.Contains("1,300ゼル", Label("Popup/Window/Message"));
+			Assert.Contains("★3以上のユニットが含まれています。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+
+			Assert.Equal(2300, User.Player.Coin);
+			Assert.Equal("4/100", Label(List + "/countLabel"));
+			Assert.DoesNotContain(Items(), i => i.unit.Id == "u5" || i.unit.Id == "u6");
+			Assert.Equal("0 / 10", Label(footer + "/Pick/Number"));
+		}
+	}
+}
