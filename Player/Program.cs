@@ -62,7 +62,7 @@ namespace Player
 				Console.Write(Show(words.Length > 1 ? Find(words[1]) : null));
 				break;
 			case "tap":
-				Send(words, 1, "OnClick", null);
+				Send(new[] { words[0], line.Substring(words[0].Length).Trim() }, 1, "OnClick", null);
 				break;
 			case "send":
 				Send(words, 3, words.Length > 2 ? words[2] : null, words.Length > 3 ? words[3] : null);
@@ -104,25 +104,27 @@ namespace Player
 		{
 			var names = path.Trim('/').Split('/');
 			foreach (var rootObject in Host.RootObjects) {
-				if (rootObject.name != names[0]) {
-					continue;
-				}
-				var current = rootObject.transform;
-				for (var i = 1; current != null && i < names.Length; i++) {
-					Transform next = null;
-					for (var c = 0; c < current.childCount; c++) {
-						if (current.GetChild(c).name == names[i]) {
-							next = current.GetChild(c);
-							break;
-						}
-					}
-					current = next;
-				}
-				if (current != null) {
-					return current.gameObject;
+				var found = Find(rootObject.transform, names, 0);
+				if (found != null) {
+					return found.gameObject;
 				}
 			}
 			return null;
+		}
+
+		// Among children of the same name, the first that has the rest of the path.
+		static Transform Find(Transform node, string[] names, int i)
+		{
+			if (node.name != names[i]) {
+				return null;
+			}
+			for (var c = 0; i + 1 < names.Length && c < node.childCount; c++) {
+				var found = Find(node.GetChild(c), names, i + 1);
+				if (found != null) {
+					return found;
+				}
+			}
+			return i + 1 < names.Length ? null : node;
 		}
 
 		public static string Show(GameObject from)

@@ -152,7 +152,7 @@ namespace GameServer
 
 		// API.UnitMasterDataResponse (optional BaseEffect "k" and LeaderSkill "q" left out).
 		static Dictionary<string, object> UnitMasterShape(UnitMaster m) {
-			return Map(
+			return UnitMasterParts(m, Map(
 				"a", new List<object>(),
 				"b", SkillShape(m.Skill),
 				"c", m.AddSellPrice,
@@ -182,7 +182,7 @@ namespace GameServer
 				"ac", m.Speed,
 				"ad", 0,
 				"ae", m.TypeId,
-				"af", new List<object>());
+				"af", new List<object>()));
 		}
 
 		// API.UnitActiveSkillResponse.
@@ -202,7 +202,7 @@ namespace GameServer
 		}
 
 		static Dictionary<string, object> PartyShape(Party party) {
-			return Map("a", party.Id, "b", party.LeaderId, "c", party.MemberIds.Cast<object>().ToList());
+			return Map("a", party.Id, "b", party.LeaderId, "c", party.MemberIds.Cast<object>().Concat(Enumerable.Repeat<object>(null, 4 - party.MemberIds.Count)).ToList());
 		}
 
 		static Dictionary<string, object> ChapterShape(Chapter c) {

@@ -8,7 +8,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-	public sealed class State
+	public sealed partial class State
 	{
 		static readonly JsonSerializerOptions Json = new JsonSerializerOptions {
 			PropertyNamingPolicy = JsonNamingPolicy.SnakeCaseLower,
@@ -254,7 +254,7 @@ namespace GameServer
 		public bool StaminaNotification;
 	}
 
-	public sealed class Unit
+	public sealed partial class Unit
 	{
 		public string Id;
 		public int MasterId;
@@ -270,7 +270,7 @@ namespace GameServer
 		public int CreatedAt;
 	}
 
-	public sealed class UnitMaster
+	public sealed partial class UnitMaster
 	{
 		public int Id;
 		public string Name;

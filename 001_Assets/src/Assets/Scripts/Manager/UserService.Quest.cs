@@ -162,7 +162,7 @@ public partial class UserService {
 
 	public SoloMultiSwitch.Position QuestSwitchPosition(Stage stage) {
 		SoloMultiSwitch.Position position;
-		return questSwitchPositions.TryGetValue(stage.Id, out position) ? position : default(SoloMultiSwitch.Position);
+		return questSwitchPositions.TryGetValue(stage.Id, out position) ? position : SoloMultiSwitch.Position.Solo;
 	}
 
 	public void SaveQuestSwitchPosition(Stage stage, SoloMultiSwitch.Position position) {

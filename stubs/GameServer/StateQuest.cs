@@ -1,0 +1,45 @@
+// Stand-in for the game server: the quest state (friends and guests as helpers, AP cure price).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	public sealed partial class State
+	{
+		// Helpers offered as guests: the other players, neither the player nor a friend, the highest rank first.
+		public IEnumerable<Player> Guests(Player player) {
+			return players.Where(p => p != player && !player.FriendIds.Contains(p.Id)).OrderByDescending(p => p.Rank);
+		}
+
+		public Player FindPlayer(string id) {
+			return players.FirstOrDefault(p => p.Id == id);
+		}
+	}
+
+	public sealed partial class Seed
+	{
+		public int CureStaminaStones;
+	}
+
+	public sealed partial class Player
+	{
+		public List<string> FriendIds = new List<string>();
+
+		public Unit Leader {
+			get { return CurrentParty == null ? null : FindUnit(CurrentParty.LeaderId); }
+		}
+	}
+
+	public sealed partial class UnitMaster
+	{
+		public LeaderSkill LeaderSkill;
+	}
+
+	public sealed class LeaderSkill
+	{
+		public int Id;
+		public string Name;
+		public int TargetId;
+		public int TypeId;
+	}
+}

@@ -1,0 +1,102 @@
+using System.Linq;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>The quest screens from the my page: chapter and area, stage and difficulty, helper, party, quest start.</summary>
+	[Collection("Game")]
+	public class QuestTests
+	{
+		const string Areas = "Title/L2/MainStoryChapterAreaSelect/AreaAnchor/Tween/Chapter1/Areas/";
+		const string Stages = "Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid";
+		const string Difficulties = "Title/L2/StageSelect/DifficultyAnchor/Tween/Scroll View/grid";
+		const string Helpers = "Title/L2/FriendSelect/ListTween/List/Scroll View/grid";
+
+		readonly GameFixture game;
+
+		public QuestTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		static string Label(string path)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponent<UILabel>().text;
+		}
+
+		static string[] Labels(string grid, string label)
+		{
+			var go = Program.Find(grid);
+			Assert.True(go != null, "missing " + grid);
+			return go.GetComponentsInChildren<UILabel>().Where(l => l.name == label).Select(l => l.text).ToArray();
+		}
+
+		static void Run(params string[] lines)
+		{
+			foreach (var line in lines) {
+				Program.Run(line);
+			}
+		}
+
+		void StartNewPlayer()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+		}
+
+		// From the my page to the difficulty list of the first stage (the newest) of the first area.
+		static void OpenStage()
+		{
+			Run("send Title/Game OnQuestTap", "wait 3", "tap " + Areas + "1/button", "wait 3",
+				"tap " + Stages + "/QuestListItem(Clone)/Quest", "wait 3");
+		}
+
+		// The difficulty (index into the list) to the helper select.
+		static void OpenHelpers(int difficulty)
+		{
+			var items = Program.Find(Difficulties + "/QuestListItem(Clone)").transform.parent;
+			items.GetChild(difficulty).Find("Quest").gameObject.SendMessage("OnClick");
+			Run("wait 3");
+		}
+
+		[Fact]
+		public void AreasOfTheChapterLeadToStagesAndTheirDifficulties()
+		{
+			StartNewPlayer();
+			Run("send Title/Game OnQuestTap", "wait 3");
+			Assert.Equal("1始まりの森", Label(Areas + "1/nameLabel"));
+			Assert.Equal("2霧の湖", Label(Areas + "2/nameLabel"));
+
+			Run("tap " + Areas + "1/button", "wait 3");
+			Assert.Equal("始まりの森", Label("Title/L2/StageSelect/AreaInformationAnchor/areaTitleLabel"));
+			Assert.Equal(new[] { "森の奥", "森の入口" }, Labels(Stages, "TitleLabel"));
+			Assert.Equal(new[] { "ゴブリン", "スライム" }, Labels(Stages, "EnemyName"));
+
+			Run("tap " + Stages + "/QuestListItem(Clone)/Quest", "wait 3");
+			var difficulties = Program.Find(Difficulties + "/QuestListItem(Clone)").transform.parent.gameObject;
+			Assert.Equal(new[] { "2", "3" }, difficulties.GetComponentsInChildren<UILabel>().Where(l => l.transform.parent.name == "Battle").Select(l => l.text));
+			Assert.Equal(new[] { "5", "18" }, difficulties.GetComponentsInChildren<UILabel>().Where(l => l.transform.parent.name == "Stamina").Select(l => l.text));
+		}
+
+		[Fact]
+		public void HelperAndPartySelectStartTheQuestAndSwitchToTheBattle()
+		{
+			StartNewPlayer();
+			OpenStage();
+			OpenHelpers(0);
+			Assert.Equal("アリス", Labels(Helpers, "Name").First());
+			Assert.Contains("ボブ", Labels(Helpers, "Name"));
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3");
+			Assert.Equal("森の奥 (スタンダード)", Label("Title/L2/PartySelect/tween/Title/Label"));
+			Assert.Equal("パーティ1", Label("Title/L2/PartySelect/tween/partyList/Scroll View/Carousel/PartySelectItem(Clone)/PartyNumber"));
+
+			Run("send Title/L2/PartySelect OnQuestStartClick", "wait 5");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(15, UserService.Instance.Player.CurrentStamina);
+			Assert.Equal(11, UserService.Instance.ChallengingQuest.questId);
+		}
+	}
+}
