@@ -217,7 +217,7 @@ namespace GameServer
 		}
 
 		static Dictionary<string, object> PartyShape(Party party) {
-			return Map("a", party.Id, "b", party.LeaderId, "c", party.MemberIds.Cast<object>().ToList());
+			return Map("a", party.Id, "b", party.LeaderId, "c", party.MemberIds.Cast<object>().Concat(Enumerable.Repeat<object>(null, 4 - party.MemberIds.Count)).ToList());
 		}
 
 		static Dictionary<string, object> ChapterShape(Chapter c) {
