@@ -108,7 +108,7 @@ namespace GameServer
 			bool serverUpdate = !string.IsNullOrEmpty(serverVersion) && serverVersion != seed.ServerVersion;
 
 			var badge = Map(
-				"a", seed.Gachas.Any(g => g.Free),
+				"a", CanGachaFree(seed, player),
 				"b", 0, "c", 0, "d", 0, "e", 0,
 				"f", false,
 				"g", false,

@@ -6,35 +6,6 @@ namespace GameServer
 {
 	static partial class Handlers
 	{
-		// GachaInfoRequest: a IsLogin. GachaInfoResponse: a Gachas, c ShowLimitedBadge, d GachaBadgeInfos.
-		static Dictionary<string, object> GachaInfo(Call call, Dictionary<string, object> request) {
-			var gachas = call.State.Seed.Gachas;
-			return Map(
-				"a", List(gachas, g => Map(
-					"a", new List<object>(),
-					"b", g.Cost,
-					"c", g.CostName,
-					"e", g.DropNum,
-					"f", g.Free,
-					"g", g.Id,
-					"h", Map(
-						"a", new List<object>(),
-						"b", g.BannerId,
-						"c", g == gachas[0],
-						"d", g.Id,
-						"e", g.Name,
-						"f", 0,
-						"g", g.TabIndex,
-						"i", 0),
-					"i", g.Name,
-					"j", g.PayType,
-					"k", g.PositionTypeId,
-					"l", g.Spotlight,
-					"o", g.ButtonPopup)),
-				"c", false,
-				"d", new List<object>());
-		}
-
 		// ItemListResponse: a Items.
 		static Dictionary<string, object> ItemList(Call call, Dictionary<string, object> request) {
 			return Map("a", List(call.Player.Items.Where(i => i.Count > 0), ItemShape));

@@ -381,7 +381,7 @@ namespace GameServer
 		public int RetryCount;
 	}
 
-	public sealed class Gacha
+	public sealed partial class Gacha
 	{
 		public int Id;
 		public string Name;

@@ -1,0 +1,209 @@
+// Stand-in for the game server: the gachas (top, detail, tickets) and drawing from a gacha's lineup with its rates.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	static partial class Handlers
+	{
+		static readonly Random GachaRandom = new Random();
+
+		// GachaInfoRequest: a IsLogin. GachaInfoResponse: a Gachas, c ShowLimitedBadge, d GachaBadgeInfos (GachaBadgeInfoResponse: a EndAt, b Id).
+		static Dictionary<string, object> GachaInfo(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			var limited = seed.Gachas.Where(g => g.Campaigns.Any(c => CampaignRunning(c)));
+			return Map(
+				"a", List(seed.Gachas, g => GachaShape(seed, call.Player, g)),
+				"c", limited.Any(),
+				"d", List(limited, g => Map("a", g.Campaigns.Where(c => CampaignRunning(c)).Max(c => c.EndAt), "b", g.Id)));
+		}
+
+		// GachaTicketInfoResponse: a Gachas (the gachas that tickets call).
+		static Dictionary<string, object> GachaTicketInfo(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			return Map("a", List(seed.TicketGachas, g => GachaShape(seed, call.Player, g)));
+		}
+
+		// GachaDetailRequest: a Id. GachaDetailResponse: a GachaRates (a RarityId, b Rate), b Lineups (BallLineupResponse).
+		static Dictionary<string, object> GachaDetail(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			var gacha = FindGachaOrFail(seed, Int(request, "a"));
+			return Map(
+				"a", List(gacha.Rates, r => Map("a", r.RarityId, "b", r.Rate)),
+				"b", List(gacha.Lineup.Select(seed.UnitMaster), m => Map(
+					"a", m.Name,
+					"b", m.RarityId,
+					"c", m.AttributeId,
+					"d", m.Id.ToString(),
+					"e", m.RealmId,
+					"f", m.TypeId,
+					"g", m.MaxAtk,
+					"h", m.MaxHp,
+					"i", m.Speed)));
+		}
+
+		// ExecuteGachaRequest: a Count, b Id, c IsFreeGacha, d IsFreeReleasedExecute.
+		// ExecuteGachaResponse: b NewItems, c NewUnits, d PlayGradeUpAnimation, e Results, f UpdatedUnits, g Updates, h Wallet.
+		static Dictionary<string, object> ExecuteGacha(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			var player = call.Player;
+			var gacha = FindGachaOrFail(seed, Int(request, "b"));
+			int count = Math.Max(1, Math.Min(Int(request, "a"), 10));
+			int now = State.Now();
+			var newItems = new List<object>();
+			var updates = new List<object>();
+			int draws = gacha.DropNum;
+
+			if (Bool(request, "c")) {
+				if (!gacha.Free || !CanGachaFree(seed, player)) {
+					throw new ApiError(400, "本日の無料コールは終了しました。");
+				}
+				player.FreeGachaDay = GachaDay(now);
+			} else if (Bool(request, "d")) {
+				if (gacha.FreeReleaseHours == 0 || FreeReleasedAt(player, gacha) > now) {
+					throw new ApiError(400, "無料コールはまだご利用いただけません。");
+				}
+				player.GachaFreeReleasedAt[gacha.Id] = now + gacha.FreeReleaseHours * 3600;
+			} else if (gacha.Free) {
+				if (player.FreeGachaPoint < gacha.Cost * count) {
+					throw new ApiError(400, "コールPtが足りません。");
+				}
+				player.FreeGachaPoint -= gacha.Cost * count;
+				updates.Add(Map("a", "free_gacha_point", "b", player.FreeGachaPoint));
+				draws = count;
+			} else if (gacha.PayType == Gacha.PayTicket) {
+				var ticket = player.Items.FirstOrDefault(i => i.Type == "gacha_ticket" && Convert.ToInt32(State.Plain(i.Params)["gacha_id"]) == gacha.Id);
+				if (ticket == null || ticket.Count < gacha.Cost) {
+					throw new ApiError(400, "コールチケットが足りません。");
+				}
+				ticket.Count -= gacha.Cost;
+				newItems.Add(ItemShape(ticket));
+			} else if (gacha.PayType == Gacha.PayStone) {
+				SpendStones(player, gacha.Cost);
+			} else {
+				throw new ApiError(400, "このコールは実行できません。");
+			}
+
+			var results = new List<object>();
+			var newUnits = new List<object>();
+			for (int i = 0; i < draws; i++) {
+				var master = DrawGachaUnit(seed, gacha);
+				bool isNew = !player.Units.Any(u => u.MasterId == master.Id);
+				var unit = new Unit {
+					Id = "g" + Guid.NewGuid().ToString("N").Substring(0, 12), MasterId = master.Id, Level = 1, NextExp = 100,
+					Hp = master.BaseHp, Atk = master.BaseAtk, SkillLevel = 1, CreatedAt = now
+				};
+				player.Units.Add(unit);
+				newUnits.Add(UnitShape(seed, unit));
+				results.Add(Map("a", 1, "c", Map("b", unit.Id, "c", master.Id, "d", master.RarityId, "e", isNew ? 1 : 0)));
+			}
+			return Map(
+				"b", newItems,
+				"c", newUnits,
+				"d", false,
+				"e", results,
+				"f", new List<object>(),
+				"g", updates,
+				"h", WalletShape(player));
+		}
+
+		// Luna stones: the free ones go first; too few answer 1001 (the client offers the shop).
+		static void SpendStones(Player player, int cost) {
+			if (player.FreeStone + player.PayStone < cost) {
+				throw new ApiError(1001, "ルナストーンが足りません。");
+			}
+			int free = Math.Min(player.FreeStone, cost);
+			player.FreeStone -= free;
+			player.PayStone -= cost - free;
+		}
+
+		static Gacha FindGachaOrFail(Seed seed, int id) {
+			var gacha = seed.FindGacha(id);
+			if (gacha == null || (gacha.BeginAt > 0 && gacha.BeginAt > State.Now()) || (gacha.EndAt > 0 && gacha.EndAt <= State.Now())) {
+				throw new ApiError(404, "このコールは終了しました。");
+			}
+			return gacha;
+		}
+
+		// A rarity by the gacha's rates, then one unit of that rarity from its lineup.
+		static UnitMaster DrawGachaUnit(Seed seed, Gacha gacha) {
+			var lineup = gacha.Lineup.Select(seed.UnitMaster).ToList();
+			var rates = gacha.Rates.Where(r => lineup.Any(m => m.RarityId == r.RarityId)).ToList();
+			double roll = GachaRandom.NextDouble() * rates.Sum(r => r.Rate);
+			var rate = rates.Last();
+			foreach (var r in rates) {
+				if (roll < r.Rate) {
+					rate = r;
+					break;
+				}
+				roll -= r.Rate;
+			}
+			var candidates = lineup.Where(m => m.RarityId == rate.RarityId).ToList();
+			return candidates[GachaRandom.Next(candidates.Count)];
+		}
+
+		// The daily free call of the point gachas.
+		static bool CanGachaFree(Seed seed, Player player) {
+			return seed.Gachas.Any(g => g.Free) && player.FreeGachaDay != GachaDay(State.Now());
+		}
+
+		static string GachaDay(int now) {
+			return DateTimeOffset.FromUnixTimeSeconds(now).ToOffset(TimeSpan.FromHours(9)).ToString("yyyy-MM-dd");
+		}
+
+		static int FreeReleasedAt(Player player, Gacha gacha) {
+			int at;
+			return player.GachaFreeReleasedAt.TryGetValue(gacha.Id, out at) ? at : 1;
+		}
+
+		static bool CampaignRunning(GachaCampaign c) {
+			int now = State.Now();
+			return c.BeginAt <= now && now <= c.EndAt;
+		}
+
+		// GachaResponse: a Campaigns, b Cost, c CostName, e DropNum, f Free, g Id, h Interface, i Name, j PayType,
+		// k PositionTypeId, l Spotlight, m BeginAt, n EndAt, o ButtonPopup, p FreeReleasedAt.
+		static Dictionary<string, object> GachaShape(Seed seed, Player player, Gacha g) {
+			var shape = Map(
+				"a", List(g.Campaigns, c => {
+					var campaign = Map("a", c.BeginAt, "b", c.EndAt, "c", g.Id, "d", c.Id, "e", c.IsFirstLimited, "f", c.Name, "h", c.TypeId);
+					if (c.OverridedInterfaceId != 0) {
+						campaign["g"] = GachaUiShape(seed.GachaUi(c.OverridedInterfaceId));
+					}
+					return campaign;
+				}),
+				"b", g.Cost,
+				"c", g.CostName,
+				"e", g.DropNum,
+				"f", g.Free,
+				"g", g.Id,
+				"h", GachaUiShape(seed.GachaUi(g.InterfaceId)),
+				"i", g.Name,
+				"j", g.PayType,
+				"k", g.PositionTypeId,
+				"l", g.Spotlight,
+				"m", g.BeginAt,
+				"n", g.EndAt,
+				"o", g.ButtonPopup);
+			if (g.FreeReleaseHours > 0) {
+				shape["p"] = FreeReleasedAt(player, g);
+			}
+			return shape;
+		}
+
+		// GachaInterfaceResponse: a BalloonText, b BannerId, c DefaultTab, d Id, e Name, f PickupId, g TabIndex, h TabTitle, i DefaultPriority.
+		static Dictionary<string, object> GachaUiShape(GachaUi ui) {
+			return Map(
+				"a", ui.BalloonText.Cast<object>().ToList(),
+				"b", ui.BannerId,
+				"c", ui.DefaultTab,
+				"d", ui.Id,
+				"e", ui.Name,
+				"f", ui.PickupId,
+				"g", ui.TabIndex,
+				"h", ui.TabTitle,
+				"i", ui.DefaultPriority);
+		}
+	}
+}

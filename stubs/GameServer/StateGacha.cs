@@ -1,0 +1,74 @@
+// Stand-in for the game server: the gachas' seed (interfaces, campaigns, lineups and rates) and what a player has drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	public sealed partial class Seed
+	{
+		public List<GachaUi> GachaInterfaces;
+		public List<Gacha> TicketGachas;
+
+		public GachaUi GachaUi(int id) {
+			return GachaInterfaces.FirstOrDefault(i => i.Id == id);
+		}
+
+		public Gacha FindGacha(int id) {
+			return Gachas.Concat(TicketGachas).FirstOrDefault(g => g.Id == id);
+		}
+	}
+
+	public sealed partial class Player
+	{
+		// Gacha id -> when its free call is released again (absent: released now).
+		public Dictionary<int, int> GachaFreeReleasedAt = new Dictionary<int, int>();
+		// The day (yyyy-MM-dd, server time) of the last daily free call of a point gacha.
+		public string FreeGachaDay;
+	}
+
+	public sealed partial class Gacha
+	{
+		public string Description;
+		public int InterfaceId;
+		public int BeginAt;
+		public int EndAt;
+		public int FreeReleaseHours;
+		public List<GachaCampaign> Campaigns = new List<GachaCampaign>();
+		public List<int> Lineup = new List<int>();
+		public List<GachaRate> Rates = new List<GachaRate>();
+
+		public const int PayStone = 1;
+		public const int PayTicket = 3;
+	}
+
+	public sealed class GachaUi
+	{
+		public int Id;
+		public string Name;
+		public List<string> BalloonText;
+		public int BannerId;
+		public int PickupId;
+		public int TabIndex;
+		public string TabTitle;
+		public bool DefaultTab;
+		public int DefaultPriority;
+	}
+
+	public sealed class GachaCampaign
+	{
+		public int Id;
+		public string Name;
+		public int TypeId;
+		public bool IsFirstLimited;
+		public int BeginAt;
+		public int EndAt;
+		public int OverridedInterfaceId;
+	}
+
+	public sealed class GachaRate
+	{
+		public int RarityId;
+		public float Rate;
+	}
+}

@@ -1,0 +1,107 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>The gacha from the my page, driven from the Player: top, lineup, calls and tickets.</summary>
+	[Collection("Game")]
+	public class GachaTests
+	{
+		const string Category = "Title/L2/CallCategoryPanel/CallCategory/CategoryAnchor/CategoryTween/Category/WrapContents/";
+		const string Tab = "Title/L2/CallCategoryPanel/CallCategory/CategoryAnchor/CategoryTween/Tab/WrapContents/";
+
+		readonly GameFixture game;
+
+		public GachaTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		static string Label(string path)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponent<UILabel>().text;
+		}
+
+		static bool Active(string path)
+		{
+			var go = Program.Find(path);
+			return go != null && go.activeInHierarchy;
+		}
+
+		static void Run(params string[] lines)
+		{
+			foreach (var line in lines) {
+				Program.Run(line);
+			}
+		}
+
+		void OpenGachaTop()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
+				"send Title/Game OnGachaTap", "wait 5");
+		}
+
+		static int UnitCount
+		{
+			get { return UserService.Instance.UnitMap.Count; }
+		}
+
+		[Fact]
+		public void GachaTopShowsTheCategoriesCostsFreeCallsAndCampaigns()
+		{
+			OpenGachaTop();
+
+			Assert.Equal("400", Label(Category + "0/callPointLabel"));
+			Assert.Equal("1日1回無料でコール", Label(Category + "0/leftButton/label"));
+			Assert.Equal("無料でコール", Label(Category + "1/leftButton/titleLabel"));
+			Assert.Equal("1日1回無料", Label(Category + "1/leftButton/popupLabel"));
+			Assert.Equal("チケットコールへ", Label(Category + "2/centerButton/titleLabel"));
+			Assert.Equal("500個で10コール", Label(Category + "3/rightButton/label"));
+			Assert.True(Active(Category + "3/saleSprite"));
+			Assert.True(Active(Tab + "0/CommonBadge/Free"));
+			Assert.Equal("50", Label("Title/L2/CallCategoryPanel/LunaStone/Label"));
+
+			Run("tap " + Tab + "3", "wait 2");
+			Assert.Equal("期間限定の10連コールです。", Label("Title/L2/CallCategoryPanel/CallCategory/BalloonAnchor/BalloonTween/Label"));
+		}
+
+		[Fact]
+		public void FreeCallDrawsAUnitFromTheLineupAndItJoinsTheUnits()
+		{
+			OpenGachaTop();
+			var before = UnitCount;
+
+			Run("tap " + Category + "0/leftButton/button", "wait 1");
+			Assert.Equal("無料コールを実行します。\nよろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("GachaController", GameKit.LocateService.Instance.CurrentControllerName);
+			Run("tap Title/L4/CallAnimationPanel/TextAreaPanel/Anchor/SkipButton", "wait 5");
+
+			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(before + 1, UnitCount);
+			var name = Label("Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName");
+			Assert.Contains(name, new[] { "剣士レオン", "弓使いミナ", "盾騎士ガルド", "魔導士ルカ" });
+			Assert.Contains(UserService.Instance.UnitMap.Values, u => u.Master.Name == name);
+		}
+
+		[Fact]
+		public void TooFewStonesForTheTenCallOffersTheShop()
+		{
+			OpenGachaTop();
+			var before = UnitCount;
+
+			Run("tap " + Tab + "3", "wait 2", "tap " + Category + "3/rightButton/button", "wait 1");
+			Assert.Equal("限定10連コールで\n500ルナストーンを消費して\nコールしますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+
+			Assert.Equal("ルナストーンが足りません。\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
+			Assert.Equal(before, UnitCount);
+			Assert.Equal(50, UserService.Instance.Player.Wallet.Count);
+		}
+	}
+}
