@@ -71,6 +71,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LineupListsTheUnitsOfEachRarityAndBackReturnsToTheTop()
+		{
+			const string List = "Title/L2/CallDetailPanel/CallDetail/List/";
+			OpenGachaTop();
+
+			Run("tap " + Category + "1/lineupButton", "wait 3");
+			Assert.Equal("聖女セシリア", Label(List + "5/Scroll View/grid/CallDetailItem(Clone)/Name"));
+			Run("tap Title/L2/CallDetailPanel/CallDetail/Tab/4", "wait 2");
+			var names = Program.Find(List + "4/Scroll View/grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "Name").Select(l => l.text);
+			Assert.Equal(new[] { "魔導士ルカ", "槍兵ジン" }, names);
+			Assert.Equal("HP:4600", Label(List + "4/Scroll View/grid/CallDetailItem(Clone)/Hp"));
+
+			Run("send Title/Game OnBackTap", "wait 3");
+			Assert.True(Active(Category + "1/lineupButton"));
+			Assert.False(Active("Title/L2/CallDetailPanel"));
+		}
+
+		[Fact]
 		public void FreeCallDrawsAUnitFromTheLineupAndItJoinsTheUnits()
 		{
 			OpenGachaTop();
