@@ -108,6 +108,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TicketCallSpendsATicketOfItsGacha()
+		{
+			const string Ticket = "Title/L2/GachaTicketPanel/GachaTicket/";
+			OpenGachaTop();
+			var before = UnitCount;
+
+			Run("tap " + Tab + "2", "wait 2", "tap " + Category + "2/centerButton/button", "wait 3");
+			Assert.Equal("× 1", Label(Ticket + "Scroll View/Grid/1/Item/Number"));
+			Assert.Equal("× 2", Label(Ticket + "Scroll View/Grid/2/Item/Number"));
+			Assert.Equal("チケット1枚でコールする", Label(Ticket + "Button"));
+
+			Run("tap " + Ticket + "Button", "wait 1");
+			Assert.Equal("プレミアムチケットを1枚使用してプレミアムコールを行いますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1", "tap Title/L4/CallAnimationPanel/TextAreaPanel/Anchor/SkipButton", "wait 5");
+
+			Assert.Equal(before + 1, UnitCount);
+			Assert.Equal(1, UserService.Instance.ItemMap[Item.GetSeqId(ItemType.GachaTicket, 2)].Count);
+			var name = Label("Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName");
+			Assert.Contains(name, new[] { "魔導士ルカ", "槍兵ジン", "聖女セシリア", "竜騎士アルマ" });
+		}
+
+		[Fact]
 		public void TooFewStonesForTheTenCallOffersTheShop()
 		{
 			OpenGachaTop();
