@@ -117,6 +117,7 @@ namespace GameServer
 				"m", 0,
 				"n", List(seed.Gachas, g => g.Id),
 				"o", false);
+			FriendBadge(player, badge);
 
 			var notifications = new List<object>();
 			if (player.Stamina < player.MaxStamina) {

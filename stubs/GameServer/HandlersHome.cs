@@ -81,30 +81,6 @@ namespace GameServer
 				"e", 0);
 		}
 
-		// UserTopicListResponse: a UserTopics (UserTopicResponse: a Index, b Mute, c Topic).
-		static Dictionary<string, object> UserTopicList(Call call, Dictionary<string, object> request) {
-			return Map("a", List(call.Player.Topics, t => Map("a", t.Index, "b", t.Mute, "c", TopicShape(t))));
-		}
-
-		// FetchTopicsResponse: a Topics (the player's followed topics; no messages are kept).
-		static Dictionary<string, object> FetchTopics(Call call, Dictionary<string, object> request) {
-			return Map("a", List(call.Player.Topics, TopicShape));
-		}
-
-		// TopicResponse: a DataId, b Follower, c Genre, d Id, e IsFollow, f Messages, g Name, h OrderNum, i ShortName.
-		static Dictionary<string, object> TopicShape(Topic t) {
-			return Map(
-				"a", t.DataId,
-				"b", t.Follower,
-				"c", Map("a", t.GenreId),
-				"d", t.Id,
-				"e", true,
-				"f", new List<object>(),
-				"g", t.Name,
-				"h", t.Index,
-				"i", t.ShortName);
-		}
-
 		// CampaignListResponse: a QuestCampaigns, b TrainingCampaigns, c LunaStoneCampaigns (none are running).
 		static Dictionary<string, object> CampaignList(Call call, Dictionary<string, object> request) {
 			return Map("a", new List<object>(), "b", new List<object>(), "c", new List<object>());

@@ -8,7 +8,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-	public sealed class State
+	public sealed partial class State
 	{
 		static readonly JsonSerializerOptions Json = new JsonSerializerOptions {
 			PropertyNamingPolicy = JsonNamingPolicy.SnakeCaseLower,
