@@ -85,7 +85,7 @@ namespace GameServer
 			var player = JsonSerializer.Deserialize<Player>(JsonSerializer.Serialize(Seed.NewPlayer, Json), Json);
 			lastNumber++;
 			player.Id = Guid.NewGuid().ToString("N");
-			player.Number = lastNumber.ToString("D9");
+			player.Number = lastNumber.ToString("D8");
 			player.MigrationCode = Crypto.RandomToken(10, "ABCDEFGHJKLMNPQRSTUVWXYZ23456789");
 			player.StaminaUpdatedAt = Now();
 			foreach (var unit in player.Units) {

@@ -30,6 +30,15 @@ namespace Game.Tests
 			}
 		}
 
+		// A tap on an object whose path has spaces (the Player's commands split at spaces).
+		static void Tap(string path, float wait = 3)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			go.SendMessage("OnClick");
+			Program.Wait(wait);
+		}
+
 		// The names in a list page's grid, top to bottom.
 		static string[] Names(string page)
 		{
@@ -71,6 +80,70 @@ namespace Game.Tests
 			game.Relaunch(true);
 			Run("wait 5");
 			Assert.Equal(0, UserService.Instance.Badge.NewFriendApplicationCount);
+		}
+	
+		const string FirstItem = "Title/L2/FriendList/List/Scroll View/grid/FriendListPart(Clone)/Friend";
+		const string Buttons = "Title/L2/PlayerInformationPanel/PlayerInformation/BottomCategory/FriendButton/";
+
+		// Taps a button of the player information page and confirms its popup; gives the popup's message.
+		static string Confirm(string button)
+		{
+			Run("tap " + Buttons + button, "wait 1");
+			var message = Label("Popup/Window/Message");
+			Run("tap Popup/Window/OKButton", "wait 3");
+			return message;
+		}
+
+		[Fact]
+		public void ApplicationsAreAcceptedOrRejectedAndFriendsRemovedFromTheirProfile()
+		{
+			StartNewPlayer();
+			OpenFriendMenu("OnPendingApplicationsTap");
+			Tap(FirstItem + "/Accept/Button", 1);
+			Assert.Equal("デイブさんを\nフレンドに登録しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Tap(FirstItem + "/Reject/Button", 1);
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal("現在あなたに届いている\n\nフレンド申請はありません", Label("Title/L2/FriendList/List/Message"));
+
+			Run("send Title/Game OnBackTap", "wait 2", "send Title/L2/FriendMenu OnListTap", "wait 3");
+			Assert.Equal(new[] { "デイブ", "ボブ", "キャロル" }, Names("Title/L2/FriendList"));
+			Tap(FirstItem);
+			Assert.Equal("デイブさんを\n本当にフレンドを解除しますか？", Confirm("Delete"));
+			Assert.Equal("フレンド申請", Label(Buttons + "Apply/Label"));
+			Confirm("Apply");
+			Assert.Equal("申請を取り消す", Label(Buttons + "Delete/Label"));
+			Confirm("Delete");
+			Assert.Equal("フレンド申請", Label(Buttons + "Apply/Label"));
+			Run("send Title/Game OnBackTap", "wait 3");
+			Assert.Equal(new[] { "ボブ", "キャロル" }, Names("Title/L2/FriendList"));
+		}
+
+		[Fact]
+		public void SearchFindsAPlayerByIdAndTheApplicationReachesThem()
+		{
+			StartNewPlayer();
+			OpenFriendMenu("OnSearchTap");
+			const string number = "Title/L2/FriendSearch/Tween/Text/FriendID/BG/Number";
+			Run("send " + number + " set_text 1234567", "send Title/L2/FriendSearch OnInputChanged");
+			Assert.False(Program.Find("Title/L2/FriendSearch/Tween/Search").GetComponent<UIButton>().isEnabled);
+			Run("send " + number + " set_text 99999999", "send Title/L2/FriendSearch OnInputChanged", "send Title/L2/FriendSearch OnSearchClick", "wait 3");
+			Assert.Equal("プレイヤーが見つかりませんでした。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+
+			Run("send " + number + " set_text 10000001", "send Title/L2/FriendSearch OnSearchClick", "wait 3");
+			Assert.Equal("アリス", Label("Title/L2/PlayerInformationPanel/PlayerInformation/RightCategory/FriendDetail/Name/Text"));
+			Confirm("Apply");
+			Assert.Equal("申請を取り消す", Label(Buttons + "Delete/Label"));
+
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
+				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value AB12CD34EF",
+				"send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
+				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5",
+				"send Title/UI/TitleManager OnStartTap", "wait 5");
+			OpenFriendMenu("OnPendingApplicationsTap");
+			Assert.Contains("ゲスト", Names("Title/L2/FriendList"));
 		}
 	}
 }
