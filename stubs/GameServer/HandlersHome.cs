@@ -65,9 +65,9 @@ namespace GameServer
 				"d", new List<object>());
 		}
 
-		// GuildStatusResponse: b SubscriptionGuildIds, c GuildJoinableAt (no guild: "a" absent).
+		// GuildStatusResponse: a Guild (absent without one), b SubscriptionGuildIds, c GuildJoinableAt.
 		static Dictionary<string, object> GuildStatus(Call call, Dictionary<string, object> request) {
-			return Map("b", new List<object>(), "c", 0);
+			return GuildStatusShape(call);
 		}
 
 		// PoolBonusResponse: a CollectZeruByLevel, b Level, c MotionType, d ReceivedAt, e TillNextLevel.
