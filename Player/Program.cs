@@ -53,7 +53,7 @@ namespace Player
 
 		public static bool Run(string line)
 		{
-			var words = line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+			var words = line.Trim().Split(new[] { ' ' }, line.StartsWith("send") ? 4 : 2, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) {
 				return true;
 			}

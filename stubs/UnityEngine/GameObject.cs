@@ -170,7 +170,7 @@ namespace UnityEngine
 			Collect(this, includeInactive, result);
 			if (result.Count == 0 && placeholder && Placeholders.CanAdd(typeof(T)) && typeof(T) != typeof(Component)
 				&& typeof(T) != typeof(Behaviour) && typeof(T) != typeof(MonoBehaviour)) {
-				result.Add((T)(object)AddComponent(typeof(T)));
+				result.Add((T)(object)Placeholders.Create(typeof(T).Name, transform).AddComponent(typeof(T)));
 			}
 		}
 
