@@ -53,7 +53,7 @@ namespace Player
 
 		public static bool Run(string line)
 		{
-			var words = line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+			var words = line.Split(new[] { ' ' }, line.StartsWith("tap ") || line.StartsWith("show ") ? 2 : 4, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) {
 				return true;
 			}

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine: GameObject (components, active flags, tags, lookup, messages).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -170,7 +171,11 @@ namespace UnityEngine
 			Collect(this, includeInactive, result);
 			if (result.Count == 0 && placeholder && Placeholders.CanAdd(typeof(T)) && typeof(T) != typeof(Component)
 				&& typeof(T) != typeof(Behaviour) && typeof(T) != typeof(MonoBehaviour)) {
-				result.Add((T)(object)AddComponent(typeof(T)));
+				// Parts made from prefabs under a placeholder carry it, as a list's items would; else the placeholder itself.
+				var parts = transform.children.Select(t => t.gameObject).Where(g => g.placeholder && (includeInactive || g.activeSelf)).ToList();
+				foreach (var part in parts.Count > 0 ? parts : new List<GameObject> { this }) {
+					result.Add((T)(object)part.AddComponent(typeof(T)));
+				}
 			}
 		}
 

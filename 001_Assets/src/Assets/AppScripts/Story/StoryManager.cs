@@ -104,6 +104,26 @@ public class StoryManager : MonoBehaviour {
 		}
 	}
 
+	// 戻るボタン: 前の段落をもう一度出す
+	public void OnBackTap() {
+		if (!IsPlaying || !CanProceed) {
+			return;
+		}
+		var previous = reader.PreviousParagraph();
+		if (previous == null) {
+			return;
+		}
+		currentParagraph = previous;
+		ShowParagraph();
+	}
+
+	// スキップボタン: 残りの段落を読まずに終える
+	public void OnSkipTap() {
+		if (IsPlaying) {
+			Finish();
+		}
+	}
+
 	void PrepareBackground(Story.StoryParagraph paragraph) {
 		if (string.IsNullOrEmpty(paragraph.background)) {
 			return;

@@ -1,0 +1,106 @@
+using UnityEngine;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>Stories and the tutorial, driven from the Player: the story scene, the archive, tutorial stills and tips, the tutorial's steps.</summary>
+	[Collection("Game")]
+	public class StoryTests
+	{
+		const string Grid = "Title/L2/StoryLog/Tween/StoryAnimation/Chapter/Scroll View/Grid";
+		const string Story = "Title/L4/Story";
+
+		readonly GameFixture game;
+
+		public StoryTests(GameFixture game) => this.game = game;
+
+		static string Label(string path) => Program.Find(path).GetComponent<UILabel>().text;
+
+		static bool Active(string path) => Program.Find(path)?.activeInHierarchy == true;
+
+		static void Run(params string[] lines) => System.Array.ForEach(lines, line => Program.Run(line));
+
+		// A new player past the tutorial, in the archive from the other menu, down the list items named (chapter type, chapter, area).
+		void OpenArchive(params int[] items)
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
+				"send Title/Game OnMenuTap", "wait 3", "send Title/L2/OtherMenu OnStoryTap", "wait 5");
+			foreach (var item in items) {
+				Run("tap " + Grid + "/" + item, "wait 2");
+			}
+		}
+
+		[Fact]
+		public void StoryPlaysParagraphsWithNextBackAndSkip()
+		{
+			OpenArchive(1, 1, 1);
+			Run("tap " + Grid + "/1/button", "wait 3");
+			Assert.Equal("ここは王都ブラヴォニア。", Label(Story + "/Window/Black/Label"));
+
+			Run("tap " + Story, "wait 1");
+			Assert.Equal("今日から君も騎士団の一員だ。", Label(Story + "/Window/Wood/Label"));
+			Assert.Equal("ハル", Label(Story + "/Character/Left/Name/Label"));
+			Assert.True(Active(Story + "/Character/Left/Emotion/Exclamation"));
+
+			// A new scene comes in behind the wipe; a tap during the wipe does nothing.
+			Run("tap " + Story, "tap " + Story, "wait 2");
+			Assert.Equal("さあ、出発しよう！", Label(Story + "/Window/Wood/Label"));
+			Assert.EndsWith("待ってよ！", Label(Story + "/Character/Balloon/Label"));
+
+			Run("send " + Story + " OnBackTap");
+			Assert.Equal("今日から君も騎士団の一員だ。", Label(Story + "/Window/Wood/Label"));
+
+			Run("tap " + Story, "wait 2", "tap " + Story, "wait 1");
+			Assert.False(Active(Story));
+			Assert.Equal("「最初の戦いのあと」を続けて読みますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal("なんとか勝てたね。", Label(Story + "/Window/Wood/Label"));
+			Run("send " + Story + " OnSkipTap", "wait 1");
+			Assert.False(Active(Story));
+			Assert.Equal("「王の頼み」を続けて読みますか？", Label("Popup/Window/Message"));
+		}
+
+		[Fact]
+		public void ArchivedStoriesAreUnlockedWithItemsAndAShortageIsRefused()
+		{
+			OpenArchive(2, 11, 11);
+			Assert.Equal("× 2", Label(Grid + "/6/countLabel"));
+			Assert.Equal("× 1", Label(Grid + "/5/countLabel"));
+
+			Run("tap " + Grid + "/6/button", "wait 1");
+			Assert.Equal("記憶の鍵が不足しています。\n所持数 1\n必要数 2", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "tap " + Grid + "/5/button", "wait 1");
+			Assert.Equal("記憶の鍵を1個使ってストーリーを解放します。\n\nよろしいですか？\n所持数 1", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+
+			Assert.Equal("今日はお休み！", Label(Story + "/Window/Wood/Label"));
+			Assert.False(Active(Grid + "/5/lockSprite"));
+			Assert.True(Active(Grid + "/6/lockSprite"));
+
+			// The next story in the list is still locked: it is not offered to read on.
+			Run("tap " + Story, "wait 1");
+			Assert.False(Active(Story));
+			Assert.False(Active("Popup/Window"));
+		}
+
+		[Fact]
+		public void ArchiveListsOnlyTheStoriesOfClearedStages()
+		{
+			OpenArchive(1);
+			Assert.Equal(new[] { "1" }, Names(Grid));
+			Assert.Equal("序章 旅立ち", Label(Grid + "/1/Title"));
+		}
+
+		static string[] Names(string path)
+		{
+			var t = Program.Find(path).transform;
+			var names = new string[t.childCount];
+			for (var i = 0; i < t.childCount; i++) {
+				names[i] = t.GetChild(i).name;
+			}
+			return names;
+		}
+	}
+}
