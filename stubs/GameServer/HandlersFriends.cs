@@ -50,7 +50,9 @@ namespace GameServer
 
 		// FriendsRequest: a Count. FriendsResponse: a Friends (FriendResponse: a HelpedAt, b PlayerInformation).
 		static Dictionary<string, object> Friends(Call call, Dictionary<string, object> request) {
-			return Map("a", List(call.State.FriendsOf(call.Player), f => Map("a", 0, "b", PlayerInformationShape(call.State.Seed, f))));
+			int count = Int(request, "a");
+			var friends = call.State.FriendsOf(call.Player);
+			return Map("a", List(count > 0 ? friends.Take(count) : friends, f => Map("a", 0, "b", PlayerInformationShape(call.State.Seed, f))));
 		}
 
 		// FriendPendingApplicationsResponse: a PendingApplications (FriendApplicationResponse: a AppliedAt, b PlayerInformation).

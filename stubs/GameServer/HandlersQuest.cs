@@ -54,13 +54,6 @@ namespace GameServer
 			player.Stamina -= cost;
 		}
 
-		// FriendsRequest: a Count. FriendsResponse: a Friends (FriendResponse: a HelpedAt, b PlayerInformation).
-		static Dictionary<string, object> Friends(Call call, Dictionary<string, object> request) {
-			int count = Int(request, "a");
-			var friends = call.Player.FriendIds.Select(call.State.FindPlayer).Where(p => p != null);
-			return Map("a", List(count > 0 ? friends.Take(count) : friends, p => Map("a", 0, "b", PlayerInformationShape(call.State.Seed, p))));
-		}
-
 		// GuestsRequest: a TypeId (Guest.SampleType: 1 attribute, 2 realm), b Value. GuestsResponse: a Guests.
 		static Dictionary<string, object> Guests(Call call, Dictionary<string, object> request) {
 			var seed = call.State.Seed;
@@ -76,16 +69,6 @@ namespace GameServer
 				"f", p.Rank,
 				"g", UnitShape(seed, p.Leader),
 				"h", DegreeShape(p.Degree))));
-		}
-
-		// PlayerInformationResponse: e Id, f LeaderUnit, g LoggedAt, h Message, i Name, j Number, k PlayStyle, l Rank, m RealmId, n HelperUnit, o Degree.
-		static Dictionary<string, object> PlayerInformationShape(Seed seed, Player p) {
-			return Map("e", p.Id, "f", UnitShape(seed, p.Leader), "g", p.StaminaUpdatedAt, "h", p.Message, "i", p.Name, "j", p.Number,
-				"k", 0, "l", p.Rank, "m", p.RealmId, "n", UnitShape(seed, p.Leader), "o", DegreeShape(p.Degree));
-		}
-
-		static Dictionary<string, object> DegreeShape(Degree d) {
-			return Map("a", d.AssetName, "b", d.Id, "c", d.Name);
 		}
 
 		// CureStaminaResponse: a Wallet, b Updates. AP back to the maximum for stones (free stones first).
@@ -107,27 +90,6 @@ namespace GameServer
 			return new List<object> {
 				Map("a", "stamina", "b", player.Stamina),
 				Map("a", "stamina_updated_at", "b", player.StaminaUpdatedAt) };
-		}
-
-		// UnitMasterDataResponse keys beyond UnitMasterShape's basics: the leader skill.
-		static Dictionary<string, object> UnitMasterParts(UnitMaster m, Dictionary<string, object> shape) {
-			if (m.LeaderSkill != null) {
-				var s = m.LeaderSkill;
-				shape["q"] = Map("a", new Dictionary<string, object>(), "c", s.Id, "d", s.Name, "e", s.TargetId, "f", s.TypeId);
-			}
-			return shape;
-		}
-
-		// FetchAllUnitsResponse: a Units.
-		static Dictionary<string, object> FetchAllUnits(Call call, Dictionary<string, object> request) {
-			return Map("a", List(call.Player.Units, u => UnitShape(call.State.Seed, u)));
-		}
-
-		// FetchPartiesRequest: a CachedPartyIds. FetchPartiesResponse: a Parties, b Units (their members).
-		static Dictionary<string, object> FetchParties(Call call, Dictionary<string, object> request) {
-			var player = call.Player;
-			var ids = player.Parties.SelectMany(p => p.MemberIds.Concat(new[] { p.LeaderId })).ToList();
-			return Map("a", List(player.Parties, PartyShape), "b", List(player.Units.Where(u => ids.Contains(u.Id)), u => UnitShape(call.State.Seed, u)));
 		}
 	}
 }

@@ -213,16 +213,16 @@ namespace GameServer
 		public string DeviceToken;
 		public int PoolLevel;
 		public int PoolReceivedAt;
-		public List<int> StampIds;
-		public List<int> BgMusicIds;
-		public List<Unit> Units;
-		public List<Party> Parties;
-		public List<Item> Items;
-		public List<Chapter> Chapters;
-		public List<Area> Areas;
-		public List<Stage> Stages;
-		public List<Topic> Topics;
-		public List<QuestSession> QuestSessions;
+		public List<int> StampIds = new List<int>();
+		public List<int> BgMusicIds = new List<int>();
+		public List<Unit> Units = new List<Unit>();
+		public List<Party> Parties = new List<Party>();
+		public List<Item> Items = new List<Item>();
+		public List<Chapter> Chapters = new List<Chapter>();
+		public List<Area> Areas = new List<Area>();
+		public List<Stage> Stages = new List<Stage>();
+		public List<Topic> Topics = new List<Topic>();
+		public List<QuestSession> QuestSessions = new List<QuestSession>();
 
 		public Unit FindUnit(string id) {
 			return Units.FirstOrDefault(u => u.Id == id);

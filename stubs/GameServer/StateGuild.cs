@@ -41,7 +41,6 @@ namespace GameServer
 		public int ContributionAmount;
 		public int PlayStyle;
 		public bool WaitingScout;
-		public int LoggedAt;
 	}
 
 	public sealed class Guild

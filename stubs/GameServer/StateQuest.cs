@@ -10,10 +10,6 @@ namespace GameServer
 		public IEnumerable<Player> Guests(Player player) {
 			return players.Where(p => p != player && !player.FriendIds.Contains(p.Id)).OrderByDescending(p => p.Rank);
 		}
-
-		public Player FindPlayer(string id) {
-			return players.FirstOrDefault(p => p.Id == id);
-		}
 	}
 
 	public sealed partial class Seed
@@ -23,23 +19,8 @@ namespace GameServer
 
 	public sealed partial class Player
 	{
-		public List<string> FriendIds = new List<string>();
-
 		public Unit Leader {
 			get { return CurrentParty == null ? null : FindUnit(CurrentParty.LeaderId); }
 		}
-	}
-
-	public sealed partial class UnitMaster
-	{
-		public LeaderSkill LeaderSkill;
-	}
-
-	public sealed class LeaderSkill
-	{
-		public int Id;
-		public string Name;
-		public int TargetId;
-		public int TypeId;
 	}
 }
