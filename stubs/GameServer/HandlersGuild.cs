@@ -468,7 +468,8 @@ namespace GameServer
 		}
 
 		// GuildScoutListRequest: a PlayStyle, b Rank (least rank; 0 or less: any). GuildScoutListResponse: a Players
-		// (PlayerDetailResponse: a IsApplicant, b IsApplied, c IsFriend, d PlayerInformation, e IsScouted, f IsWaitingScout).
+		// (PlayerDetailResponse: a IsApplicant, b IsApplied, c IsFriend (friend requests and friends are not the guild's), d PlayerInformation,
+		// e IsScouted, f IsWaitingScout).
 		static Dictionary<string, object> GuildScoutList(Call call, Dictionary<string, object> request) {
 			var guild = OwnGuild(call, GuildRole.SubMaster);
 			var seed = call.State.Seed;
@@ -476,7 +477,7 @@ namespace GameServer
 			var players = seed.KnownPlayers.Where(p => p.WaitingScout && seed.GuildOf(p) == null &&
 				(playStyle <= 0 || p.PlayStyle == playStyle) && p.Rank >= rank);
 			return Map("a", List(players, p => Map(
-				"a", guild.Subscriptions.Any(s => s.UserId == p.Id),
+				"a", false,
 				"b", false,
 				"c", false,
 				"d", GuildPlayerShape(seed, p),
