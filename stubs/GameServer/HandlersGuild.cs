@@ -1,5 +1,4 @@
 // Stand-in for the game server: guilds (create, search, join, applications, scouts, members and roles, facilities, settings).
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -346,9 +345,9 @@ namespace GameServer
 				player.ContributionAmount -= value;
 			} else {
 				player.Coin -= value;
+				self.InvestmentAmount += value;
 			}
 			facility.Point += value;
-			self.InvestmentAmount += value;
 			return Map("a", GuildFacilityShape(call.State.Seed, facility), "b", new List<object> {
 				training ? Map("a", "contribution_amount", "b", player.ContributionAmount) : Map("a", "coin", "b", player.Coin) });
 		}
@@ -450,6 +449,10 @@ namespace GameServer
 			if (string.IsNullOrWhiteSpace(name)) {
 				throw new ApiError(400, "ギルド名を入力してください");
 			}
+			int playStyle = Int(request, "d");
+			if (playStyle < 1 || playStyle > 4) {
+				throw new ApiError(400, "活動方針を選んでください");
+			}
 			if (name != guild.Name) {
 				if (guild.NameUpdatableAt > State.Now()) {
 					throw new ApiError(400, "ギルド名はまだ変更できません");
@@ -462,7 +465,7 @@ namespace GameServer
 			}
 			guild.Memo = Str(request, "a") ?? string.Empty;
 			guild.NeedAuth = Bool(request, "c");
-			guild.PlayStyle = Int(request, "d");
+			guild.PlayStyle = playStyle;
 			guild.Recruiting = Bool(request, "e");
 			return Map("a", true, "b", guild.NameUpdatableAt);
 		}
@@ -489,8 +492,8 @@ namespace GameServer
 		static Dictionary<string, object> GuildScout(Call call, Dictionary<string, object> request) {
 			var guild = OwnGuild(call, GuildRole.SubMaster);
 			var seed = call.State.Seed;
-			string number = Convert.ToString(request.ContainsKey("a") ? request["a"] : null);
-			var target = seed.KnownPlayers.FirstOrDefault(p => p.Number.TrimStart('0') == number.TrimStart('0'));
+			string number = Int(request, "a").ToString();
+			var target = seed.KnownPlayers.FirstOrDefault(p => p.Number.TrimStart('0') == number);
 			if (target == null) {
 				throw new ApiError(404, "プレイヤーが見つかりません");
 			}
