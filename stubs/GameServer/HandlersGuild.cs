@@ -1,5 +1,4 @@
 // Stand-in for the game server: guilds (create, search, join, applications, scouts, members and roles, facilities, settings).
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -346,9 +345,9 @@ namespace GameServer
 				player.ContributionAmount -= value;
 			} else {
 				player.Coin -= value;
+				self.InvestmentAmount += value;
 			}
 			facility.Point += value;
-			self.InvestmentAmount += value;
 			return Map("a", GuildFacilityShape(call.State.Seed, facility), "b", new List<object> {
 				training ? Map("a", "contribution_amount", "b", player.ContributionAmount) : Map("a", "coin", "b", player.Coin) });
 		}
@@ -450,6 +449,10 @@ namespace GameServer
 			if (string.IsNullOrWhiteSpace(name)) {
 				throw new ApiError(400, "ギルド名を入力してください");
 			}
+			int playStyle = Int(request, "d");
+			if (playStyle < 1 || playStyle > 4) {
+				throw new ApiError(400, "活動方針を選んでください");
+			}
 			if (name != guild.Name) {
 				if (guild.NameUpdatableAt > State.Now()) {
 					throw new ApiError(400, "ギルド名はまだ変更できません");
@@ -462,13 +465,14 @@ namespace GameServer
 			}
 			guild.Memo = Str(request, "a") ?? string.Empty;
 			guild.NeedAuth = Bool(request, "c");
-			guild.PlayStyle = Int(request, "d");
+			guild.PlayStyle = playStyle;
 			guild.Recruiting = Bool(request, "e");
 			return Map("a", true, "b", guild.NameUpdatableAt);
 		}
 
 		// GuildScoutListRequest: a PlayStyle, b Rank (least rank; 0 or less: any). GuildScoutListResponse: a Players
-		// (PlayerDetailResponse: a IsApplicant, b IsApplied, c IsFriend, d PlayerInformation, e IsScouted, f IsWaitingScout).
+		// (PlayerDetailResponse: a IsApplicant, b IsApplied, c IsFriend (friend requests and friends are not the guild's), d PlayerInformation,
+		// e IsScouted, f IsWaitingScout).
 		static Dictionary<string, object> GuildScoutList(Call call, Dictionary<string, object> request) {
 			var guild = OwnGuild(call, GuildRole.SubMaster);
 			var seed = call.State.Seed;
@@ -476,7 +480,7 @@ namespace GameServer
 			var players = seed.KnownPlayers.Where(p => p.WaitingScout && seed.GuildOf(p) == null &&
 				(playStyle <= 0 || p.PlayStyle == playStyle) && p.Rank >= rank);
 			return Map("a", List(players, p => Map(
-				"a", guild.Subscriptions.Any(s => s.UserId == p.Id),
+				"a", false,
 				"b", false,
 				"c", false,
 				"d", GuildPlayerShape(seed, p),
@@ -488,8 +492,8 @@ namespace GameServer
 		static Dictionary<string, object> GuildScout(Call call, Dictionary<string, object> request) {
 			var guild = OwnGuild(call, GuildRole.SubMaster);
 			var seed = call.State.Seed;
-			string number = Convert.ToString(request.ContainsKey("a") ? request["a"] : null);
-			var target = seed.KnownPlayers.FirstOrDefault(p => p.Number.TrimStart('0') == number.TrimStart('0'));
+			string number = Int(request, "a").ToString();
+			var target = seed.KnownPlayers.FirstOrDefault(p => p.Number.TrimStart('0') == number);
 			if (target == null) {
 				throw new ApiError(404, "プレイヤーが見つかりません");
 			}
