@@ -18,6 +18,7 @@ namespace Player
 			Host.Start(dataPath, Path.Combine(root, "001_Assets"), Path.Combine(root, "002_Assets"));
 			if (args.Length > 1) {
 				Setting.Instance.ApiHost = args[1];
+				Setting.Instance.InformationHost = args[1];
 			}
 			LoadTitle();
 

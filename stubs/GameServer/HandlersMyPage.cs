@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 
 namespace GameServer
 {
@@ -187,6 +188,21 @@ namespace GameServer
 		static Dictionary<string, object> UpdateInformationBadge(Call call, Dictionary<string, object> request) {
 			call.Player.InformationRead = true;
 			return Map("a", true);
+		}
+
+		// The information pages that the game's web view opens (information/whats_new, information/event): the seed's
+		// notices of that category, each with its link to the game (uniwebview://<command>?...); null for other paths.
+		public static string InformationPage(Seed seed, string path) {
+			if (!path.StartsWith("information/")) {
+				return null;
+			}
+			string category = path.Substring("information/".Length);
+			var html = new System.Text.StringBuilder("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>お知らせ</title></head><body>");
+			foreach (var notice in seed.Informations.Where(n => n.Category == category)) {
+				html.AppendFormat("<section><h2>{0}</h2><p>{1}</p><a href=\"{2}\">{3}</a></section>",
+					WebUtility.HtmlEncode(notice.Title), WebUtility.HtmlEncode(notice.Body), WebUtility.HtmlEncode(notice.Link), WebUtility.HtmlEncode(notice.LinkName));
+			}
+			return html.Append("</body></html>").ToString();
 		}
 
 		// The badge counts of the my page (BadgeResponse f, g, l, m).

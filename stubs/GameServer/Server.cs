@@ -94,14 +94,17 @@ namespace GameServer
 			string clientId = context.Request.Headers["X-Client-Id"] ?? string.Empty;
 			string signature = context.Request.Headers["X-Signature"];
 
-			Dictionary<string, object> reply;
-			lock (gate) {
-				reply = Process(path, clientId, signature, body);
+			string page = Handlers.InformationPage(state.Seed, path);
+			Dictionary<string, object> reply = null;
+			if (page == null) {
+				lock (gate) {
+					reply = Process(path, clientId, signature, body);
+				}
 			}
 
-			byte[] bytes = Wire.Encode(reply);
+			byte[] bytes = page != null ? Encoding.UTF8.GetBytes(page) : Wire.Encode(reply);
 			context.Response.StatusCode = 200;
-			context.Response.ContentType = "application/x-msgpack";
+			context.Response.ContentType = page != null ? "text/html; charset=utf-8" : "application/x-msgpack";
 			context.Response.ContentLength64 = bytes.Length;
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();

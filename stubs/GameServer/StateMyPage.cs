@@ -10,6 +10,7 @@ namespace GameServer
 		public List<MissionMaster> Missions;
 		public List<AchievementMaster> StartDashAchievements;
 		public List<LoginBonusCampaign> LoginBonusCampaigns;
+		public List<Information> Informations;
 	}
 
 	public sealed partial class Player
@@ -74,5 +75,15 @@ namespace GameServer
 		public string CampaignName;
 		public int BonusType;
 		public List<Reward> Items;
+	}
+
+	// A notice of the information pages: its category (whats_new, event) and its link into the game.
+	public sealed class Information
+	{
+		public string Category;
+		public string Title;
+		public string Body;
+		public string Link;
+		public string LinkName;
 	}
 }

@@ -14,6 +14,7 @@ namespace Game.Tests
 		const string Header = "Title/Game/headerObject";
 		const string Presents = "Title/L5/PresentPopUp";
 		const string Missions = "Title/L5/HomeMissionPopUp";
+		const string News = "Title/L5/InformationPopUp";
 
 		readonly GameFixture game;
 
@@ -162,6 +163,26 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "send Title/Game OnPresentClick", "wait 2");
 			Assert.Equal(new[] { "ミッション「ログインする」の報酬です。" },
 				UserService.Instance.Presents.Select(p => p.Message).Where(m => m.StartsWith("ミッション")));
+		}
+	
+		[Fact]
+		public void NewsLoadsTheInformationPagesAndTheirLinksReachTheGame()
+		{
+			OpenMyPage();
+			Setting.Instance.InformationHost = "127.0.0.1:" + game.Server.Port;
+			Assert.Equal("!", Label(Home + "/NoticeButton/CommonBadge/Badge/Label"));
+			Run("send Title/Game OnInformationClick", "wait 3");
+			var back = Program.Find(News + "/cancelButton").GetComponent<UIButton>();
+			Run("send " + News + "/browser Load http://" + Setting.Instance.InformationHost + "/information/event", "wait 2");
+			Assert.True(back.isEnabled);
+			Run("send " + News + " OnClickBack", "wait 2");
+			Assert.False(back.isEnabled);
+
+			Run("send " + News + "/browser Load uniwebview://link?url=https%3A%2F%2Fexample.com%2F&name=公式サイト");
+			Assert.Equal("ブラウザで公式サイトを開きます。よろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/CancelButton", "send " + News + "/browser Load uniwebview://gacha?ui_id=1", "wait 2");
+			Assert.IsType<CallCategoryPage>(Page.current);
+			Assert.False(Active(News));
 		}
 	}
 }
