@@ -101,7 +101,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PoolBonusIsReceivedOnceItHasFilled()
+		public void LoginBonusShowsOnceADayAndThePoolBonusOnceItHasFilled()
 		{
 			OpenMyPage();
 			Run("tap " + Home + "/Anim/PoolBonus", "wait 2");
@@ -112,6 +112,11 @@ namespace Game.Tests
 			Assert.Equal("おさんぽLv.2", Label("Title/L5/PoolBonusBalloon/Balloon/Status/Lv"));
 			Assert.Equal("あと1,900ゼル拾うとLvUP", Label("Title/L5/PoolBonusBalloon/Balloon/Status/Next"));
 			Assert.Equal("1,600", Label(Header + "/RightBG/Mira"));
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.IsType<MyPage>(Page.current);
+			Assert.False(Active("Title/L5/LoginBonus"));
 		}
 
 		[Fact]
@@ -138,6 +143,8 @@ namespace Game.Tests
 			Assert.Equal("受け取れるアイテムがありません。", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "send " + Presents + " OnToggleClick", "wait 1");
 			Assert.Equal(5, Program.Find(Presents + "/grid").transform.childCount);
+			Run("back", "wait 1");
+			Assert.False(Active(Presents));
 		}
 	
 		[Fact]
