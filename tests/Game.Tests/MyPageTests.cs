@@ -59,6 +59,7 @@ namespace Game.Tests
 			OpenMyPage();
 			var units = Program.Find(Home + "/Units").GetComponentsInChildren<CharacterModel>();
 			Assert.Equal(new[] { 1001, 1002, 1003 }, units.Select(u => u.Unit.MasterId));
+			Assert.Equal("3", Label(Home + "/StartMissionButton/CommonBadge/Badge/Label"));
 			Run("back");
 			Assert.Equal("アプリケーションを終了しますか？", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/CancelButton");
