@@ -14,6 +14,7 @@ namespace Game.Tests
 		const string Header = "Title/Game/headerObject";
 		const string Presents = "Title/L5/PresentPopUp";
 		const string Missions = "Title/L5/HomeMissionPopUp";
+		const string News = "Title/L5/InformationPopUp";
 
 		readonly GameFixture game;
 
@@ -58,6 +59,7 @@ namespace Game.Tests
 			OpenMyPage();
 			var units = Program.Find(Home + "/Units").GetComponentsInChildren<CharacterModel>();
 			Assert.Equal(new[] { 1001, 1002, 1003 }, units.Select(u => u.Unit.MasterId));
+			Assert.Equal("3", Label(Home + "/StartMissionButton/CommonBadge/Badge/Label"));
 			Run("back");
 			Assert.Equal("アプリケーションを終了しますか？", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/CancelButton");
@@ -100,7 +102,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PoolBonusIsReceivedOnceItHasFilled()
+		public void LoginBonusShowsOnceADayAndThePoolBonusOnceItHasFilled()
 		{
 			OpenMyPage();
 			Run("tap " + Home + "/Anim/PoolBonus", "wait 2");
@@ -111,6 +113,11 @@ namespace Game.Tests
 			Assert.Equal("おさんぽLv.2", Label("Title/L5/PoolBonusBalloon/Balloon/Status/Lv"));
 			Assert.Equal("あと1,900ゼル拾うとLvUP", Label("Title/L5/PoolBonusBalloon/Balloon/Status/Next"));
 			Assert.Equal("1,600", Label(Header + "/RightBG/Mira"));
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.IsType<MyPage>(Page.current);
+			Assert.False(Active("Title/L5/LoginBonus"));
 		}
 
 		[Fact]
@@ -137,6 +144,8 @@ namespace Game.Tests
 			Assert.Equal("受け取れるアイテムがありません。", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "send " + Presents + " OnToggleClick", "wait 1");
 			Assert.Equal(5, Program.Find(Presents + "/grid").transform.childCount);
+			Run("back", "wait 1");
+			Assert.False(Active(Presents));
 		}
 	
 		[Fact]
@@ -162,6 +171,26 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "send Title/Game OnPresentClick", "wait 2");
 			Assert.Equal(new[] { "ミッション「ログインする」の報酬です。" },
 				UserService.Instance.Presents.Select(p => p.Message).Where(m => m.StartsWith("ミッション")));
+		}
+	
+		[Fact]
+		public void NewsLoadsTheInformationPagesAndTheirLinksReachTheGame()
+		{
+			OpenMyPage();
+			Setting.Instance.InformationHost = "127.0.0.1:" + game.Server.Port;
+			Assert.Equal("!", Label(Home + "/NoticeButton/CommonBadge/Badge/Label"));
+			Run("send Title/Game OnInformationClick", "wait 3");
+			var back = Program.Find(News + "/cancelButton").GetComponent<UIButton>();
+			Run("send " + News + "/browser Load http://" + Setting.Instance.InformationHost + "/information/event", "wait 2");
+			Assert.True(back.isEnabled);
+			Run("send " + News + " OnClickBack", "wait 2");
+			Assert.False(back.isEnabled);
+
+			Run("send " + News + "/browser Load uniwebview://link?url=https%3A%2F%2Fexample.com%2F&name=公式サイト");
+			Assert.Equal("ブラウザで公式サイトを開きます。よろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/CancelButton", "send " + News + "/browser Load uniwebview://gacha?ui_id=1", "wait 2");
+			Assert.IsType<CallCategoryPage>(Page.current);
+			Assert.False(Active(News));
 		}
 	}
 }
