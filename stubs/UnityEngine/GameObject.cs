@@ -171,9 +171,9 @@ namespace UnityEngine
 			Collect(this, includeInactive, result);
 			if (result.Count == 0 && placeholder && Placeholders.CanAdd(typeof(T)) && typeof(T) != typeof(Component)
 				&& typeof(T) != typeof(Behaviour) && typeof(T) != typeof(MonoBehaviour)) {
-				// Parts made from prefabs under a placeholder carry it, as a list's items would; else a new placeholder child.
+				// Parts made from prefabs under a placeholder carry it, as a list's items would; else a new placeholder child, named by its index as list items are.
 				var parts = transform.children.Select(t => t.gameObject).Where(g => g.placeholder && (includeInactive || g.activeSelf)).ToList();
-				foreach (var part in parts.Count > 0 ? parts : new List<GameObject> { Placeholders.Create(typeof(T).Name, transform) }) {
+				foreach (var part in parts.Count > 0 ? parts : new List<GameObject> { Placeholders.Create(transform.childCount.ToString(), transform) }) {
 					result.Add((T)(object)part.AddComponent(typeof(T)));
 				}
 			}
