@@ -118,5 +118,31 @@ namespace GameServer
 			}
 			return shape;
 		}
+	
+		// FetchSimpleMessageParagraphRequest: a ScenarioId. FetchSimpleMessageParagraphResponse: a Messages.
+		static Dictionary<string, object> FetchSimpleMessageParagraph(Call call, Dictionary<string, object> request) {
+			int scenarioId = Int(request, "a");
+			return Map("a", SimpleMessages(call.State.Seed, m => m.ScenarioId == scenarioId));
+		}
+
+		// API.SimpleMessageParagraphResponse: a CharacterId, b FaceId, c Id, d Message, e ScenarioId, f Speaker, g Still, h TypeId, i Voice.
+		static List<object> SimpleMessages(Seed seed, System.Func<SimpleMessage, bool> which) {
+			return List(seed.SimpleMessages.Where(which), m => {
+				var shape = Map("a", m.CharacterId, "b", m.FaceId, "c", m.Id, "e", m.ScenarioId, "h", m.TypeId);
+				if (m.Message != null) {
+					shape["d"] = m.Message;
+				}
+				if (m.Speaker != null) {
+					shape["f"] = m.Speaker;
+				}
+				if (m.Still != null) {
+					shape["g"] = m.Still;
+				}
+				if (m.Voice != null) {
+					shape["i"] = m.Voice;
+				}
+				return shape;
+			});
+		}
 	}
 }

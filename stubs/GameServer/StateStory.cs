@@ -7,6 +7,7 @@ namespace GameServer
 	public sealed partial class Seed
 	{
 		public List<StoryData> Stories;
+		public List<SimpleMessage> SimpleMessages;
 
 		public StoryData FindStory(int id) {
 			return Stories.FirstOrDefault(s => s.Id == id);
@@ -73,5 +74,18 @@ namespace GameServer
 		public string Emotion;
 		public string Balloon;
 		public string BalloonSize;
+	}
+
+	public sealed class SimpleMessage
+	{
+		public int Id;
+		public int ScenarioId;
+		public int CharacterId;
+		public string FaceId;
+		public string Speaker;
+		public string Message;
+		public string Still;
+		public int TypeId;
+		public string Voice;
 	}
 }

@@ -93,6 +93,54 @@ namespace Game.Tests
 			Assert.Equal("序章 旅立ち", Label(Grid + "/1/Title"));
 		}
 
+		void StartNewPlayer()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+		}
+
+		[Fact]
+		public void IndividualTutorialShowsItsStillAndMessagesOnce()
+		{
+			const string Window = "Title/MessageWindow/Window(Clone)";
+			StartNewPlayer();
+			Run("send Title/Game OnRealmTap", "wait 3");
+			Assert.True(Active("Title/MessageWindow/stillSprite"));
+			Assert.False(Active(Window));
+
+			Run("send Title/MessageWindow OnTap", "wait 1");
+			Assert.False(Active("Title/MessageWindow/stillSprite"));
+			Assert.Equal("ミナ", Label(Window + "/speakerLabel"));
+			Assert.Equal("レルムでは仲間と一緒に戦えるよ。", Label(Window + "/messageLabel"));
+			// The first tap while the text is being typed only finishes it.
+			Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 1");
+			Assert.Equal("まずはレルムを選んでね。", Label(Window + "/messageLabel"));
+			Run("send Title/MessageWindow OnTap", "wait 1");
+			Assert.Null(Program.Find(Window));
+			Assert.True(IndividualTutorialData.IsAchieved(IndividualTutorialData.HashKey.RealmTutorial1));
+
+			Run("send Title/Game OnHomeTap", "wait 3", "send Title/Game OnRealmTap", "wait 3");
+			Assert.False(Active("Title/MessageWindow/stillSprite"));
+			Assert.Null(Program.Find(Window));
+		}
+
+		[Fact]
+		public void LoadingWithTipsShowsTheServersTipsInTurn()
+		{
+			const string Tips = "LoadingManager/TipsLoading(Clone)";
+			StartNewPlayer();
+			var titles = new string[4];
+			for (var i = 0; i < titles.Length; i++) {
+				LoadingManager.Instance.Show(LoadingType.Tips);
+				Run("wait 0.1");
+				titles[i] = Label(Tips + "/title");
+				LoadingManager.Instance.Hide();
+				Run("wait 0.1");
+				Assert.False(Active(Tips));
+			}
+			Assert.Equal(new[] { "スタミナ", "パーティ", "ストーリー", "スタミナ" }, titles);
+		}
+
 		static string[] Names(string path)
 		{
 			var t = Program.Find(path).transform;

@@ -41,6 +41,9 @@ public class LoadingManager : SingletonMonoBehaviour<LoadingManager> {
 		++showCount;
 		CurrentType = type;
 		Indicator.SetActive(true);
+		if (type == LoadingType.Tips) {
+			TipView.Show(0);
+		}
 	}
 
 	public void Hide() {
@@ -48,14 +51,32 @@ public class LoadingManager : SingletonMonoBehaviour<LoadingManager> {
 			--showCount;
 		}
 		Indicator.SetActive(IsShowing);
+		if (!IsShowing && tipView != null) {
+			tipView.Hide();
+		}
 	}
 
 	public void HideForce() {
 		showCount = 0;
 		Indicator.SetActive(false);
+		if (tipView != null) {
+			tipView.Hide();
+		}
 	}
 
 	private GameObject indicator;
+
+	private TipView tipView;
+
+	// 読み込み中に出すヒント
+	private TipView TipView {
+		get {
+			if (tipView == null) {
+				tipView = NGUITools.AddChild(gameObject, Resources.Load<GameObject>("Loading/Prefabs/TipsLoading")).GetComponent<TipView>();
+			}
+			return tipView;
+		}
+	}
 
 	private GameObject Indicator {
 		get {
