@@ -145,7 +145,7 @@ namespace GameServer
 			var party = player.CurrentParty;
 			IEnumerable<Unit> units = party == null ? Enumerable.Empty<Unit>() : new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null);
 			return Map(
-				"a", new List<object>(),
+				"a", SimpleMessages(call.State.Seed, m => m.ScenarioId < 100),
 				"b", player.TutorialStep,
 				"c", List(units, u => UnitShape(call.State.Seed, u)));
 		}

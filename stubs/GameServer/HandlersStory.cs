@@ -144,5 +144,44 @@ namespace GameServer
 				return shape;
 			});
 		}
+	
+		// TutorialUpdateRequest: a TutorialStep. TutorialUpdateResponse: a TutorialStep (the one kept: a step never goes back).
+		static Dictionary<string, object> TutorialUpdate(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			int step = Int(request, "a");
+			if (step < 0 || (step > 14 && step != 99)) {
+				throw new ApiError(400, "不正なチュートリアルの段階です。");
+			}
+			player.TutorialStep = System.Math.Max(player.TutorialStep, step);
+			return Map("a", player.TutorialStep);
+		}
+
+		// UpdatePlayerInformationRequest: a Message, b Name. UpdatePlayerInformationResponse: a NameUpdatableAt.
+		static Dictionary<string, object> UpdatePlayerInformation(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			string name = (Str(request, "b") ?? string.Empty).Trim();
+			if (name.Length == 0 || name.Length > 10) {
+				throw new ApiError(400, "プレイヤー名は1文字以上10文字以内で入力してください。");
+			}
+			if (name != player.Name && player.NameUpdatableAt > State.Now()) {
+				throw new ApiError(400, "プレイヤー名はまだ変更できません。");
+			}
+			if (name != player.Name && player.TutorialStep == 99) {
+				player.NameUpdatableAt = State.Now() + 24 * 60 * 60;
+			}
+			player.Name = name;
+			player.Message = Str(request, "a") ?? player.Message;
+			return Map("a", player.NameUpdatableAt);
+		}
+
+		// ChoiceRealmRequest: a RealmId. ChoiceRealmResponse: a Result, b Updates.
+		static Dictionary<string, object> ChoiceRealm(Call call, Dictionary<string, object> request) {
+			int realmId = Int(request, "a");
+			if (realmId < 1 || realmId > 6) {
+				throw new ApiError(400, "そのレルムは選べません。");
+			}
+			call.Player.RealmId = realmId;
+			return Map("a", true, "b", new List<object> { Map("a", "realm_id", "b", realmId) });
+		}
 	}
 }

@@ -29,6 +29,10 @@ namespace GameServer
 
 		public int Port { get; private set; }
 
+		public State State {
+			get { return state; }
+		}
+
 		public void Start(int port = 0) {
 			if (listener != null) {
 				throw new InvalidOperationException("The server is already running.");

@@ -17,6 +17,7 @@ namespace GameServer
 	public sealed partial class Player
 	{
 		public List<int> UnlockedStoryIds = new List<int>();
+		public int NameUpdatableAt;
 
 		// A story is released when it has no stage, when its stage is cleared, or when an item may unlock it.
 		public bool IsReleased(StoryData story) {

@@ -56,20 +56,35 @@ namespace UnityEngine
 			}
 		}
 
-		// Fills each empty component or GameObject field with a placeholder child carrying that type, each empty array or list with an empty one.
+		// Fills each empty component or GameObject field with a placeholder child carrying that type, each empty array or list
+		// with an empty one, and each empty field of a [Serializable] class with a new one filled the same way (as Unity, 7 deep).
 		internal static void Fill(Component c)
 		{
-			foreach (FieldInfo f in SerializedFields(c.GetType())) {
+			Fill(c, c.GetType(), c.transform, 0);
+		}
+
+		static void Fill(object target, Type type, Transform owner, int depth)
+		{
+			foreach (FieldInfo f in SerializedFields(type)) {
 				Type ft = f.FieldType;
-				if ((ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) && ReferenceEquals(f.GetValue(c), null)) {
-					f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+				if (!ReferenceEquals(f.GetValue(target), null)) {
+					continue;
+				}
+				if (ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) {
+					f.SetValue(target, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+					continue;
+				}
+				if (depth < 7 && ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null) {
+					object inner = Activator.CreateInstance(ft);
+					Fill(inner, ft, owner, depth + 1);
+					f.SetValue(target, inner);
 					continue;
 				}
 				bool isObject = ft == typeof(GameObject) || ft == typeof(Transform) || CanAdd(ft);
-				if (!isObject || !ReferenceEquals(f.GetValue(c), null) || InChain(c.transform, ft)) {
+				if (!isObject || InChain(owner, ft)) {
 					continue;
 				}
-				GameObject child = Create(f.Name, c.transform);
+				GameObject child = Create(f.Name, owner);
 				child.placeholderFor = ft;
 				object value;
 				if (ft == typeof(GameObject)) {
@@ -79,7 +94,7 @@ namespace UnityEngine
 				} else {
 					value = child.AddComponent(ft);
 				}
-				f.SetValue(c, value);
+				f.SetValue(target, value);
 			}
 		}
 

@@ -29,6 +29,7 @@ namespace Game.Tests
 		public GameFixture()
 		{
 			Server = new GameServer.Server();
+			Server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Finished;
 			Server.Start();
 			DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);

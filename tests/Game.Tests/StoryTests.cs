@@ -141,6 +141,90 @@ namespace Game.Tests
 			Assert.Equal(new[] { "スタミナ", "パーティ", "ストーリー", "スタミナ" }, titles);
 		}
 
+		// Signs a new player up at the tutorial's first step (the fixture's players start past it).
+		void SignUpIntoTheTutorial()
+		{
+			game.Server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Init;
+			try {
+				game.Relaunch(false);
+				Run("tap Popup/Window/CancelButton", "wait 5");
+			} finally {
+				game.Server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Finished;
+			}
+		}
+
+		// A tutorial player whose server has kept the step given, started anew.
+		void ResumeTheTutorialAt(TutorialStep step)
+		{
+			SignUpIntoTheTutorial();
+			ServerPlayer.TutorialStep = (int)step;
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+		}
+
+		GameServer.Player ServerPlayer => game.Server.State.FindClient(Account.Instance.Id).Player;
+
+		[Fact]
+		public void NewPlayerDownloadsNamesAndAfterARestartChoosesARealm()
+		{
+			const string Name = "Title/L2/PlayerNameInputPanel/PopUp";
+			SignUpIntoTheTutorial();
+			Run("send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal("RegistController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal("利用規約", Label("Title/UI/TermsOfServicePopup/Window/Title"));
+			Run("tap Title/UI/TermsOfServicePopup/Window/AgreeButton", "wait 3");
+
+			Run("send " + Name + "/PlayerName/Text set_value \u3000", "tap " + Name + "/OK", "wait 1");
+			Assert.Equal("プレイヤー名を入力してください", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "send " + Name + "/PlayerName/Text set_value ハルト", "tap " + Name + "/OK", "wait 3");
+			Assert.Equal("ハルト", ServerPlayer.Name);
+			Assert.Equal((int)TutorialStep.SelectRealm, ServerPlayer.TutorialStep);
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal("ヒューマレルムに所属しますか？", Label("Title/L2/TutorialRealmSelectPanel/RealmSelect/Information"));
+			Run("send Title/L2/TutorialRealmSelectPanel OnExecuteButtonClick", "wait 1");
+			Assert.Equal("ヒューマレルムに所属します。\nよろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 5");
+			Assert.Equal(1, ServerPlayer.RealmId);
+			// Past the introduction movie, the first tutorial battle is next.
+			Assert.Equal((int)TutorialStep.Quest1, ServerPlayer.TutorialStep);
+		}
+
+		[Fact]
+		public void AfterTheFirstBattleStoriesAndGuidesLeadToTheSecondQuest()
+		{
+			ResumeTheTutorialAt(TutorialStep.Story1);
+			Assert.Equal("なんとか勝てたね。", Label(Story + "/Window/Wood/Label"));
+			Run("tap " + Story, "wait 2", "tap " + Story, "wait 5");
+			Assert.Equal("騎士たちよ、国を頼む。", Label(Story + "/Window/Wood/Label"));
+			Assert.Equal((int)TutorialStep.Story2, ServerPlayer.TutorialStep);
+			Run("tap " + Story, "wait 2", "tap " + Story, "wait 5");
+
+			// My page, area and stage: the guide's messages, then its arrow on the button to tap (null).
+			foreach (var message in new[] { "ここがマイページだよ。", "クエストに出発しよう！", null, "行きたいエリアを選んでね。", null, "ステージを選んでね。", null }) {
+				if (message == null) {
+					Run("send Title/CommonUI/TutorialArrow(Clone) OnTap", "wait 5");
+					continue;
+				}
+				Assert.Equal(message, Label("Title/MessageWindow/Window(Clone)/messageLabel"));
+				Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 1");
+			}
+			Assert.Equal((int)TutorialStep.Quest2, ServerPlayer.TutorialStep);
+			Assert.Equal(15, ServerPlayer.Stamina);
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+		}
+
+		[Fact]
+		public void TheEndingTalkFinishesTheTutorial()
+		{
+			ResumeTheTutorialAt(TutorialStep.EndingTalk);
+			Assert.Equal("これで君も一人前の騎士だ！", Label("Title/MessageWindow/Window(Clone)/messageLabel"));
+			Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 3");
+			Assert.Equal((int)TutorialStep.Finished, ServerPlayer.TutorialStep);
+			Assert.False(TutorialService.Instance.IsTutorial());
+		}
+
 		static string[] Names(string path)
 		{
 			var t = Program.Find(path).transform;
