@@ -24,7 +24,7 @@ namespace GameServer
 			player.QuestSessions.RemoveAll(s => s.GameType == session.GameType);
 			player.QuestSessions.Add(session);
 
-			return Map(
+			return WithStageStory(call, stage, Map(
 				"a", new List<object>(),
 				"b", new List<object>(),
 				"c", new List<object>(),
@@ -37,7 +37,7 @@ namespace GameServer
 					Map("a", "stamina_updated_at", "b", player.StaminaUpdatedAt) },
 				"k", new List<object> { Map("b", 2, "c", new List<object>()) },
 				"l", Map("a", 1f, "b", new Dictionary<string, object>(), "c", new Dictionary<string, object>()),
-				"n", Map("a", stage.BattleBgId + "_0", "d", stage.MaskId, "e", stage.Id, "f", stage.Name));
+				"n", Map("a", stage.BattleBgId + "_0", "d", stage.MaskId, "e", stage.Id, "f", stage.Name)));
 		}
 
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.

@@ -43,6 +43,15 @@ namespace GameServer
 			return Map("a", StoryShape(story));
 		}
 
+		// QuestStartResponse i Story: the story of a stage not yet cleared plays before its battle.
+		static Dictionary<string, object> WithStageStory(Call call, Stage stage, Dictionary<string, object> response) {
+			var story = call.State.Seed.Stories.FirstOrDefault(s => s.StageId == stage.Id && s.UnlockItemId == 0);
+			if (story != null && stage.Status < 2) {
+				response["i"] = StoryShape(story);
+			}
+			return response;
+		}
+
 		static List<object> ArchivedStories(Call call) {
 			var player = call.Player;
 			return List(call.State.Seed.Stories.Where(player.IsReleased), s => {

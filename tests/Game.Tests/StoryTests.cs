@@ -212,6 +212,11 @@ namespace Game.Tests
 			}
 			Assert.Equal((int)TutorialStep.Quest2, ServerPlayer.TutorialStep);
 			Assert.Equal(15, ServerPlayer.Stamina);
+
+			// The quest's stage has a story: it plays first, then the battle.
+			Assert.Equal("StoryController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal("森が騒がしい……。", Label(Story + "/Window/Wood/Label"));
+			Run("tap " + Story, "wait 1", "tap " + Story, "wait 3");
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 		}
 
