@@ -66,6 +66,7 @@ namespace Game.Tests
 		public void ArchivedStoriesAreUnlockedWithItemsAndAShortageIsRefused()
 		{
 			OpenArchive(2, 11, 11);
+			Assert.Equal("ストーリー一覧", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
 			Assert.Equal("× 2", Label(Grid + "/6/countLabel"));
 			Assert.Equal("× 1", Label(Grid + "/5/countLabel"));
 

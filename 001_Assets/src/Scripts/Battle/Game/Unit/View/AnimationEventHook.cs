@@ -13,6 +13,7 @@ public class AnimationEventHook : MonoBehaviour
 	Animator animator;
 	int watchingStateHash;
 	bool isFinishNotified = true;
+	float lastNormalizedTime;
 
 	void Awake()
 	{
@@ -42,11 +43,13 @@ public class AnimationEventHook : MonoBehaviour
 			return;
 		}
 		var stateInfo = animator.GetCurrentAnimatorStateInfo(0);
-		if (stateInfo.shortNameHash != watchingStateHash) {
+		// 別のステート、または同じステートの再生し直し
+		if (stateInfo.shortNameHash != watchingStateHash || stateInfo.normalizedTime < lastNormalizedTime) {
 			watchingStateHash = stateInfo.shortNameHash;
 			isFinishNotified = false;
 			OnAnimationStart();
 		}
+		lastNormalizedTime = stateInfo.normalizedTime;
 		if (!isFinishNotified && stateInfo.normalizedTime >= 1f) {
 			OnAnimationFinish();
 		}
