@@ -1,4 +1,4 @@
-// Stand-in for the game server: command line entry (port from args[0], default 8080).
+// Stand-in for the game server: command line entry (port from args[0], default 8080; --past-tutorial: new players start past the tutorial).
 using System;
 using System.IO;
 using System.Threading;
@@ -12,10 +12,13 @@ namespace GameServer
 		static int Main(string[] args) {
 			int port = 8080;
 			if (args.Length > 0 && !int.TryParse(args[0], out port)) {
-				Console.Error.WriteLine("usage: GameServer [port]");
+				Console.Error.WriteLine("usage: GameServer [port] [--past-tutorial]");
 				return 2;
 			}
 			using (var server = new Server()) {
+				if (Array.IndexOf(args, "--past-tutorial") > 0) {
+					server.State.Seed.NewPlayer.TutorialStep = 99;
+				}
 				server.Start(port);
 				Console.WriteLine("GameServer listening on http://127.0.0.1:" + server.Port + "/");
 				if (Console.IsInputRedirected && !IsDevNull()) {
