@@ -21,12 +21,18 @@ namespace Game.Tests
 
 		static void Run(params string[] lines) => System.Array.ForEach(lines, line => Program.Run(line));
 
+		// A new player past the tutorial, on the my page.
+		void StartNewPlayer()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+		}
+
 		// A new player past the tutorial, in the archive from the other menu, down the list items named (chapter type, chapter, area).
 		void OpenArchive(params int[] items)
 		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnMenuTap", "wait 3", "send Title/L2/OtherMenu OnStoryTap", "wait 5");
+			StartNewPlayer();
+			Run("send Title/Game OnMenuTap", "wait 3", "send Title/L2/OtherMenu OnStoryTap", "wait 5");
 			foreach (var item in items) {
 				Run("tap " + Grid + "/" + item, "wait 2");
 			}
@@ -87,17 +93,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ArchiveListsOnlyTheStoriesOfClearedStages()
+		public void ArchiveListsEachReleasedChapterOnceWithItsPrefix()
 		{
 			OpenArchive(1);
 			Assert.Equal(new[] { "1" }, Names(Grid));
 			Assert.Equal("序章 旅立ち", Label(Grid + "/1/Title"));
-		}
-
-		void StartNewPlayer()
-		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 		}
 
 		[Fact]
