@@ -118,14 +118,17 @@ namespace GameServer
 		static Dictionary<string, object> ChoiceRealm(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			int realmId = Int(request, "a");
-			if (realmId < 1 || realmId > RealmCount || realmId == player.RealmId) {
+			bool tutorial = player.TutorialStep != 99;
+			if (realmId < 1 || realmId > RealmCount || !tutorial && realmId == player.RealmId) {
 				throw new ApiError(400, "そのレルムには変更できません。");
 			}
-			if (State.Now() < player.RealmUpdatableAt) {
+			if (!tutorial && State.Now() < player.RealmUpdatableAt) {
 				throw new ApiError(403, "レルムはしばらく変更できません。");
 			}
 			player.RealmId = realmId;
-			player.RealmUpdatableAt = State.Now() + call.State.Seed.RealmUpdateSeconds;
+			if (!tutorial) {
+				player.RealmUpdatableAt = State.Now() + call.State.Seed.RealmUpdateSeconds;
+			}
 			return Map("a", true, "b", new List<object> {
 				Map("a", "realm_id", "b", player.RealmId),
 				Map("a", "realm_updatable_at", "b", player.RealmUpdatableAt) });

@@ -43,6 +43,15 @@ namespace GameServer
 			return Map("a", StoryShape(story));
 		}
 
+		// QuestStartResponse i Story: the story of a stage not yet cleared plays before its battle.
+		static Dictionary<string, object> WithStageStory(Call call, Stage stage, Dictionary<string, object> response) {
+			var story = call.State.Seed.Stories.FirstOrDefault(s => s.StageId == stage.Id && s.UnlockItemId == 0);
+			if (story != null && stage.Status < 2) {
+				response["i"] = StoryShape(story);
+			}
+			return response;
+		}
+
 		static List<object> ArchivedStories(Call call) {
 			var player = call.Player;
 			return List(call.State.Seed.Stories.Where(player.IsReleased), s => {
@@ -117,6 +126,43 @@ namespace GameServer
 				shape["i"] = Map("a", p.Text, "b", p.TextSize, "c", p.WindowType);
 			}
 			return shape;
+		}
+	
+		// FetchSimpleMessageParagraphRequest: a ScenarioId. FetchSimpleMessageParagraphResponse: a Messages.
+		static Dictionary<string, object> FetchSimpleMessageParagraph(Call call, Dictionary<string, object> request) {
+			int scenarioId = Int(request, "a");
+			return Map("a", SimpleMessages(call.State.Seed, m => m.ScenarioId == scenarioId));
+		}
+
+		// API.SimpleMessageParagraphResponse: a CharacterId, b FaceId, c Id, d Message, e ScenarioId, f Speaker, g Still, h TypeId, i Voice.
+		static List<object> SimpleMessages(Seed seed, System.Func<SimpleMessage, bool> which) {
+			return List(seed.SimpleMessages.Where(which), m => {
+				var shape = Map("a", m.CharacterId, "b", m.FaceId, "c", m.Id, "e", m.ScenarioId, "h", m.TypeId);
+				if (m.Message != null) {
+					shape["d"] = m.Message;
+				}
+				if (m.Speaker != null) {
+					shape["f"] = m.Speaker;
+				}
+				if (m.Still != null) {
+					shape["g"] = m.Still;
+				}
+				if (m.Voice != null) {
+					shape["i"] = m.Voice;
+				}
+				return shape;
+			});
+		}
+	
+		// TutorialUpdateRequest: a TutorialStep. TutorialUpdateResponse: a TutorialStep (the one kept: a step never goes back).
+		static Dictionary<string, object> TutorialUpdate(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			int step = Int(request, "a");
+			if (step < 0 || (step > 14 && step != 99)) {
+				throw new ApiError(400, "不正なチュートリアルの段階です。");
+			}
+			player.TutorialStep = System.Math.Max(player.TutorialStep, step);
+			return Map("a", player.TutorialStep);
 		}
 	}
 }

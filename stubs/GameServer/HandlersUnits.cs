@@ -280,13 +280,5 @@ namespace GameServer
 			unit.Dressup = new Dressup { BackId = ids[0], FaceId = ids[1], HeadId = ids[2], NeckId = ids[3], SkinId = ids[4], TailId = ids[5] };
 			return Map("a", new List<object> { UnitShape(call.State.Seed, unit) }, "b", new List<object>());
 		}
-	
-		// FetchSimpleMessageParagraphRequest: a ScenarioId. Response: a Messages (SimpleMessageParagraphResponse: a CharacterId,
-		// b FaceId, c Id, d Message, e ScenarioId, f Speaker, h TypeId).
-		static Dictionary<string, object> FetchSimpleMessageParagraph(Call call, Dictionary<string, object> request) {
-			var scenarioId = Int(request, "a");
-			return Map("a", List((call.State.Seed.SimpleMessages ?? new List<SimpleMessage>()).Where(m => m.ScenarioId == scenarioId), m => Map(
-				"a", m.CharacterId, "b", m.FaceId, "c", m.Id, "d", m.Message, "e", m.ScenarioId, "f", m.Speaker, "h", m.TypeId)));
-		}
 	}
 }

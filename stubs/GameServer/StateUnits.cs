@@ -5,23 +5,6 @@ using System.Linq;
 
 namespace GameServer
 {
-	public sealed partial class Seed
-	{
-		public List<SimpleMessage> SimpleMessages;
-	}
-
-	// A paragraph of the game's guide messages (tutorials), by scenario.
-	public sealed class SimpleMessage
-	{
-		public int Id;
-		public int ScenarioId;
-		public int CharacterId;
-		public string FaceId;
-		public string Speaker;
-		public string Message;
-		public int TypeId;
-	}
-
 	public sealed partial class Player
 	{
 		public string LeaderUnitId;

@@ -21,12 +21,18 @@ namespace Game.Tests
 
 		static void Run(params string[] lines) => System.Array.ForEach(lines, line => Program.Run(line));
 
+		// A new player past the tutorial, on the my page.
+		void StartNewPlayer()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+		}
+
 		// A new player past the tutorial, in the archive from the other menu, down the list items named (chapter type, chapter, area).
 		void OpenArchive(params int[] items)
 		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnMenuTap", "wait 3", "send Title/L2/OtherMenu OnStoryTap", "wait 5");
+			StartNewPlayer();
+			Run("send Title/Game OnMenuTap", "wait 3", "send Title/L2/OtherMenu OnStoryTap", "wait 5");
 			foreach (var item in items) {
 				Run("tap " + Grid + "/" + item, "wait 2");
 			}
@@ -66,6 +72,7 @@ namespace Game.Tests
 		public void ArchivedStoriesAreUnlockedWithItemsAndAShortageIsRefused()
 		{
 			OpenArchive(2, 11, 11);
+			Assert.Equal("ストーリー一覧", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
 			Assert.Equal("× 2", Label(Grid + "/6/countLabel"));
 			Assert.Equal("× 1", Label(Grid + "/5/countLabel"));
 
@@ -86,11 +93,142 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ArchiveListsOnlyTheStoriesOfClearedStages()
+		public void ArchiveListsEachReleasedChapterOnceWithItsPrefix()
 		{
 			OpenArchive(1);
 			Assert.Equal(new[] { "1" }, Names(Grid));
 			Assert.Equal("序章 旅立ち", Label(Grid + "/1/Title"));
+		}
+
+		[Fact]
+		public void IndividualTutorialShowsItsStillAndMessagesOnce()
+		{
+			const string Window = "Title/MessageWindow/Window(Clone)";
+			StartNewPlayer();
+			Run("send Title/Game OnRealmTap", "wait 3");
+			Assert.True(Active("Title/MessageWindow/stillSprite"));
+			Assert.False(Active(Window));
+
+			Run("send Title/MessageWindow OnTap", "wait 1");
+			Assert.False(Active("Title/MessageWindow/stillSprite"));
+			Assert.Equal("ミナ", Label(Window + "/speakerLabel"));
+			Assert.Equal("レルムでは仲間と一緒に戦えるよ。", Label(Window + "/messageLabel"));
+			// The first tap while the text is being typed only finishes it.
+			Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 1");
+			Assert.Equal("まずはレルムを選んでね。", Label(Window + "/messageLabel"));
+			Run("send Title/MessageWindow OnTap", "wait 1");
+			Assert.Null(Program.Find(Window));
+			Assert.True(IndividualTutorialData.IsAchieved(IndividualTutorialData.HashKey.RealmTutorial1));
+
+			Run("send Title/Game OnHomeTap", "wait 3", "send Title/Game OnRealmTap", "wait 3");
+			Assert.False(Active("Title/MessageWindow/stillSprite"));
+			Assert.Null(Program.Find(Window));
+		}
+
+		[Fact]
+		public void LoadingWithTipsShowsTheServersTipsInTurn()
+		{
+			const string Tips = "LoadingManager/TipsLoading(Clone)";
+			StartNewPlayer();
+			var titles = new string[4];
+			for (var i = 0; i < titles.Length; i++) {
+				LoadingManager.Instance.Show(LoadingType.Tips);
+				Run("wait 0.1");
+				titles[i] = Label(Tips + "/title");
+				LoadingManager.Instance.Hide();
+				Run("wait 0.1");
+				Assert.False(Active(Tips));
+			}
+			Assert.Equal(new[] { "スタミナ", "パーティ", "ストーリー", "スタミナ" }, titles);
+		}
+
+		// Signs a new player up at the tutorial's first step (the fixture's players start past it).
+		void SignUpIntoTheTutorial()
+		{
+			game.Server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Init;
+			try {
+				game.Relaunch(false);
+				Run("tap Popup/Window/CancelButton", "wait 5");
+			} finally {
+				game.Server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Finished;
+			}
+		}
+
+		// A tutorial player whose server has kept the step given, started anew.
+		void ResumeTheTutorialAt(TutorialStep step)
+		{
+			SignUpIntoTheTutorial();
+			ServerPlayer.TutorialStep = (int)step;
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+		}
+
+		GameServer.Player ServerPlayer => game.Server.State.FindClient(Account.Instance.Id).Player;
+
+		[Fact]
+		public void NewPlayerDownloadsNamesAndAfterARestartChoosesARealm()
+		{
+			const string Name = "Title/L2/PlayerNameInputPanel/PopUp";
+			SignUpIntoTheTutorial();
+			Run("send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal("RegistController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal("利用規約", Label("Title/UI/TermsOfServicePopup/Window/Title"));
+			Run("tap Title/UI/TermsOfServicePopup/Window/AgreeButton", "wait 3");
+
+			Run("send " + Name + "/PlayerName/Text set_value \u3000", "tap " + Name + "/OK", "wait 1");
+			Assert.Equal("プレイヤー名を入力してください", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "send " + Name + "/PlayerName/Text set_value ハルト", "tap " + Name + "/OK", "wait 3");
+			Assert.Equal("ハルト", ServerPlayer.Name);
+			Assert.Equal((int)TutorialStep.SelectRealm, ServerPlayer.TutorialStep);
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal("ヒューマレルムに所属しますか？", Label("Title/L2/TutorialRealmSelectPanel/RealmSelect/Information"));
+			Run("send Title/L2/TutorialRealmSelectPanel OnExecuteButtonClick", "wait 1");
+			Assert.Equal("ヒューマレルムに所属します。\nよろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 5");
+			Assert.Equal(1, ServerPlayer.RealmId);
+			// Past the introduction movie, the first tutorial battle is next.
+			Assert.Equal((int)TutorialStep.Quest1, ServerPlayer.TutorialStep);
+		}
+
+		[Fact]
+		public void AfterTheFirstBattleStoriesAndGuidesLeadToTheSecondQuest()
+		{
+			ResumeTheTutorialAt(TutorialStep.Story1);
+			Assert.Equal("なんとか勝てたね。", Label(Story + "/Window/Wood/Label"));
+			Run("tap " + Story, "wait 2", "tap " + Story, "wait 5");
+			Assert.Equal("騎士たちよ、国を頼む。", Label(Story + "/Window/Wood/Label"));
+			Assert.Equal((int)TutorialStep.Story2, ServerPlayer.TutorialStep);
+			Run("tap " + Story, "wait 2", "tap " + Story, "wait 5");
+
+			// My page, area and stage: the guide's messages, then its arrow on the button to tap (null).
+			foreach (var message in new[] { "ここがマイページだよ。", "クエストに出発しよう！", null, "行きたいエリアを選んでね。", null, "ステージを選んでね。", null }) {
+				if (message == null) {
+					Run("send Title/CommonUI/TutorialArrow(Clone) OnTap", "wait 5");
+					continue;
+				}
+				Assert.Equal(message, Label("Title/MessageWindow/Window(Clone)/messageLabel"));
+				Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 1");
+			}
+			Assert.Equal((int)TutorialStep.Quest2, ServerPlayer.TutorialStep);
+			Assert.Equal(15, ServerPlayer.Stamina);
+
+			// The quest's stage has a story: it plays first, then the battle.
+			Assert.Equal("StoryController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal("森が騒がしい……。", Label(Story + "/Window/Wood/Label"));
+			Run("tap " + Story, "wait 1", "tap " + Story, "wait 3");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+		}
+
+		[Fact]
+		public void TheEndingTalkFinishesTheTutorial()
+		{
+			ResumeTheTutorialAt(TutorialStep.EndingTalk);
+			Assert.Equal("これで君も一人前の騎士だ！", Label("Title/MessageWindow/Window(Clone)/messageLabel"));
+			Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 3");
+			Assert.Equal((int)TutorialStep.Finished, ServerPlayer.TutorialStep);
+			Assert.False(TutorialService.Instance.IsTutorial());
 		}
 
 		static string[] Names(string path)
