@@ -145,5 +145,50 @@ namespace Game.Tests
 			OpenFriendMenu("OnPendingApplicationsTap");
 			Assert.Contains("ゲスト", Names("Title/L2/FriendList"));
 		}
+	
+		// A new player who has seen the rooms' first-time tutorials, on the room list.
+		void OpenRoomList()
+		{
+			StartNewPlayer();
+			IndividualTutorialData.AchieveIndividualTutorial(IndividualTutorialData.HashKey.RoomTutorial);
+			IndividualTutorialData.AchieveIndividualTutorial(IndividualTutorialData.HashKey.LogTutorial);
+			Run("send Title/Game OnTopicListClick", "wait 3");
+		}
+
+		static void OpenRoom(int index)
+		{
+			var grid = Program.Find("Title/L2/RoomListPanel/RoomList/Scroll View/grid").transform;
+			grid.GetChild(index).Find("List").SendMessage("OnClick");
+			Program.Wait(3);
+		}
+
+		const string Room = "Title/L2/ChatRoomPanel/ChatRoom/";
+
+		[Fact]
+		public void RoomsAreFollowedReplacedAndMuted()
+		{
+			OpenRoomList();
+			var titles = Program.Find("Title/L2/RoomListPanel/RoomList/Scroll View/grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "Title");
+			Assert.Equal(new[] { "王国の広場", "雑談ルーム", "レルム：月の国", "剣士レオンの部屋", "仲間募集" }, titles.Select(l => l.text));
+
+			OpenRoom(0);
+			Run("tap " + Room + "Chat/Button", "wait 2");
+			Assert.Equal("王国の広場を\nフォローしました", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			OpenRoom(3);
+			Run("tap " + Room + "Chat/Button", "wait 1", "tap Title/L5/RoomOverwritePopUp/PopUp/Room/2", "tap Title/L5/RoomOverwritePopUp/PopUp/OK", "wait 3");
+			Assert.Equal("レルム：月の国を\n剣士レオンの部屋と\n置き換えました", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+
+			OpenRoom(1);
+			Run("tap " + Room + "Bottom/SettingButton/Button", "wait 1", "tap Title/L5/RoomSettingPopUp/PopUp/AlertSetting/2/Button/SwitchButton",
+				"tap Title/L5/RoomSettingPopUp/PopUp/Center", "wait 2");
+
+			game.Relaunch(true);
+			Run("wait 5");
+			var rooms = UserService.Instance.UserTopicMap;
+			Assert.Equal(new[] { "雑談ルーム", "剣士レオンの部屋", "王国の広場" }, new[] { 3, 4, 5 }.Select(i => rooms[i].Topic.Name));
+			Assert.Equal(new[] { true, false, false }, new[] { 3, 4, 5 }.Select(i => rooms[i].IsMute));
+		}
 	}
 }
