@@ -5,7 +5,7 @@ using UnityEngine;
 public class UIToggle : UIWidgetContainer
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	bool state;
+	[SerializeField] bool state; // kept by prefabs and their copies, as NGUI's startsActive
 
 	public bool value {
 		get { return state; }

@@ -190,5 +190,44 @@ namespace Game.Tests
 			Assert.Equal(new[] { "雑談ルーム", "剣士レオンの部屋", "王国の広場" }, new[] { 3, 4, 5 }.Select(i => rooms[i].Topic.Name));
 			Assert.Equal(new[] { true, false, false }, new[] { 3, 4, 5 }.Select(i => rooms[i].IsMute));
 		}
+	
+		// The chat lines of a room's list: name and text (or "stamp"), newest first.
+		static string[] Chat(string list)
+		{
+			var grid = Program.Find(list + "/Scroll View/grid").transform;
+			return Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).Find("List"))
+				.Select(item => item.Find("Other").gameObject.activeSelf ? item.Find("Other") : item.Find("User"))
+				.OrderByDescending(side => side.parent.parent.localPosition.y)
+				.Select(side => side.Find("Name").GetComponent<UILabel>().text + ":" +
+					(side.parent.parent.name.StartsWith("ChatStamp") ? "stamp" : side.Find("BG/Text").GetComponent<UILabel>().text.Replace("\n", "")))
+				.ToArray();
+		}
+
+		[Fact]
+		public void TextsAndStampsPostedInARoomShowToOtherPlayers()
+		{
+			OpenRoomList();
+			OpenRoom(1);
+			Assert.Equal(new[] { "キャロル:stamp", "ボブ:[2D1E0F]今日のクエスト手伝ってください[-]", "キャロル:[2D1E0F]こんにちは！[-]" }, Chat(Room + "Chat/1").Take(3));
+			Run("tap " + Room + "Bottom/OKButton/Button");
+			Assert.Equal("メッセージを入力して下さい", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "send " + Room + "Bottom/Text set_value よろしく[お願い]します",
+				"tap " + Room + "Bottom/OKButton/Button", "tap Title/L5/PostConfirmationPopUp/PopUp/OK", "wait 2");
+			Assert.Equal("ゲスト:[2D1E0F]よろしく<お願い>します[-]", Chat(Room + "Chat/1")[0]);
+
+			Run("tap " + Room + "Bottom/StampButton/Button", "wait 2");
+			Tap("Title/L5/StampPanel/Stamp/List/Scroll View/grid/StampListRow(Clone)/1/Stamp", 1);
+			Run("tap Title/L5/StampPanel/Stamp/Stamp", "wait 3");
+			Assert.Contains("ゲスト:stamp", Chat(Room + "Chat/1"));
+
+			StartNewPlayer();
+			// The room panel's prefab starts on its first tab.
+			Resources.Load<GameObject>("Communication/Prefabs/UserChatRoomPanel").transform.Find("ChatRoom/Tab/Tab1").GetComponent<UIToggle>().value = true;
+			Run("send Title/Game PrepareUserChatRoomPage", "wait 3");
+			Assert.Equal("雑談", Label("Title/L2/UserChatRoomPanel/ChatRoom/Tab/Tab2/Label"));
+			var chat = Chat("Title/L2/UserChatRoomPanel/ChatRoom/Chat/2");
+			Assert.Contains("ゲスト:stamp", chat);
+			Assert.Contains("ゲスト:[2D1E0F]よろしく<お願い>します[-]", chat);
+		}
 	}
 }
