@@ -191,6 +191,13 @@ namespace Game.Tests
 			Assert.Equal(new[] { true, false, false }, new[] { 3, 4, 5 }.Select(i => rooms[i].IsMute));
 		}
 	
+		// The my page's chat room (its log button); the room panel's prefab starts on its first tab.
+		static void OpenUserChatRoom()
+		{
+			Resources.Load<GameObject>("Communication/Prefabs/UserChatRoomPanel").transform.Find("ChatRoom/Tab/Tab1").GetComponent<UIToggle>().value = true;
+			Run("send Title/Game PrepareUserChatRoomPage", "wait 3");
+		}
+
 		// The chat lines of a room's list: name and text (or "stamp"), newest first.
 		static string[] Chat(string list)
 		{
@@ -221,13 +228,52 @@ namespace Game.Tests
 			Assert.Contains("ゲスト:stamp", Chat(Room + "Chat/1"));
 
 			StartNewPlayer();
-			// The room panel's prefab starts on its first tab.
-			Resources.Load<GameObject>("Communication/Prefabs/UserChatRoomPanel").transform.Find("ChatRoom/Tab/Tab1").GetComponent<UIToggle>().value = true;
-			Run("send Title/Game PrepareUserChatRoomPage", "wait 3");
+			OpenUserChatRoom();
 			Assert.Equal("雑談", Label("Title/L2/UserChatRoomPanel/ChatRoom/Tab/Tab2/Label"));
 			var chat = Chat("Title/L2/UserChatRoomPanel/ChatRoom/Chat/2");
 			Assert.Contains("ゲスト:stamp", chat);
 			Assert.Contains("ゲスト:[2D1E0F]よろしく<お願い>します[-]", chat);
+		}
+	
+		[Fact]
+		public void AFriendActionThatCannotBeDoneShowsWhy()
+		{
+			StartNewPlayer();
+			var cases = new[] {
+				new[] { "seedplayer0002", "apply", "すでにフレンドです。" },
+				new[] { "seedplayer0004", "apply", "すでにフレンド申請があります。" },
+				new[] { "seedplayer0002", "accept", "フレンド申請が見つかりませんでした。" },
+				new[] { "seedplayer0001", "remove", "フレンドではありません。" }
+			};
+			foreach (var c in cases) {
+				var rejected = false;
+				UpdateFriendsRequester.RequestSingleFriend(c[0], c[1]).Fail(() => rejected = true);
+				Run("wait 2");
+				Assert.Equal(c[2], Label("Popup/Window/Message"));
+				Run("tap Popup/Window/OKButton", "wait 1");
+				Assert.True(rejected, c[1]);
+			}
+			OpenFriendMenu("OnListTap");
+			Assert.Equal(new[] { "ボブ", "キャロル" }, Names("Title/L2/FriendList"));
+		}
+
+		[Fact]
+		public void TheChatRoomFetchesWhatOthersPostWhileItIsOpen()
+		{
+			StartNewPlayer();
+			OpenUserChatRoom();
+			Assert.DoesNotContain("エレン:[2D1E0F]今夜レイドに行きます[-]", Chat("Title/L2/UserChatRoomPanel/ChatRoom/Chat/3"));
+
+			var account = Account.Instance;
+			string id = account.Id, secret = account.Secret;
+			account.Id = "seed-client-0005";
+			account.Secret = "seed-secret-0005";
+			GameFixture.Wait(API.Requester.StartWith(new API.PostTextMessageRequest { TopicId = 3, Message = "今夜レイドに行きます" }));
+			account.Id = id;
+			account.Secret = secret;
+
+			Run("wait 21");
+			Assert.Contains("エレン:[2D1E0F]今夜レイドに行きます[-]", Chat("Title/L2/UserChatRoomPanel/ChatRoom/Chat/3"));
 		}
 	}
 }
