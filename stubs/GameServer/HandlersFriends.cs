@@ -8,6 +8,12 @@ namespace GameServer
 	{
 		static readonly int FriendApplicationLimit = 50;
 
+		// A list or map field of the request (empty when missing).
+		static T Field<T>(Dictionary<string, object> request, string key, T empty) where T : class {
+			object value;
+			return request.TryGetValue(key, out value) && value is T ? (T)value : empty;
+		}
+
 		// PlayerInformationResponse: e Id, f LeaderUnit, g LoggedAt, h Message, i Name, j Number, k PlayStyle, l Rank, m RealmId,
 		// n HelperUnit (the leader helps), o Degree (no guild "a"-"d").
 		static Dictionary<string, object> PlayerInformationShape(Seed seed, Player p) {
@@ -93,7 +99,7 @@ namespace GameServer
 		// UpdateFriendsResponse: a Result (UpdateFriendResultResponse: a Id, b Message, c Result).
 		static Dictionary<string, object> UpdateFriends(Call call, Dictionary<string, object> request) {
 			var results = new List<object>();
-			foreach (var friend in (request.TryGetValue("a", out var list) ? list as List<object> : null) ?? new List<object>()) {
+			foreach (var friend in Field(request, "a", new List<object>())) {
 				var entry = friend as Dictionary<string, object> ?? new Dictionary<string, object>();
 				string id = Str(entry, "id");
 				string message = UpdateFriend(call.State, call.Player, call.State.FindPlayer(id), Str(entry, "action"));
@@ -194,7 +200,7 @@ namespace GameServer
 		// FetchTopicsRequest: a TopicMap (topic id -> last message id seen). FetchTopicsResponse: a Topics with the messages after it.
 		static Dictionary<string, object> FetchTopics(Call call, Dictionary<string, object> request) {
 			var topics = new List<object>();
-			foreach (var seen in (request.TryGetValue("a", out var map) ? map as Dictionary<string, object> : null) ?? new Dictionary<string, object>()) {
+			foreach (var seen in Field(request, "a", new Dictionary<string, object>())) {
 				int id;
 				var room = int.TryParse(seen.Key, out id) ? call.State.Room(id, call.Player.Topics.FirstOrDefault(t => t.Id == id)) : null;
 				if (room != null) {
@@ -219,7 +225,7 @@ namespace GameServer
 
 		// MuteTopicsRequest: a TopicMap (topic id -> mute). MuteTopicsResponse: a Result.
 		static Dictionary<string, object> MuteTopics(Call call, Dictionary<string, object> request) {
-			foreach (var mute in (request.TryGetValue("a", out var map) ? map as Dictionary<string, object> : null) ?? new Dictionary<string, object>()) {
+			foreach (var mute in Field(request, "a", new Dictionary<string, object>())) {
 				foreach (var topic in call.Player.Topics.Where(t => t.Id.ToString() == mute.Key)) {
 					topic.Mute = mute.Value is bool && (bool)mute.Value;
 				}
