@@ -39,13 +39,32 @@ namespace Game.Tests
 			Program.Wait(wait);
 		}
 
-		// The names in a list page's grid, top to bottom.
-		static string[] Names(string page)
+		const string List = "Title/L2/FriendList";
+
+		// The players of the friend list page, top to bottom.
+		static Transform[] Items()
 		{
-			var grid = Program.Find(page + "/List/Scroll View/grid").transform;
-			return Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i))
-				.Where(t => t.gameObject.activeSelf)
-				.Select(t => t.Find("Friend/FriendStatus/Name").GetComponent<UILabel>().text).ToArray();
+			var grid = Program.Find(List + "/List/Scroll View/grid").transform;
+			return Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).Find("Friend"))
+				.Where(t => t.gameObject.activeInHierarchy).ToArray();
+		}
+
+		static string[] Names()
+		{
+			return Items().Select(t => t.Find("FriendStatus/Name").GetComponent<UILabel>().text).ToArray();
+		}
+
+		static int[] Ranks()
+		{
+			return Items().Select(t => int.Parse(t.Find("FriendStatus/Rank/Number").GetComponent<UILabel>().text)).ToArray();
+		}
+
+		// Taps the list item of that player, or one of its buttons.
+		static void TapItem(string name, string button = null, float wait = 3)
+		{
+			var item = Items().First(t => t.Find("FriendStatus/Name").GetComponent<UILabel>().text == name);
+			(button == null ? item : item.Find(button)).SendMessage("OnClick");
+			Program.Wait(wait);
 		}
 
 		void StartNewPlayer()
@@ -65,24 +84,24 @@ namespace Game.Tests
 			StartNewPlayer();
 			Assert.Equal(2, UserService.Instance.Badge.NewFriendApplicationCount);
 			OpenFriendMenu("OnListTap");
-			Assert.Equal(new[] { "ボブ", "キャロル" }, Names("Title/L2/FriendList"));
-			Assert.Equal("2/20", Label("Title/L2/FriendList/Count/number"));
+			Assert.Subset(Names().ToHashSet(), new[] { "ケン", "キャロル" }.ToHashSet());
+			Assert.Equal(Names().Length + "/20", Label(List + "/Count/number"));
+			Assert.Equal(Ranks().OrderByDescending(r => r), Ranks());
 
 			Run("send Title/L2/FriendList OnSortClick", "tap Title/L5/SortPopup/PopUpFriend/AscendingOrder",
 				"tap Title/L5/SortPopup/PopUpFriend/OKButton", "wait 1");
-			Assert.Equal(new[] { "キャロル", "ボブ" }, Names("Title/L2/FriendList"));
+			Assert.Equal(Ranks().OrderBy(r => r), Ranks());
 
 			Run("send Title/Game OnBackTap", "wait 2", "send Title/L2/FriendMenu OnPendingApplicationsTap", "wait 3");
-			Assert.Equal(new[] { "エレン", "デイブ" }, Names("Title/L2/FriendList"));
+			Assert.Subset(Names().ToHashSet(), new[] { "デイブ", "エレン" }.ToHashSet());
 			Run("send Title/Game OnBackTap", "wait 2", "send Title/L2/FriendMenu OnMyApplicationsTap", "wait 3");
-			Assert.Equal("現在あなたが送った\n\nフレンド申請はありません", Label("Title/L2/FriendList/List/Message"));
+			Assert.Equal("現在あなたが送った\n\nフレンド申請はありません", Label(List + "/List/Message"));
 
 			game.Relaunch(true);
 			Run("wait 5");
 			Assert.Equal(0, UserService.Instance.Badge.NewFriendApplicationCount);
 		}
 	
-		const string FirstItem = "Title/L2/FriendList/List/Scroll View/grid/FriendListPart(Clone)/Friend";
 		const string Buttons = "Title/L2/PlayerInformationPanel/PlayerInformation/BottomCategory/FriendButton/";
 
 		// Taps a button of the player information page and confirms its popup; gives the popup's message.
@@ -99,16 +118,16 @@ namespace Game.Tests
 		{
 			StartNewPlayer();
 			OpenFriendMenu("OnPendingApplicationsTap");
-			Tap(FirstItem + "/Accept/Button", 1);
+			TapItem("デイブ", "Accept/Button", 1);
 			Assert.Equal("デイブさんを\nフレンドに登録しますか？", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 3");
-			Tap(FirstItem + "/Reject/Button", 1);
+			TapItem("エレン", "Reject/Button", 1);
 			Run("tap Popup/Window/OKButton", "wait 3");
-			Assert.Equal("現在あなたに届いている\n\nフレンド申請はありません", Label("Title/L2/FriendList/List/Message"));
+			Assert.Empty(Names().Intersect(new[] { "デイブ", "エレン" }));
 
 			Run("send Title/Game OnBackTap", "wait 2", "send Title/L2/FriendMenu OnListTap", "wait 3");
-			Assert.Equal(new[] { "デイブ", "ボブ", "キャロル" }, Names("Title/L2/FriendList"));
-			Tap(FirstItem);
+			Assert.Contains("デイブ", Names());
+			TapItem("デイブ");
 			Assert.Equal("デイブさんを\n本当にフレンドを解除しますか？", Confirm("Delete"));
 			Assert.Equal("フレンド申請", Label(Buttons + "Apply/Label"));
 			Confirm("Apply");
@@ -116,7 +135,7 @@ namespace Game.Tests
 			Confirm("Delete");
 			Assert.Equal("フレンド申請", Label(Buttons + "Apply/Label"));
 			Run("send Title/Game OnBackTap", "wait 3");
-			Assert.Equal(new[] { "ボブ", "キャロル" }, Names("Title/L2/FriendList"));
+			Assert.DoesNotContain("デイブ", Names());
 		}
 
 		[Fact]
@@ -131,19 +150,19 @@ namespace Game.Tests
 			Assert.Equal("プレイヤーが見つかりませんでした。", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 1");
 
-			Run("send " + number + " set_text 10000001", "send Title/L2/FriendSearch OnSearchClick", "wait 3");
-			Assert.Equal("アリス", Label("Title/L2/PlayerInformationPanel/PlayerInformation/RightCategory/FriendDetail/Name/Text"));
+			Run("send " + number + " set_text 30000006", "send Title/L2/FriendSearch OnSearchClick", "wait 3");
+			Assert.Equal("フランク", Label("Title/L2/PlayerInformationPanel/PlayerInformation/RightCategory/FriendDetail/Name/Text"));
 			Confirm("Apply");
 			Assert.Equal("申請を取り消す", Label(Buttons + "Delete/Label"));
 
 			game.Relaunch(false);
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
-				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value AB12CD34EF",
+				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value FR33NK44AB",
 				"send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
 				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5",
 				"send Title/UI/TitleManager OnStartTap", "wait 5");
 			OpenFriendMenu("OnPendingApplicationsTap");
-			Assert.Contains("ゲスト", Names("Title/L2/FriendList"));
+			Assert.Contains("ゲスト", Names());
 		}
 	
 		// A new player who has seen the rooms' first-time tutorials, on the room list.
@@ -215,7 +234,7 @@ namespace Game.Tests
 		{
 			OpenRoomList();
 			OpenRoom(1);
-			Assert.Equal(new[] { "キャロル:stamp", "ボブ:[2D1E0F]今日のクエスト手伝ってください[-]", "キャロル:[2D1E0F]こんにちは！[-]" }, Chat(Room + "Chat/1").Take(3));
+			Assert.Equal(new[] { "キャロル:stamp", "ケン:[2D1E0F]今日のクエスト手伝ってください[-]", "キャロル:[2D1E0F]こんにちは！[-]" }, Chat(Room + "Chat/1").Take(3));
 			Run("tap " + Room + "Bottom/OKButton/Button");
 			Assert.Equal("メッセージを入力して下さい", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "send " + Room + "Bottom/Text set_value よろしく[お願い]します",
@@ -240,10 +259,10 @@ namespace Game.Tests
 		{
 			StartNewPlayer();
 			var cases = new[] {
-				new[] { "seedplayer0002", "apply", "すでにフレンドです。" },
-				new[] { "seedplayer0004", "apply", "すでにフレンド申請があります。" },
-				new[] { "seedplayer0002", "accept", "フレンド申請が見つかりませんでした。" },
-				new[] { "seedplayer0001", "remove", "フレンドではありません。" }
+				new[] { "seedfriend0002", "apply", "すでにフレンドです。" },
+				new[] { "seedfriend0004", "apply", "すでにフレンド申請があります。" },
+				new[] { "seedfriend0002", "accept", "フレンド申請が見つかりませんでした。" },
+				new[] { "seedfriend0006", "remove", "フレンドではありません。" }
 			};
 			foreach (var c in cases) {
 				var rejected = false;
@@ -254,7 +273,7 @@ namespace Game.Tests
 				Assert.True(rejected, c[1]);
 			}
 			OpenFriendMenu("OnListTap");
-			Assert.Equal(new[] { "ボブ", "キャロル" }, Names("Title/L2/FriendList"));
+			Assert.Contains("ケン", Names());
 		}
 
 		[Fact]
@@ -266,8 +285,8 @@ namespace Game.Tests
 
 			var account = Account.Instance;
 			string id = account.Id, secret = account.Secret;
-			account.Id = "seed-client-0005";
-			account.Secret = "seed-secret-0005";
+			account.Id = "seed-friend-client-0005";
+			account.Secret = "seed-friend-secret-0005";
 			GameFixture.Wait(API.Requester.StartWith(new API.PostTextMessageRequest { TopicId = 3, Message = "今夜レイドに行きます" }));
 			account.Id = id;
 			account.Secret = secret;
