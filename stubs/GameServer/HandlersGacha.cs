@@ -108,14 +108,14 @@ namespace GameServer
 				"h", WalletShape(player));
 		}
 
-		// Luna stones: the free ones go first; too few answer 1001 (the client offers the shop).
+		// Luna stones: the bought ones go first; too few answer 1001 (the client offers the shop).
 		static void SpendStones(Player player, int cost) {
 			if (player.FreeStone + player.PayStone < cost) {
 				throw new ApiError(1001, "ルナストーンが足りません。");
 			}
-			int free = Math.Min(player.FreeStone, cost);
-			player.FreeStone -= free;
-			player.PayStone -= cost - free;
+			int paid = Math.Min(player.PayStone, cost);
+			player.PayStone -= paid;
+			player.FreeStone -= cost - paid;
 		}
 
 		static Gacha FindGachaOrFail(Seed seed, int id) {
@@ -204,6 +204,106 @@ namespace GameServer
 				"g", ui.TabIndex,
 				"h", ui.TabTitle,
 				"i", ui.DefaultPriority);
+		}
+	}
+}
+
+namespace GameServer
+{
+	// The luna-stone shop: the products on sale, the store receipt checked and the stones granted once per order.
+	static partial class Handlers
+	{
+		// PurchaseInfoRequest: a DeviceTypeId. PurchaseInfoResponse: a AmountOfMonth, b LunaStones.
+		static Dictionary<string, object> PurchaseInfo(Call call, Dictionary<string, object> request) {
+			return Map("a", AmountOfMonth(call.Player), "b", LunaStonesShape(call.State.Seed));
+		}
+
+		// PurchaseValidateRequest: a DeviceTypeId, b Id, c Identifier. PurchaseValidateResponse: a Result.
+		static Dictionary<string, object> PurchaseValidate(Call call, Dictionary<string, object> request) {
+			var stone = call.State.Seed.LunaStones.FirstOrDefault(s => s.Id == Int(request, "b") && s.Identifier == Str(request, "c"));
+			int now = State.Now();
+			if (stone == null || now < stone.BeginAt || stone.EndAt < now) {
+				throw new ApiError(404, "この商品は販売されていません。");
+			}
+			return Map("a", true);
+		}
+
+		// PurchaseRequest: a DeviceTypeId, b Receipt (url-safe base64 of the store's purchase data: orderId, productId, developerPayload).
+		// PurchaseResponse: a AmountOfMonth, b Count, c Wallet, d LunaStones, e BuyableLoginBonusItem. A bad or used receipt answers 402.
+		static Dictionary<string, object> Purchase(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			string orderId, productId, payload;
+			try {
+				var base64 = (Str(request, "b") ?? string.Empty).Replace('-', '+').Replace('_', '/');
+				var json = System.Text.Json.JsonDocument.Parse(Convert.FromBase64String(base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '='))).RootElement;
+				orderId = json.GetProperty("orderId").GetString();
+				productId = json.GetProperty("productId").GetString();
+				payload = json.GetProperty("developerPayload").GetString();
+			} catch (Exception) {
+				throw new ApiError(402, "レシートが正しくありません。");
+			}
+			var stone = call.State.Seed.LunaStones.FirstOrDefault(s => s.Identifier == productId);
+			string key = call.Client.Secret + "&" + Crypto.Md5Hex(call.Client.Id);
+			if (stone == null || payload != Crypto.Sign(key, System.Text.Encoding.UTF8.GetBytes(productId))) {
+				throw new ApiError(402, "レシートが正しくありません。");
+			}
+			if (player.PurchasedOrderIds.Contains(orderId)) {
+				throw new ApiError(402, "このレシートは使用済みです。");
+			}
+			player.PurchasedOrderIds.Add(orderId);
+			player.AmountOfMonth = AmountOfMonth(player) + stone.Price;
+			player.PayStone += stone.Count;
+			return Map(
+				"a", player.AmountOfMonth,
+				"b", stone.Count,
+				"c", WalletShape(player),
+				"d", LunaStonesShape(call.State.Seed),
+				"e", false);
+		}
+
+		// RaiseUpperLimitRequest: a Type (0 friends, 1 units, 2 regalias). RaiseUpperLimitResponse: a Result, b Updates, c Wallet.
+		// Each step costs stones and adds slots, up to the seed's ceiling.
+		static Dictionary<string, object> RaiseUpperLimit(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			var limits = call.State.Seed.UpperLimits;
+			int type = Int(request, "a");
+			if (type < 0 || type > 2) {
+				throw new ApiError(400, "拡張できない枠です。");
+			}
+			int current = type == 0 ? player.MaxFriend : type == 1 ? player.MaxUnit : player.MaxRegalia;
+			if (current + limits.Step > limits.Ceilings[type]) {
+				throw new ApiError(400, "これ以上拡張できません。");
+			}
+			SpendStones(player, limits.Cost);
+			current += limits.Step;
+			if (type == 0) {
+				player.MaxFriend = current;
+			} else if (type == 1) {
+				player.MaxUnit = current;
+			} else {
+				player.MaxRegalia = current;
+			}
+			return Map(
+				"a", true,
+				"b", new List<object> { Map("a", new[] { "max_friend", "max_unit", "max_regalia" }[type], "b", current) },
+				"c", WalletShape(player));
+		}
+
+		// The amount paid this month (a new month starts from nothing).
+		static int AmountOfMonth(Player player) {
+			string month = GachaDay(State.Now()).Substring(0, 7);
+			if (player.PurchaseMonth != month) {
+				player.PurchaseMonth = month;
+				player.AmountOfMonth = 0;
+			}
+			return player.AmountOfMonth;
+		}
+
+		// LunaStoneResponse: a Id, b Identifier, c Name, d Price, e SortOrder, f BeginAt, g EndAt, h Limited, i Description, j AssetPath.
+		static List<object> LunaStonesShape(Seed seed) {
+			return List(seed.LunaStones, s => Map(
+				"a", s.Id, "b", s.Identifier, "c", s.Name, "d", s.Price, "e", s.SortOrder,
+				"f", s.BeginAt, "g", s.EndAt, "h", s.Limited, "i", s.Description, "j", s.AssetPath));
 		}
 	}
 }

@@ -9,6 +9,8 @@ namespace GameServer
 	{
 		public List<GachaUi> GachaInterfaces;
 		public List<Gacha> TicketGachas;
+		public List<LunaStone> LunaStones;
+		public UpperLimits UpperLimits;
 
 		public GachaUi GachaUi(int id) {
 			return GachaInterfaces.FirstOrDefault(i => i.Id == id);
@@ -25,6 +27,10 @@ namespace GameServer
 		public Dictionary<int, int> GachaFreeReleasedAt = new Dictionary<int, int>();
 		// The day (yyyy-MM-dd, server time) of the last daily free call of a point gacha.
 		public string FreeGachaDay;
+		// What the player paid in the month (yyyy-MM) of the last purchase, and the store orders already granted.
+		public string PurchaseMonth;
+		public int AmountOfMonth;
+		public List<string> PurchasedOrderIds = new List<string>();
 	}
 
 	public sealed partial class Gacha
@@ -70,5 +76,28 @@ namespace GameServer
 	{
 		public int RarityId;
 		public float Rate;
+	}
+
+	public sealed class LunaStone
+	{
+		public int Id;
+		public string Identifier;
+		public string Name;
+		public string Description;
+		public string AssetPath;
+		public int Price;
+		public int Count;
+		public int SortOrder;
+		public bool Limited;
+		public int BeginAt;
+		public int EndAt;
+	}
+
+	// The slot expansions of the shop: stones a step costs, slots a step adds, and the most of friends, units and regalias.
+	public sealed class UpperLimits
+	{
+		public int Cost;
+		public int Step;
+		public List<int> Ceilings;
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine: the Android Java bridge. The Android runtime is absent: calls do nothing,
-// except the game's billing plugin, which answers as a store with no purchase made.
+// except the game's billing plugin, which answers as a store with no purchase made: every purchase is
+// cancelled, unless a test's own call has set the one product the store sells once (PurchasableProductId).
 using System;
 
 namespace UnityEngine
@@ -11,6 +12,8 @@ namespace UnityEngine
 		static readonly string PURCHASE_PLUGIN = "jp.co.beltedor.plugins.purchase.PurchasePlugin";
 
 		readonly string className;
+
+		public static string PurchasableProductId;
 
 		public AndroidJavaObject(string className, params object[] args)
 		{
@@ -27,6 +30,10 @@ namespace UnityEngine
 			if (methodName == "prepare") {
 				receiver = (string)args[0];
 				Answer("OnComplete", string.Empty);
+			} else if (methodName == "purchase" && PurchasableProductId != null && PurchasableProductId == (string)args[0]) {
+				PurchasableProductId = null;
+				Answer("OnComplete", string.Format("{{\"orderId\":\"GPA.{0}\",\"productId\":\"{1}\",\"purchaseState\":0,\"developerPayload\":\"{2}\"}}",
+					Guid.NewGuid().ToString("N"), args[0], args[1]));
 			} else if (methodName == "purchase") {
 				Answer("OnFail", "5");
 			}

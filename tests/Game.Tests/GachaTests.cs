@@ -39,11 +39,16 @@ namespace Game.Tests
 			}
 		}
 
+		void OpenMyPage(bool again = false)
+		{
+			game.Relaunch(again);
+			Run(again ? "wait 5" : "tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+		}
+
 		void OpenGachaTop()
 		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnGachaTap", "wait 5");
+			OpenMyPage();
+			Run("send Title/Game OnGachaTap", "wait 5");
 		}
 
 		static int UnitCount
@@ -142,6 +147,128 @@ namespace Game.Tests
 			Assert.Equal("ルナストーンが足りません。\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
 			Assert.Equal(before, UnitCount);
 			Assert.Equal(50, UserService.Instance.Player.Wallet.Count);
+		}
+
+		void OpenShopCategory(bool again = false)
+		{
+			OpenMyPage(again);
+			Run("send Title/Game OnMenuTap", "wait 3", "send Title/L2/OtherMenu OnShopTap", "wait 3");
+		}
+
+		const string ShopGrid = "Title/L2/ShopPanel/Shop/Scroll View/Grid";
+
+		static UIButton BuyButton(int index)
+		{
+			return Program.Find(ShopGrid).transform.GetChild(index).Find("OK").GetComponent<UIButton>();
+		}
+
+		static int Stones
+		{
+			get { return UserService.Instance.Player.Wallet.Count; }
+		}
+
+		[Fact]
+		public void ShopAsksTheAgeKeepsTheMonthlyLimitAndTheStoreSellsNothingUnasked()
+		{
+			OpenShopCategory();
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3");
+			Assert.Equal("期間限定 ルナストーン 100個", Label(ShopGrid + "/ShopItem(Clone)/Name"));
+			Assert.Equal("年齢確認", Label("Title/L5/ConfirmAgeLimitPopUp/PopUp/Title"));
+
+			Run("tap Title/L5/ConfirmAgeLimitPopUp/PopUp/Under16Button", "wait 1");
+			Assert.Equal("未成年購入確認", Label("Popup/Window/Title"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.True(BuyButton(2).isEnabled);
+			Assert.False(BuyButton(3).isEnabled);
+
+			Run("tap " + ShopGrid + "/ShopItem(Clone)/OK", "wait 2");
+			Assert.Equal("購入はキャンセルされました。", Label("Popup/Window/Message"));
+			Assert.Equal(50, Stones);
+		}
+
+		[Fact]
+		public void PurchaseTheTestSetsIsValidatedAndGrantsTheStones()
+		{
+			OpenShopCategory();
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3", "tap Title/L5/ConfirmAgeLimitPopUp/PopUp/Over20Button", "wait 1");
+			Assert.True(BuyButton(3).isEnabled);
+
+			AndroidJavaObject.PurchasableProductId = "jp.co.beltedor.lunastone.sale100";
+			Run("tap " + ShopGrid + "/ShopItem(Clone)/OK", "wait 2");
+			Assert.Equal("購入完了", Label("Popup/Window/Title"));
+			Assert.Equal("ルナストーン 100 個を購入して、\n所持数が 150 個になりました。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal(1000, Account.Instance.AmountOfMonth);
+			Assert.Equal(100, UserService.Instance.Player.Wallet.PayCount);
+		}
+
+		[Fact]
+		public void AReceiptKeptFromAFailedPurchaseIsGrantedOnceAtTheNextVisit()
+		{
+			OpenShopCategory();
+			const string product = "jp.co.beltedor.lunastone.50";
+			var util = Singleton<ConvertUtil>.Instance;
+			var payload = util.EncodeHMACSHA256(Account.Instance.Secret + "&" + Account.Instance.HashedId, product);
+			var receipt = util.EncodeUrlSafeBase64("{\"orderId\":\"GPA.1\",\"productId\":\"" + product + "\",\"developerPayload\":\"" + payload + "\"}");
+			Singleton<PrefsUtil>.Instance.Set("receipt", receipt);
+
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3");
+			Assert.Equal("ルナストーン 50 個を購入して、\n所持数が 100 個になりました。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.True(string.IsNullOrEmpty(Singleton<PrefsUtil>.Instance.GetString("receipt")));
+
+			Singleton<PrefsUtil>.Instance.Set("receipt", receipt);
+			Singleton<PrefsUtil>.Instance.Save();
+			OpenShopCategory(true);
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3");
+			Assert.Equal("このレシートは使用済みです。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.True(string.IsNullOrEmpty(Singleton<PrefsUtil>.Instance.GetString("receipt")));
+			Assert.Equal(100, Stones);
+		}
+
+		[Fact]
+		public void LawPageOpensFromTheShop()
+		{
+			OpenShopCategory();
+			Run("send Title/L2/ShopCategoryPanel OnByelawClick", "wait 3");
+			Assert.Equal("重要事項の説明", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+			Assert.True(Active("Title/L2/ShopLawPanel/Byelaw"));
+		}
+
+		[Fact]
+		public void UnitLimitAlertLeadsToTheShopWhereSlotsAreBoughtWithStones()
+		{
+			OpenMyPage();
+			SelectPopup.UnitLimitAlertPopup();
+			Assert.Equal("枠拡張", Label("Title/L5/SelectPopup/PopUp/Right/Label"));
+			Run("tap Title/L5/SelectPopup/PopUp/Right", "wait 3");
+
+			Run("send Title/L2/ShopCategoryPanel OnExpandUnitsClick", "tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("ユニット枠を105個に拡張しました", Label("Popup/Window/Message"));
+			Assert.Equal(105, UserService.Instance.Player.MaxUnit);
+			Assert.Equal("45", Label("Title/Game/headerObject/RightBG/LunaStone"));
+		}
+
+		[Fact]
+		public void SlotsStopAtTheCeilingAndWithoutStones()
+		{
+			OpenShopCategory();
+			for (var i = 0; i < 6; i++) {
+				Run("send Title/L2/ShopCategoryPanel OnExpandFriendClick", "tap Popup/Window/OKButton", "wait 2", "tap Popup/Window/OKButton");
+			}
+			Assert.Equal(50, UserService.Instance.Player.MaxFriend);
+			Run("send Title/L2/ShopCategoryPanel OnExpandFriendClick", "tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("これ以上拡張できません。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+
+			for (var i = 0; i < 4; i++) {
+				Run("send Title/L2/ShopCategoryPanel OnExpandRegaliaClick", "tap Popup/Window/OKButton", "wait 2", "tap Popup/Window/OKButton");
+			}
+			Assert.Equal(0, Stones);
+			Run("send Title/L2/ShopCategoryPanel OnExpandRegaliaClick", "tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("ルナストーンが不足しています", Label("Popup/Window/Message"));
+			Assert.Equal(120, UserService.Instance.Player.MaxRegalia);
 		}
 	}
 }

@@ -51,6 +51,14 @@ public class ShopCategoryPage : Page
 		ShopPage.Show();
 	}
 
+	public void OnByelawClick() {
+		Page.stack.Push( this );
+		Teardown();
+
+		var anchor = new Page.Anchor( 0, 0, 0, 0 );
+		Page.PreparePrefab( "Shop/Prefabs", "ShopLawPanel", Page.manager.L2Object, anchor ).GetComponent<ShopLawPage>().Prepare();
+	}
+
 	public void OnExpandFriendClick() {
 		string baseMes = "ルナストーンを５つ使って\nフレンド枠を５個拡張しますか？";
 
