@@ -38,6 +38,7 @@ namespace Player
 			app.AddComponent<PurchasePlugin>();
 			app.AddComponent<PushNotificationPlugin>();
 			app.AddComponent<PushNotificationService>();
+			app.AddComponent<UIActorService>();
 			GameObject.Find("Title/Background").AddComponent<BackgroundManager>();
 			GameObject.Find("Title/MessageWindow").AddComponent<MessageWindowService>();
 			GameObject.Find("Title/ObjectPool").AddComponent<ObjectPoolService>();

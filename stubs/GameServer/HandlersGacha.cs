@@ -307,3 +307,97 @@ namespace GameServer
 		}
 	}
 }
+
+namespace GameServer
+{
+	// The boutique page: its dress-up trades, the player's items and the unit that tries the items on.
+	static partial class Handlers
+	{
+		// BoutiquePageRequest: a PageId. BoutiquePageResponse: a ItemTrades, b Items, c UnitMasterData, d ItemTradePage.
+		static Dictionary<string, object> BoutiquePage(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			var boutique = seed.Boutique;
+			if (Int(request, "a") != boutique.PageId) {
+				throw new ApiError(404, "このページはありません。");
+			}
+			return Map(
+				"a", List(boutique.Trades, t => Map(
+					"a", t.BeginAt, "b", t.EndAt, "c", t.Id,
+					"d", TradeItemShape(t.Item), "e", t.ItemCount,
+					"f", Map("b", t.Item.Name, "c", State.Plain(t.Item.Params)),
+					"g", boutique.PageId,
+					"h", TradeItemShape(t.PrimaryTradeItem), "i", t.PrimaryTradeItemCount,
+					"k", 0, "l", t.TabIndex, "m", t.TradeLimitCount)),
+				"b", List(call.Player.Items.Where(i => i.Count > 0), ItemShape),
+				"c", UnitMasterShape(seed.UnitMaster(boutique.UnitMasterId)),
+				"d", Map("a", boutique.PageId, "b", boutique.Name, "c", new List<object>(), "d", boutique.BalloonText, "e", boutique.PageDescription));
+		}
+
+		// ItemMasterResponse: a ChildMasterId, b Id, c Name, d TypeId, e Params.
+		static Dictionary<string, object> TradeItemShape(TradeItem item) {
+			return Map("a", item.ChildMasterId, "b", item.Id, "c", item.Name, "d", item.TypeId, "e", State.Plain(item.Params));
+		}
+	}
+}
+
+namespace GameServer
+{
+	// Lucky bags: bought with stones up to their limit; the rewards go to the player's items.
+	static partial class Handlers
+	{
+		// FetchFukubukurosResponse: a FukubukuroItems, b Fukubukuros (FukubukuroResponse: a BeginAt, b Bgm, c EndAt, d Id, e Name).
+		static Dictionary<string, object> FetchFukubukuros(Call call, Dictionary<string, object> request) {
+			int now = State.Now();
+			var open = call.State.Seed.Fukubukuros.Where(f => f.BeginAt <= now && now <= f.EndAt).ToList();
+			return Map(
+				"a", List(open.SelectMany(f => f.Items.Select(i => FukubukuroItemShape(call.Player, f, i))), i => i),
+				"b", List(open, f => Map("a", f.BeginAt, "b", f.Bgm, "c", f.EndAt, "d", f.Id, "e", f.Name)));
+		}
+
+		// ExecuteFukubukuroRequest: a FukubukuroId, b FukubukuroItemId. ExecuteFukubukuroResponse: a FukubukuroItems, b Wallet.
+		static Dictionary<string, object> ExecuteFukubukuro(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			int now = State.Now();
+			var bag = call.State.Seed.Fukubukuros.FirstOrDefault(f => f.Id == Int(request, "a") && f.BeginAt <= now && now <= f.EndAt);
+			var item = bag == null ? null : bag.Items.FirstOrDefault(i => i.Id == Int(request, "b"));
+			if (item == null) {
+				throw new ApiError(404, "この福袋は販売されていません。");
+			}
+			int bought;
+			player.FukubukuroBought.TryGetValue(item.Id, out bought);
+			if (bought >= item.LimitCount) {
+				throw new ApiError(400, "購入できる上限に達しています。");
+			}
+			SpendStones(player, item.Cost);
+			player.FukubukuroBought[item.Id] = bought + 1;
+			foreach (var reward in item.Rewards) {
+				var owned = player.Items.FirstOrDefault(i => i.Type == reward.Item.Type && i.Id == reward.Item.Id);
+				if (owned == null) {
+					owned = new Item { Id = reward.Item.Id, Type = reward.Item.Type, Name = reward.Item.Name, Params = reward.Item.Params };
+					player.Items.Add(owned);
+				}
+				owned.Count += reward.Item.Count;
+			}
+			return Map("a", List(bag.Items, i => FukubukuroItemShape(player, bag, i)), "b", WalletShape(player));
+		}
+
+		// FukubukuroItemResponse: a Buyable, b Cost, c FukubukuroId, d Id, e Label, f LimitCount, g Name, h Rewards, i TabName.
+		// FukubukuroItemRewardResponse: a Count, b DisplayOrder, c ItemId, d ItemMaster.
+		static Dictionary<string, object> FukubukuroItemShape(Player player, Fukubukuro bag, FukubukuroItem item) {
+			int bought;
+			player.FukubukuroBought.TryGetValue(item.Id, out bought);
+			return Map(
+				"a", bought < item.LimitCount,
+				"b", item.Cost,
+				"c", bag.Id,
+				"d", item.Id,
+				"e", item.Label,
+				"f", item.LimitCount,
+				"g", item.Name,
+				"h", List(item.Rewards, r => Map(
+					"a", r.Item.Count, "b", r.DisplayOrder, "c", r.Item.Id,
+					"d", Map("a", r.Item.Id, "b", r.Item.Id, "c", r.Item.Name, "d", r.TypeId, "e", State.Plain(r.Item.Params)))),
+				"i", item.TabName);
+		}
+	}
+}

@@ -139,11 +139,6 @@ namespace GameServer
 			return Map("a", asset.AssetName, "b", asset.BeginAt, "c", asset.EndAt, "d", asset.Name);
 		}
 
-		// FetchFukubukurosResponse: a FukubukuroItems, b Fukubukuros (none on sale).
-		static Dictionary<string, object> FetchFukubukuros(Call call, Dictionary<string, object> request) {
-			return Map("a", new List<object>(), "b", new List<object>());
-		}
-
 		// AvailableStampsResponse: a Stamps (UserStampResponse: a Id, b AssetName, c Available, d SpriteId).
 		static Dictionary<string, object> AvailableStamps(Call call, Dictionary<string, object> request) {
 			var owned = call.Player.StampIds;

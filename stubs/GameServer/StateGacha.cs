@@ -11,6 +11,8 @@ namespace GameServer
 		public List<Gacha> TicketGachas;
 		public List<LunaStone> LunaStones;
 		public UpperLimits UpperLimits;
+		public Boutique Boutique;
+		public List<Fukubukuro> Fukubukuros;
 
 		public GachaUi GachaUi(int id) {
 			return GachaInterfaces.FirstOrDefault(i => i.Id == id);
@@ -31,6 +33,8 @@ namespace GameServer
 		public string PurchaseMonth;
 		public int AmountOfMonth;
 		public List<string> PurchasedOrderIds = new List<string>();
+		// Lucky-bag item id -> how many the player has bought.
+		public Dictionary<int, int> FukubukuroBought = new Dictionary<int, int>();
 	}
 
 	public sealed partial class Gacha
@@ -99,5 +103,67 @@ namespace GameServer
 		public int Cost;
 		public int Step;
 		public List<int> Ceilings;
+	}
+
+	// The boutique: dress-up items traded for medals (an item trade page shown with a unit wearing them).
+	public sealed class Boutique
+	{
+		public int PageId;
+		public string Name;
+		public string BalloonText;
+		public string PageDescription;
+		public int UnitMasterId;
+		public List<BoutiqueTrade> Trades;
+	}
+
+	public sealed class BoutiqueTrade
+	{
+		public int Id;
+		public int TabIndex;
+		public TradeItem Item;
+		public int ItemCount;
+		public TradeItem PrimaryTradeItem;
+		public int PrimaryTradeItemCount;
+		public int TradeLimitCount;
+		public int BeginAt;
+		public int EndAt;
+	}
+
+	public sealed class TradeItem
+	{
+		public int Id;
+		public int TypeId;
+		public int ChildMasterId;
+		public string Name;
+		public Dictionary<string, object> Params;
+	}
+
+	// A lucky bag: items sold for stones a limited number of times, each a set of rewards.
+	public sealed class Fukubukuro
+	{
+		public int Id;
+		public string Name;
+		public string Bgm;
+		public int BeginAt;
+		public int EndAt;
+		public List<FukubukuroItem> Items;
+	}
+
+	public sealed class FukubukuroItem
+	{
+		public int Id;
+		public string Name;
+		public string Label;
+		public string TabName;
+		public int Cost;
+		public int LimitCount;
+		public List<FukubukuroReward> Rewards;
+	}
+
+	public sealed class FukubukuroReward
+	{
+		public int TypeId;
+		public int DisplayOrder;
+		public Item Item;
 	}
 }

@@ -270,5 +270,43 @@ namespace Game.Tests
 			Assert.Equal("ルナストーンが不足しています", Label("Popup/Window/Message"));
 			Assert.Equal(120, UserService.Instance.Player.MaxRegalia);
 		}
+
+		[Fact]
+		public void LuckyBagIsBoughtWithStonesOnceAndItsTicketsAreGiven()
+		{
+			OpenMyPage();
+			var bag = UserService.Instance.FukubukuroMap[1];
+			Assert.Equal(new[] { "チケット福袋", "プレミアム福袋" }, bag.ItemsMap.Values.Select(i => i.Name));
+			var popup = PopupComponent.PreparePopupPrefab<FukubukuroPopup>("Fukubukuro", "FukubukuroPopUp");
+			var row = Program.Find("Title/L5").transform.Find("Row").GetComponent<FukubukuroItemRow>();
+			row.Prepare(popup, bag.ItemsMap[11]);
+			Assert.Equal("25個で購入", Label("Title/L5/Row/purchaseButtonLabel"));
+
+			Run("tap Title/L5/Row/purchaseButton", "wait 1");
+			Assert.Equal("チケット福袋を\n25個で購入します。\n\nよろしいですか？\n(現在の所持個数50個)[-]", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("購入が完了しました。\nアイテムはプレゼントボックスに送られました。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal(25, Stones);
+			Assert.False(bag.ItemsMap[11].Buyable);
+
+			row.Prepare(popup, bag.ItemsMap[12]);
+			Run("tap Title/L5/Row/purchaseButton", "wait 1", "tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("ルナストーンが不足しています\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
+			Assert.Equal(25, Stones);
+		}
+
+		[Fact]
+		public void BoutiqueOpensFromTheShoppingMallWithItsUnitAndTexts()
+		{
+			const string Clothes = "Title/L2/BoutiquePanel/ChangeOfClothes/";
+			OpenMyPage();
+			Run("send Title/Game OnShoppingMallTap", "wait 3", "send Title/L2/ShoppingMall OnDressupItemTap", "wait 5");
+
+			Assert.Equal("いらっしゃいませ！", Label(Clothes + "Character/BalloonAnchor/BalloonTween/Label"));
+			Assert.Equal("メダルで着せ替えアイテムと交換できます。", Label(Clothes + "Select/DescriptionLine/Empty/Label"));
+			Assert.True(Active(Clothes + "Character/Unit/UnitMotion"));
+			Assert.Equal("0", Label(Clothes + "MedalAnchor/Medal2/Number"));
+		}
 	}
 }
