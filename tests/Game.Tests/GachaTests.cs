@@ -308,5 +308,45 @@ namespace Game.Tests
 			Assert.True(Active(Clothes + "Character/Unit/UnitMotion"));
 			Assert.Equal("0", Label(Clothes + "MedalAnchor/Medal2/Number"));
 		}
+
+		[Fact]
+		public void FreeReleasedCallStartsItsTimerAndTheDailyFreeCallIsUsedUp()
+		{
+			OpenGachaTop();
+			Run("tap " + Category + "0/leftButton/button", "wait 1", "tap Popup/Window/OKButton", "wait 1",
+				"tap Title/L4/CallAnimationPanel/TextAreaPanel/Anchor/SkipButton", "wait 5");
+			OpenMyPage(true);
+			Run("send Title/Game OnGachaTap", "wait 5");
+			Assert.Equal("200コールPtでコール", Label(Category + "0/leftButton/label"));
+
+			Run("tap " + Tab + "1", "wait 2", "tap " + Category + "1/leftButton/button", "wait 1");
+			Assert.Equal("レアコールを\nコールしますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1", "tap Title/L4/CallAnimationPanel/TextAreaPanel/Anchor/SkipButton", "wait 5",
+				"send Title/Game OnBackTap", "wait 5");
+			Assert.StartsWith("無料コールまであと2", Label(Category + "1/leftButton/countLabel"));
+			Assert.Equal("50個でコール", Label(Category + "1/leftButton/label"));
+			Assert.Equal(50, Stones);
+		}
+
+		[Fact]
+		public void TenCallWithBoughtStonesListsTheUnitsItDrew()
+		{
+			OpenShopCategory();
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3", "tap Title/L5/ConfirmAgeLimitPopUp/PopUp/Over20Button", "wait 1");
+			for (var i = 0; i < 2; i++) {
+				AndroidJavaObject.PurchasableProductId = "jp.co.beltedor.lunastone.320";
+				BuyButton(3).SendMessage("OnClick");
+				Run("wait 2", "tap Popup/Window/OKButton", "wait 3");
+			}
+			Assert.Equal(690, Stones);
+			var before = UnitCount;
+
+			Run("send Title/Game OnGachaTap", "wait 5", "tap " + Tab + "3", "wait 2", "tap " + Category + "3/rightButton/button", "wait 1",
+				"tap Popup/Window/OKButton", "wait 1", "tap Title/L4/CallAnimationPanel/TextAreaPanel/Anchor/SkipButton", "wait 5");
+			Assert.Equal(before + 10, UnitCount);
+			Assert.Equal(190, Stones);
+			var names = Program.Find("Title/L2/ScoutResult/ListTween/List/Scroll View/grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "Name").ToList();
+			Assert.Equal(10, names.Count);
+		}
 	}
 }
