@@ -146,7 +146,9 @@ namespace Game.Tests
 
 			Assert.Equal("ルナストーンが足りません。\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
 			Assert.Equal(before, UnitCount);
-			Assert.Equal(50, UserService.Instance.Player.Wallet.Count);
+			Assert.Equal(50, Stones);
+			Run("tap Title/L5/SelectPopup/PopUp/Left", "wait 3");
+			Assert.Equal("ルナストーン 5個", Program.Find(ShopGrid).transform.GetChild(1).Find("Name").GetComponent<UILabel>().text);
 		}
 
 		void OpenShopCategory(bool again = false)
