@@ -63,7 +63,7 @@ namespace Player
 				Console.Write(Show(words.Length > 1 ? Find(words[1]) : null));
 				break;
 			case "tap":
-				Send(new[] { words[0], line.Substring(3).Trim() }, 1, "OnClick", null);
+				Send(new[] { words[0], line.Substring(words[0].Length).Trim() }, 1, "OnClick", null);
 				break;
 			case "send":
 				Send(words, 3, words.Length > 2 ? words[2] : null, words.Length > 3 ? words[3] : null);
