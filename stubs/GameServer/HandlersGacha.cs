@@ -1,4 +1,4 @@
-// Stand-in for the game server: the gachas (top, detail, tickets) and drawing from a gacha's lineup with its rates.
+// Stand-in for the game server: the gachas (top, detail, tickets, drawing from a lineup with its rates), the luna-stone shop, slot expansion, the boutique and lucky bags.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -205,14 +205,9 @@ namespace GameServer
 				"h", ui.TabTitle,
 				"i", ui.DefaultPriority);
 		}
-	}
-}
 
-namespace GameServer
-{
-	// The luna-stone shop: the products on sale, the store receipt checked and the stones granted once per order.
-	static partial class Handlers
-	{
+		// The luna-stone shop: the products on sale, the store receipt checked and the stones granted once per order.
+
 		// PurchaseInfoRequest: a DeviceTypeId. PurchaseInfoResponse: a AmountOfMonth, b LunaStones.
 		static Dictionary<string, object> PurchaseInfo(Call call, Dictionary<string, object> request) {
 			return Map("a", AmountOfMonth(call.Player), "b", LunaStonesShape(call.State.Seed));
@@ -305,14 +300,9 @@ namespace GameServer
 				"a", s.Id, "b", s.Identifier, "c", s.Name, "d", s.Price, "e", s.SortOrder,
 				"f", s.BeginAt, "g", s.EndAt, "h", s.Limited, "i", s.Description, "j", s.AssetPath));
 		}
-	}
-}
 
-namespace GameServer
-{
-	// The boutique page: its dress-up trades, the player's items and the unit that tries the items on.
-	static partial class Handlers
-	{
+		// The boutique page: its dress-up trades, the player's items and the unit that tries the items on.
+
 		// BoutiquePageRequest: a PageId. BoutiquePageResponse: a ItemTrades, b Items, c UnitMasterData, d ItemTradePage.
 		static Dictionary<string, object> BoutiquePage(Call call, Dictionary<string, object> request) {
 			var seed = call.State.Seed;
@@ -337,14 +327,9 @@ namespace GameServer
 		static Dictionary<string, object> TradeItemShape(TradeItem item) {
 			return Map("a", item.ChildMasterId, "b", item.Id, "c", item.Name, "d", item.TypeId, "e", State.Plain(item.Params));
 		}
-	}
-}
 
-namespace GameServer
-{
-	// Lucky bags: bought with stones up to their limit; the rewards go to the player's items.
-	static partial class Handlers
-	{
+		// Lucky bags: bought with stones up to their limit; the rewards go to the player's items.
+
 		// FetchFukubukurosResponse: a FukubukuroItems, b Fukubukuros (FukubukuroResponse: a BeginAt, b Bgm, c EndAt, d Id, e Name).
 		static Dictionary<string, object> FetchFukubukuros(Call call, Dictionary<string, object> request) {
 			int now = State.Now();

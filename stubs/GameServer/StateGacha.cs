@@ -1,4 +1,4 @@
-// Stand-in for the game server: the gachas' seed (interfaces, campaigns, lineups and rates) and what a player has drawn.
+// Stand-in for the game server: the seed of the gachas (interfaces, campaigns, lineups, rates), the shop, the boutique and lucky bags, and what a player has drawn and bought.
 using System;
 using System.Collections.Generic;
 using System.Linq;
