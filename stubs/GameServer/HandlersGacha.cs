@@ -1,4 +1,4 @@
-// Stand-in for the game server: the gachas (top, detail, tickets) and drawing from a gacha's lineup with its rates.
+// Stand-in for the game server: the gachas (top, detail, tickets, drawing from a lineup with its rates), the luna-stone shop, slot expansion, the boutique and lucky bags.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,14 +108,14 @@ namespace GameServer
 				"h", WalletShape(player));
 		}
 
-		// Luna stones: the free ones go first; too few answer 1001 (the client offers the shop).
+		// Luna stones: the bought ones go first; too few answer 1001 (the client offers the shop).
 		static void SpendStones(Player player, int cost) {
 			if (player.FreeStone + player.PayStone < cost) {
 				throw new ApiError(1001, "ルナストーンが足りません。");
 			}
-			int free = Math.Min(player.FreeStone, cost);
-			player.FreeStone -= free;
-			player.PayStone -= cost - free;
+			int paid = Math.Min(player.PayStone, cost);
+			player.PayStone -= paid;
+			player.FreeStone -= cost - paid;
 		}
 
 		static Gacha FindGachaOrFail(Seed seed, int id) {
@@ -204,6 +204,185 @@ namespace GameServer
 				"g", ui.TabIndex,
 				"h", ui.TabTitle,
 				"i", ui.DefaultPriority);
+		}
+
+		// The luna-stone shop: the products on sale, the store receipt checked and the stones granted once per order.
+
+		// PurchaseInfoRequest: a DeviceTypeId. PurchaseInfoResponse: a AmountOfMonth, b LunaStones.
+		static Dictionary<string, object> PurchaseInfo(Call call, Dictionary<string, object> request) {
+			return Map("a", AmountOfMonth(call.Player), "b", LunaStonesShape(call.State.Seed));
+		}
+
+		// PurchaseValidateRequest: a DeviceTypeId, b Id, c Identifier. PurchaseValidateResponse: a Result.
+		static Dictionary<string, object> PurchaseValidate(Call call, Dictionary<string, object> request) {
+			var stone = call.State.Seed.LunaStones.FirstOrDefault(s => s.Id == Int(request, "b") && s.Identifier == Str(request, "c"));
+			int now = State.Now();
+			if (stone == null || now < stone.BeginAt || stone.EndAt < now) {
+				throw new ApiError(404, "この商品は販売されていません。");
+			}
+			return Map("a", true);
+		}
+
+		// PurchaseRequest: a DeviceTypeId, b Receipt (url-safe base64 of the store's purchase data: orderId, productId, developerPayload).
+		// PurchaseResponse: a AmountOfMonth, b Count, c Wallet, d LunaStones, e BuyableLoginBonusItem. A bad or used receipt answers 402.
+		static Dictionary<string, object> Purchase(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			string orderId, productId, payload;
+			try {
+				var base64 = (Str(request, "b") ?? string.Empty).Replace('-', '+').Replace('_', '/');
+				var json = System.Text.Json.JsonDocument.Parse(Convert.FromBase64String(base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '='))).RootElement;
+				orderId = json.GetProperty("orderId").GetString();
+				productId = json.GetProperty("productId").GetString();
+				payload = json.GetProperty("developerPayload").GetString();
+			} catch (Exception) {
+				throw new ApiError(402, "レシートが正しくありません。");
+			}
+			var stone = call.State.Seed.LunaStones.FirstOrDefault(s => s.Identifier == productId);
+			string key = call.Client.Secret + "&" + Crypto.Md5Hex(call.Client.Id);
+			if (stone == null || payload != Crypto.Sign(key, System.Text.Encoding.UTF8.GetBytes(productId))) {
+				throw new ApiError(402, "レシートが正しくありません。");
+			}
+			if (player.PurchasedOrderIds.Contains(orderId)) {
+				throw new ApiError(402, "このレシートは使用済みです。");
+			}
+			player.PurchasedOrderIds.Add(orderId);
+			player.AmountOfMonth = AmountOfMonth(player) + stone.Price;
+			player.PayStone += stone.Count;
+			return Map(
+				"a", player.AmountOfMonth,
+				"b", stone.Count,
+				"c", WalletShape(player),
+				"d", LunaStonesShape(call.State.Seed),
+				"e", false);
+		}
+
+		// RaiseUpperLimitRequest: a Type (0 friends, 1 units, 2 regalias). RaiseUpperLimitResponse: a Result, b Updates, c Wallet.
+		// Each step costs stones and adds slots, up to the seed's ceiling.
+		static Dictionary<string, object> RaiseUpperLimit(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			var limits = call.State.Seed.UpperLimits;
+			int type = Int(request, "a");
+			if (type < 0 || type > 2) {
+				throw new ApiError(400, "拡張できない枠です。");
+			}
+			int current = type == 0 ? player.MaxFriend : type == 1 ? player.MaxUnit : player.MaxRegalia;
+			if (current + limits.Step > limits.Ceilings[type]) {
+				throw new ApiError(400, "これ以上拡張できません。");
+			}
+			SpendStones(player, limits.Cost);
+			current += limits.Step;
+			if (type == 0) {
+				player.MaxFriend = current;
+			} else if (type == 1) {
+				player.MaxUnit = current;
+			} else {
+				player.MaxRegalia = current;
+			}
+			return Map(
+				"a", true,
+				"b", new List<object> { Map("a", new[] { "max_friend", "max_unit", "max_regalia" }[type], "b", current) },
+				"c", WalletShape(player));
+		}
+
+		// The amount paid this month (a new month starts from nothing).
+		static int AmountOfMonth(Player player) {
+			string month = GachaDay(State.Now()).Substring(0, 7);
+			if (player.PurchaseMonth != month) {
+				player.PurchaseMonth = month;
+				player.AmountOfMonth = 0;
+			}
+			return player.AmountOfMonth;
+		}
+
+		// LunaStoneResponse: a Id, b Identifier, c Name, d Price, e SortOrder, f BeginAt, g EndAt, h Limited, i Description, j AssetPath.
+		static List<object> LunaStonesShape(Seed seed) {
+			return List(seed.LunaStones, s => Map(
+				"a", s.Id, "b", s.Identifier, "c", s.Name, "d", s.Price, "e", s.SortOrder,
+				"f", s.BeginAt, "g", s.EndAt, "h", s.Limited, "i", s.Description, "j", s.AssetPath));
+		}
+
+		// The boutique page: its dress-up trades, the player's items and the unit that tries the items on.
+
+		// BoutiquePageRequest: a PageId. BoutiquePageResponse: a ItemTrades, b Items, c UnitMasterData, d ItemTradePage.
+		static Dictionary<string, object> BoutiquePage(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			var boutique = seed.Boutique;
+			if (Int(request, "a") != boutique.PageId) {
+				throw new ApiError(404, "このページはありません。");
+			}
+			return Map(
+				"a", List(boutique.Trades, t => Map(
+					"a", t.BeginAt, "b", t.EndAt, "c", t.Id,
+					"d", TradeItemShape(t.Item), "e", t.ItemCount,
+					"f", Map("b", t.Item.Name, "c", State.Plain(t.Item.Params)),
+					"g", boutique.PageId,
+					"h", TradeItemShape(t.PrimaryTradeItem), "i", t.PrimaryTradeItemCount,
+					"k", 0, "l", t.TabIndex, "m", t.TradeLimitCount)),
+				"b", List(call.Player.Items.Where(i => i.Count > 0), ItemShape),
+				"c", UnitMasterShape(seed.UnitMaster(boutique.UnitMasterId)),
+				"d", Map("a", boutique.PageId, "b", boutique.Name, "c", new List<object>(), "d", boutique.BalloonText, "e", boutique.PageDescription));
+		}
+
+		// ItemMasterResponse: a ChildMasterId, b Id, c Name, d TypeId, e Params.
+		static Dictionary<string, object> TradeItemShape(TradeItem item) {
+			return Map("a", item.ChildMasterId, "b", item.Id, "c", item.Name, "d", item.TypeId, "e", State.Plain(item.Params));
+		}
+
+		// Lucky bags: bought with stones up to their limit; the rewards go to the player's items.
+
+		// FetchFukubukurosResponse: a FukubukuroItems, b Fukubukuros (FukubukuroResponse: a BeginAt, b Bgm, c EndAt, d Id, e Name).
+		static Dictionary<string, object> FetchFukubukuros(Call call, Dictionary<string, object> request) {
+			int now = State.Now();
+			var open = call.State.Seed.Fukubukuros.Where(f => f.BeginAt <= now && now <= f.EndAt).ToList();
+			return Map(
+				"a", List(open.SelectMany(f => f.Items.Select(i => FukubukuroItemShape(call.Player, f, i))), i => i),
+				"b", List(open, f => Map("a", f.BeginAt, "b", f.Bgm, "c", f.EndAt, "d", f.Id, "e", f.Name)));
+		}
+
+		// ExecuteFukubukuroRequest: a FukubukuroId, b FukubukuroItemId. ExecuteFukubukuroResponse: a FukubukuroItems, b Wallet.
+		static Dictionary<string, object> ExecuteFukubukuro(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			int now = State.Now();
+			var bag = call.State.Seed.Fukubukuros.FirstOrDefault(f => f.Id == Int(request, "a") && f.BeginAt <= now && now <= f.EndAt);
+			var item = bag == null ? null : bag.Items.FirstOrDefault(i => i.Id == Int(request, "b"));
+			if (item == null) {
+				throw new ApiError(404, "この福袋は販売されていません。");
+			}
+			int bought;
+			player.FukubukuroBought.TryGetValue(item.Id, out bought);
+			if (bought >= item.LimitCount) {
+				throw new ApiError(400, "購入できる上限に達しています。");
+			}
+			SpendStones(player, item.Cost);
+			player.FukubukuroBought[item.Id] = bought + 1;
+			foreach (var reward in item.Rewards) {
+				var owned = player.Items.FirstOrDefault(i => i.Type == reward.Item.Type && i.Id == reward.Item.Id);
+				if (owned == null) {
+					owned = new Item { Id = reward.Item.Id, Type = reward.Item.Type, Name = reward.Item.Name, Params = reward.Item.Params };
+					player.Items.Add(owned);
+				}
+				owned.Count += reward.Item.Count;
+			}
+			return Map("a", List(bag.Items, i => FukubukuroItemShape(player, bag, i)), "b", WalletShape(player));
+		}
+
+		// FukubukuroItemResponse: a Buyable, b Cost, c FukubukuroId, d Id, e Label, f LimitCount, g Name, h Rewards, i TabName.
+		// FukubukuroItemRewardResponse: a Count, b DisplayOrder, c ItemId, d ItemMaster.
+		static Dictionary<string, object> FukubukuroItemShape(Player player, Fukubukuro bag, FukubukuroItem item) {
+			int bought;
+			player.FukubukuroBought.TryGetValue(item.Id, out bought);
+			return Map(
+				"a", bought < item.LimitCount,
+				"b", item.Cost,
+				"c", bag.Id,
+				"d", item.Id,
+				"e", item.Label,
+				"f", item.LimitCount,
+				"g", item.Name,
+				"h", List(item.Rewards, r => Map(
+					"a", r.Item.Count, "b", r.DisplayOrder, "c", r.Item.Id,
+					"d", Map("a", r.Item.Id, "b", r.Item.Id, "c", r.Item.Name, "d", r.TypeId, "e", State.Plain(r.Item.Params)))),
+				"i", item.TabName);
 		}
 	}
 }

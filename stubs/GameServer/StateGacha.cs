@@ -1,4 +1,4 @@
-// Stand-in for the game server: the gachas' seed (interfaces, campaigns, lineups and rates) and what a player has drawn.
+// Stand-in for the game server: the seed of the gachas (interfaces, campaigns, lineups, rates), the shop, the boutique and lucky bags, and what a player has drawn and bought.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +9,10 @@ namespace GameServer
 	{
 		public List<GachaUi> GachaInterfaces;
 		public List<Gacha> TicketGachas;
+		public List<LunaStone> LunaStones;
+		public UpperLimits UpperLimits;
+		public Boutique Boutique;
+		public List<Fukubukuro> Fukubukuros;
 
 		public GachaUi GachaUi(int id) {
 			return GachaInterfaces.FirstOrDefault(i => i.Id == id);
@@ -25,6 +29,12 @@ namespace GameServer
 		public Dictionary<int, int> GachaFreeReleasedAt = new Dictionary<int, int>();
 		// The day (yyyy-MM-dd, server time) of the last daily free call of a point gacha.
 		public string FreeGachaDay;
+		// What the player paid in the month (yyyy-MM) of the last purchase, and the store orders already granted.
+		public string PurchaseMonth;
+		public int AmountOfMonth;
+		public List<string> PurchasedOrderIds = new List<string>();
+		// Lucky-bag item id -> how many the player has bought.
+		public Dictionary<int, int> FukubukuroBought = new Dictionary<int, int>();
 	}
 
 	public sealed partial class Gacha
@@ -70,5 +80,90 @@ namespace GameServer
 	{
 		public int RarityId;
 		public float Rate;
+	}
+
+	public sealed class LunaStone
+	{
+		public int Id;
+		public string Identifier;
+		public string Name;
+		public string Description;
+		public string AssetPath;
+		public int Price;
+		public int Count;
+		public int SortOrder;
+		public bool Limited;
+		public int BeginAt;
+		public int EndAt;
+	}
+
+	// The slot expansions of the shop: stones a step costs, slots a step adds, and the most of friends, units and regalias.
+	public sealed class UpperLimits
+	{
+		public int Cost;
+		public int Step;
+		public List<int> Ceilings;
+	}
+
+	// The boutique: dress-up items traded for medals (an item trade page shown with a unit wearing them).
+	public sealed class Boutique
+	{
+		public int PageId;
+		public string Name;
+		public string BalloonText;
+		public string PageDescription;
+		public int UnitMasterId;
+		public List<BoutiqueTrade> Trades;
+	}
+
+	public sealed class BoutiqueTrade
+	{
+		public int Id;
+		public int TabIndex;
+		public TradeItem Item;
+		public int ItemCount;
+		public TradeItem PrimaryTradeItem;
+		public int PrimaryTradeItemCount;
+		public int TradeLimitCount;
+		public int BeginAt;
+		public int EndAt;
+	}
+
+	public sealed class TradeItem
+	{
+		public int Id;
+		public int TypeId;
+		public int ChildMasterId;
+		public string Name;
+		public Dictionary<string, object> Params;
+	}
+
+	// A lucky bag: items sold for stones a limited number of times, each a set of rewards.
+	public sealed class Fukubukuro
+	{
+		public int Id;
+		public string Name;
+		public string Bgm;
+		public int BeginAt;
+		public int EndAt;
+		public List<FukubukuroItem> Items;
+	}
+
+	public sealed class FukubukuroItem
+	{
+		public int Id;
+		public string Name;
+		public string Label;
+		public string TabName;
+		public int Cost;
+		public int LimitCount;
+		public List<FukubukuroReward> Rewards;
+	}
+
+	public sealed class FukubukuroReward
+	{
+		public int TypeId;
+		public int DisplayOrder;
+		public Item Item;
 	}
 }

@@ -39,11 +39,16 @@ namespace Game.Tests
 			}
 		}
 
+		void OpenMyPage(bool again = false)
+		{
+			game.Relaunch(again);
+			Run(again ? "wait 5" : "tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+		}
+
 		void OpenGachaTop()
 		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnGachaTap", "wait 5");
+			OpenMyPage();
+			Run("send Title/Game OnGachaTap", "wait 5");
 		}
 
 		static int UnitCount
@@ -141,7 +146,209 @@ namespace Game.Tests
 
 			Assert.Equal("ルナストーンが足りません。\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
 			Assert.Equal(before, UnitCount);
-			Assert.Equal(50, UserService.Instance.Player.Wallet.Count);
+			Assert.Equal(50, Stones);
+			Run("tap Title/L5/SelectPopup/PopUp/Left", "wait 3");
+			Assert.Equal("ルナストーン 5個", Program.Find(ShopGrid).transform.GetChild(1).Find("Name").GetComponent<UILabel>().text);
+		}
+
+		void OpenShopCategory(bool again = false)
+		{
+			OpenMyPage(again);
+			Run("send Title/Game OnMenuTap", "wait 3", "send Title/L2/OtherMenu OnShopTap", "wait 3");
+		}
+
+		const string ShopGrid = "Title/L2/ShopPanel/Shop/Scroll View/Grid";
+
+		static UIButton BuyButton(int index)
+		{
+			return Program.Find(ShopGrid).transform.GetChild(index).Find("OK").GetComponent<UIButton>();
+		}
+
+		static int Stones
+		{
+			get { return UserService.Instance.Player.Wallet.Count; }
+		}
+
+		[Fact]
+		public void ShopAsksTheAgeKeepsTheMonthlyLimitAndTheStoreSellsNothingUnasked()
+		{
+			OpenShopCategory();
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3");
+			Assert.Equal("期間限定 ルナストーン 100個", Label(ShopGrid + "/ShopItem(Clone)/Name"));
+			Assert.Equal("年齢確認", Label("Title/L5/ConfirmAgeLimitPopUp/PopUp/Title"));
+
+			Run("tap Title/L5/ConfirmAgeLimitPopUp/PopUp/Under16Button", "wait 1");
+			Assert.Equal("未成年購入確認", Label("Popup/Window/Title"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.True(BuyButton(2).isEnabled);
+			Assert.False(BuyButton(3).isEnabled);
+
+			Run("tap " + ShopGrid + "/ShopItem(Clone)/OK", "wait 2");
+			Assert.Equal("購入はキャンセルされました。", Label("Popup/Window/Message"));
+			Assert.Equal(50, Stones);
+		}
+
+		[Fact]
+		public void PurchaseTheTestSetsIsValidatedAndGrantsTheStones()
+		{
+			OpenShopCategory();
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3", "tap Title/L5/ConfirmAgeLimitPopUp/PopUp/Over20Button", "wait 1");
+			Assert.True(BuyButton(3).isEnabled);
+
+			AndroidJavaObject.PurchasableProductId = "jp.co.beltedor.lunastone.sale100";
+			Run("tap " + ShopGrid + "/ShopItem(Clone)/OK", "wait 2");
+			Assert.Equal("購入完了", Label("Popup/Window/Title"));
+			Assert.Equal("ルナストーン 100 個を購入して、\n所持数が 150 個になりました。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal(1000, Account.Instance.AmountOfMonth);
+			Assert.Equal(100, UserService.Instance.Player.Wallet.PayCount);
+		}
+
+		[Fact]
+		public void AReceiptKeptFromAFailedPurchaseIsGrantedOnceAtTheNextVisit()
+		{
+			OpenShopCategory();
+			const string product = "jp.co.beltedor.lunastone.50";
+			var util = Singleton<ConvertUtil>.Instance;
+			var payload = util.EncodeHMACSHA256(Account.Instance.Secret + "&" + Account.Instance.HashedId, product);
+			var receipt = util.EncodeUrlSafeBase64("{\"orderId\":\"GPA.1\",\"productId\":\"" + product + "\",\"developerPayload\":\"" + payload + "\"}");
+			Singleton<PrefsUtil>.Instance.Set("receipt", receipt);
+
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3");
+			Assert.Equal("ルナストーン 50 個を購入して、\n所持数が 100 個になりました。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.True(string.IsNullOrEmpty(Singleton<PrefsUtil>.Instance.GetString("receipt")));
+
+			Singleton<PrefsUtil>.Instance.Set("receipt", receipt);
+			Singleton<PrefsUtil>.Instance.Save();
+			OpenShopCategory(true);
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3");
+			Assert.Equal("このレシートは使用済みです。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.True(string.IsNullOrEmpty(Singleton<PrefsUtil>.Instance.GetString("receipt")));
+			Assert.Equal(100, Stones);
+		}
+
+		[Fact]
+		public void LawPageOpensFromTheShop()
+		{
+			OpenShopCategory();
+			Run("send Title/L2/ShopCategoryPanel OnByelawClick", "wait 3");
+			Assert.Equal("重要事項の説明", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+			Assert.True(Active("Title/L2/ShopLawPanel/Byelaw"));
+		}
+
+		[Fact]
+		public void UnitLimitAlertLeadsToTheShopWhereSlotsAreBoughtWithStones()
+		{
+			OpenMyPage();
+			SelectPopup.UnitLimitAlertPopup();
+			Assert.Equal("枠拡張", Label("Title/L5/SelectPopup/PopUp/Right/Label"));
+			Run("tap Title/L5/SelectPopup/PopUp/Right", "wait 3");
+
+			Run("send Title/L2/ShopCategoryPanel OnExpandUnitsClick", "tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("ユニット枠を105個に拡張しました", Label("Popup/Window/Message"));
+			Assert.Equal(105, UserService.Instance.Player.MaxUnit);
+			Assert.Equal("45", Label("Title/Game/headerObject/RightBG/LunaStone"));
+		}
+
+		[Fact]
+		public void SlotsStopAtTheCeilingAndWithoutStones()
+		{
+			OpenShopCategory();
+			for (var i = 0; i < 6; i++) {
+				Run("send Title/L2/ShopCategoryPanel OnExpandFriendClick", "tap Popup/Window/OKButton", "wait 2", "tap Popup/Window/OKButton");
+			}
+			Assert.Equal(50, UserService.Instance.Player.MaxFriend);
+			Run("send Title/L2/ShopCategoryPanel OnExpandFriendClick", "tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("これ以上拡張できません。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+
+			for (var i = 0; i < 4; i++) {
+				Run("send Title/L2/ShopCategoryPanel OnExpandRegaliaClick", "tap Popup/Window/OKButton", "wait 2", "tap Popup/Window/OKButton");
+			}
+			Assert.Equal(0, Stones);
+			Run("send Title/L2/ShopCategoryPanel OnExpandRegaliaClick", "tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("ルナストーンが不足しています", Label("Popup/Window/Message"));
+			Assert.Equal(120, UserService.Instance.Player.MaxRegalia);
+		}
+
+		[Fact]
+		public void LuckyBagIsBoughtWithStonesOnceAndItsTicketsAreGiven()
+		{
+			OpenMyPage();
+			var bag = UserService.Instance.FukubukuroMap[1];
+			Assert.Equal(new[] { "チケット福袋", "プレミアム福袋" }, bag.ItemsMap.Values.Select(i => i.Name));
+			var popup = PopupComponent.PreparePopupPrefab<FukubukuroPopup>("Fukubukuro", "FukubukuroPopUp");
+			var row = Program.Find("Title/L5").transform.Find("Row").GetComponent<FukubukuroItemRow>();
+			row.Prepare(popup, bag.ItemsMap[11]);
+			Assert.Equal("25個で購入", Label("Title/L5/Row/purchaseButtonLabel"));
+
+			Run("tap Title/L5/Row/purchaseButton", "wait 1");
+			Assert.Equal("チケット福袋を\n25個で購入します。\n\nよろしいですか？\n(現在の所持個数50個)[-]", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("購入が完了しました。\nアイテムはプレゼントボックスに送られました。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal(25, Stones);
+			Assert.False(bag.ItemsMap[11].Buyable);
+
+			row.Prepare(popup, bag.ItemsMap[12]);
+			Run("tap Title/L5/Row/purchaseButton", "wait 1", "tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("ルナストーンが不足しています\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
+			Assert.Equal(25, Stones);
+		}
+
+		[Fact]
+		public void BoutiqueOpensFromTheShoppingMallWithItsUnitAndTexts()
+		{
+			const string Clothes = "Title/L2/BoutiquePanel/ChangeOfClothes/";
+			OpenMyPage();
+			Run("send Title/Game OnShoppingMallTap", "wait 3", "send Title/L2/ShoppingMall OnDressupItemTap", "wait 5");
+
+			Assert.Equal("いらっしゃいませ！", Label(Clothes + "Character/BalloonAnchor/BalloonTween/Label"));
+			Assert.Equal("メダルで着せ替えアイテムと交換できます。", Label(Clothes + "Select/DescriptionLine/Empty/Label"));
+			Assert.True(Active(Clothes + "Character/Unit/UnitMotion"));
+			Assert.Equal("0", Label(Clothes + "MedalAnchor/Medal2/Number"));
+		}
+
+		[Fact]
+		public void FreeReleasedCallStartsItsTimerAndTheDailyFreeCallIsUsedUp()
+		{
+			OpenGachaTop();
+			Run("tap " + Category + "0/leftButton/button", "wait 1", "tap Popup/Window/OKButton", "wait 1",
+				"tap Title/L4/CallAnimationPanel/TextAreaPanel/Anchor/SkipButton", "wait 5");
+			OpenMyPage(true);
+			Run("send Title/Game OnGachaTap", "wait 5");
+			Assert.Equal("200コールPtでコール", Label(Category + "0/leftButton/label"));
+
+			Run("tap " + Tab + "1", "wait 2", "tap " + Category + "1/leftButton/button", "wait 1");
+			Assert.Equal("レアコールを\nコールしますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1", "tap Title/L4/CallAnimationPanel/TextAreaPanel/Anchor/SkipButton", "wait 5",
+				"send Title/Game OnBackTap", "wait 5");
+			Assert.StartsWith("無料コールまであと2", Label(Category + "1/leftButton/countLabel"));
+			Assert.Equal("50個でコール", Label(Category + "1/leftButton/label"));
+			Assert.Equal(50, Stones);
+		}
+
+		[Fact]
+		public void TenCallWithBoughtStonesListsTheUnitsItDrew()
+		{
+			OpenShopCategory();
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3", "tap Title/L5/ConfirmAgeLimitPopUp/PopUp/Over20Button", "wait 1");
+			for (var i = 0; i < 2; i++) {
+				AndroidJavaObject.PurchasableProductId = "jp.co.beltedor.lunastone.320";
+				BuyButton(3).SendMessage("OnClick");
+				Run("wait 2", "tap Popup/Window/OKButton", "wait 3");
+			}
+			Assert.Equal(690, Stones);
+			var before = UnitCount;
+
+			Run("send Title/Game OnGachaTap", "wait 5", "tap " + Tab + "3", "wait 2", "tap " + Category + "3/rightButton/button", "wait 1",
+				"tap Popup/Window/OKButton", "wait 1", "tap Title/L4/CallAnimationPanel/TextAreaPanel/Anchor/SkipButton", "wait 5");
+			Assert.Equal(before + 10, UnitCount);
+			Assert.Equal(190, Stones);
+			var names = Program.Find("Title/L2/ScoutResult/ListTween/List/Scroll View/grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "Name").ToList();
+			Assert.Equal(10, names.Count);
 		}
 	}
 }
