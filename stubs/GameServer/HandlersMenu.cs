@@ -151,6 +151,124 @@ namespace GameServer
 				Map("a", "items", "b", new List<object> { ItemShape(item) }) }, "b", before);
 		}
 
+		const int UnitItemTypeId = 15;
+		const int TradeCountLimit = 99;
+
+		// ItemTradePageInfoRequest: a PageId. ItemTradePageInfoResponse: a ItemTradePage (a Id, b Name, c Tabs: a Id, b Name).
+		static Dictionary<string, object> ItemTradePageInfo(Call call, Dictionary<string, object> request) {
+			var page = call.State.Seed.ItemTradePages.FirstOrDefault(p => p.Id == Int(request, "a"));
+			if (page == null) {
+				throw new ApiError(404, "交換所が見つかりません。");
+			}
+			return Map("a", Map("a", page.Id, "b", page.Name, "c", List(page.Tabs, t => Map("a", t.Id, "b", t.Name))));
+		}
+
+		// ItemTradeListRequest: a PageId. ItemTradeListResponse: a ItemTrades.
+		static Dictionary<string, object> ItemTradeList(Call call, Dictionary<string, object> request) {
+			return Map("a", ItemTradesOf(call, Int(request, "a")));
+		}
+
+		// ExecuteItemTradeRequest: a Count, b IsPrimary, c ItemTradeId, d PageId.
+		// ExecuteItemTradeResponse: a ItemTrades (the page's), b Items (all the player holds), c Messages.
+		static Dictionary<string, object> ExecuteItemTrade(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			int count = Int(request, "a");
+			int pageId = Int(request, "d");
+			var trade = call.State.Seed.ItemTrades.FirstOrDefault(t => t.Id == Int(request, "c") && t.PageId == pageId);
+			if (trade == null || !CanTrade(trade)) {
+				throw new ApiError(404, "商品の交換期限が過ぎているため交換できません");
+			}
+			int left = TradesLeft(player, trade);
+			if (count < 1 || count > TradeCountLimit || (left != -1 && count > left)) {
+				throw new ApiError(400, "交換できる回数を超えています。");
+			}
+			bool primary = Bool(request, "b") || trade.Secondary == null;
+			var cost = primary ? trade.Primary : trade.Secondary;
+			int total = (primary ? trade.PrimaryCount : trade.SecondaryCount) * count;
+			var held = player.Items.FirstOrDefault(i => i.Type == cost.Type && i.Id == cost.ChildMasterId);
+			if (held == null || held.Count < total) {
+				throw new ApiError(400, cost.Name + "が足りません。");
+			}
+			held.Count -= total;
+			Grant(call, trade.Item, trade.ItemCount * count);
+			int traded;
+			player.TradedCounts.TryGetValue(trade.Id, out traded);
+			player.TradedCounts[trade.Id] = traded + count;
+			return Map(
+				"a", ItemTradesOf(call, pageId),
+				"b", List(player.Items.Where(i => i.Count > 0), ItemShape),
+				"c", new List<object> { string.Format("{0}×{1}を受け取りました。", TradeName(call, trade), trade.ItemCount * count) });
+		}
+
+		static List<object> ItemTradesOf(Call call, int pageId) {
+			var seed = call.State.Seed;
+			return List(seed.ItemTrades.Where(t => t.PageId == pageId), t => {
+				var trade = Map(
+					"a", t.BeginAt,
+					"b", t.EndAt,
+					"c", t.Id,
+					"d", ItemMasterShape(t.Item),
+					"e", t.ItemCount,
+					"f", Map("b", t.Item.Name, "c", State.Plain(t.Item.Params)),
+					"g", t.PageId,
+					"h", ItemMasterShape(t.Primary),
+					"i", t.PrimaryCount,
+					"k", t.SecondaryCount,
+					"l", t.TabIndex,
+					"m", TradesLeft(call.Player, t));
+				if (t.Secondary != null) {
+					trade["j"] = ItemMasterShape(t.Secondary);
+				}
+				if (t.Item.TypeId == UnitItemTypeId) {
+					trade["n"] = UnitMasterShape(seed.UnitMaster(t.Item.ChildMasterId));
+				}
+				return trade;
+			});
+		}
+
+		static bool CanTrade(ItemTrade trade) {
+			int now = State.Now();
+			return (trade.BeginAt == 0 || trade.BeginAt <= now) && (trade.EndAt == 0 || now < trade.EndAt);
+		}
+
+		static int TradesLeft(Player player, ItemTrade trade) {
+			if (trade.TradeLimitCount == -1) {
+				return -1;
+			}
+			int traded;
+			player.TradedCounts.TryGetValue(trade.Id, out traded);
+			return Math.Max(trade.TradeLimitCount - traded, 0);
+		}
+
+		static string TradeName(Call call, ItemTrade trade) {
+			return trade.Item.TypeId == UnitItemTypeId ? call.State.Seed.UnitMaster(trade.Item.ChildMasterId).Name : trade.Item.Name;
+		}
+
+		// Gives count of an item (a unit reward gives that many new units).
+		static void Grant(Call call, ItemMaster item, int count) {
+			var player = call.Player;
+			if (item.TypeId == UnitItemTypeId) {
+				var master = call.State.Seed.UnitMaster(item.ChildMasterId);
+				for (int i = 0; i < count; i++) {
+					player.Units.Add(new Unit {
+						Id = Guid.NewGuid().ToString("N"), MasterId = master.Id, Level = 1, NextExp = 100,
+						Hp = master.BaseHp, Atk = master.BaseAtk, SkillLevel = 1, CreatedAt = State.Now() });
+				}
+				return;
+			}
+			var held = player.Items.FirstOrDefault(i => i.Type == item.Type && i.Id == item.ChildMasterId);
+			if (held == null) {
+				held = new Item { Id = item.ChildMasterId, Type = item.Type, Name = item.Name, Params = item.Params };
+				player.Items.Add(held);
+			}
+			held.Count += count;
+		}
+
+		// API.ItemMasterResponse: a ChildMasterId, b Id, c Name, d TypeId, e Params.
+		static Dictionary<string, object> ItemMasterShape(ItemMaster item) {
+			return Map("a", item.ChildMasterId, "b", item.Id, "c", item.Name, "d", item.TypeId, "e", State.Plain(item.Params));
+		}
+
 		static float Float(Dictionary<string, object> request, string key) {
 			object value;
 			return request.TryGetValue(key, out value) && value != null && !(value is string) ? Convert.ToSingle(value) : 0f;

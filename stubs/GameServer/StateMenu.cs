@@ -10,6 +10,8 @@ namespace GameServer
 		public int RealmUpdateSeconds;
 		public List<Degree> Degrees;
 		public List<SystemVoice> SystemVoices;
+		public List<ItemTradePage> ItemTradePages;
+		public List<ItemTrade> ItemTrades;
 	}
 
 	public sealed partial class Player
@@ -18,6 +20,7 @@ namespace GameServer
 		public int NameUpdatableAt;
 		public int RealmUpdatableAt;
 		public List<int> DegreeIds;
+		public Dictionary<int, int> TradedCounts = new Dictionary<int, int>();
 
 		public Unit HelperUnit {
 			get {
@@ -47,5 +50,46 @@ namespace GameServer
 	{
 		public int Id;
 		public string Name;
+	}
+
+	public sealed class ItemTradePage
+	{
+		public int Id;
+		public string Name;
+		public List<ItemTradeTab> Tabs;
+	}
+
+	public sealed class ItemTradeTab
+	{
+		public int Id;
+		public string Name;
+	}
+
+	// A trade of a page: Count of Item for PrimaryCount of Primary (or SecondaryCount of Secondary); TradeLimitCount -1 is unlimited.
+	public sealed class ItemTrade
+	{
+		public int Id;
+		public int PageId;
+		public int TabIndex;
+		public ItemMaster Item;
+		public int ItemCount;
+		public ItemMaster Primary;
+		public int PrimaryCount;
+		public ItemMaster Secondary;
+		public int SecondaryCount;
+		public int TradeLimitCount;
+		public int BeginAt;
+		public int EndAt;
+	}
+
+	// An item of the master data: Id is the item's own id, TypeId and ChildMasterId say what it is (Type as the items' wire name).
+	public sealed class ItemMaster
+	{
+		public int Id;
+		public int TypeId;
+		public int ChildMasterId;
+		public string Type;
+		public string Name;
+		public Dictionary<string, object> Params;
 	}
 }

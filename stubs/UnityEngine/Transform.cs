@@ -65,8 +65,12 @@ namespace UnityEngine
 			get { return children.Count; }
 		}
 
+		// A placeholder makes the missing children up to index, named by their number from 1.
 		public Transform GetChild(int index)
 		{
+			while (index >= children.Count && gameObject.placeholder) {
+				Placeholders.Create((children.Count + 1).ToString(), null).transform.SetParent(this, false);
+			}
 			return children[index];
 		}
 

@@ -186,5 +186,39 @@ namespace Game.Tests
 			Assert.Equal("これ以上APを回復できません。", Label("Popup/Window/Message"));
 			Assert.Equal("所持数ｘ1", large.Find("DateLabel").GetComponent<UILabel>().text);
 		}
+	
+		[Fact]
+		public void TradeSpendsMedalsForLimitedAndUnlimitedGoods()
+		{
+			const string Popup = "Title/L5/ItemTradePopup/";
+			OpenMenu("OnItemTradeTap");
+			var tween = Program.Find("Title/L2/NewMedalPanel/MedalCategory/Tween").transform;
+			var grid = tween.Find("Category/2/Scroll View/Grid");
+			Assert.Equal("\nあと2回交換可能", grid.GetChild(1).Find("LimitedText").GetComponent<UILabel>().text);
+
+			grid.GetChild(1).Find("Primary").SendMessage("OnClick");
+			Run("tap " + Popup + "plusButton", "tap " + Popup + "plusButton");
+			Assert.Equal("2", Label(Popup + "countLabel"));
+			Assert.Equal("20枚", Label(Popup + "totalCostLabel"));
+			Run("tap " + Popup + "okButton");
+			Assert.Equal("AP回復薬(小)(2個)を\nレルムメダル20枚で\n交換しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("AP回復薬(小)×2を受け取りました。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("40", Label("Title/L2/NewMedalPanel/MedalCategory/Tween/Medal1/Number"));
+			Assert.Equal(4, UserService.Instance.GetItemCount(ItemType.PlayerItem, 1));
+			Assert.Equal(1, grid.childCount);
+
+			grid.GetChild(0).Find("Primary").SendMessage("OnClick");
+			for (int i = 0; i < 9; i++) {
+				Run("tap " + Popup + "plusButton");
+			}
+			Assert.Equal("8", Label(Popup + "countLabel"));
+			Assert.False(Program.Find(Popup + "plusButton").GetComponent<UIButton>().isEnabled);
+			Run("tap " + Popup + "okButton", "tap Popup/Window/OKButton", "wait 2", "tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("0", Label("Title/L2/NewMedalPanel/MedalCategory/Tween/Medal1/Number"));
+			Assert.Equal(11, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
+			Assert.False(grid.GetChild(0).Find("Primary").GetComponent<UIButton>().isEnabled);
+		}
 	}
 }
