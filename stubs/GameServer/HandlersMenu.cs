@@ -269,6 +269,45 @@ namespace GameServer
 			return Map("a", item.ChildMasterId, "b", item.Id, "c", item.Name, "d", item.TypeId, "e", State.Plain(item.Params));
 		}
 
+		const int UnitAlbum = 1;
+		const int MonsterAlbum = 2;
+
+		// AlbumInfosResponse: a Albums (UserAlbumResponse: b ContentIds, c ContentTypeId, d FilterDatas), units and monsters by id.
+		static Dictionary<string, object> AlbumInfos(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			var player = call.Player;
+			return Map("a", new List<object> {
+				AlbumShape(UnitAlbum, seed.UnitMasters, player.Units.Select(u => u.MasterId)),
+				AlbumShape(MonsterAlbum, seed.MonsterMasters, player.MetMonsterIds) });
+		}
+
+		static Dictionary<string, object> AlbumShape(int contentType, List<UnitMaster> masters, IEnumerable<int> unlocked) {
+			var ordered = masters.OrderBy(m => m.Id).ToList();
+			return Map(
+				"b", unlocked.Distinct().Cast<object>().ToList(),
+				"c", contentType,
+				"d", List(ordered, m => Map(
+					"a", ordered.IndexOf(m) + 1,
+					"b", m.AttributeId,
+					"c", m.Id,
+					"d", m.RarityId,
+					"e", m.RealmId,
+					"f", m.SpeciesId,
+					"g", m.TypeId)));
+		}
+
+		// FetchAlbumDetailRequest: a ContentType, b MasterId. FetchAlbumDetailResponse: a UnitMasterData.
+		static Dictionary<string, object> FetchAlbumDetail(Call call, Dictionary<string, object> request) {
+			var masters = Int(request, "a") == MonsterAlbum ? call.State.Seed.MonsterMasters : call.State.Seed.UnitMasters;
+			var master = masters.FirstOrDefault(m => m.Id == Int(request, "b"));
+			if (master == null) {
+				throw new ApiError(404, "図鑑の項目が見つかりません。");
+			}
+			var shape = UnitMasterShape(master);
+			shape["d"] = masters.Count(m => m.Id <= master.Id);
+			return Map("a", shape);
+		}
+
 		static float Float(Dictionary<string, object> request, string key) {
 			object value;
 			return request.TryGetValue(key, out value) && value != null && !(value is string) ? Convert.ToSingle(value) : 0f;

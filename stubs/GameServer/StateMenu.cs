@@ -12,6 +12,7 @@ namespace GameServer
 		public List<SystemVoice> SystemVoices;
 		public List<ItemTradePage> ItemTradePages;
 		public List<ItemTrade> ItemTrades;
+		public List<UnitMaster> MonsterMasters;
 	}
 
 	public sealed partial class Player
@@ -21,6 +22,7 @@ namespace GameServer
 		public int RealmUpdatableAt;
 		public List<int> DegreeIds;
 		public Dictionary<int, int> TradedCounts = new Dictionary<int, int>();
+		public List<int> MetMonsterIds = new List<int>();
 
 		public Unit HelperUnit {
 			get {

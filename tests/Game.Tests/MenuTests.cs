@@ -44,7 +44,10 @@ namespace Game.Tests
 		{
 			game.Relaunch(false);
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnMenuTap", "wait 2", "send " + Menu + " " + route, "wait 3");
+				"send Title/Game OnMenuTap", "wait 2");
+			if (route != null) {
+				Run("send " + Menu + " " + route, "wait 3");
+			}
 		}
 
 		[Fact]
@@ -219,6 +222,28 @@ namespace Game.Tests
 			Assert.Equal("0", Label("Title/L2/NewMedalPanel/MedalCategory/Tween/Medal1/Number"));
 			Assert.Equal(11, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
 			Assert.False(grid.GetChild(0).Find("Primary").GetComponent<UIButton>().isEnabled);
+		}
+	
+		[Fact]
+		public void AlbumListsWhatThePlayerHasAndOpensTheDetail()
+		{
+			const string Album = "Title/L2/PictureBookUnit";
+			OpenMenu(null);
+			var menuButton = Program.Find(Menu).transform.Find("list/PictorialBook").GetComponent<UIButton>();
+			EventDelegate.Set(menuButton.onClick, new EventDelegate(Program.Find(Menu).GetComponent<MenuPage>(), "OnAlbumTap"));
+			Run("tap " + Menu + "/list/PictorialBook", "wait 3", "send " + Album + " OnMonsterAlbumClick", "wait 3");
+			var grid = Program.Find(Album).transform.Find("Tween/Animation/Page1/Scroll View/Grid");
+			Assert.False(grid.Find("2002").GetComponent<UIButton>().isEnabled);
+			grid.Find("2001").SendMessage("OnClick");
+			Run("wait 3");
+			Assert.Equal("スライム", Label("Title/L2/EnemyDetail/Tween/Detail/Name"));
+			Assert.Equal("No.001", Label("Title/L2/EnemyDetail/Tween/Detail/Number"));
+
+			Run("send Title/Game OnBackTap", "wait 3", "send Title/Game OnBackTap", "wait 3", "send " + Album + " OnUnitAlbumClick", "wait 3");
+			Assert.Equal(4, grid.childCount);
+			Assert.True(grid.Find("1001").GetComponent<UIButton>().isEnabled);
+			Assert.False(grid.Find("1004").GetComponent<UIButton>().isEnabled);
+			Assert.Equal("No.004", grid.Find("1004/Number").GetComponent<UILabel>().text);
 		}
 	}
 }

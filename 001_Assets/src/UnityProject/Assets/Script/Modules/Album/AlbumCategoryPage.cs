@@ -67,7 +67,7 @@ public class AlbumCategoryPage : AlbumPageBase
 		Page.stack.Push(this);
 		Teardown();
 		Album.ContentType contentType = Album.ContentType.Unit;
-		GetComponent<AlbumPage>().Prepare(contentType);
+		GetComponent<UnitAlbumPage>().Prepare(contentType);
 	}
 
 	public void OnMonsterAlbumClick()
