@@ -308,6 +308,13 @@ namespace GameServer
 			return Map("a", shape);
 		}
 
+		// SetFavoriteStampResponse: a Result. The player has set favourite stamps (a mission's condition); true the first time.
+		static Dictionary<string, object> SetFavoriteStamp(Call call, Dictionary<string, object> request) {
+			bool first = !call.Player.FavoriteStampSet;
+			call.Player.FavoriteStampSet = true;
+			return Map("a", first);
+		}
+
 		static float Float(Dictionary<string, object> request, string key) {
 			object value;
 			return request.TryGetValue(key, out value) && value != null && !(value is string) ? Convert.ToSingle(value) : 0f;

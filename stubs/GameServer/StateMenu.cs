@@ -23,6 +23,7 @@ namespace GameServer
 		public List<int> DegreeIds;
 		public Dictionary<int, int> TradedCounts = new Dictionary<int, int>();
 		public List<int> MetMonsterIds = new List<int>();
+		public bool FavoriteStampSet;
 
 		public Unit HelperUnit {
 			get {

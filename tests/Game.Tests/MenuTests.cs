@@ -245,5 +245,20 @@ namespace Game.Tests
 			Assert.False(grid.Find("1004").GetComponent<UIButton>().isEnabled);
 			Assert.Equal("No.004", grid.Find("1004/Number").GetComponent<UILabel>().text);
 		}
+	
+		[Fact]
+		public void FavoriteStampsAreSavedAndTheSettingIsReported()
+		{
+			const string Bottom = "Title/L2/StampSetting/BottomTween/Bottom/";
+			OpenMenu("OnStampSettingTap");
+			Run("tap " + Bottom + "OKButton/Button", "wait 2");
+			Assert.Equal("保存しました", Label("Popup/Window/Message"));
+			Assert.True(PrefsUtil.Instance.GetFavoriteStampSettingMissionFlag());
+
+			Run("tap Popup/Window/OKButton", "tap " + Bottom + "ResetButton/Button");
+			Assert.Equal("初期化します。\nよろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "tap " + Bottom + "BackButton/BackButton", "wait 3");
+			Assert.True(Program.Find(Menu).activeInHierarchy);
+		}
 	}
 }
