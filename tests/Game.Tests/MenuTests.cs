@@ -51,6 +51,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MenuRoutesOpenTheirPagesAndComeBack()
+		{
+			OpenMenu(null);
+			Assert.Equal("メニュー", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+			foreach (var route in new[] { "OnFriendMenuTap FriendMenu", "OnRegaliaListTap RegaliaListPanel", "OnShopTap ShopCategoryPanel",
+				"OnItemListTap ItemListCategoryPanel", "OnOptionTap Option" }) {
+				var words = route.Split(' ');
+				Run("send " + Menu + " " + words[0], "wait 3");
+				Assert.True(Program.Find("Title/L2/" + words[1]).activeInHierarchy, words[1]);
+				Run("send Title/Game OnBackTap", "wait 3");
+				Assert.True(Program.Find(Menu).activeInHierarchy, "back from " + words[1]);
+			}
+
+			Run("send " + Menu + " OnRuleTap");
+			Assert.Equal("利用規約", Label("Title/UI/TermsOfServicePopup/Window/Title"));
+			Run("send " + Menu + " OnInquiryTap");
+			Assert.Equal("お問い合わせ", Label("Title/UI/InquiryPopup/Window/Title"));
+			Run("send " + Menu + " OnAchievementTap", "tap Popup/Window/OKButton");
+			Assert.Equal("ログインに失敗しました", Label("Popup/Window/Message"));
+		}
+
+		[Fact]
 		public void ProfileRenamesTheMessageAndTheTitle()
 		{
 			OpenMenu("OnPlayerInformationTap");

@@ -95,10 +95,10 @@ public class Popup : SingletonMonoBehaviour<Popup> {
 		view.transform.Find("Title").GetComponent<UILabel>().text = request.Title;
 		view.transform.Find("Message").GetComponent<UILabel>().text = request.Message;
 		var ok = GetButton(ButtonType.OK);
-		EventDelegate.Set(ok.onClick, OnOKTap);
+		EventDelegate.Add(ok.onClick, OnOKTap);
 		var cancel = GetButton(ButtonType.Cancel);
 		cancel.gameObject.SetActive(request.HasCancel);
-		EventDelegate.Set(cancel.onClick, OnCancelTap);
+		EventDelegate.Add(cancel.onClick, OnCancelTap);
 	}
 
 	public void OnOKTap() {
