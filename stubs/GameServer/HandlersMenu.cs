@@ -10,8 +10,9 @@ namespace GameServer
 		const int NameLengthLimit = 8;
 		const int MessageLengthLimit = 50;
 		const int RealmCount = 6;
+		const int TutorialDone = 99;
 
-		// UpdatePlayerInformationRequest: a Message, b Name. UpdatePlayerInformationResponse: a NameUpdatableAt.
+		// UpdatePlayerInformationRequest: a Message, b Name. UpdatePlayerInformationResponse: a NameUpdatableAt (a day after a change past the tutorial).
 		static Dictionary<string, object> UpdatePlayerInformation(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			string message = Str(request, "a");
@@ -27,7 +28,9 @@ namespace GameServer
 					throw new ApiError(403, "プレイヤー名はしばらく変更できません。");
 				}
 				player.Name = name;
-				player.NameUpdatableAt = State.Now() + call.State.Seed.NameUpdateSeconds;
+				if (player.TutorialStep == TutorialDone) {
+					player.NameUpdatableAt = State.Now() + call.State.Seed.NameUpdateSeconds;
+				}
 			}
 			player.Message = message;
 			return Map("a", player.NameUpdatableAt);
@@ -114,18 +117,20 @@ namespace GameServer
 			return Map("a", true);
 		}
 
-		// ChoiceRealmRequest: a RealmId. ChoiceRealmResponse: a Result, b Updates (UpdateInfoResponse: a Key, b Value).
+		// ChoiceRealmRequest: a RealmId. ChoiceRealmResponse: a Result, b Updates (UpdateInfoResponse: a Key, b Value). A week between changes past the tutorial.
 		static Dictionary<string, object> ChoiceRealm(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			int realmId = Int(request, "a");
-			if (realmId < 1 || realmId > RealmCount || realmId == player.RealmId) {
+			if (realmId < 1 || realmId > RealmCount) {
 				throw new ApiError(400, "そのレルムには変更できません。");
 			}
 			if (State.Now() < player.RealmUpdatableAt) {
 				throw new ApiError(403, "レルムはしばらく変更できません。");
 			}
 			player.RealmId = realmId;
-			player.RealmUpdatableAt = State.Now() + call.State.Seed.RealmUpdateSeconds;
+			if (player.TutorialStep == TutorialDone) {
+				player.RealmUpdatableAt = State.Now() + call.State.Seed.RealmUpdateSeconds;
+			}
 			return Map("a", true, "b", new List<object> {
 				Map("a", "realm_id", "b", player.RealmId),
 				Map("a", "realm_updatable_at", "b", player.RealmUpdatableAt) });
