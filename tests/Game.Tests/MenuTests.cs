@@ -44,7 +44,32 @@ namespace Game.Tests
 		{
 			game.Relaunch(false);
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnMenuTap", "wait 2", "send " + Menu + " " + route, "wait 3");
+				"send Title/Game OnMenuTap", "wait 2");
+			if (route != null) {
+				Run("send " + Menu + " " + route, "wait 3");
+			}
+		}
+
+		[Fact]
+		public void MenuRoutesOpenTheirPagesAndComeBack()
+		{
+			OpenMenu(null);
+			Assert.Equal("メニュー", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+			foreach (var route in new[] { "OnFriendMenuTap FriendMenu", "OnRegaliaListTap RegaliaListPanel", "OnShopTap ShopCategoryPanel",
+				"OnItemListTap ItemListCategoryPanel", "OnOptionTap Option" }) {
+				var words = route.Split(' ');
+				Run("send " + Menu + " " + words[0], "wait 3");
+				Assert.True(Program.Find("Title/L2/" + words[1]).activeInHierarchy, words[1]);
+				Run("send Title/Game OnBackTap", "wait 3");
+				Assert.True(Program.Find(Menu).activeInHierarchy, "back from " + words[1]);
+			}
+
+			Run("send " + Menu + " OnRuleTap");
+			Assert.Equal("利用規約", Label("Title/UI/TermsOfServicePopup/Window/Title"));
+			Run("send " + Menu + " OnInquiryTap");
+			Assert.Equal("お問い合わせ", Label("Title/UI/InquiryPopup/Window/Title"));
+			Run("send " + Menu + " OnAchievementTap", "tap Popup/Window/OKButton");
+			Assert.Equal("ログインに失敗しました", Label("Popup/Window/Message"));
 		}
 
 		[Fact]
@@ -185,6 +210,77 @@ namespace Game.Tests
 			Run("wait 2");
 			Assert.Equal("これ以上APを回復できません。", Label("Popup/Window/Message"));
 			Assert.Equal("所持数ｘ1", large.Find("DateLabel").GetComponent<UILabel>().text);
+		}
+	
+		[Fact]
+		public void TradeSpendsMedalsForLimitedAndUnlimitedGoods()
+		{
+			const string Popup = "Title/L5/ItemTradePopup/";
+			OpenMenu("OnItemTradeTap");
+			var tween = Program.Find("Title/L2/NewMedalPanel/MedalCategory/Tween").transform;
+			var grid = tween.Find("Category/2/Scroll View/Grid");
+			Assert.Equal("\nあと2回交換可能", grid.GetChild(1).Find("LimitedText").GetComponent<UILabel>().text);
+
+			grid.GetChild(1).Find("Primary").SendMessage("OnClick");
+			Run("tap " + Popup + "plusButton", "tap " + Popup + "plusButton");
+			Assert.Equal("2", Label(Popup + "countLabel"));
+			Assert.Equal("20枚", Label(Popup + "totalCostLabel"));
+			Run("tap " + Popup + "okButton");
+			Assert.Equal("AP回復薬(小)(2個)を\nレルムメダル20枚で\n交換しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("AP回復薬(小)×2を受け取りました。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("40", Label("Title/L2/NewMedalPanel/MedalCategory/Tween/Medal1/Number"));
+			Assert.Equal(4, UserService.Instance.GetItemCount(ItemType.PlayerItem, 1));
+			Assert.Equal(1, grid.childCount);
+
+			grid.GetChild(0).Find("Primary").SendMessage("OnClick");
+			for (int i = 0; i < 9; i++) {
+				Run("tap " + Popup + "plusButton");
+			}
+			Assert.Equal("8", Label(Popup + "countLabel"));
+			Assert.False(Program.Find(Popup + "plusButton").GetComponent<UIButton>().isEnabled);
+			Run("tap " + Popup + "okButton", "tap Popup/Window/OKButton", "wait 2", "tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("0", Label("Title/L2/NewMedalPanel/MedalCategory/Tween/Medal1/Number"));
+			Assert.Equal(11, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
+			Assert.False(grid.GetChild(0).Find("Primary").GetComponent<UIButton>().isEnabled);
+		}
+	
+		[Fact]
+		public void AlbumListsWhatThePlayerHasAndOpensTheDetail()
+		{
+			const string Album = "Title/L2/PictureBookUnit";
+			OpenMenu(null);
+			var menuButton = Program.Find(Menu).transform.Find("list/PictorialBook").GetComponent<UIButton>();
+			EventDelegate.Set(menuButton.onClick, new EventDelegate(Program.Find(Menu).GetComponent<MenuPage>(), "OnAlbumTap"));
+			Run("tap " + Menu + "/list/PictorialBook", "wait 3", "send " + Album + " OnMonsterAlbumClick", "wait 3");
+			var grid = Program.Find(Album).transform.Find("Tween/Animation/Page1/Scroll View/Grid");
+			Assert.False(grid.Find("2002").GetComponent<UIButton>().isEnabled);
+			grid.Find("2001").SendMessage("OnClick");
+			Run("wait 3");
+			Assert.Equal("スライム", Label("Title/L2/EnemyDetail/Tween/Detail/Name"));
+			Assert.Equal("No.001", Label("Title/L2/EnemyDetail/Tween/Detail/Number"));
+
+			Run("send Title/Game OnBackTap", "wait 3", "send Title/Game OnBackTap", "wait 3", "send " + Album + " OnUnitAlbumClick", "wait 3");
+			Assert.Equal(4, grid.childCount);
+			Assert.True(grid.Find("1001").GetComponent<UIButton>().isEnabled);
+			Assert.False(grid.Find("1004").GetComponent<UIButton>().isEnabled);
+			Assert.Equal("No.004", grid.Find("1004/Number").GetComponent<UILabel>().text);
+		}
+	
+		[Fact]
+		public void FavoriteStampsAreSavedAndTheSettingIsReported()
+		{
+			const string Bottom = "Title/L2/StampSetting/BottomTween/Bottom/";
+			OpenMenu("OnStampSettingTap");
+			Run("tap " + Bottom + "OKButton/Button", "wait 2");
+			Assert.Equal("保存しました", Label("Popup/Window/Message"));
+			Assert.True(PrefsUtil.Instance.GetFavoriteStampSettingMissionFlag());
+
+			Run("tap Popup/Window/OKButton", "tap " + Bottom + "ResetButton/Button");
+			Assert.Equal("初期化します。\nよろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "tap " + Bottom + "BackButton/BackButton", "wait 3");
+			Assert.True(Program.Find(Menu).activeInHierarchy);
 		}
 	}
 }
