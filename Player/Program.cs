@@ -56,7 +56,7 @@ namespace Player
 
 		public static bool Run(string line)
 		{
-			var words = line.Trim().Split(new[] { ' ' }, line.StartsWith("send") ? 4 : 2, StringSplitOptions.RemoveEmptyEntries);
+			var words = line.Split(new[] { ' ' }, line.StartsWith("send") ? 4 : 2, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) {
 				return true;
 			}

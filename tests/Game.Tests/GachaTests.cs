@@ -308,7 +308,7 @@ namespace Game.Tests
 			Assert.Equal("いらっしゃいませ！", Label(Clothes + "Character/BalloonAnchor/BalloonTween/Label"));
 			Assert.Equal("メダルで着せ替えアイテムと交換できます。", Label(Clothes + "Select/DescriptionLine/Empty/Label"));
 			Assert.True(Active(Clothes + "Character/Unit/UnitMotion"));
-			Assert.Equal("0", Label(Clothes + "MedalAnchor/Medal2/Number"));
+			Assert.Equal("10", Label(Clothes + "MedalAnchor/Medal2/Number"));
 		}
 
 		[Fact]

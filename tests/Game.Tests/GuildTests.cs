@@ -23,6 +23,7 @@ namespace Game.Tests
 		public GuildTests(GameFixture game)
 		{
 			this.game = game;
+			server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Finished;
 			server.Start();
 		}
 

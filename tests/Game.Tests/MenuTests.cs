@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
@@ -192,8 +193,8 @@ namespace Game.Tests
 			OpenMenu("OnItemListTap");
 			Run("tap Title/L2/ItemListCategoryPanel/ItemListCategory/Item", "wait 3", "tap Title/L2/ItemListPanel/ItemList/Tab/5", "wait 1");
 			var grid = Program.Find("Title/L2/ItemListPanel/ItemList/List/5").transform.Find("Scroll View/grid");
-			var small = grid.GetChild(1);
-			Assert.Equal("AP回復薬(小)", small.Find("TitleLabel").GetComponent<UILabel>().text);
+			var items = grid.childCount;
+			var small = grid.Cast<Transform>().Single(t => t.Find("TitleLabel").GetComponent<UILabel>().text == "AP回復薬(小)");
 
 			small.Find("ButtonON/Button").SendMessage("OnClick");
 			Run("wait 2");
@@ -202,10 +203,10 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton");
 			small.Find("ButtonON/Button").SendMessage("OnClick");
 			Run("wait 2", "tap Popup/Window/OKButton");
-			Assert.Equal(2, grid.childCount);
+			Assert.Equal(items - 1, grid.childCount);
 			Assert.Equal(40, UserService.Instance.Player.Stamina);
 
-			var large = grid.GetChild(1);
+			var large = grid.Cast<Transform>().Single(t => t.Find("TitleLabel").GetComponent<UILabel>().text == "AP回復薬(大)");
 			large.Find("ButtonON/Button").SendMessage("OnClick");
 			Run("wait 2");
 			Assert.Equal("これ以上APを回復できません。", Label("Popup/Window/Message"));
@@ -234,6 +235,7 @@ namespace Game.Tests
 			Assert.Equal(4, UserService.Instance.GetItemCount(ItemType.PlayerItem, 1));
 			Assert.Equal(1, grid.childCount);
 
+			var books = UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1);
 			grid.GetChild(0).Find("Primary").SendMessage("OnClick");
 			for (int i = 0; i < 9; i++) {
 				Run("tap " + Popup + "plusButton");
@@ -242,7 +244,7 @@ namespace Game.Tests
 			Assert.False(Program.Find(Popup + "plusButton").GetComponent<UIButton>().isEnabled);
 			Run("tap " + Popup + "okButton", "tap Popup/Window/OKButton", "wait 2", "tap Popup/Window/OKButton", "wait 1");
 			Assert.Equal("0", Label("Title/L2/NewMedalPanel/MedalCategory/Tween/Medal1/Number"));
-			Assert.Equal(11, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
+			Assert.Equal(books + 8, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
 			Assert.False(grid.GetChild(0).Find("Primary").GetComponent<UIButton>().isEnabled);
 		}
 	
@@ -262,7 +264,7 @@ namespace Game.Tests
 			Assert.Equal("No.001", Label("Title/L2/EnemyDetail/Tween/Detail/Number"));
 
 			Run("send Title/Game OnBackTap", "wait 3", "send Title/Game OnBackTap", "wait 3", "send " + Album + " OnUnitAlbumClick", "wait 3");
-			Assert.Equal(4, grid.childCount);
+			Assert.Equal(game.Server.State.Seed.UnitMasters.Count, grid.childCount);
 			Assert.True(grid.Find("1001").GetComponent<UIButton>().isEnabled);
 			Assert.False(grid.Find("1004").GetComponent<UIButton>().isEnabled);
 			Assert.Equal("No.004", grid.Find("1004/Number").GetComponent<UILabel>().text);

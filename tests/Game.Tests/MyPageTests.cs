@@ -132,11 +132,12 @@ namespace Game.Tests
 			Run("tap " + Presents + "/grid/PresentItem(Clone)/Button", "wait 2");
 			Assert.Equal("2,000", Label(Header + "/RightBG/Mira"));
 			Assert.Equal(4, UserService.Instance.Presents.Count);
+			var units = UserService.Instance.UnitMap.Count;
 
 			Run("send " + Presents + " OnAllReceiveClick", "tap Popup/Window/OKButton", "wait 2");
 			Assert.Equal("7,000", Label(Header + "/RightBG/Mira"));
 			Assert.Equal("100", Label(Header + "/RightBG/LunaStone"));
-			Assert.Equal(4, UserService.Instance.UnitMap.Count);
+			Assert.Equal(units + 1, UserService.Instance.UnitMap.Count);
 			Assert.Equal(3, UserService.Instance.GetItemCount(ItemType.GachaTicket, 1));
 			Assert.Equal("プレゼントボックスには何も送られていません", Label(Presents + "/messageTransform"));
 

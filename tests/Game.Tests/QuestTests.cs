@@ -87,7 +87,7 @@ namespace Game.Tests
 			StartNewPlayer();
 			OpenStage();
 			OpenHelpers(0);
-			Assert.Equal("ボブ", Labels(Helpers, "Name").First());
+			Assert.Equal("ケン", Labels(Helpers, "Name").First());
 			Assert.Contains("キャロル", Labels(Helpers, "Name"));
 			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3");
 			Assert.Equal("森の奥 (スタンダード)", Label("Title/L2/PartySelect/tween/Title/Label"));
