@@ -70,6 +70,7 @@ namespace GameServer
 				"i", e.Type,
 				"j", e.HelpUrl,
 				"k", e.EventCloseAt,
+				"l", e.BreakHours.Cast<object>().ToList(),
 				"m", e.DisplayOrder,
 				"n", e.DisplayPriority)));
 		}

@@ -413,7 +413,7 @@ namespace GameServer
 		public int EndAt;
 	}
 
-	public sealed class Event
+	public sealed partial class Event
 	{
 		public int Id;
 		public int EventId;
