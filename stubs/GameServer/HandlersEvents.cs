@@ -111,7 +111,7 @@ namespace GameServer
 			return Map("a", RankingsShape(call, e.Ranking(), from, e.ItemsPerPage), "b", e.ItemsPerPage);
 		}
 
-		// EventUserDeliveryStatusResponse: a DeliveredCount, b Level, c Point, d IsOpening, f NecessaryCount, g DeliveryCost, h WillShowEnding, i Round.
+		// EventUserDeliveryStatusResponse: a DeliveredCount, b Level (a level each LevelCount deliveries), c Point, d IsOpening, f NecessaryCount (deliveries in all for the next level), g DeliveryCost, h WillShowEnding, i Round.
 		static Dictionary<string, object> DeliveryStatusShape(Event e, Player player) {
 			int delivered;
 			player.DeliveredCounts.TryGetValue(e.EventId, out delivered);
@@ -119,12 +119,13 @@ namespace GameServer
 			player.DeliveryPoints.TryGetValue(e.EventId, out point);
 			var opening = e.Stories.FirstOrDefault(s => s.Type == 1);
 			var firstRound = e.DeliveryBonuses.Where(b => b.Round == 1).ToList();
+			int level = Math.Min(1 + delivered / e.LevelCount, e.MaxLevel);
 			return Map(
 				"a", delivered,
-				"b", 1 + delivered / e.LevelCount,
+				"b", level,
 				"c", point,
 				"d", opening != null && !player.ReadEventStoryIds.Contains(opening.StoryId),
-				"f", e.LevelCount - delivered % e.LevelCount,
+				"f", level * e.LevelCount,
 				"g", e.DeliveryCost,
 				"h", false,
 				"i", firstRound.Count > 0 && delivered >= firstRound.Last().NecessaryPoint ? 2 : 1);

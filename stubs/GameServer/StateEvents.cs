@@ -21,12 +21,13 @@ namespace GameServer
 		// Points of the players taking part (player id → points); the seed's rivals start with theirs.
 		public Dictionary<string, int> Points = new Dictionary<string, int>();
 
-		// Delivery events: the item delivered, its cost, deliveries per level, bonuses, the gacha's lineup, navigators and stories.
+		// Delivery events: the item delivered, its cost, deliveries per level and the last level, bonuses, the gacha's lineup, navigators and stories.
 		public int DeliveryItemId;
 		public string DeliveryItemName;
 		public string DeliveryItemUnitName;
 		public int DeliveryCost;
 		public int LevelCount;
+		public int MaxLevel;
 		public List<EventBonus> DeliveryBonuses = new List<EventBonus>();
 		public List<DeliveryLineup> Lineups = new List<DeliveryLineup>();
 		public List<Navigator> Navigators = new List<Navigator>();

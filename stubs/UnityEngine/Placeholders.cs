@@ -56,22 +56,34 @@ namespace UnityEngine
 			}
 		}
 
-		// Fills each empty component or GameObject field with a component of that type above, or a placeholder child carrying that type.
+		// Fills each empty component or GameObject field with a component of that type above, or a placeholder child carrying that type;
+		// an empty field of a serializable class of the game gets an instance, filled the same way (as Unity deserializes it).
 		internal static void Fill(Component c)
 		{
-			foreach (FieldInfo f in SerializedFields(c.GetType())) {
+			Fill(c, c);
+		}
+
+		static void Fill(Component c, object target)
+		{
+			foreach (FieldInfo f in SerializedFields(target.GetType())) {
 				Type ft = f.FieldType;
-				if ((ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) && ReferenceEquals(f.GetValue(c), null)) {
-					f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+				if ((ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) && ReferenceEquals(f.GetValue(target), null)) {
+					f.SetValue(target, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+					continue;
+				}
+				if (ft.IsSerializable && ft.IsClass && !ft.IsAbstract && ft.Assembly == c.GetType().Assembly && ReferenceEquals(f.GetValue(target), null) && ft.GetConstructor(Type.EmptyTypes) != null) {
+					object data = Activator.CreateInstance(ft);
+					f.SetValue(target, data);
+					Fill(c, data);
 					continue;
 				}
 				bool isObject = ft == typeof(GameObject) || ft == typeof(Transform) || CanAdd(ft);
-				if (!isObject || !ReferenceEquals(f.GetValue(c), null) || CanAdd(ft) && InChain(c.transform, ft)) {
+				if (!isObject || !ReferenceEquals(f.GetValue(target), null) || CanAdd(ft) && InChain(c.transform, ft)) {
 					continue;
 				}
 				Component above = CanAdd(ft) ? Above(c.transform.parentTransform, ft) : null;
 				if (above != null) {
-					f.SetValue(c, above);
+					f.SetValue(target, above);
 					continue;
 				}
 				GameObject child = Create(f.Name, c.transform);
@@ -84,7 +96,7 @@ namespace UnityEngine
 				} else {
 					value = child.AddComponent(ft);
 				}
-				f.SetValue(c, value);
+				f.SetValue(target, value);
 			}
 		}
 

@@ -13,6 +13,8 @@ namespace Game.Tests
 		const string Top = "Title/L2/EventTopPanel";
 		const string Ranking = "Title/L2/EventRankingPanel";
 		const string RankingList = Ranking + "/rankingList/rankingScrollView/table";
+		const string Caravan = "Title/L2/CaravanEventTopPanel";
+		const string HowToPlay = "Title/L5/EventHowToPlayPopup/okButton";
 
 		readonly GameFixture game;
 
@@ -73,6 +75,75 @@ namespace Game.Tests
 
 			Run("tap " + RankingList + "/0001/button", "wait 3");
 			Assert.Equal("リオ", Label("Title/L2/PlayerInformationPanel/PlayerInformation/RightCategory/FriendDetail/Name/Text"));
+		}
+
+		[Fact]
+		public void NormalEventQuestFromTheAreaSelectStartsTheBattle()
+		{
+			OpenEvent(1);
+			Assert.Equal("ミラ×2000", Label("Title/L2/NormalEventTopPanel/scoreSummary/nextBonusLabel"));
+			Run("tap " + HowToPlay, "wait 1", "send Title/L2/NormalEventTopPanel OnClickQuest", "wait 3");
+			const string Areas = "Title/L2/StageSelect/EventChapterListAnchor/Tween/Scroll View/grid";
+			Assert.Equal(new[] { "祭典祭りの広場", "収穫実りの森" }, Column(Areas, "nameLabel"));
+
+			Run("tap " + Areas + "/1/button", "wait 3",
+				"tap Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest", "wait 3",
+				"tap Title/L2/StageSelect/DifficultyAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest", "wait 3",
+				"tap Title/L2/FriendSelect/ListTween/List/Scroll View/grid/FriendSelectItem(Clone)/Friend", "wait 3");
+			Assert.Equal("果樹園 (スタンダード)", Label("Title/L2/PartySelect/tween/Title/Label"));
+			Run("send Title/L2/PartySelect OnQuestStartClick", "wait 5");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(102111, UserService.Instance.ChallengingQuest.questId);
+		}
+
+		[Fact]
+		public void ScoreRankingTopListsItsBonusUnits()
+		{
+			OpenEvent(2);
+			Assert.Equal("達成度 0/300", Label("Title/L2/ScoreRankingEventTopPanel/scoreSummary/progressLabel"));
+			Run("tap Title/L2/ScoreRankingEventTopPanel/information/bonusUnitButton", "wait 3");
+			const string Units = "Title/L2/EventBonusUnitListPanel/scrollView/table";
+			Assert.Equal(new[] { "弓使いミナ" }, Column(Units, "nameLabel"));
+			Assert.Equal("スコア1.2倍", Label(Units + "/0000/descriptionLabel"));
+		}
+
+		// The delivery event from the news' link: the opening story and the how-to-play show on the first visit only.
+		void OpenDelivery()
+		{
+			Run("send Title/Game OnInformationClick", "wait 3", "send Title/L5/InformationPopUp/browser Load uniwebview://event?ui_id=4", "wait 5");
+		}
+
+		[Fact]
+		public void DeliveriesSpendPointsDrawTheLineupAndGiveBonusesWithTheirStory()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			OpenDelivery();
+			Assert.Equal("隊商の荷を届けてほしい。", Label("Title/L4/Story/Window/Wood/Label"));
+			Run("tap Title/L4/Story", "wait 2", "tap Title/L4/Story", "wait 3", "tap " + HowToPlay, "wait 1");
+			Assert.Equal("交易品を届けてくれないか？", Label(Caravan + "/navigator/naviTextLabel"));
+			Assert.Equal("3回納品", Label(Caravan + "/bonusSummary/multiDeliveryTitleLabel"));
+
+			Run("tap " + Caravan + "/bonusSummary/multiDeliveryButton", "wait 1");
+			Assert.Equal("300個を消費して\n3回納品しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3", "touch", "wait 3", "touch", "touch", "touch", "wait 3");
+			Assert.Equal("おかげで街がにぎわってきた。", Label("Title/L4/Story/Window/Wood/Label"));
+			Run("tap Title/L4/Story", "wait 3");
+			Assert.Equal("納品所 Lv.2", Label(Caravan + "/scoreSummary/levelLabel"));
+			Assert.Equal("3/6", Label(Caravan + "/scoreSummary/countLabel"));
+			Assert.Equal("弓使いミナ×1", Label(Caravan + "/bonusSummary/nextBonusItemNameLabel"));
+			Assert.Equal("1,500", Label("Title/Game/headerObject/RightBG/Mira"));
+			Assert.False(Program.Find(Caravan + "/bonusSummary/singleDeliveryButton").GetComponent<UIButton>().isEnabled);
+
+			Run("tap " + Caravan + "/information/gachaDetailButton", "wait 3");
+			Assert.Equal(new[] { "ノーマル", "レア" }, Column("Title/L2/DeliveryEventGachaDetailListPanel/table", "categoryLabel"));
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			OpenDelivery();
+			Assert.False(Active("Title/L4/Story"));
+			Assert.False(Active("Title/L5/EventHowToPlayPopup"));
+			Assert.Equal("50", Label(Caravan + "/bonusSummary/pointLabel"));
 		}
 	}
 }
