@@ -49,7 +49,7 @@ namespace Game.Tests
 		public void EventListAfterLoginOpensTheRankingEventsTop()
 		{
 			Assert.Equal(4, OpenEvent(0));
-			Assert.Equal(new[] { EventContext.EventType.Ranking, EventContext.EventType.Normal, EventContext.EventType.ScoreRanking, EventContext.EventType.Delivery },
+			Assert.Equal(new[] { EventContext.EventType.Ranking, EventContext.EventType.Normal, EventContext.EventType.ScoreRanking, EventContext.EventType.Delivery, EventContext.EventType.Ranking },
 				UserService.Instance.EventMap.Values.OrderBy(e => e.DisplayOrder).Select(e => e.Type));
 			Assert.Equal("未参加", Label(Top + "/rankingSummary/rankLabel"));
 			Assert.Equal("ミラ×5000", Label(Top + "/scoreSummary/nextBonusLabel"));
@@ -107,10 +107,30 @@ namespace Game.Tests
 			Assert.Equal("スコア1.2倍", Label(Units + "/0000/descriptionLabel"));
 		}
 
-		// The delivery event from the news' link: the opening story and the how-to-play show on the first visit only.
-		void OpenDelivery()
+		// An event from the news' link (its ui_id is the event's id).
+		static void OpenFromNews(int eventId)
 		{
-			Run("send Title/Game OnInformationClick", "wait 3", "send Title/L5/InformationPopUp/browser Load uniwebview://event?ui_id=4", "wait 5");
+			Run("send Title/Game OnInformationClick", "wait 3", "send Title/L5/InformationPopUp/browser Load uniwebview://event?ui_id=" + eventId, "wait 5");
+		}
+
+		[Fact]
+		public void AnEndedRankingEventShowsTheResultOnceAndNoQuest()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
+				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value AB12CD34EF", "send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
+				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			OpenFromNews(5);
+			Assert.Equal("2位入賞", Label("Title/L5/EventResultPopup/rankLabel"));
+			Assert.Equal("1,800pt", Label("Title/L5/EventResultPopup/pointLabel"));
+			Assert.Equal("イベントは終了しました。", Label(Top + "/cautionLabel"));
+			Assert.False(Program.Find(Top + "/questButton").GetComponent<UIButton>().isEnabled);
+
+			Run("send Title/L5/EventResultPopup OnPress", "wait 1", "send Title/Game OnHomeTap", "wait 3");
+			Assert.False(Active("Title/L5/EventResultPopup"));
+			OpenFromNews(5);
+			Assert.Equal("2位", Label(Top + "/rankingSummary/rankLabel"));
+			Assert.False(Active("Title/L5/EventResultPopup"));
 		}
 
 		[Fact]
@@ -118,7 +138,7 @@ namespace Game.Tests
 		{
 			game.Relaunch(false);
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
-			OpenDelivery();
+			OpenFromNews(4);
 			Assert.Equal("隊商の荷を届けてほしい。", Label("Title/L4/Story/Window/Wood/Label"));
 			Run("tap Title/L4/Story", "wait 2", "tap Title/L4/Story", "wait 3", "tap " + HowToPlay, "wait 1");
 			Assert.Equal("交易品を届けてくれないか？", Label(Caravan + "/navigator/naviTextLabel"));
@@ -140,7 +160,7 @@ namespace Game.Tests
 
 			game.Relaunch(true);
 			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
-			OpenDelivery();
+			OpenFromNews(4);
 			Assert.False(Active("Title/L4/Story"));
 			Assert.False(Active("Title/L5/EventHowToPlayPopup"));
 			Assert.Equal("50", Label(Caravan + "/bonusSummary/pointLabel"));
