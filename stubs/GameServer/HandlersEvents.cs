@@ -15,11 +15,9 @@ namespace GameServer
 			return e;
 		}
 
-		// EventUserStatusRequest: a EventId. EventUserStatusResponse: a NextRequestAt, b Point, c Rank, d IsPercentile, e NextBorderPoint,
-		// f Percentile, g TierId, h TierName (the bonus range the rank is in), i Caution.
-		static Dictionary<string, object> EventUserStatus(Call call, Dictionary<string, object> request) {
-			var e = EventOf(call, request);
-			var player = call.Player;
+		// API.RankingPointResponse: a NextRequestAt, b Point, c Rank, d IsPercentile, e NextBorderPoint (to the next bonus range above),
+		// f Percentile, g TierId, h TierName (the bonus range the rank is in).
+		static Dictionary<string, object> RankingPointShape(Event e, Player player) {
 			int rank = e.RankOf(player);
 			var range = rank > 0 ? e.RangeOf(rank) : null;
 			var upper = range == null ? e.RankingBonusRanges.LastOrDefault() : e.RankingBonusRanges.LastOrDefault(r => r.MaxRank < range.MinRank);
@@ -34,6 +32,42 @@ namespace GameServer
 				"f", 0f,
 				"g", range == null ? 0 : range.TierId,
 				"h", range == null ? null : range.TierName);
+		}
+
+		// EventUserStatusRequest: a EventId. EventUserStatusResponse: as API.RankingPointResponse.
+		static Dictionary<string, object> EventUserStatus(Call call, Dictionary<string, object> request) {
+			return RankingPointShape(EventOf(call, request), call.Player);
+		}
+
+		// The event part of a cleared quest's result, for QuestResult to call: a quest of an open event's chapter earns ten points
+		// for each AP it cost (a delivery event's points are delivery items); point bonuses passed go to the present box.
+		// QuestResultResponse z EventPointResult (a AcquirePoint, b BasePoint, c EventId, d FeverRate, e PointBonuses, f RankingPoint,
+		// g RareRate, h MultiRate), ab DeliveryEventPointResult (a AcquirePoint, b EventId, c PartyUnits, d DeliveryItemId,
+		// e DeliveryItemName, f DeliveryItemUnitName, g BasePoint, h FeverRate, i RareRate, j SpecialRate).
+		static void EventQuestResult(Call call, int questId, Dictionary<string, object> result) {
+			var player = call.Player;
+			var stage = player.Stages.FirstOrDefault(s => s.Quests.Any(q => q.Id == questId));
+			var area = stage == null ? null : player.Areas.FirstOrDefault(a => a.Id == stage.AreaId);
+			int now = State.Now();
+			var e = area == null ? null : call.State.Seed.Events.FirstOrDefault(ev => ev.ChapterId == area.ChapterId && ev.BeginAt <= now && now < ev.EndAt);
+			if (e == null) {
+				return;
+			}
+			int point = stage.Quests.First(q => q.Id == questId).Cost * 10;
+			if (e.Type == "delivery") {
+				int had;
+				player.DeliveryPoints.TryGetValue(e.EventId, out had);
+				player.DeliveryPoints[e.EventId] = had + point;
+				result["ab"] = Map("a", point, "b", e.EventId, "c", new List<object>(), "d", e.DeliveryItemId, "e", e.DeliveryItemName, "f", e.DeliveryItemUnitName,
+					"g", point, "h", 1f, "i", 1f, "j", 1f);
+				return;
+			}
+			int before = e.PointOf(player);
+			e.Points[player.Id] = before + point;
+			var passed = e.PointBonuses.Where(b => b.NecessaryPoint > before && b.NecessaryPoint <= before + point).ToList();
+			passed.ForEach(b => player.Presents.Add(PresentOf(b, string.Format("{0}のポイント報酬です。", e.Name))));
+			result["z"] = Map("a", point, "b", point, "c", e.EventId, "d", 1f, "e", List(passed, b => EventBonusShape(e, b)),
+				"f", RankingPointShape(e, player), "g", 1f, "h", 0f);
 		}
 
 		// API.PointBonusResponse: a ChildMasterId, b Count, c EventId, d ItemId, e ItemTypeId, f Name, g NecessaryPoint, h Type, i Id, j Round, k Params, l ListVisible.
