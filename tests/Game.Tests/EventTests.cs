@@ -65,7 +65,7 @@ namespace Game.Tests
 
 			Run("tap " + Top + "/rankingSummary/rankingButton", "wait 3");
 			Assert.Equal("未参加", Label(Ranking + "/selfRankingItem/rankingLabel"));
-			Assert.Equal(new[] { "ボブ", "キャロル", "デイブ", "エレン", "ローラン" }, Column(RankingList, "nameLabel"));
+			Assert.Equal(new[] { "ケン", "キャロル", "デイブ", "エレン", "ローラン" }, Column(RankingList, "nameLabel"));
 			Assert.Equal("ミラx30000", Label(Ranking + "/rankingBonusList/table/1/grid/1/itemLabel"));
 
 			Run("tap " + Ranking + "/rankingList/pagination/nextButton", "wait 3");
