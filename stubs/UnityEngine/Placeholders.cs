@@ -56,11 +56,15 @@ namespace UnityEngine
 			}
 		}
 
-		// Fills each empty component or GameObject field with a placeholder child carrying that type.
+		// Fills each empty component or GameObject field with a placeholder child carrying that type, and each empty array or list with an empty one.
 		internal static void Fill(Component c)
 		{
 			foreach (FieldInfo f in SerializedFields(c.GetType())) {
 				Type ft = f.FieldType;
+				if ((ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) && ReferenceEquals(f.GetValue(c), null)) {
+					f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+					continue;
+				}
 				bool isObject = ft == typeof(GameObject) || ft == typeof(Transform) || CanAdd(ft);
 				if (!isObject || !ReferenceEquals(f.GetValue(c), null) || InChain(c.transform, ft)) {
 					continue;

@@ -96,5 +96,40 @@ namespace Game.Tests
 			Assert.DoesNotContain(Items(), i => i.unit.Id == "u5" || i.unit.Id == "u6");
 			Assert.Equal("0 / 10", Label(footer + "/Pick/Number"));
 		}
+
+		static void TapChild(Component parent, string path)
+		{
+			parent.transform.Find(path).SendMessage("OnClick");
+			Run("wait 1");
+		}
+
+		[Fact]
+		public void CompositionSpendsTheMaterialsAndRaisesTheLevel()
+		{
+			OpenUnitMenu("OnCompositionClick");
+			Tap("u4");
+			const string page = "Title/L2/UnitComposition/UnitComposition/Tween";
+			const string ok = "Title/L3/FunctionFooter/Tween/Composition/OK";
+			var rows = Program.Find(page).GetComponentsInChildren<ItemCountIncrementRow>();
+			Assert.Equal(new[] { "鍛錬の書", "上級鍛錬の書" }, rows.Select(r => r.Item.Name));
+			TapChild(rows[1], "plusButton");
+			TapChild(rows[1], "plusButton");
+			Assert.Equal("Lv6", Label(page + "/Status/NextLevel"));
+
+			Run("tap " + ok, "tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("強化しました", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton");
+			Assert.Equal(6, User.UnitMap["u4"].Level);
+			Assert.Equal("Lv6", Label(page + "/Status/Level"));
+			Assert.Equal(340, User.Player.Coin);
+			rows = Program.Find(page).GetComponentsInChildren<ItemCountIncrementRow>();
+			Assert.Equal(1, rows[1].Item.Count);
+
+			for (var i = 0; i < 10; i++) {
+				TapChild(rows[0], "plusButton");
+			}
+			Run("tap " + ok);
+			Assert.Equal("ゼルが足りません", Label("Popup/Window/Message"));
+		}
 	}
 }
