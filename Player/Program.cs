@@ -41,6 +41,7 @@ namespace Player
 			GameObject.Find("Title/Background").AddComponent<BackgroundManager>();
 			GameObject.Find("Title/MessageWindow").AddComponent<MessageWindowService>();
 			GameObject.Find("Title/ObjectPool").AddComponent<ObjectPoolService>();
+			GameObject.Find("Title/UIActorService").AddComponent<UIActorService>();
 			GameObject.Find("Title/UI/TakeOverPopup").AddComponent<TakeOverPopup>();
 			GameObject.Find("Title/UI/TermsOfServicePopup").AddComponent<TermsOfServicePopup>();
 			GameObject.Find("Title/UI/InquiryPopup").AddComponent<InquiryPopup>();

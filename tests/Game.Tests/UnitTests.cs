@@ -131,5 +131,29 @@ namespace Game.Tests
 			Run("tap " + ok);
 			Assert.Equal("ゼルが足りません", Label("Popup/Window/Message"));
 		}
+
+		[Fact]
+		public void EvolutionChecksTheMaterialsAndTurnsTheUnitIntoItsEvolvedForm()
+		{
+			OpenUnitMenu("OnEvolutionClick");
+			Assert.Equal(new[] { "u4", "u6" }, Items().Select(i => i.unit.Id).OrderBy(id => id));
+			Tap("u4");
+			const string page = "Title/L2/UnitEvolutionPanel";
+			const string footer = "Title/L3/FunctionFooter/Evolution";
+			var grid = Program.Find(page + "/UnitEvolution/Tween/Scroll View/Grid").transform;
+			grid.GetComponent<UICenterOnChild>().CenterOn(grid.Find("0"));
+			Assert.Equal("[46fda6]500", Label(footer + "/Cost/Number"));
+			Assert.Equal("OK", Label(footer + "/OkButton/Label"));
+			Program.Find(page).SendMessage("OnArrowClick", Program.Find(page + "/UnitEvolution/Tween/listArrow/arrowR"));
+			Run("wait 1");
+			Assert.Equal("[8C8C8C]OK", Label(footer + "/OkButton/Label"));
+			Program.Find(page).SendMessage("OnArrowClick", Program.Find(page + "/UnitEvolution/Tween/listArrow/arrowL"));
+
+			Run("wait 1", "tap " + footer + "/OkButton");
+			Assert.Equal("[fa5541]見習い騎士ルカ(0覚醒)[-]を進化させます\nよろしいですか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 5");
+			Assert.Equal(1102, User.UnitMap["u4"].MasterId);
+			Assert.Equal(500, User.Player.Coin);
+		}
 	}
 }
