@@ -49,7 +49,7 @@ namespace Game.Tests
 		static UnitListItem[] Items()
 		{
 			return Program.Find(List + "/grid").GetComponent<UISimpleGrid>().GetChildList()
-				.Select(t => t.GetComponent<UnitListItem>()).ToArray();
+				.Select(t => t.GetComponents<UnitListItem>().FirstOrDefault()).Where(i => i != null).ToArray();
 		}
 
 		static void Tap(string unitId)
@@ -154,6 +154,27 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "wait 5");
 			Assert.Equal(1102, User.UnitMap["u4"].MasterId);
 			Assert.Equal(500, User.Player.Coin);
+		}
+
+		[Fact]
+		public void PartyEditSwapsAMemberAndTheSavedPartyStays()
+		{
+			OpenUnitMenu("OnPartyEditClick");
+			const string party = "Title/L2/PartyEdit/PartyPanel/Tween/EditPanel/Scroll View/Carousel/PartyEditItem(Clone)";
+			Assert.Equal("パーティ1", Label(party + "/PartyNumber"));
+			TapChild(Program.Find(party).transform, "Unit/1");
+			Run("wait 2");
+			Assert.Equal("ユニット選択", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+			Tap("u5");
+			Run("wait 2");
+			Assert.Equal("パーティ編成", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+			Assert.Equal("3", Label(party + "/Unit/1/Status/Lv"));
+
+			Run("send Title/Game OnBackTap", "wait 3");
+			Assert.Equal("u5", User.PrimaryParty.Units[1].Id);
+			game.Relaunch(true);
+			Run("wait 3", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal(new[] { "u1", "u5", "u3" }, User.PrimaryParty.Units.Select(u => u.Id));
 		}
 	}
 }
