@@ -31,10 +31,8 @@ namespace GameServer
 			shape["e"] = u.BelongingIds.Cast<object>().ToList();
 			shape["f"] = u.Belonging;
 			shape["h"] = u.NewBadge;
-			if (u.Dressup != null) {
-				var d = u.Dressup;
-				shape["i"] = Map("a", d.BackId, "b", d.FaceId, "c", d.HeadId, "d", d.NeckId, "e", d.SkinId, "f", d.TailId);
-			}
+			var d = u.Dressup ?? new Dressup();
+			shape["i"] = Map("a", d.BackId, "b", d.FaceId, "c", d.HeadId, "d", d.NeckId, "e", d.SkinId, "f", d.TailId);
 			shape["j"] = List(master.Evolutions, e => Map(
 				"a", e.Cost,
 				"b", UnitMasterShape(seed.UnitMaster(e.UnitId)),
@@ -53,6 +51,7 @@ namespace GameServer
 				var s = m.LeaderSkill;
 				shape["q"] = Map("a", new Dictionary<string, object>(), "c", s.Id, "d", s.Name, "e", s.TargetId, "f", s.TypeId);
 			}
+			shape["m"] = m.EquipableTypes.Cast<object>().ToList();
 			shape["u"] = m.MaxPartnerCount;
 			shape["ad"] = m.StoryId;
 			return shape;

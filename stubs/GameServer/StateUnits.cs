@@ -119,6 +119,7 @@ namespace GameServer
 		public LeaderSkill LeaderSkill;
 		public int MaxPartnerCount;
 		public int StoryId;
+		public List<int> EquipableTypes = new List<int>();
 		public List<Evolution> Evolutions = new List<Evolution>();
 	}
 

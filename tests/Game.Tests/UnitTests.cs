@@ -176,5 +176,28 @@ namespace Game.Tests
 			Run("wait 3", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			Assert.Equal(new[] { "u1", "u5", "u3" }, User.PrimaryParty.Units.Select(u => u.Id));
 		}
+
+		[Fact]
+		public void DressUpPutsOnTheChosenPartsAndSavesThem()
+		{
+			OpenUnitMenu("OnDressUpClick");
+			Assert.False(Items().First(i => i.unit.Id == "u1").IsSelectable);
+			Tap("u4");
+			const string select = "Title/L2/ChangeOfClothesPanel/ChangeOfClothes/Select";
+			foreach (var position in new[] { "1", "2" }) {
+				var part = Program.Find(select + "/Item/" + position).GetComponentsInChildren<DressUpListItem>().First(i => !i.listItemModel.IsTakeOff);
+				part.SendMessage("OnClick");
+			}
+			Run("wait 1");
+			TapChild(Program.Find(select).transform, "Bottom/OKButton/Button");
+			Assert.Equal("変更内容を保存しました", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+
+			var dressup = User.UnitMap["u4"].DressupMap;
+			Assert.Equal(1, dressup[DressupPositionType.Head]);
+			Assert.Equal(2, dressup[DressupPositionType.Face]);
+			Assert.Equal(0, dressup[DressupPositionType.Neck]);
+			Assert.Equal("着せ替え選択", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+		}
 	}
 }
