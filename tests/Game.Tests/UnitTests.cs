@@ -68,6 +68,7 @@ namespace Game.Tests
 			Assert.True(Items().First(i => i.unit.Id == "u4").transform.Find("newBadge").gameObject.activeSelf);
 
 			Tap("u4");
+			Assert.False(User.UnitMap["u4"].DisplayNewBadge);
 			const string name = "Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName";
 			Assert.Equal("見習い騎士ルカ", Label(name));
 			Assert.Equal("騎士の心得", Label("Title/L2/UnitDetail/DetailBottomAnchors/DetailBottomTween/FooterStatus/Content/SkillDetail/LeaderSkill/SkillLabel/SkillName"));
@@ -198,6 +199,20 @@ namespace Game.Tests
 			Assert.Equal(2, dressup[DressupPositionType.Face]);
 			Assert.Equal(0, dressup[DressupPositionType.Neck]);
 			Assert.Equal("着せ替え選択", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+		}
+
+		[Fact]
+		public void DetailSavesTheFavourite()
+		{
+			OpenUnitMenu("OnUnitListClick");
+			Tap("u4");
+			Run("send Title/L2/UnitDetail OnFavoriteClick");
+			Assert.Equal("見習い騎士ルカを\nお気に入り登録しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+
+			game.Relaunch(true);
+			Run("wait 3", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.True(User.UnitMap["u4"].IsFavorite);
 		}
 	}
 }
