@@ -214,5 +214,37 @@ namespace Game.Tests
 			Run("wait 3", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			Assert.True(User.UnitMap["u4"].IsFavorite);
 		}
+
+		static UnitSortPopup OpenSortPopup()
+		{
+			Run("tap Title/L3/SubHeaderPanel/SubHeader/SortButton", "wait 1");
+			return Program.Find("Title/L5/UnitSortPopup").GetComponent<UnitSortPopup>();
+		}
+
+		[Fact]
+		public void SortAndFilterReorderTheListAndTheSortIsKept()
+		{
+			OpenUnitMenu("OnUnitListClick");
+			var popup = OpenSortPopup();
+			UnitSortPopup.SortSetting.SortBy = UnitSortBy.Level;
+			UnitSortPopup.SortSetting.SortOrder = UnitSortOrder.DESC;
+			UnitSortPopup.FilterSetting.SettingFilters.ChangeFlag(UnitFilter.Attribute, (int)UnitFilterByAttribute.Fire, true);
+			popup.OnClickOk();
+			Run("wait 1");
+			Assert.Equal("レベル", Label("Title/L3/SubHeaderPanel/SubHeader/SortButton/Label"));
+			Assert.Equal("u4", Items()[0].unit.Id);
+			Assert.Equal(new[] { "u1", "u4", "u6" }, Items().Select(i => i.unit.Id).OrderBy(id => id));
+			Assert.Equal("3/100", Label(List + "/countLabel"));
+
+			popup = OpenSortPopup();
+			popup.OnClickSelectAll(Program.Find("Title/L5/UnitSortPopup/PopUp/FilterSettingView/ClearAllButton"));
+			popup.OnClickOk();
+			game.Relaunch(true);
+			Run("wait 3", "send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnUnitTap", "wait 3",
+				"send Title/L2/UnitCategory OnUnitListClick", "wait 3");
+			Assert.Equal("レベル", Label("Title/L3/SubHeaderPanel/SubHeader/SortButton/Label"));
+			Assert.Equal(new[] { "u4", "u5" }, Items().Take(2).Select(i => i.unit.Id));
+			Assert.Equal("6/100", Label(List + "/countLabel"));
+		}
 	}
 }
