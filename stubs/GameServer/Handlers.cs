@@ -95,6 +95,10 @@ namespace GameServer
 			if (leader != null) {
 				user["ak"] = UnitShape(seed, leader);
 			}
+			var helper = p.FindUnit(p.HelperUnitId);
+			if (helper != null) {
+				user["aj"] = UnitShape(seed, helper);
+			}
 			return user;
 		}
 

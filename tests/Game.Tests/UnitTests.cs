@@ -1,4 +1,5 @@
 using System.Linq;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
@@ -45,10 +46,11 @@ namespace Game.Tests
 				"send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory " + entry, "wait 3");
 		}
 
-		// The list's items in the order shown.
+		// The shown list's items in the order shown.
 		static UnitListItem[] Items()
 		{
-			return Program.Find(List + "/grid").GetComponent<UISimpleGrid>().GetChildList()
+			var pages = Program.Find("Title/L2").GetComponentsInChildren<UnitListPage>();
+			return pages[pages.Length - 1].transform.Find("grid").GetComponent<UISimpleGrid>().GetChildList()
 				.Select(t => t.GetComponents<UnitListItem>().FirstOrDefault()).Where(i => i != null).ToArray();
 		}
 
@@ -245,6 +247,38 @@ namespace Game.Tests
 			Assert.Equal("レベル", Label("Title/L3/SubHeaderPanel/SubHeader/SortButton/Label"));
 			Assert.Equal(new[] { "u4", "u5" }, Items().Take(2).Select(i => i.unit.Id));
 			Assert.Equal("6/100", Label(List + "/countLabel"));
+		}
+
+		[Fact]
+		public void ListModesSetTheLeaderTheHelperAndTheChatIcon()
+		{
+			OpenUnitMenu("OnUnitListClick");
+			ChangeablePage.ChangeEditListPageByAction(UnitListPage.Action.LEADER_EDIT);
+			Run("wait 2");
+			Assert.False(Items().First(i => i.unit.Id == "u1").IsSelectable);
+			Tap("u4");
+			Assert.Equal("見習い騎士ルカを\nリーダーユニットに設定しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("u4", User.Player.LeaderUnit.Id);
+
+			ChangeablePage.ChangeEditListPageByAction(UnitListPage.Action.HELPER_EDIT);
+			Run("wait 2");
+			Assert.False(Items().First(i => i.unit.Id == "u2").IsSelectable);
+			Tap("u5");
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("u5", User.Player.HelperUnit.Id);
+
+			Page.GoToNextPage<UnitListPage>("Units/Prefabs", "UnitList").Subscribe(page => page.Prepare(UnitListPage.Action.CHAT, null));
+			Run("wait 2");
+			Tap("u3");
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal(1003, User.Player.ChatUnitId);
+
+			game.Relaunch(true);
+			Run("wait 3", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal("u4", User.Player.LeaderUnit.Id);
+			Assert.Equal("u5", User.Player.HelperUnit.Id);
+			Assert.Equal(1003, User.Player.ChatUnitId);
 		}
 	}
 }
