@@ -280,5 +280,50 @@ namespace Game.Tests
 			Assert.Equal("u5", User.Player.HelperUnit.Id);
 			Assert.Equal(1003, User.Player.ChatUnitId);
 		}
+
+		[Fact]
+		public void AwakeningSpendsTheBookAndASecondTryWithoutOneFails()
+		{
+			OpenUnitMenu("OnUnitListClick");
+			var book = User.ItemList.OfType<UnitExceedLimitItem>().First();
+			Page.GoToNextPage<UnitListPage>("Units/Prefabs", "UnitList").Subscribe(page => page.PrepareAwakeMode(book));
+			Run("wait 2");
+			Tap("u4");
+			Assert.Equal("見習い騎士ルカを覚醒させますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal(1, User.UnitMap["u4"].AwakeCount);
+
+			Tap("u6");
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("覚醒の書が足りません。", Label("Popup/Window/Message"));
+			Assert.Equal(0, User.UnitMap["u6"].AwakeCount);
+		}
+
+		// The message of the error popup that a refused request shows.
+		static string ErrorOf(API.Request request)
+		{
+			API.Requester.StartWith(request);
+			Run("wait 2");
+			var message = Label("Popup/Window/Message");
+			Run("tap Popup/Window/OKButton", "wait 1");
+			return message;
+		}
+
+		[Fact]
+		public void ServerRefusesUnitsInUseMissingMaterialsPartsAndEvolutions()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5");
+			var sell = new API.SellUnitsRequest();
+			sell.UnitIds.Add("u2");
+			Assert.Equal("弓使いミナは売却できません。", ErrorOf(sell));
+
+			var composite = new API.CompositeUnitRequest { CompositeTypeId = 1, UserUnitId = "u4" };
+			composite.ItemInfos.Add(new System.Collections.Generic.Dictionary<string, object> { { "id", 2 }, { "count", 4 } });
+			Assert.Equal("素材が足りません。", ErrorOf(composite));
+
+			Assert.Equal("持っていないパーツは着せられません。", ErrorOf(new API.SaveDressupRequest { UserUnitId = "u4", HeadId = 9 }));
+			Assert.Equal("このユニットは進化できません。", ErrorOf(new API.EvolutionUnitRequest { UnitId = "u1", EvolutionUnitId = 1102 }));
+		}
 	}
 }
