@@ -107,7 +107,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CompositionSpendsTheMaterialsAndRaisesTheLevel()
+		public void CompositionSpendsTheMaterialsAndRaisesLevelAndSkill()
 		{
 			OpenUnitMenu("OnCompositionClick");
 			Tap("u4");
@@ -128,6 +128,15 @@ namespace Game.Tests
 			rows = Program.Find(page).GetComponentsInChildren<ItemCountIncrementRow>();
 			Assert.Equal(1, rows[1].Item.Count);
 
+			TapChild(Program.Find(page).transform, "Tab/Skill");
+			rows = Program.Find(page).GetComponentsInChildren<ItemCountIncrementRow>();
+			Assert.Equal("技の書", rows[0].Item.Name);
+			TapChild(rows[0], "plusButton");
+			TapChild(rows[0], "plusButton");
+			Run("tap " + ok, "tap Popup/Window/OKButton", "wait 2", "tap Popup/Window/OKButton");
+			Assert.Equal(2, User.UnitMap["u4"].SkillLevel);
+			TapChild(Program.Find(page).transform, "Tab/Level");
+			rows = Program.Find(page).GetComponentsInChildren<ItemCountIncrementRow>();
 			for (var i = 0; i < 10; i++) {
 				TapChild(rows[0], "plusButton");
 			}
