@@ -40,11 +40,6 @@ namespace GameServer
 			return Map("a", List(call.Player.Items.Where(i => i.Count > 0), ItemShape));
 		}
 
-		// FetchRegaliasResponse: a RegaliaMasters, b Regalias (the seed's players own none).
-		static Dictionary<string, object> FetchRegalias(Call call, Dictionary<string, object> request) {
-			return Map("a", new List<object>(), "b", new List<object>());
-		}
-
 		// FetchRegaliaConstsResponse: a CompositeBonusRate, b LimitCount, c QualityTypes, d Rarities.
 		static Dictionary<string, object> FetchRegaliaConsts(Call call, Dictionary<string, object> request) {
 			var consts = call.State.Seed.RegaliaConsts;

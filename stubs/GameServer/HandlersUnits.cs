@@ -42,7 +42,7 @@ namespace GameServer
 			shape["y"] = Unit.NextExpFor(u.SkillLevel, 0, 0);
 			shape["z"] = u.SkillTotalExp;
 			shape["ab"] = u.UnlockPartnerCount;
-			return shape;
+			return UnitRegaliaParts(seed, u, shape);
 		}
 
 		// UnitMasterDataResponse keys beyond UnitMasterShape's basics.

@@ -66,7 +66,7 @@ namespace UnityEngine
 					continue;
 				}
 				bool isObject = ft == typeof(GameObject) || ft == typeof(Transform) || CanAdd(ft);
-				if (!isObject || !ReferenceEquals(f.GetValue(c), null) || InChain(c.transform, ft)) {
+				if (!isObject || !ReferenceEquals(f.GetValue(c), null) || (CanAdd(ft) && InChain(c.transform, ft))) {
 					continue;
 				}
 				GameObject child = Create(f.Name, c.transform);
