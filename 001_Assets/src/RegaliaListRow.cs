@@ -53,10 +53,10 @@ public class RegaliaListRow : ScrollViewItem
 	public void SetOnClick(Action<RegaliaListRow> onClick)
 	{
 		this.onClick = onClick;
-		GetComponent<UIButton>().SetOnClick(OnClick);
+		GetComponent<UIButton>().SetOnClick(OnRowClick);
 	}
 
-	public void OnClick()
+	void OnRowClick()
 	{
 		if (IsLocked || onClick == null) {
 			return;

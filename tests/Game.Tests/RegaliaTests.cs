@@ -30,12 +30,62 @@ namespace Game.Tests
 				"send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory OnRegaliaClick", "wait 3");
 		}
 
-		[Fact]
-		public void X()
+		static string Label(string path)
 		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponent<UILabel>().text;
+		}
+
+		static UserService User
+		{
+			get { return UserService.Instance; }
+		}
+
+		// The shown row of a regalia in the list's current tab.
+		static void TapRow(string list, string regaliaId)
+		{
+			Program.Find("Title/L2/RegaliaListPanel/" + list + "/grid").GetComponentsInChildren<RegaliaListRow>()
+				.First(r => r.target.Id == regaliaId).SendMessage("OnClick");
+			Run("wait 2");
+		}
+
+		static void Tap(string path)
+		{
+			Program.Find(path).SendMessage("OnClick");
+			Run("wait 1");
+		}
+
+		static string[] Rows(string list)
+		{
+			return Program.Find("Title/L2/RegaliaListPanel/" + list + "/grid").GetComponentsInChildren<RegaliaListRow>().Select(r => r.target.Id).ToArray();
+		}
+
+		[Fact]
+		public void ListSortsAndFiltersAndTheSortIsKept()
+		{
+			const string popup = "Title/L5/RegaliaSortPopup/PopUp/";
 			OpenRegaliaList();
-			System.Console.WriteLine(Program.Show(Program.Find("Title/L2")));
-			System.Console.WriteLine(Program.Show(Program.Find("Title/L3")));
+			Assert.Equal("レガリア一覧", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+			Assert.Equal(new[] { "r1", "r2", "r3", "r4" }, Rows("equipmentList").OrderBy(id => id));
+
+			Tap("Title/L3/SubHeaderPanel/SubHeader/SortButton");
+			Tap(popup + "SortSettingView/SortBy/Level");
+			Tap(popup + "SortSettingView/SortOrder/DESC");
+			Tap(popup + "PopUpTab/FilterTab");
+			Tap(popup + "FilterSettingView/Scroll View/FilterDetail/FilterByRare/3");
+			Tap(popup + "OKButton");
+			Assert.Equal("レベル", Label("Title/L3/SubHeaderPanel/SubHeader/SortButton/Label"));
+			Assert.Equal(new[] { "r4" }, Rows("equipmentList"));
+
+			Tap("Title/L3/SubHeaderPanel/SubHeader/SortButton");
+			Tap(popup + "FilterSettingView/ClearAllButton");
+			Tap(popup + "OKButton");
+			game.Relaunch(true);
+			Run("wait 3", "send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnUnitTap", "wait 3",
+				"send Title/L2/UnitCategory OnRegaliaClick", "wait 3");
+			Assert.Equal("レベル", Label("Title/L3/SubHeaderPanel/SubHeader/SortButton/Label"));
+			Assert.Equal(4, Rows("equipmentList").Length);
 		}
 	}
 }

@@ -76,7 +76,7 @@ public class RegaliaListPage : ObservablePage, IRegaliaItemListPage
 			UseBackground("MyPage/UnitBG");
 			sortSetting.Load();
 			RegaliaSortPopup.FilterSetting.Load();
-			Page.SortButtonLabel.text = sortSetting.SortByLabel;
+			((Page)this).UseSortButton(sortSetting.SortByLabel, OnClickSort);
 		});
 
 		this.OnWillFetchResourceAsObservable().Subscribe(_ => {
@@ -152,7 +152,7 @@ public class RegaliaListPage : ObservablePage, IRegaliaItemListPage
 	{
 		var popup = RegaliaSortPopup.Create(sortSetting, true);
 		popup.OnChangeAsObservable().Subscribe(_ => {
-			Page.SortButtonLabel.text = sortSetting.SortByLabel;
+			((Page)this).UseSortButton(sortSetting.SortByLabel, OnClickSort);
 			UpdateItemList();
 		});
 		popup.Open();
