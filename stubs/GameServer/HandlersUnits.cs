@@ -31,10 +31,8 @@ namespace GameServer
 			shape["e"] = u.BelongingIds.Cast<object>().ToList();
 			shape["f"] = u.Belonging;
 			shape["h"] = u.NewBadge;
-			if (u.Dressup != null) {
-				var d = u.Dressup;
-				shape["i"] = Map("a", d.BackId, "b", d.FaceId, "c", d.HeadId, "d", d.NeckId, "e", d.SkinId, "f", d.TailId);
-			}
+			var d = u.Dressup ?? new Dressup();
+			shape["i"] = Map("a", d.BackId, "b", d.FaceId, "c", d.HeadId, "d", d.NeckId, "e", d.SkinId, "f", d.TailId);
 			shape["j"] = List(master.Evolutions, e => Map(
 				"a", e.Cost,
 				"b", UnitMasterShape(seed.UnitMaster(e.UnitId)),
@@ -44,7 +42,7 @@ namespace GameServer
 			shape["y"] = Unit.NextExpFor(u.SkillLevel, 0, 0);
 			shape["z"] = u.SkillTotalExp;
 			shape["ab"] = u.UnlockPartnerCount;
-			return shape;
+			return UnitRegaliaParts(seed, u, shape);
 		}
 
 		// UnitMasterDataResponse keys beyond UnitMasterShape's basics.
@@ -53,6 +51,7 @@ namespace GameServer
 				var s = m.LeaderSkill;
 				shape["q"] = Map("a", new Dictionary<string, object>(), "c", s.Id, "d", s.Name, "e", s.TargetId, "f", s.TypeId);
 			}
+			shape["m"] = m.EquipableTypes.Cast<object>().ToList();
 			shape["u"] = m.MaxPartnerCount;
 			shape["ad"] = m.StoryId;
 			return shape;
@@ -91,11 +90,11 @@ namespace GameServer
 			var unit = OwnUnit(call, Str(request, "b"));
 			switch (Int(request, "a")) {
 			case 1: player.LeaderUnitId = unit.Id; break;
-			case 2: player.HelperUnitId = unit.Id; break;
+			case 2: player.HelperId = unit.Id; break;
 			default: throw new ApiError(400, "設定できない種類です。");
 			}
 			var response = new Dictionary<string, object>();
-			var helper = player.FindUnit(player.HelperUnitId);
+			var helper = player.HelperUnit;
 			var leader = player.FindUnit(player.LeaderUnitId);
 			if (helper != null) {
 				response["a"] = UnitShape(call.State.Seed, helper);

@@ -8,7 +8,6 @@ namespace GameServer
 	public sealed partial class Player
 	{
 		public string LeaderUnitId;
-		public string HelperUnitId;
 
 		public Item FindItem(string type, int id) {
 			return Items.FirstOrDefault(i => i.Type == type && i.Id == id);
@@ -102,6 +101,7 @@ namespace GameServer
 		public LeaderSkill LeaderSkill;
 		public int MaxPartnerCount;
 		public int StoryId;
+		public List<int> EquipableTypes = new List<int>();
 		public List<Evolution> Evolutions = new List<Evolution>();
 	}
 
