@@ -13,12 +13,15 @@ public class PhotonManager : SingletonMonoBehaviour<PhotonManager>
 	readonly Subject<UniRx.Unit> leftRoomSubject = new Subject<UniRx.Unit>();
 
 	/// <summary>
-	/// ルーム内のプレイヤーをユーザーID（PhotonPlayer.name）で探す.
+	/// ルーム内のプレイヤーをユーザーID（PhotonPlayer.name）で探す. ルームの外（ソロ）ではローカルのプレイヤーが自分.
 	/// </summary>
 	public PhotonPlayer FindPhotonPlayer(string userId)
 	{
 		if (string.IsNullOrEmpty(userId)) {
 			return null;
+		}
+		if (!PhotonNetwork.inRoom) {
+			return userId == SingletonMonoBehaviour<UserService>.Instance.Player.Id ? PhotonNetwork.player : null;
 		}
 		return PhotonNetwork.playerList.FirstOrDefault(player => player.name == userId);
 	}

@@ -93,8 +93,8 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			Component c = FindOwn(type);
-			if (c == null && placeholder && Placeholders.CanAdd(type)) {
-				c = AddComponent(type);
+			if (c == null && placeholder && Placeholders.CanAdd(Placeholders.Concrete(type))) {
+				c = AddComponent(Placeholders.Concrete(type));
 			}
 			return c;
 		}

@@ -56,16 +56,47 @@ namespace UnityEngine
 			}
 		}
 
-		// Fills each empty component or GameObject field with a placeholder child carrying that type.
+		// Fills each empty component or GameObject field with a placeholder child carrying that type; an empty list or
+		// array becomes an empty one and a [Serializable] class is made and filled the same way, as Unity deserializes them.
 		internal static void Fill(Component c)
 		{
-			foreach (FieldInfo f in SerializedFields(c.GetType())) {
+			Fill(c, c.GetType(), c.transform, 0);
+		}
+
+		static void Fill(object target, Type type, Transform parent, int depth)
+		{
+			foreach (FieldInfo f in SerializedFields(type)) {
 				Type ft = f.FieldType;
-				bool isObject = ft == typeof(GameObject) || ft == typeof(Transform) || CanAdd(ft);
-				if (!isObject || !ReferenceEquals(f.GetValue(c), null) || InChain(c.transform, ft)) {
+				object current = f.GetValue(target);
+				if (ft.IsValueType && IsSerializableClass(ft) && depth < 5) {
+					Fill(current, ft, Create(f.Name, parent).transform, depth + 1);
+					f.SetValue(target, current);
 					continue;
 				}
-				GameObject child = Create(f.Name, c.transform);
+				if (!ReferenceEquals(current, null)) {
+					continue;
+				}
+				if (ft.IsArray) {
+					f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					continue;
+				}
+				if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) {
+					f.SetValue(target, Activator.CreateInstance(ft));
+					continue;
+				}
+				if (IsSerializableClass(ft)) {
+					if (depth < 5) {
+						object nested = Activator.CreateInstance(ft);
+						f.SetValue(target, nested);
+						Fill(nested, ft, Create(f.Name, parent).transform, depth + 1);
+					}
+					continue;
+				}
+				bool isObject = ft == typeof(GameObject) || ft == typeof(Transform) || CanAdd(ft);
+				if (!isObject || (CanAdd(ft) && InChain(parent, ft))) {
+					continue;
+				}
+				GameObject child = Create(f.Name, parent);
 				child.placeholderFor = ft;
 				object value;
 				if (ft == typeof(GameObject)) {
@@ -75,8 +106,21 @@ namespace UnityEngine
 				} else {
 					value = child.AddComponent(ft);
 				}
-				f.SetValue(c, value);
+				f.SetValue(target, value);
 			}
+		}
+
+		static bool IsSerializableClass(Type type)
+		{
+			return (type.IsClass || (type.IsValueType && !type.IsPrimitive && !type.IsEnum)) && type.IsSerializable && !type.IsAbstract && !type.IsGenericType && !typeof(Object).IsAssignableFrom(type)
+				&& !typeof(Delegate).IsAssignableFrom(type) && (type.IsValueType || type.GetConstructor(Type.EmptyTypes) != null)
+				&& (type.Namespace == null || !(type.Namespace.StartsWith("System") || type.Namespace.StartsWith("UnityEngine")));
+		}
+
+		// The concrete type a prefab would carry for an abstract one that is asked for (a collider is a box).
+		internal static Type Concrete(Type type)
+		{
+			return type == typeof(Collider) ? typeof(BoxCollider) : type == typeof(Collider2D) ? typeof(BoxCollider2D) : type;
 		}
 
 		// True when this object or one above it was made to carry the same type (stops endless nesting).

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// クエストのバトル画面のコントローラ.
@@ -21,6 +23,7 @@ public class BattleController : AppController
         resourceService.AddLoadLevel(ResourceLoadLevel.Battle);
         resourceService.WillFetch(questProgressData.Stage.AssetBundlePaths.ToList(), 0);
         resourceService.WillFetch(questProgressData.Configuration.AssetBundlePaths, 0);
+        SceneManager.LoadScene("Battle", LoadSceneMode.Additive);
         resourceService.Fetch().Done(() => completion.Invoke(true));
     }
 
@@ -30,7 +33,7 @@ public class BattleController : AppController
         ShowRootView();
 
         var battle = new Battle(questProgressData);
-        SingletonMonoBehaviour<BattleManager>.Instance.PrepareBattle(battle);
+        GameObject.Find("Battle/BattleManager").GetComponent<BattleManager>().PrepareBattle(battle);
     }
 
     public override void OnLSStop()
