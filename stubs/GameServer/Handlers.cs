@@ -157,9 +157,9 @@ namespace GameServer
 				"b", SkillShape(m.Skill),
 				"c", m.AddSellPrice,
 				"d", m.Id,
-				"e", 0,
-				"f", new List<object>(),
-				"g", 0,
+				"e", Math.Max(m.AtkRange, 1),
+				"f", (m.AtkRates ?? new List<float> { 1f }).Cast<object>().ToList(),
+				"g", Math.Max(m.AtkReach, 1),
 				"h", m.AttributeId,
 				"i", m.AwakeLimit,
 				"j", m.BaseAtk,
@@ -234,7 +234,7 @@ namespace GameServer
 				"j", s.MaskId,
 				"k", s.Name,
 				"m", List(s.Quests, q => Map("a", q.Cost, "b", q.DifficultTypeId, "c", q.Id, "d", s.Id, "e", q.WaveCount)));
-			return Map("a", s.Id, "b", master, "d", s.Status, "e", new Dictionary<string, object>());
+			return Map("a", s.Id, "b", master, "d", s.Status, "e", s.StatusMap.ToDictionary(e => e.Key, e => (object)e.Value));
 		}
 
 		static Dictionary<string, object> ItemShape(Item item) {

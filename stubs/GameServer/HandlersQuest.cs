@@ -7,35 +7,201 @@ namespace GameServer
 {
 	static partial class Handlers
 	{
+		static readonly Random Dice = new Random();
+
 		// QuestStartRequest: b GameType, h QuestId (companions and party are the client's business here).
 		// QuestStartResponse: a Ailments, b DropItems, c Enemies, d FeverMode, e HelpedAt, f MultiUsers, h QuestSessionId,
-		// j Updates, k Waves, l BattleRegulation, n BattleStage. One boss wave without enemies, nothing dropped.
+		// j Updates, k Waves, l BattleRegulation, n BattleStage. The quest's waves and enemies from the seed; each enemy's drop
+		// is decided here by its rate and kept in the session with the coins for the result.
 		static Dictionary<string, object> QuestStart(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
+			var seed = call.State.Seed;
 			int questId = Int(request, "h");
 			var stage = player.Stages.FirstOrDefault(s => s.Quests != null && s.Quests.Any(q => q.Id == questId));
-			if (stage == null) {
+			var battle = seed.QuestBattles.FirstOrDefault(b => b.QuestId == questId);
+			if (stage == null || battle == null) {
 				throw new ApiError(404, "このクエストは選べません。");
 			}
 			var quest = stage.Quests.First(q => q.Id == questId);
-			SpendStamina(call.State.Seed, player, quest.Cost);
+			SpendStamina(seed, player, quest.Cost);
 
 			var session = new QuestSession { Id = Guid.NewGuid().ToString("N"), QuestId = questId, GameType = Int(request, "b") };
 			player.QuestSessions.RemoveAll(s => s.GameType == session.GameType);
 			player.QuestSessions.Add(session);
 
+			var enemies = new List<object>();
+			var waves = new List<object>();
+			foreach (var wave in battle.Waves) {
+				var infos = new List<object>();
+				foreach (var enemy in wave.Enemies) {
+					int id = enemies.Count + 1;
+					enemies.Add(QuestEnemyShape(seed.Monster(enemy.MonsterId), id, enemy));
+					infos.Add(Map("a", enemy.Coin, "b", id, "c", enemy.PositionId));
+					session.Coin += enemy.Coin;
+					if (enemy.Drop != null && Dice.NextDouble() < enemy.Drop.Rate) {
+						session.Drops.Add(new DroppedItem { EnemyId = id, Drop = enemy.Drop });
+					}
+				}
+				waves.Add(Map("a", new List<object>(), "b", wave.Type, "c", infos));
+			}
+
 			return Map(
 				"a", new List<object>(),
-				"b", new List<object>(),
-				"c", new List<object>(),
+				"b", List(session.Drops, d => DropShape(d.Drop, d.EnemyId)),
+				"c", enemies,
 				"d", 0,
 				"e", 0,
 				"f", new List<object>(),
 				"h", session.Id,
 				"j", StaminaUpdates(player),
-				"k", new List<object> { Map("b", 2, "c", new List<object>()) },
+				"k", waves,
 				"l", Map("a", 1f, "b", new Dictionary<string, object>(), "c", new Dictionary<string, object>()),
 				"n", Map("a", stage.BattleBgId + "_0", "d", stage.MaskId, "e", stage.Id, "f", stage.Name));
+		}
+
+		// QuestEnemyResponse (with MonsterMasterDataResponse "j" and MonsterMotionResponse "o").
+		static Dictionary<string, object> QuestEnemyShape(Monster m, int id, QuestWaveEnemy enemy) {
+			return Map(
+				"b", State.Plain(m.Ai),
+				"c", m.Atk,
+				"d", m.DfRate,
+				"e", 0,
+				"f", m.Hp,
+				"g", id,
+				"h", false,
+				"i", enemy.Boss,
+				"j", Map("a", m.Id, "b", m.AttributeId, "d", m.Id, "e", m.Name, "f", new Dictionary<string, object>(), "g", m.SizeTypeId, "h", new List<object>()),
+				"k", enemy.PositionId,
+				"l", 0,
+				"m", m.Speed,
+				"n", m.MaxSp,
+				"o", List(m.Motions, o => Map(
+					"a", o.AtkRange,
+					"b", o.AtkRates.Cast<object>().ToList(),
+					"c", o.AtkReach,
+					"d", List(o.BaseParamMap, State.Plain),
+					"e", o.Id,
+					"f", o.MotionId,
+					"g", o.TargetId,
+					"h", o.Name)));
+		}
+
+		// DropItemResponse: a ChildMasterId, b Count, c DisplayRarityId, d Id, e Name, f ParentId (the enemy), g TypeId, i Params.
+		static Dictionary<string, object> DropShape(Drop d, int enemyId) {
+			return Map("a", d.ItemId, "b", d.Count, "c", 1, "d", d.ItemId, "e", d.Name, "f", enemyId, "g", d.TypeId, "i", State.Plain(d.Params));
+		}
+
+		// QuestResultRequest: b Cleared, d MaxCombo, e QuestId, f QuestSessionId, g CompanionId. QuestResultResponse: a AchievedAreaClearBonusIds,
+		// b AchievementPersent, c AreaId, d AreaTitle, e Coin, f ComboBonus, g DropItems, h Exp, i FirstGetIds, j Items, k MaxFriends, l MaxStaminas
+		// (now and after each rank-up), n NewUnits, q NextExps (now and after each rank-up), t Title, u UpdatedUnits (the party's, with
+		// the exp they got), v Updates, w UserExp (before the gain), aa MultiResult (the helper, whether a friend request can go
+		// to them, luna stones for a first meeting), af UpdatedStages.
+		// A clear gives the quest's and the enemies' coins with the combo bonus (2% a combo up to 50), the drops, the player's and
+		// the party's exp, and marks the difficulty cleared.
+		static Dictionary<string, object> QuestResult(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			var seed = call.State.Seed;
+			int questId = Int(request, "e");
+			var session = player.QuestSessions.FirstOrDefault(s => s.Id == Str(request, "f") && s.QuestId == questId);
+			if (session == null) {
+				throw new ApiError(404, "このクエストの結果は受け付けられません。");
+			}
+			player.QuestSessions.Remove(session);
+			if (!Bool(request, "b")) {
+				return Map("g", new List<object>(), "j", List(player.Items, ItemShape), "n", new List<object>(), "u", new List<object>());
+			}
+			var battle = seed.QuestBattles.First(b => b.QuestId == questId);
+			var stage = player.Stages.First(s => s.Quests.Any(q => q.Id == questId));
+			stage.StatusMap[stage.Quests.First(q => q.Id == questId).DifficultTypeId.ToString()] = 2;
+			stage.Status = Math.Max(stage.Status, 2);
+			var area = player.Areas.First(a => a.Id == stage.AreaId);
+			var areaStages = player.Stages.Where(s => s.AreaId == area.Id).ToList();
+			area.AchievementPersent = 100 * areaStages.Count(s => s.Status >= 2) / areaStages.Count;
+
+			int maxCombo = Int(request, "d");
+			float comboRate = 1f + Math.Min(maxCombo, 50) * 0.02f;
+			int comboBonus = (int)((battle.Coin + session.Coin) * (comboRate - 1f));
+			int coin = battle.Coin + session.Coin + comboBonus;
+			bool highScore = maxCombo > stage.BestCombo;
+			stage.BestCombo = Math.Max(stage.BestCombo, maxCombo);
+			player.Coin += coin;
+			int userExp = player.Exp;
+			var nextExps = new List<object> { player.NextExp };
+			var maxStaminas = new List<object> { player.MaxStamina };
+			var maxFriends = new List<object> { player.MaxFriend };
+			player.Exp += battle.Exp;
+			while (player.Exp >= player.NextExp) {
+				player.Exp -= player.NextExp;
+				player.Rank++;
+				player.NextExp = player.Rank * 30;
+				player.MaxStamina++;
+				player.Stamina = Math.Min(player.Stamina + player.MaxStamina, player.MaxStamina * 2);
+				nextExps.Add(player.NextExp);
+				maxStaminas.Add(player.MaxStamina);
+				maxFriends.Add(player.MaxFriend);
+			}
+			var firstGetIds = session.Drops.Where(d => !player.Items.Any(i => i.Type == d.Drop.Type && i.Id == d.Drop.ItemId && i.Count > 0))
+				.Select(d => (object)d.Drop.ItemId).Distinct().ToList();
+			foreach (var dropped in session.Drops) {
+				var d = dropped.Drop;
+				var item = player.Items.FirstOrDefault(i => i.Type == d.Type && i.Id == d.ItemId);
+				if (item == null) {
+					player.Items.Add(new Item { Id = d.ItemId, Type = d.Type, Name = d.Name, Count = d.Count, Params = d.Params });
+				} else {
+					item.Count += d.Count;
+				}
+			}
+			var helpers = new[] { call.State.FindPlayer(Str(request, "g")) }.Where(p => p != null && p != player).ToList();
+			var firstMet = helpers.Where(p => !player.MetPlayerIds.Contains(p.Id)).ToList();
+			player.MetPlayerIds.AddRange(firstMet.Select(p => p.Id));
+			int meetingBonus = firstMet.Count * seed.FirstMeetingStones;
+			player.FreeStone += meetingBonus;
+			var multiResult = Map(
+				"a", firstMet.Count == 0 ? new List<object>() : new List<object> { Map("b", meetingBonus, "c", 1, "d", 0, "e", "ルナストーン", "f", 0, "g", 1) },
+				"b", firstMet.Count,
+				"c", List(helpers, p => PlayerInformationShape(seed, p)),
+				"d", helpers.Where(p => !player.FriendIds.Contains(p.Id)).Select(p => (object)p.Id).ToList());
+			var party = player.CurrentParty;
+			var units = new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null).ToList();
+			foreach (var unit in units) {
+				var master = seed.UnitMaster(unit.MasterId);
+				unit.TotalExp += battle.UnitExp;
+				unit.Exp += battle.UnitExp;
+				while (unit.Level < master.MaxLevel && unit.Exp >= unit.NextExp) {
+					unit.Exp -= unit.NextExp;
+					unit.Level++;
+					unit.Hp = master.BaseHp + (master.MaxHp - master.BaseHp) * (unit.Level - 1) / (master.MaxLevel - 1);
+					unit.Atk = master.BaseAtk + (master.MaxAtk - master.BaseAtk) * (unit.Level - 1) / (master.MaxLevel - 1);
+				}
+			}
+			return Map(
+				"a", new List<object>(),
+				"b", area.AchievementPersent,
+				"c", area.Id,
+				"d", area.Name,
+				"e", coin,
+				"f", Map("a", comboBonus, "b", comboRate, "c", session.Coin, "d", highScore, "e", maxCombo, "f", battle.Coin),
+				"g", List(session.Drops, d => DropShape(d.Drop, d.EnemyId)),
+				"h", battle.Exp,
+				"i", firstGetIds,
+				"j", List(player.Items, ItemShape),
+				"k", maxFriends,
+				"l", maxStaminas,
+				"n", new List<object>(),
+				"q", nextExps,
+				"t", stage.Name,
+				"u", List(units, u => UnitShape(seed, u)),
+				"v", new List<object> {
+					Map("a", "coin", "b", player.Coin),
+					Map("a", "wallet", "b", WalletShape(player)),
+					Map("a", "exp", "b", player.Exp),
+					Map("a", "next_exp", "b", player.NextExp),
+					Map("a", "rank", "b", player.Rank),
+					Map("a", "max_stamina", "b", player.MaxStamina),
+					Map("a", "stamina", "b", player.Stamina) },
+				"w", userExp,
+				"aa", multiResult,
+				"af", new List<object> { StageShape(stage) });
 		}
 
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.

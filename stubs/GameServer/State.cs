@@ -338,7 +338,7 @@ namespace GameServer
 		public int AchievementPersent;
 	}
 
-	public sealed class Stage
+	public sealed partial class Stage
 	{
 		public int Id;
 		public int AreaId;
@@ -373,7 +373,7 @@ namespace GameServer
 		public bool Mute;
 	}
 
-	public sealed class QuestSession
+	public sealed partial class QuestSession
 	{
 		public string Id;
 		public int QuestId;

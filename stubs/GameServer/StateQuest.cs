@@ -19,15 +19,114 @@ namespace GameServer
 	public sealed partial class Seed
 	{
 		public int CureStaminaStones;
+		public int FirstMeetingStones;
+		public List<Monster> Monsters;
+		public List<QuestBattle> QuestBattles;
+
+		public Monster Monster(int id) {
+			return Monsters.First(m => m.Id == id);
+		}
+	}
+
+	// The enemies of a quest wave by wave, and what clearing it gives.
+	public sealed class QuestBattle
+	{
+		public int QuestId;
+		public int Coin;
+		public int Exp;
+		public int UnitExp;
+		public List<QuestWave> Waves;
+	}
+
+	public sealed class QuestWave
+	{
+		public int Type;
+		public List<QuestWaveEnemy> Enemies;
+	}
+
+	public sealed class QuestWaveEnemy
+	{
+		public int MonsterId;
+		public int PositionId;
+		public int Coin;
+		public bool Boss;
+		public Drop Drop;
+	}
+
+	// An item an enemy drops with the rate (0..1) of its dropping; the type is the player's item type.
+	public sealed class Drop
+	{
+		public string Type;
+		public int TypeId;
+		public int ItemId;
+		public string Name;
+		public int Count;
+		public float Rate;
+		public Dictionary<string, object> Params;
+	}
+
+	public sealed class Monster
+	{
+		public int Id;
+		public string Name;
+		public int AttributeId;
+		public int SizeTypeId;
+		public int Hp;
+		public int Atk;
+		public int Speed;
+		public float DfRate;
+		public int MaxSp;
+		public Dictionary<string, object> Ai;
+		public List<MonsterMotion> Motions;
+	}
+
+	public sealed class MonsterMotion
+	{
+		public int Id;
+		public string Name;
+		public string MotionId;
+		public int TargetId;
+		public int AtkRange;
+		public int AtkReach;
+		public List<float> AtkRates;
+		public List<Dictionary<string, object>> BaseParamMap;
+	}
+
+	// What the quest's enemies dropped (decided at the start) and the coins they carry, given at a clear.
+	public sealed partial class QuestSession
+	{
+		public int Coin;
+		public List<DroppedItem> Drops = new List<DroppedItem>();
+	}
+
+	public sealed class DroppedItem
+	{
+		public int EnemyId;
+		public Drop Drop;
+	}
+
+	public sealed partial class Stage
+	{
+		public Dictionary<string, int> StatusMap = new Dictionary<string, int>();
+		public int BestCombo;
 	}
 
 	public sealed partial class Player
 	{
 		public List<string> FriendIds = new List<string>();
+		public List<string> MetPlayerIds = new List<string>();
 
 		public Unit Leader {
 			get { return CurrentParty == null ? null : FindUnit(CurrentParty.LeaderId); }
 		}
+	}
+
+	// How a unit attacks in battle: near (1) or far (2), its reach, and the rate of each hit (one full hit when not given).
+	public sealed partial class UnitMaster
+	{
+		public int AtkRange;
+		public int AtkReach;
+		public List<float> AtkRates;
 	}
 
 	public sealed partial class UnitMaster

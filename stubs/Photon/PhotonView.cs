@@ -29,7 +29,17 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	{
 		parameters = parameters ?? new object[0];
 		var info = new PhotonMessageInfo(PhotonNetwork.player, this);
-		foreach (UnityEngine.MonoBehaviour behaviour in GetComponents<UnityEngine.MonoBehaviour>()) {
+		if (!Execute(GetComponents<UnityEngine.MonoBehaviour>(), methodName, parameters, info)
+			&& !(gameObject.placeholder && Execute(transform.root.GetComponentsInChildren<UnityEngine.MonoBehaviour>(true), methodName, parameters, info))) {
+			Debug.LogError("PhotonView on " + gameObject.name + " has no method \"" + methodName + "\" marked with [PunRPC] that takes " + parameters.Length + " arguments");
+		}
+	}
+
+	// Calls the first [PunRPC] method of that name that takes the parameters; false when there is none. A view on a
+	// placeholder (a scene that is not there) also reaches the methods that the scene would have put beside it.
+	static bool Execute(UnityEngine.MonoBehaviour[] behaviours, string methodName, object[] parameters, PhotonMessageInfo info)
+	{
+		foreach (UnityEngine.MonoBehaviour behaviour in behaviours) {
 			for (Type type = behaviour.GetType(); type != null && type != typeof(UnityEngine.MonoBehaviour); type = type.BaseType) {
 				foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (method.Name != methodName || !method.IsDefined(typeof(PunRPC), true)) {
@@ -44,11 +54,11 @@ public class PhotonView : UnityEngine.MonoBehaviour
 					} catch (TargetInvocationException e) {
 						ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 					}
-					return;
+					return true;
 				}
 			}
 		}
-		Debug.LogError("PhotonView on " + gameObject.name + " has no method \"" + methodName + "\" marked with [PunRPC] that takes " + parameters.Length + " arguments");
+		return false;
 	}
 
 	static object[] Arguments(ParameterInfo[] declared, object[] given, PhotonMessageInfo info)

@@ -254,9 +254,11 @@ namespace UniRx
 		public static IObservable<TResult> ContinueWith<T, TResult>(this IObservable<T> source, Func<T, IObservable<TResult>> selector) {
 			return Create<TResult>(observer => {
 				var current = new SerialDisposable();
+				var first = new SingleAssignmentDisposable();
+				current.Disposable = first;
 				bool got = false;
 				T last = default(T);
-				current.Disposable = source.Subscribe(x => { got = true; last = x; }, observer.OnError, () => {
+				first.Disposable = source.Subscribe(x => { got = true; last = x; }, observer.OnError, () => {
 					if (got) {
 						current.Disposable = selector(last).Subscribe(observer);
 					} else {

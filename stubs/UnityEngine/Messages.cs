@@ -62,6 +62,8 @@ namespace UnityEngine
 				object arg = passValue ? value : null;
 				if (arg == null && pt.IsValueType) {
 					arg = Activator.CreateInstance(pt);
+				} else if (arg is string && pt.IsPrimitive) {
+					arg = Convert.ChangeType(arg, pt, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				args = new[] { arg };
 			}

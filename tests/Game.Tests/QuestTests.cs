@@ -11,7 +11,7 @@ namespace Game.Tests
 		const string Areas = "Title/L2/MainStoryChapterAreaSelect/AreaAnchor/Tween/Chapter1/Areas/";
 		const string Stages = "Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid";
 		const string Difficulties = "Title/L2/StageSelect/DifficultyAnchor/Tween/Scroll View/grid";
-		const string Helpers = "Title/L2/FriendSelect/ListTween/List/Scroll View/grid";
+		internal const string Helpers = "Title/L2/FriendSelect/ListTween/List/Scroll View/grid";
 
 		readonly GameFixture game;
 
@@ -20,7 +20,7 @@ namespace Game.Tests
 			this.game = game;
 		}
 
-		static string Label(string path)
+		internal static string Label(string path)
 		{
 			var go = Program.Find(path);
 			Assert.True(go != null, "missing " + path);
@@ -34,28 +34,28 @@ namespace Game.Tests
 			return go.GetComponentsInChildren<UILabel>().Where(l => l.name == label).Select(l => l.text).ToArray();
 		}
 
-		static void Run(params string[] lines)
+		internal static void Run(params string[] lines)
 		{
 			foreach (var line in lines) {
 				Program.Run(line);
 			}
 		}
 
-		void StartNewPlayer()
+		internal static void StartNewPlayer(GameFixture game)
 		{
 			game.Relaunch(false);
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 		}
 
 		// From the my page to the difficulty list of the first stage (the newest) of the first area.
-		static void OpenStage()
+		internal static void OpenStage()
 		{
 			Run("send Title/Game OnQuestTap", "wait 3", "tap " + Areas + "1/button", "wait 3",
 				"tap " + Stages + "/QuestListItem(Clone)/Quest", "wait 3");
 		}
 
 		// The difficulty (index into the list) to the helper select.
-		static void OpenHelpers(int difficulty)
+		internal static void OpenHelpers(int difficulty)
 		{
 			var items = Program.Find(Difficulties + "/QuestListItem(Clone)").transform.parent;
 			items.GetChild(difficulty).Find("Quest").gameObject.SendMessage("OnClick");
@@ -65,7 +65,7 @@ namespace Game.Tests
 		[Fact]
 		public void AreasOfTheChapterLeadToStagesAndTheirDifficulties()
 		{
-			StartNewPlayer();
+			StartNewPlayer(game);
 			Run("send Title/Game OnQuestTap", "wait 3");
 			Assert.Equal("1始まりの森", Label(Areas + "1/nameLabel"));
 			Assert.Equal("2霧の湖", Label(Areas + "2/nameLabel"));
@@ -84,7 +84,7 @@ namespace Game.Tests
 		[Fact]
 		public void HelperAndPartySelectStartTheQuestAndSwitchToTheBattle()
 		{
-			StartNewPlayer();
+			StartNewPlayer(game);
 			OpenStage();
 			OpenHelpers(0);
 			Assert.Equal("アリス", Labels(Helpers, "Name").First());

@@ -160,6 +160,7 @@ public class TurnManager : BattleMonoBehaviour
         }
 
         ActionTask action = GetTurnAction(turn);
+        CurrentAction = action;
         action.EnterTask(turn);
         SetCurrentTurn(turn);
     }
@@ -490,6 +491,7 @@ public class TurnManager : BattleMonoBehaviour
         ComboManager.Instance.PrepareChain(turn.Id, playerCommand);
 
         ActionTask action = GetTurnAction(turn);
+        CurrentAction = action;
         action.ChainEnterTask(turn, command);
         SetCurrentTurn(turn);
     }

@@ -174,6 +174,7 @@ public class UnitActor : BattleMonoBehaviour
 	{
 		Unit.Status = global::Unit.State.Doing;
 		onActionEnter.OnNext(command);
+		ComboManager.Instance.SendMessage("ActivateChain", command.TurnId);
 
 		var targetActors = command.GetTargetUnits().Where(actor => actor != null).ToList();
 		if (isSkill) {
@@ -347,7 +348,9 @@ public class UnitActor : BattleMonoBehaviour
 	void OnDeathFinished()
 	{
 		Unit.ChangeStateForce(global::Unit.State.Death);
-		Battle.MeasurementStore.SetDeadCount(Unit);
+		if (Unit.IsPlayerSide) {
+			Battle.MeasurementStore.SetDeadCount(Unit);
+		}
 		gameObject.SetActive(false);
 	}
 

@@ -12,7 +12,7 @@ public class AnimationEventTrigger : MonoBehaviour
 	readonly Subject<UniRx.Unit> onAnimationFinish = new Subject<UniRx.Unit>();
 
 	Animator animator;
-	int watchingStateHash;
+	int watchingStateHash = -1;
 	bool isFinishNotified = true;
 
 	public Animator Animator

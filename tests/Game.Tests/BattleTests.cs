@@ -1,0 +1,48 @@
+using Xunit;
+using static Game.Tests.QuestTests;
+
+namespace Game.Tests
+{
+	/// <summary>The battle of a quest and its result, from the party select back to the stages.</summary>
+	[Collection("Game")]
+	public class BattleTests
+	{
+		const string Result = "Title/L2/NewQuestResultPanel/QuestResult/";
+
+		readonly GameFixture game;
+
+		public BattleTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		[Fact]
+		public void AutoPlaysTheQuestToItsResultWithCoinsRankUpAndHelper()
+		{
+			StartNewPlayer(game);
+			OpenStage();
+			OpenHelpers(0);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8");
+			Assert.Equal("1/2", Label("Title/Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+
+			Run("tap Title/Battle/BattleManager/uiLayer/header/autoButton/button", "wait 90");
+			Assert.Equal("2/2", Label("Title/Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+			Run("tap Title/Battle/L4/questClear(Clone)", "wait 10");
+			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal("森の奥", Label(Result + "Result/QuestTitle"));
+			Assert.Equal("80", Label(Result + "Result/Reward/Number"));
+			Assert.Equal("55", Label(Result + "Result/EnemyDrop/Number"));
+			var coin = int.Parse(Label(Result + "Result/Zeru/Number"));
+
+			Assert.Equal("Rank1→[00FF00]2", Label("Title/L5/rankUpPrefab(Clone)/Text/Rank"));
+			Run("send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
+			Assert.Equal("アリス", Label("Title/L5/MultiFriendPopup/grid/friendItemPrefab(Clone)/userNameLabel"));
+			Run("tap Title/L5/MultiFriendPopup/okButton", "wait 3", "tap " + Result + "Button/EndButton", "wait 5");
+
+			Assert.Equal("2", Label("Title/Game/headerObject/Rank/Number"));
+			Assert.Equal((1000 + coin).ToString("N0"), Label("Title/Game/headerObject/RightBG/Mira"));
+			Assert.Equal("60", Label("Title/Game/headerObject/RightBG/LunaStone"));
+			Assert.Equal(1, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
+		}
+	}
+}
