@@ -104,7 +104,7 @@ namespace Player
 		{
 			var names = path.Trim('/').Split('/');
 			foreach (var rootObject in Host.RootObjects) {
-				var found = Find(rootObject.transform, names, 0);
+				var found = rootObject.name == names[0] ? Find(rootObject.transform, names, 1) : null;
 				if (found != null) {
 					return found.gameObject;
 				}
@@ -112,19 +112,33 @@ namespace Player
 			return null;
 		}
 
-		// Among children of the same name, the first that has the rest of the path.
+		// Among children of the same name, the first that has the rest of the path; "name[n]" is the n-th of that name (from 0).
 		static Transform Find(Transform node, string[] names, int i)
 		{
-			if (node.name != names[i]) {
-				return null;
+			if (i == names.Length) {
+				return node;
 			}
-			for (var c = 0; i + 1 < names.Length && c < node.childCount; c++) {
-				var found = Find(node.GetChild(c), names, i + 1);
-				if (found != null) {
+			var name = names[i];
+			var nth = -1;
+			if (name.EndsWith("]") && name.Contains("[")) {
+				nth = int.Parse(name.Substring(name.LastIndexOf('[') + 1).TrimEnd(']'));
+				name = name.Substring(0, name.LastIndexOf('['));
+			}
+			for (var c = 0; c < node.childCount; c++) {
+				var child = node.GetChild(c);
+				if (child.name != name) {
+					continue;
+				}
+				if (nth > 0) {
+					nth--;
+					continue;
+				}
+				var found = Find(child, names, i + 1);
+				if (found != null || nth == 0) {
 					return found;
 				}
 			}
-			return i + 1 < names.Length ? null : node;
+			return null;
 		}
 
 		public static string Show(GameObject from)

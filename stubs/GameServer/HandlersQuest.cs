@@ -96,7 +96,7 @@ namespace GameServer
 		// (now and after each rank-up), n NewUnits, q NextExps (now and after each rank-up), t Title, u UpdatedUnits (the party's, with
 		// the exp they got), v Updates, w UserExp (before the gain), aa MultiResult (the helper, whether a friend request can go
 		// to them, luna stones for a first meeting), af UpdatedStages.
-		// A clear gives the quest's and the enemies' coins with the combo bonus (2% a combo up to 50), the drops, the player's and
+		// A retire or a loss only ends the session. A clear gives the quest's and the enemies' coins with the combo bonus (2% a combo up to 50), the drops, the player's and
 		// the party's exp, and marks the difficulty cleared.
 		static Dictionary<string, object> QuestResult(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
@@ -107,14 +107,14 @@ namespace GameServer
 				throw new ApiError(404, "このクエストの結果は受け付けられません。");
 			}
 			player.QuestSessions.Remove(session);
+			var stage = player.Stages.First(s => s.Quests.Any(q => q.Id == questId));
+			var area = player.Areas.First(a => a.Id == stage.AreaId);
 			if (!Bool(request, "b")) {
-				return Map("g", new List<object>(), "j", List(player.Items, ItemShape), "n", new List<object>(), "u", new List<object>());
+				return Map("c", area.Id, "d", area.Name, "g", new List<object>(), "j", List(player.Items, ItemShape), "n", new List<object>(), "u", new List<object>());
 			}
 			var battle = seed.QuestBattles.First(b => b.QuestId == questId);
-			var stage = player.Stages.First(s => s.Quests.Any(q => q.Id == questId));
 			stage.StatusMap[stage.Quests.First(q => q.Id == questId).DifficultTypeId.ToString()] = 2;
 			stage.Status = Math.Max(stage.Status, 2);
-			var area = player.Areas.First(a => a.Id == stage.AreaId);
 			var areaStages = player.Stages.Where(s => s.AreaId == area.Id).ToList();
 			area.AchievementPersent = 100 * areaStages.Count(s => s.Status >= 2) / areaStages.Count;
 

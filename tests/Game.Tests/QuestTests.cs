@@ -98,5 +98,56 @@ namespace Game.Tests
 			Assert.Equal(15, UserService.Instance.Player.CurrentStamina);
 			Assert.Equal(11, UserService.Instance.ChallengingQuest.questId);
 		}
+
+		// Sends one request of the game's API and waits for the answer.
+		static void Send(API.Request request, System.Action<API.Response> done = null)
+		{
+			var requester = new API.Requester();
+			var promise = requester.Add(request).Done(res => {
+				if (done != null) {
+					done(res);
+				}
+			});
+			requester.Start();
+			GameFixture.Wait(promise);
+		}
+
+		// Spends AP on a quest start (its answer applied as the party select does), then opens the hard difficulty (18 AP).
+		void StartTheHardQuestWithTooLittleAp()
+		{
+			var request = QuestStartHelper.CreateRequest((int)Battle.GameType.Solo, 11, 1, null);
+			Send(request, res => QuestStartHelper.UpdateFromResponse(request, (API.QuestStartResponse)res));
+			OpenStage();
+			OpenHelpers(1);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 3",
+				"tap Title/L5/APConfirmationMessagePopUp/PopUp/Lunastone", "wait 2");
+			Assert.Equal("クエストを実行するAPが足りません。ルナストーンを5個消費してAPを回復しますか？(現在の所持個数50個)", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+		}
+
+		[Fact]
+		public void TooLittleApIsCuredWithStonesAndTheQuestStarts()
+		{
+			StartNewPlayer(game);
+			StartTheHardQuestWithTooLittleAp();
+			Assert.Equal("APを全回復しました。", Label("Popup/Window/Message"));
+			Assert.Equal("20/20", Label("Title/Game/headerObject/Stamina/StaminaNumber"));
+			Assert.Equal("45", Label("Title/Game/headerObject/RightBG/LunaStone"));
+
+			Run("tap Popup/Window/OKButton", "send Title/L2/PartySelect OnQuestStartClick", "wait 5");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(2, UserService.Instance.Player.CurrentStamina);
+		}
+
+		[Fact]
+		public void CuringWithTooFewStonesOffersTheShop()
+		{
+			StartNewPlayer(game);
+			for (int i = 0; i < 10; i++) {
+				Send(new API.CureStaminaRequest());
+			}
+			StartTheHardQuestWithTooLittleAp();
+			Assert.Equal("ルナストーンが足りません。\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
+		}
 	}
 }
