@@ -57,40 +57,52 @@ namespace UnityEngine
 		}
 
 		// Fills each empty component or GameObject field with a component of that type above, or a placeholder child carrying that
-		// type, each empty array or list with an empty one, and each empty field of a [Serializable] class with a new one filled the
-		// same way (as Unity, 7 deep).
+		// type; an empty list or array becomes an empty one and a [Serializable] class is made and filled the same way, as Unity
+		// deserializes them.
 		internal static void Fill(Component c)
 		{
 			Fill(c, c.GetType(), c.transform, 0);
 		}
 
-		static void Fill(object target, Type type, Transform owner, int depth)
+		static void Fill(object target, Type type, Transform parent, int depth)
 		{
 			foreach (FieldInfo f in SerializedFields(type)) {
 				Type ft = f.FieldType;
-				if (!ReferenceEquals(f.GetValue(target), null)) {
+				object current = f.GetValue(target);
+				if (ft.IsValueType && IsSerializableClass(ft) && depth < 5) {
+					Fill(current, ft, Create(f.Name, parent).transform, depth + 1);
+					f.SetValue(target, current);
 					continue;
 				}
-				if (ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) {
-					f.SetValue(target, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+				if (!ReferenceEquals(current, null)) {
 					continue;
 				}
-				if (depth < 7 && ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null) {
-					object inner = Activator.CreateInstance(ft);
-					Fill(inner, ft, owner, depth + 1);
-					f.SetValue(target, inner);
+				if (ft.IsArray) {
+					f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					continue;
+				}
+				if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) {
+					f.SetValue(target, Activator.CreateInstance(ft));
+					continue;
+				}
+				if (IsSerializableClass(ft)) {
+					if (depth < 5) {
+						object nested = Activator.CreateInstance(ft);
+						f.SetValue(target, nested);
+						Fill(nested, ft, Create(f.Name, parent).transform, depth + 1);
+					}
 					continue;
 				}
 				bool isObject = ft == typeof(GameObject) || ft == typeof(Transform) || CanAdd(ft);
-				if (!isObject || CanAdd(ft) && InChain(owner, ft)) {
+				if (!isObject || (CanAdd(ft) && InChain(parent, ft))) {
 					continue;
 				}
-				Component above = CanAdd(ft) ? Above(owner.parentTransform, ft) : null;
+				Component above = CanAdd(ft) ? Above(parent.parentTransform, ft) : null;
 				if (above != null) {
 					f.SetValue(target, above);
 					continue;
 				}
-				GameObject child = Create(f.Name, owner);
+				GameObject child = Create(f.Name, parent);
 				child.placeholderFor = ft;
 				object value;
 				if (ft == typeof(GameObject)) {
@@ -114,6 +126,19 @@ namespace UnityEngine
 				}
 			}
 			return null;
+		}
+
+		static bool IsSerializableClass(Type type)
+		{
+			return (type.IsClass || (type.IsValueType && !type.IsPrimitive && !type.IsEnum)) && type.IsSerializable && !type.IsAbstract && !type.IsGenericType && !typeof(Object).IsAssignableFrom(type)
+				&& !typeof(Delegate).IsAssignableFrom(type) && (type.IsValueType || type.GetConstructor(Type.EmptyTypes) != null)
+				&& (type.Namespace == null || !(type.Namespace.StartsWith("System") || type.Namespace.StartsWith("UnityEngine")));
+		}
+
+		// The concrete type a prefab would carry for an abstract one that is asked for (a collider is a box).
+		internal static Type Concrete(Type type)
+		{
+			return type == typeof(Collider) ? typeof(BoxCollider) : type == typeof(Collider2D) ? typeof(BoxCollider2D) : type;
 		}
 
 		// True when this object or one above it was made to carry the same type (stops endless nesting).

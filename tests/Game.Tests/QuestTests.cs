@@ -11,7 +11,7 @@ namespace Game.Tests
 		const string Areas = "Title/L2/MainStoryChapterAreaSelect/AreaAnchor/Tween/Chapter1/Areas/";
 		const string Stages = "Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid";
 		const string Difficulties = "Title/L2/StageSelect/DifficultyAnchor/Tween/Scroll View/grid";
-		const string Helpers = "Title/L2/FriendSelect/ListTween/List/Scroll View/grid";
+		internal const string Helpers = "Title/L2/FriendSelect/ListTween/List/Scroll View/grid";
 
 		readonly GameFixture game;
 
@@ -20,7 +20,7 @@ namespace Game.Tests
 			this.game = game;
 		}
 
-		static string Label(string path)
+		internal static string Label(string path)
 		{
 			var go = Program.Find(path);
 			Assert.True(go != null, "missing " + path);
@@ -34,28 +34,28 @@ namespace Game.Tests
 			return go.GetComponentsInChildren<UILabel>().Where(l => l.name == label).Select(l => l.text).ToArray();
 		}
 
-		static void Run(params string[] lines)
+		internal static void Run(params string[] lines)
 		{
 			foreach (var line in lines) {
 				Program.Run(line);
 			}
 		}
 
-		void StartNewPlayer()
+		internal static void StartNewPlayer(GameFixture game)
 		{
 			game.Relaunch(false);
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 		}
 
 		// From the my page to the difficulty list of the first stage (the newest) of the first area.
-		static void OpenStage()
+		internal static void OpenStage()
 		{
 			Run("send Title/Game OnQuestTap", "wait 3", "tap " + Areas + "1/button", "wait 3",
 				"tap " + Stages + "/QuestListItem(Clone)/Quest", "wait 3");
 		}
 
 		// The difficulty (index into the list) to the helper select.
-		static void OpenHelpers(int difficulty)
+		internal static void OpenHelpers(int difficulty)
 		{
 			var items = Program.Find(Difficulties + "/QuestListItem(Clone)").transform.parent;
 			items.GetChild(difficulty).Find("Quest").gameObject.SendMessage("OnClick");
@@ -65,7 +65,7 @@ namespace Game.Tests
 		[Fact]
 		public void AreasOfTheChapterLeadToStagesAndTheirDifficulties()
 		{
-			StartNewPlayer();
+			StartNewPlayer(game);
 			Run("send Title/Game OnQuestTap", "wait 3");
 			Assert.Equal("1始まりの森", Label(Areas + "1/nameLabel"));
 			Assert.Equal("2霧の湖", Label(Areas + "2/nameLabel"));
@@ -84,7 +84,7 @@ namespace Game.Tests
 		[Fact]
 		public void HelperAndPartySelectStartTheQuestAndSwitchToTheBattle()
 		{
-			StartNewPlayer();
+			StartNewPlayer(game);
 			OpenStage();
 			OpenHelpers(0);
 			Assert.Equal("ケン", Labels(Helpers, "Name").First());
@@ -97,6 +97,57 @@ namespace Game.Tests
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(15, UserService.Instance.Player.CurrentStamina);
 			Assert.Equal(11, UserService.Instance.ChallengingQuest.questId);
+		}
+
+		// Sends one request of the game's API and waits for the answer.
+		static void Send(API.Request request, System.Action<API.Response> done = null)
+		{
+			var requester = new API.Requester();
+			var promise = requester.Add(request).Done(res => {
+				if (done != null) {
+					done(res);
+				}
+			});
+			requester.Start();
+			GameFixture.Wait(promise);
+		}
+
+		// Spends AP on a quest start (its answer applied as the party select does), then opens the hard difficulty (18 AP).
+		void StartTheHardQuestWithTooLittleAp()
+		{
+			var request = QuestStartHelper.CreateRequest((int)Battle.GameType.Solo, 11, 1, null);
+			Send(request, res => QuestStartHelper.UpdateFromResponse(request, (API.QuestStartResponse)res));
+			OpenStage();
+			OpenHelpers(1);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 3",
+				"tap Title/L5/APConfirmationMessagePopUp/PopUp/Lunastone", "wait 2");
+			Assert.Equal("クエストを実行するAPが足りません。ルナストーンを5個消費してAPを回復しますか？(現在の所持個数50個)", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+		}
+
+		[Fact]
+		public void TooLittleApIsCuredWithStonesAndTheQuestStarts()
+		{
+			StartNewPlayer(game);
+			StartTheHardQuestWithTooLittleAp();
+			Assert.Equal("APを全回復しました。", Label("Popup/Window/Message"));
+			Assert.Equal("20/20", Label("Title/Game/headerObject/Stamina/StaminaNumber"));
+			Assert.Equal("45", Label("Title/Game/headerObject/RightBG/LunaStone"));
+
+			Run("tap Popup/Window/OKButton", "send Title/L2/PartySelect OnQuestStartClick", "wait 5");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(2, UserService.Instance.Player.CurrentStamina);
+		}
+
+		[Fact]
+		public void CuringWithTooFewStonesOffersTheShop()
+		{
+			StartNewPlayer(game);
+			for (int i = 0; i < 10; i++) {
+				Send(new API.CureStaminaRequest());
+			}
+			StartTheHardQuestWithTooLittleAp();
+			Assert.Equal("ルナストーンが足りません。\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
 		}
 	}
 }
