@@ -181,19 +181,17 @@ namespace GameServer
 			return status;
 		}
 
-		// GuildAllInfoRequest: a Id. GuildAllInfoResponse: a Guild, b Members (no guild battles on the stand-in).
+		// GuildAllInfoRequest: a Id. GuildAllInfoResponse: a Guild, b Members, c BattleFields (the guild's battle).
 		static Dictionary<string, object> GuildAllInfo(Call call, Dictionary<string, object> request) {
 			GuildMember self;
 			var guild = OwnGuild(call, out self);
 			if (guild.Id != Int(request, "a")) {
 				throw new ApiError(NotInGuild, "ギルドに所属していません");
 			}
-			return GuildMembersShape(call, guild);
-		}
-
-		// GuildBattleScheduleResponse: a ExpiredAt, b Schedules (the stand-in holds no guild battles).
-		static Dictionary<string, object> GuildBattleSchedule(Call call, Dictionary<string, object> request) {
-			return Map("a", State.Now() + 3600, "b", new List<object>());
+			var info = GuildMembersShape(call, guild);
+			var battle = OwnGuildBattle(call, guild);
+			info["c"] = battle == null ? new List<object>() : new List<object> { GuildBattleFieldShape(call.State.Seed, battle, guild.Id) };
+			return info;
 		}
 
 		// GuildCreateRequest: a Name, b RealmId. GuildCreateResponse: a Guild, b GuildJoinableAt.

@@ -1,0 +1,258 @@
+// Stand-in for the game server: the guild battle (menu lists, abilities, parties, base arts, settings, the battle's schedule and phase).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	static partial class Handlers
+	{
+		// The guild battle of the caller's guild, or null when its guild has none; its clock starts at the first question.
+		static GuildBattleMatch OwnGuildBattle(Call call, Guild guild) {
+			var match = call.State.Seed.GuildBattle;
+			if (match == null || !match.Involves(guild.Id)) {
+				return null;
+			}
+			if (match.BeginAt == 0) {
+				match.BeginAt = State.Now();
+			}
+			return match;
+		}
+
+		// API.GuildBattleFieldResponse, seen from the guild given.
+		static Dictionary<string, object> GuildBattleFieldShape(Seed seed, GuildBattleMatch m, int guildId) {
+			var enemy = seed.Guilds.First(g => g.Id == (guildId == m.GuildId ? m.EnemyGuildId : m.GuildId));
+			var now = State.Now();
+			return Map(
+				"a", m.BattleBeginAt,
+				"b", m.BattleEndAt,
+				"c", m.BeginAt,
+				"d", m.EndAt,
+				"e", 0,
+				"f", GuildShape(seed, enemy),
+				"g", 0,
+				"h", m.Id,
+				"i", now < m.EndAt,
+				"j", now >= m.EndAt,
+				"k", false);
+		}
+
+		// GuildBattleScheduleResponse: a ExpiredAt, b Schedules (BattleBeginAt, BattleEndAt, BattleId, EnemyGuildId, Id).
+		static Dictionary<string, object> GuildBattleSchedule(Call call, Dictionary<string, object> request) {
+			GuildMember self;
+			var guild = OwnGuild(call, out self);
+			var m = OwnGuildBattle(call, guild);
+			var schedules = new List<object>();
+			if (m != null && State.Now() < m.EndAt) {
+				schedules.Add(Map("a", m.BattleBeginAt, "b", m.BattleEndAt, "c", m.Id.ToString(), "d", guild.Id == m.GuildId ? m.EnemyGuildId : m.GuildId, "e", m.Id));
+			}
+			return Map("a", m == null ? State.Now() + 3600 : m.EndAt, "b", schedules);
+		}
+
+		// API.UserGuildBattleAbilityResponse.
+		static Dictionary<string, object> GuildBattleAbilityShape(Player p, GuildBattleAbilityMaster m) {
+			return Map("a", m.AbilityGauge, "b", m.Description, "c", p.GuildBattleAbilityId == m.Id, "d", m.Id, "e", p.GuildBattleAbilityLevel(m.Id),
+				"f", m.MaxLevel, "g", m.Name, "h", m.TimeCount, "i", p.Id, "j", m.Val);
+		}
+
+		static Dictionary<string, object> GuildBattleAbilitiesShape(Call call) {
+			var player = call.Player;
+			return Map("a", List(call.State.Seed.GuildBattleAbilityMasters, m => GuildBattleAbilityShape(player, m)));
+		}
+
+		// GuildBattleAbilityListResponse: a UserGuildBattleAbilities.
+		static Dictionary<string, object> GuildBattleAbilityList(Call call, Dictionary<string, object> request) {
+			GuildMember self;
+			OwnGuild(call, out self);
+			return GuildBattleAbilitiesShape(call);
+		}
+
+		// SaveGuildBattleAbilityRequest: a Id. Equips that ability.
+		static Dictionary<string, object> SaveGuildBattleAbility(Call call, Dictionary<string, object> request) {
+			int id = Int(request, "a");
+			if (!call.State.Seed.GuildBattleAbilityMasters.Any(m => m.Id == id)) {
+				throw new ApiError(404, "アビリティが見つかりません");
+			}
+			call.Player.GuildBattleAbilityId = id;
+			return GuildBattleAbilitiesShape(call);
+		}
+
+		// API.GuildBattleHistoryGuildDataResponse: the guild's leader unit stands for it.
+		static Dictionary<string, object> GuildBattleHistoryGuildShape(Seed seed, Guild g, int gp) {
+			var leader = seed.FindGuildPlayer(g.Master.UserId);
+			var unit = leader.FindUnit(leader.CurrentParty.LeaderId);
+			return Map("a", gp, "b", g.Rating, "c", g.Id, "d", g.Name, "e", g.Rank, "f", g.RankName ?? string.Empty, "g", unit.MasterId);
+		}
+
+		// GuildBattleHistoryResponse: counts of results, the longest and current win streak, the battles newest first.
+		static Dictionary<string, object> GuildBattleHistory(Call call, Dictionary<string, object> request) {
+			GuildMember self;
+			var guild = OwnGuild(call, out self);
+			var seed = call.State.Seed;
+			var history = seed.GuildBattleHistories.Where(h => h.GuildId == guild.Id).ToList();
+			int streak = 0, longest = 0;
+			foreach (var h in history) {
+				streak = h.Result == 1 ? streak + 1 : 0;
+				longest = System.Math.Max(longest, streak);
+			}
+			history.Reverse();
+			return Map(
+				"a", history.Count(h => h.Result == 3),
+				"b", guild.Id,
+				"c", List(history, h => Map("a", GuildBattleHistoryGuildShape(seed, FindGuild(call, h.EnemyGuildId), h.EnemyGp), "b", h.Result,
+					"c", GuildBattleHistoryGuildShape(seed, guild, h.Gp), "d", h.Title)),
+				"d", history.Count(h => h.Result == 2),
+				"e", guild.Rating,
+				"f", guild.Rank,
+				"g", guild.RankName ?? string.Empty,
+				"h", history.Count(h => h.Result == 1),
+				"i", streak,
+				"j", longest);
+		}
+
+		// GuildBattleBonusListResponse: the seed's reward tables (bonuses by rank and result, weekly, win streak).
+		static Dictionary<string, object> GuildBattleBonusList(Call call, Dictionary<string, object> request) {
+			var t = call.State.Seed.GuildBattleBonuses;
+			return Map(
+				"a", t.Caution,
+				"b", List(t.Bonuses, g => Map("a", BonusItemsShape(g), "b", g.RankId, "c", g.ResultId, "d", g.Title)),
+				"c", t.WeeklyCaution,
+				"d", List(t.Weekly, g => Map("a", BonusItemsShape(g), "b", g.RankId, "c", g.Title)),
+				"e", t.SuccessiveCaution,
+				"f", List(t.Successive, g => Map("a", BonusItemsShape(g), "b", g.SuccessiveWinCount, "c", g.Title)));
+		}
+
+		// API.GuildBattle(Weekly|Successive)BonusMasterDataResponse.
+		static List<object> BonusItemsShape(GuildBattleBonusGroup g) {
+			return List(g.Items, i => Map("a", 0, "b", i.Count, "c", i.Id, "d", i.ItemId, "e", i.ItemTypeId, "f", i.Name, "g", i.Type, "h", new Dictionary<string, object>()));
+		}
+
+		// The caller's guild-battle party (the game edits one), made from the usual party at first.
+		static List<Party> GuildBattleParties(Player player) {
+			if (player.GuildBattleParties.Count == 0) {
+				var party = player.CurrentParty;
+				player.GuildBattleParties.Add(new Party { Id = 1, LeaderId = party.LeaderId, MemberIds = party.MemberIds.ToList() });
+			}
+			return player.GuildBattleParties;
+		}
+
+		// API.PartyResponse of a guild-battle party: five members, the last one the support.
+		static Dictionary<string, object> GuildBattlePartyShape(Party party) {
+			return Map("a", party.Id, "b", party.LeaderId, "c", party.MemberIds.Cast<object>().Concat(Enumerable.Repeat<object>(null, 5 - party.MemberIds.Count)).ToList());
+		}
+
+		// BattlePartiesResponse: a Parties, b Units, c Updates.
+		static Dictionary<string, object> BattleParties(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			return Map("a", List(GuildBattleParties(player), GuildBattlePartyShape), "b", List(player.Units, u => UnitShape(call.State.Seed, u)),
+				"c", List(new[] { "guild_battle_party_id" }, k => Map("a", k, "b", player.GuildBattlePartyId)));
+		}
+
+		// SaveBattlePartyRequest: a Parties (id, leader_id, member_ids), b PrimaryPartyId. SaveBattlePartyResponse: a Updates.
+		static Dictionary<string, object> SaveBattleParty(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			var parties = GuildBattleParties(player);
+			int primary = Int(request, "b");
+			if (!parties.Any(p => p.Id == primary)) {
+				throw new ApiError(400, "パーティが見つかりません");
+			}
+			foreach (Dictionary<string, object> edited in (List<object>)request["a"]) {
+				var party = parties.FirstOrDefault(p => p.Id == Int(edited, "id"));
+				var ids = ((List<object>)edited["member_ids"]).Select(id => id as string).Where(id => !string.IsNullOrEmpty(id)).ToList();
+				var leader = Str(edited, "leader_id");
+				if (party == null || player.FindUnit(leader) == null || ids.Any(id => player.FindUnit(id) == null)) {
+					throw new ApiError(400, "パーティの編成が正しくありません");
+				}
+				party.LeaderId = leader;
+				party.MemberIds = ids;
+			}
+			player.GuildBattlePartyId = primary;
+			return Map("a", List(new[] { "guild_battle_party_id" }, k => Map("a", k, "b", primary)));
+		}
+
+		// API.GuildArtResponse; the base's effect follows its number.
+		static Dictionary<string, object> GuildArtShape(Seed seed, GuildArt art) {
+			var owner = seed.FindGuildPlayer(art.UserId);
+			var unit = owner.FindUnit(art.UnitId);
+			var effects = seed.GuildBattleBaseEffects;
+			var e = effects[(System.Math.Max(art.BaseId, 1) - 1) % effects.Count];
+			return Map(
+				"a", unit.Atk,
+				"b", unit.AwakeCount,
+				"c", Map("a", e.Description, "b", e.Id, "c", e.MaxVal, "d", e.MinVal, "e", e.Name, "f", e.SimpleName, "g", e.TypeId,
+					"h", List(new[] { e }, x => Map("a", x.Description, "b", 1, "c", x.MaxVal, "d", x.MinVal, "e", x.Name, "f", x.TypeId))),
+				"d", art.BaseId,
+				"e", art.CreatedAt,
+				"f", art.GuildId,
+				"g", unit.Hp,
+				"h", unit.Level,
+				"i", unit.Id,
+				"j", art.UserId,
+				"k", UnitShape(seed, unit));
+		}
+
+		static List<object> GuildArtsShape(Call call, Guild guild) {
+			var seed = call.State.Seed;
+			return List(seed.GuildArts.Where(a => a.GuildId == guild.Id && seed.FindGuildPlayer(a.UserId) != null && guild.Member(a.UserId) != null), a => GuildArtShape(seed, a));
+		}
+
+		// GuildArtListResponse: a ArtList, the arts on the guild's bases and those its members chose.
+		static Dictionary<string, object> GuildArtList(Call call, Dictionary<string, object> request) {
+			GuildMember self;
+			var guild = OwnGuild(call, out self);
+			return Map("a", GuildArtsShape(call, guild));
+		}
+
+		// SaveGuildArtsRequest: a BaseArts (id, user_id, unit_id; masters and sub-masters), b ChoicedUnitIds (the caller's own units).
+		static Dictionary<string, object> SaveGuildArts(Call call, Dictionary<string, object> request) {
+			GuildMember self;
+			var guild = OwnGuild(call, out self);
+			var seed = call.State.Seed;
+			var player = call.Player;
+			var chosen = ((List<object>)request["b"]).Select(id => (string)id).ToList();
+			if (chosen.Any(id => player.FindUnit(id) == null)) {
+				throw new ApiError(400, "ユニットが見つかりません");
+			}
+			var baseArts = (List<object>)request["a"];
+			if (baseArts.Count > 0 && self.Role == GuildRole.Normal) {
+				throw new ApiError(403, "この操作をする権限がありません");
+			}
+			var now = State.Now();
+			seed.GuildArts.RemoveAll(a => a.GuildId == guild.Id && a.BaseId == 0 && a.UserId == player.Id);
+			seed.GuildArts.AddRange(chosen.Select(id => new GuildArt { GuildId = guild.Id, UserId = player.Id, UnitId = id, CreatedAt = now }));
+			foreach (Dictionary<string, object> art in baseArts) {
+				int baseId = Int(art, "id");
+				seed.GuildArts.RemoveAll(a => a.GuildId == guild.Id && a.BaseId == baseId);
+				var owner = seed.FindGuildPlayer(Str(art, "user_id"));
+				if (owner != null && owner.FindUnit(Str(art, "unit_id")) != null) {
+					seed.GuildArts.Add(new GuildArt { GuildId = guild.Id, BaseId = baseId, UserId = owner.Id, UnitId = Str(art, "unit_id"), CreatedAt = now });
+				}
+			}
+			return Map("a", GuildArtsShape(call, guild), "b", new List<object>());
+		}
+
+		static Dictionary<string, object> GuildBattleSettingShape(GuildBattleSetting s) {
+			return Map("a", s.Phases.Cast<object>().ToList(), "b", Enumerable.Range(0, 7).Select(d => (object)s.WeekDays.Contains(d)).ToList());
+		}
+
+		// GuildBattleSettingsResponse: a Phases (1-3), b WeekDays (seven flags from Sunday).
+		static Dictionary<string, object> GuildBattleSettings(Call call, Dictionary<string, object> request) {
+			GuildMember self;
+			var guild = OwnGuild(call, out self);
+			return GuildBattleSettingShape(call.State.Seed.GuildBattleSettingOf(guild.Id));
+		}
+
+		// SaveGuildBattleSettingsRequest: a Phases, b WeekDays; the master only.
+		static Dictionary<string, object> SaveGuildBattleSettings(Call call, Dictionary<string, object> request) {
+			var guild = OwnGuild(call, GuildRole.Master);
+			var phases = ((List<object>)request["a"]).Select(System.Convert.ToInt32).ToList();
+			var days = ((List<object>)request["b"]).Select(d => d is bool && (bool)d).ToList();
+			if (phases.Any(p => p < 1 || p > 3) || phases.Distinct().Count() != phases.Count || phases.Count > 2 || days.Count != 7) {
+				throw new ApiError(400, "ギルドバトルの設定が正しくありません");
+			}
+			var setting = call.State.Seed.GuildBattleSettingOf(guild.Id);
+			setting.Phases = phases;
+			setting.WeekDays = Enumerable.Range(0, 7).Where(d => days[d]).ToList();
+			return GuildBattleSettingShape(setting);
+		}
+	}
+}

@@ -1,0 +1,152 @@
+// Stand-in for the game server: the guild battle (one battle between two guilds on the server's clock), its masters and the players' guild-battle fields.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	public sealed partial class Seed
+	{
+		public GuildBattleMatch GuildBattle;
+		public List<GuildBattleAbilityMaster> GuildBattleAbilityMasters;
+		public List<GuildBattleHistoryEntry> GuildBattleHistories;
+		public GuildBattleBonusTables GuildBattleBonuses;
+		public List<GuildBattleBaseEffect> GuildBattleBaseEffects;
+		public List<GuildArt> GuildArts;
+		public List<GuildBattleSetting> GuildBattleSettings;
+
+		public GuildBattleSetting GuildBattleSettingOf(int guildId) {
+			var setting = GuildBattleSettings.FirstOrDefault(s => s.GuildId == guildId);
+			if (setting == null) {
+				setting = new GuildBattleSetting { GuildId = guildId, Phases = new List<int>(), WeekDays = new List<int>() };
+				GuildBattleSettings.Add(setting);
+			}
+			return setting;
+		}
+	}
+
+	public sealed partial class Player
+	{
+		public int GuildBattleAbilityId;
+		public List<GuildBattleAbilityLevel> GuildBattleAbilities = new List<GuildBattleAbilityLevel>();
+		public int GuildBattlePartyId = 1;
+		public List<Party> GuildBattleParties = new List<Party>();
+
+		public int GuildBattleAbilityLevel(int id) {
+			var ability = GuildBattleAbilities.FirstOrDefault(a => a.Id == id);
+			return ability == null ? 1 : ability.Level;
+		}
+	}
+
+	// The battle's times follow from BeginAt: waiting, then the battle, then totaling; after EndAt it is finished.
+	public sealed class GuildBattleMatch
+	{
+		public int Id;
+		public int GuildId;
+		public int EnemyGuildId;
+		public int BeginAt;
+		public int WaitSeconds;
+		public int BattleSeconds;
+		public int TotalingSeconds;
+
+		public int BattleBeginAt {
+			get { return BeginAt + WaitSeconds; }
+		}
+
+		public int BattleEndAt {
+			get { return BattleBeginAt + BattleSeconds; }
+		}
+
+		public int EndAt {
+			get { return BattleEndAt + TotalingSeconds; }
+		}
+
+		public bool Involves(int guildId) {
+			return guildId == GuildId || guildId == EnemyGuildId;
+		}
+	}
+
+	public sealed class GuildBattleAbilityMaster
+	{
+		public int Id;
+		public string Name;
+		public string Description;
+		public int MaxLevel;
+		public int TimeCount;
+		public int AbilityGauge;
+		public float Val;
+	}
+
+	public sealed class GuildBattleAbilityLevel
+	{
+		public int Id;
+		public int Level;
+	}
+
+	public sealed class GuildBattleHistoryEntry
+	{
+		public int GuildId;
+		public int EnemyGuildId;
+		public string Title;
+		public int Result;
+		public int Gp;
+		public int EnemyGp;
+	}
+
+	// The reward tables: by rank and result, weekly by rank, by win streak.
+	public sealed class GuildBattleBonusTables
+	{
+		public string Caution;
+		public string WeeklyCaution;
+		public string SuccessiveCaution;
+		public List<GuildBattleBonusGroup> Bonuses;
+		public List<GuildBattleBonusGroup> Weekly;
+		public List<GuildBattleBonusGroup> Successive;
+	}
+
+	public sealed class GuildBattleBonusGroup
+	{
+		public int RankId;
+		public int ResultId;
+		public int SuccessiveWinCount;
+		public string Title;
+		public List<GuildBattleBonusItem> Items;
+	}
+
+	public sealed class GuildBattleBonusItem
+	{
+		public int Id;
+		public int ItemId;
+		public int ItemTypeId;
+		public int Count;
+		public string Name;
+		public string Type;
+	}
+
+	public sealed class GuildBattleBaseEffect
+	{
+		public int Id;
+		public string Name;
+		public string SimpleName;
+		public string Description;
+		public int TypeId;
+		public float MinVal;
+		public float MaxVal;
+	}
+
+	// A unit set on a base of a guild (BaseId 1-9), or chosen by its owner for the shared list (BaseId 0).
+	public sealed class GuildArt
+	{
+		public int GuildId;
+		public int BaseId;
+		public string UserId;
+		public string UnitId;
+		public int CreatedAt;
+	}
+
+	public sealed class GuildBattleSetting
+	{
+		public int GuildId;
+		public List<int> Phases;
+		public List<int> WeekDays;
+	}
+}
