@@ -254,5 +254,141 @@ namespace GameServer
 			setting.WeekDays = Enumerable.Range(0, 7).Where(d => days[d]).ToList();
 			return GuildBattleSettingShape(setting);
 		}
+
+		// The caller's guild and its battle while it runs; error 400 outside the battle.
+		static GuildBattleMatch RunningGuildBattle(Call call, out Guild guild) {
+			GuildMember self;
+			guild = OwnGuild(call, out self);
+			var m = OwnGuildBattle(call, guild);
+			if (m == null || !m.IsBattle(State.Now())) {
+				throw new ApiError(400, "ギルドバトルの開催時間外です");
+			}
+			return m;
+		}
+
+		static Guild EnemyOf(Seed seed, GuildBattleMatch m, Guild guild) {
+			return seed.Guilds.First(g => g.Id == (guild.Id == m.GuildId ? m.EnemyGuildId : m.GuildId));
+		}
+
+		// BattleConstsResponse: a Bgm (FeverPath, Path), b Bp (CureBpAmount, CureBpMessage), c PollingInterval.
+		static Dictionary<string, object> BattleConsts(Call call, Dictionary<string, object> request) {
+			var c = call.State.Seed.GuildBattleConsts;
+			return Map("a", Map("a", c.FeverBgmPath, "b", c.BgmPath), "b", Map("a", c.CureBpAmount, "b", c.CureBpMessage), "c", c.PollingInterval);
+		}
+
+		// API.BattleInformationBaseResponse: the unit set on the base (none: unit 0) and the base's effect.
+		static Dictionary<string, object> BattleBaseShape(Seed seed, Guild guild, int baseId) {
+			var art = seed.GuildArts.FirstOrDefault(a => a.GuildId == guild.Id && a.BaseId == baseId);
+			var owner = art == null ? null : seed.FindGuildPlayer(art.UserId);
+			var unit = owner == null ? null : owner.FindUnit(art.UnitId);
+			var e = seed.GuildBattleBaseEffects[(baseId - 1) % seed.GuildBattleBaseEffects.Count];
+			return Map(
+				"a", unit == null ? 0 : unit.AwakeCount,
+				"b", 1,
+				"c", Map("a", e.Description, "b", e.Id, "c", e.MaxVal, "d", e.MinVal, "e", e.Name, "f", e.TypeId,
+					"g", List(new[] { e }, x => Map("a", x.Description, "b", 1, "c", x.MaxVal, "d", x.MinVal, "e", x.Name, "f", x.TypeId))),
+				"d", unit == null ? 1 : unit.Level,
+				"e", unit == null ? 1 : seed.UnitMaster(unit.MasterId).AttributeId,
+				"f", unit == null ? 0 : unit.MasterId);
+		}
+
+		static Dictionary<string, object> BattleGuildShape(Seed seed, Guild guild) {
+			return Map("a", BattleBaseShape(seed, guild, 1), "b", BattleBaseShape(seed, guild, 2), "c", BattleBaseShape(seed, guild, 3),
+				"d", guild.Name, "e", guild.RankName ?? string.Empty, "f", guild.Rating);
+		}
+
+		static List<object> BattlePointUpdates(Seed seed, Player player) {
+			return new List<object> { Map("a", "battle_point", "b", player.BattlePoint), Map("a", "max_battle_point", "b", seed.GuildBattleConsts.MaxBattlePoint) };
+		}
+
+		// BattleInformationsResponse: a BattleId, b EnemyGuild, c Guild, d Updates (BP), e UserInfo (the equipped ability).
+		static Dictionary<string, object> BattleInformations(Call call, Dictionary<string, object> request) {
+			Guild guild;
+			var m = RunningGuildBattle(call, out guild);
+			var seed = call.State.Seed;
+			var player = call.Player;
+			var ability = seed.GuildBattleAbilityMasters.FirstOrDefault(a => a.Id == player.GuildBattleAbilityId) ?? seed.GuildBattleAbilityMasters[0];
+			return Map(
+				"a", m.Id.ToString(),
+				"b", BattleGuildShape(seed, EnemyOf(seed, m, guild)),
+				"c", BattleGuildShape(seed, guild),
+				"d", BattlePointUpdates(seed, player),
+				"e", Map("a", Map("a", ability.AbilityGauge, "b", ability.Description, "c", ability.Id, "d", player.GuildBattleAbilityLevel(ability.Id),
+					"e", ability.Name, "f", 0, "g", ability.TimeCount)));
+		}
+
+		static Dictionary<string, object> GpShape(List<int> gp) {
+			return Map("a", gp[0], "b", gp[1], "c", gp[2], "d", gp.Sum());
+		}
+
+		static Dictionary<string, object> LogShape(GuildBattleLog log) {
+			return Map("a", log.ColorCode ?? string.Empty, "b", log.CreatedAt, "c", log.Id.ToString(), "d", log.Message, "e", log.UserName ?? string.Empty);
+		}
+
+		// The chat lines of the guild (GuildId given) or the system lines (0) after the id given, at most 50.
+		static List<object> LogsShape(GuildBattleMatch m, int guildId, string afterId) {
+			int after;
+			int.TryParse(afterId, out after);
+			return List(m.Logs.Where(l => l.GuildId == guildId && l.Id > after).OrderBy(l => l.Id).Take(50), LogShape);
+		}
+
+		// FetchBattlesRequest: a BattleId, b LastChatMessageId, c LastRequestAt, d LastSystemMessageId.
+		// FetchBattlesResponse: the battle's clock, GP, fever, logs since the ids given and the abilities in effect.
+		static Dictionary<string, object> FetchBattles(Call call, Dictionary<string, object> request) {
+			GuildMember self;
+			var guild = OwnGuild(call, out self);
+			var m = OwnGuildBattle(call, guild);
+			if (m == null) {
+				throw new ApiError(400, "ギルドバトルの開催時間外です");
+			}
+			var seed = call.State.Seed;
+			var enemy = EnemyOf(seed, m, guild);
+			int now = State.Now();
+			bool fever = m.FeverBeginAt <= now && now < m.FeverEndAt;
+			var levels = Map("a", 1, "b", 1, "c", 1);
+			var abilities = m.UsedAbilities.Where(a => a.GuildId == guild.Id && a.EndAt > now).OrderByDescending(a => a.BeginAt).Take(5);
+			var used = m.UsedAbilities.Where(a => a.UserId == call.Player.Id).Select(a => a.EndAt).DefaultIfEmpty(0).Max();
+			return Map(
+				"a", m.BattleEndAt,
+				"b", m.Id.ToString(),
+				"c", System.Math.Max(0, m.BattleEndAt - now),
+				"d", LogsShape(m, guild.Id, Str(request, "b")),
+				"e", Map("a", fever, "b", now >= m.BattleEndAt, "c", false),
+				"f", levels,
+				"g", GpShape(m.GpOf(enemy.Id)),
+				"h", Map("a", m.FeverBeginAt, "b", m.FeverEndAt, "c", fever ? 100 : System.Math.Min(99, System.Math.Max(0, (now - m.BattleBeginAt) * 100 / System.Math.Max(1, m.FeverAfterSeconds)))),
+				"i", List(abilities, a => UsedAbilityShape(seed, a, now)),
+				"j", now,
+				"k", seed.GuildBattleConsts.NecessityBp,
+				"l", levels,
+				"m", GpShape(m.GpOf(guild.Id)),
+				"n", LogsShape(m, 0, Str(request, "d")),
+				"o", Map("a", used));
+		}
+
+		// API.FetchBattleGuildAbilitiyResponse.
+		static Dictionary<string, object> UsedAbilityShape(Seed seed, GuildBattleUsedAbility a, int now) {
+			var user = seed.FindGuildPlayer(a.UserId);
+			var master = seed.GuildBattleAbilityMasters.First(x => x.Id == a.AbilityId);
+			return Map("a", a.BeginAt, "b", now - a.BeginAt, "c", a.EndAt, "d", a.AbilityId, "e", a.Level, "f", master.TimeCount,
+				"g", user.FindUnit(user.CurrentParty.LeaderId).MasterId, "h", user.Id, "i", user.Name);
+		}
+
+		// PostBattleMessageRequest: a LastChatMessageId, b Message. PostBattleMessageResponse: a Messages after the id given, the new one last.
+		static Dictionary<string, object> PostBattleMessage(Call call, Dictionary<string, object> request) {
+			GuildMember self;
+			var guild = OwnGuild(call, out self);
+			var m = OwnGuildBattle(call, guild);
+			var message = Str(request, "b");
+			if (m == null || State.Now() >= m.EndAt) {
+				throw new ApiError(400, "ギルドバトルの開催時間外です");
+			}
+			if (string.IsNullOrWhiteSpace(message)) {
+				throw new ApiError(400, "メッセージを入力してください");
+			}
+			m.Logs.Add(new GuildBattleLog { Id = m.Logs.Select(l => l.Id).DefaultIfEmpty(0).Max() + 1, GuildId = guild.Id, UserName = call.Player.Name,
+				Message = message, CreatedAt = State.Now() });
+			return Map("a", LogsShape(m, guild.Id, Str(request, "a")));
+		}
 	}
 }

@@ -7,6 +7,7 @@ namespace GameServer
 	public sealed partial class Seed
 	{
 		public GuildBattleMatch GuildBattle;
+		public GuildBattleConsts GuildBattleConsts;
 		public List<GuildBattleAbilityMaster> GuildBattleAbilityMasters;
 		public List<GuildBattleHistoryEntry> GuildBattleHistories;
 		public GuildBattleBonusTables GuildBattleBonuses;
@@ -29,6 +30,7 @@ namespace GameServer
 		public int GuildBattleAbilityId;
 		public List<GuildBattleAbilityLevel> GuildBattleAbilities = new List<GuildBattleAbilityLevel>();
 		public int GuildBattlePartyId = 1;
+		public int BattlePoint = 5;
 		public List<Party> GuildBattleParties = new List<Party>();
 
 		public int GuildBattleAbilityLevel(int id) {
@@ -47,6 +49,30 @@ namespace GameServer
 		public int WaitSeconds;
 		public int BattleSeconds;
 		public int TotalingSeconds;
+		// Fever: from this many seconds into the battle, for FeverSeconds.
+		public int FeverAfterSeconds;
+		public int FeverSeconds;
+		// GP on the bases A-C of the guild, then of the enemy guild.
+		public List<int> Gp;
+		public List<GuildBattleLog> Logs;
+		public List<GuildBattleUsedAbility> UsedAbilities = new List<GuildBattleUsedAbility>();
+
+		public int FeverBeginAt {
+			get { return BattleBeginAt + FeverAfterSeconds; }
+		}
+
+		public int FeverEndAt {
+			get { return FeverBeginAt + FeverSeconds; }
+		}
+
+		public bool IsBattle(int now) {
+			return BattleBeginAt <= now && now < BattleEndAt;
+		}
+
+		// The GP on the bases of that guild (the first three or the last three).
+		public List<int> GpOf(int guildId) {
+			return guildId == GuildId ? Gp.Take(3).ToList() : Gp.Skip(3).ToList();
+		}
 
 		public int BattleBeginAt {
 			get { return BeginAt + WaitSeconds; }
@@ -63,6 +89,38 @@ namespace GameServer
 		public bool Involves(int guildId) {
 			return guildId == GuildId || guildId == EnemyGuildId;
 		}
+	}
+
+	public sealed class GuildBattleConsts
+	{
+		public int PollingInterval;
+		public string BgmPath;
+		public string FeverBgmPath;
+		public int MaxBattlePoint;
+		public int NecessityBp;
+		public int CureBpAmount;
+		public string CureBpMessage;
+	}
+
+	// A line of the battle's log: chat of one guild's members, or a system line (GuildId 0) seen by both.
+	public sealed class GuildBattleLog
+	{
+		public int Id;
+		public int GuildId;
+		public string UserName;
+		public string Message;
+		public string ColorCode;
+		public int CreatedAt;
+	}
+
+	public sealed class GuildBattleUsedAbility
+	{
+		public int GuildId;
+		public int AbilityId;
+		public int Level;
+		public string UserId;
+		public int BeginAt;
+		public int EndAt;
 	}
 
 	public sealed class GuildBattleAbilityMaster

@@ -12,7 +12,7 @@ public class GuildBattleController : AppController
 
 	public GuildBattleManager Manager {
 		get {
-			if(manager == null) manager = SingletonMonoBehaviour<GuildBattleManager>.Instance;
+			if(manager == null) manager = GameObject.Find("/GuildBattle/GuildBattleManager").GetComponent<GuildBattleManager>();
 			return manager;
 		}
 	}
@@ -21,6 +21,7 @@ public class GuildBattleController : AppController
 	{
 		SingletonMonoBehaviour<PerformanceService>.Instance.WasteEnergy(this);
 		SingletonMonoBehaviour<ResourceService>.Instance.AddLoadLevel(ResourceLoadLevel.GuildBattle);
+		SceneManager.LoadScene("GuildBattle", LoadSceneMode.Additive);
 
 		completion.Invoke(true);
 	}
