@@ -1,0 +1,208 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>The guild battle, reached from the guild's home, each test on a fresh server whose battle pits the master's guild against 紅蓮の牙.</summary>
+	[Collection("Game")]
+	public class GuildBattleTests : IDisposable
+	{
+		const string Menu = "Title/L2/GuildBattleMenuPanel";
+		const string Button = "Title/L2/GuildCategoryPanel/GuildCategory/GuildBattle/Button";
+
+		readonly GameFixture game;
+		readonly GameServer.Server server = new GameServer.Server();
+
+		public GuildBattleTests(GameFixture game)
+		{
+			this.game = game;
+			server.Start();
+		}
+
+		public void Dispose()
+		{
+			server.Dispose();
+		}
+
+		GameServer.Seed Seed {
+			get {
+				var state = (GameServer.State)typeof(GameServer.Server).GetField("state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(server);
+				return state.Seed;
+			}
+		}
+
+		// Moves the battle's clock so that it started (or will start) this many seconds from now.
+		void BattleBeginsIn(int seconds)
+		{
+			var battle = Seed.GuildBattle;
+			battle.BeginAt = GameServer.State.Now() + seconds - battle.WaitSeconds;
+		}
+
+		static void Run(params string[] lines)
+		{
+			foreach (var line in lines) {
+				Program.Run(line);
+			}
+		}
+
+		static string Label(string path)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponent<UILabel>().text;
+		}
+
+		// Takes over a seed account of the guild 暁の騎士団 and opens the guild's home.
+		void OpenGuild(string code = "GUILDMAST1")
+		{
+			game.Relaunch(false);
+			global::Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
+			foreach (IndividualTutorialData.HashKey key in Enum.GetValues(typeof(IndividualTutorialData.HashKey))) {
+				IndividualTutorialData.AchieveIndividualTutorial(key);
+			}
+			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
+				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value " + code,
+				"send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
+				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5",
+				"send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnRealmTap", "wait 3");
+		}
+
+		void OpenMenu(string code = "GUILDMAST1")
+		{
+			OpenGuild(code);
+			Run("send Title/L2/GuildCategoryPanel OnGuildBattleTap", "wait 3");
+		}
+
+		[Fact]
+		public void MenuListsAbilitiesHistoryAndRewardsAndEquipsAnAbility()
+		{
+			OpenMenu();
+			Run("send " + Menu + " OnAbilityTap", "wait 3");
+			const string grid = "Title/L2/GuildAbilitySettingPanel/GuildAbilitySetting/Scroll View/grid/";
+			Assert.Equal("攻撃の号令 Lv.1", Label(grid + "1/Name"));
+			Assert.Equal("効果時間 : 90秒", Label(grid + "2/Time"));
+			Run("tap " + grid + "2/Button", "wait 1");
+			Assert.Equal("守りの陣 Lv.1を装備しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("守りの陣を装備しました。", Label("Popup/Window/Message"));
+			Assert.True(Program.Find(grid + "2/Equipped").activeSelf);
+			Assert.False(Program.Find(grid + "1/Equipped").activeSelf);
+			Assert.Equal(2, Seed.FindGuildPlayer("guild0001").GuildBattleAbilityId);
+
+			Run("tap Popup/Window/OKButton", "send Title/Game OnBackTap", "wait 2", "send " + Menu + " OnBattleHistoryTap", "wait 3");
+			const string record = "Title/L2/GuildBattleHistoryPanel/GuildBattleHistory/List/1/Record/";
+			Assert.Equal("4戦(現在2連勝中)", Label(record + "Sum/Label"));
+			Assert.Equal("3 勝", Label(record + "Win/Label"));
+			Assert.Equal("1 敗", Label(record + "Lose/Label"));
+
+			Run("send Title/Game OnBackTap", "wait 2", "send " + Menu + " OnBonusListTap", "wait 3");
+			var items = Program.Find("Title/L2/GuildBattleRewardListPanel/GuildRewardList/List/1/Scroll View/grid").transform;
+			Assert.Equal(new[] { "ブロンズ", "シルバー" }, items.Cast<Transform>().Select(i => i.Find("Reward/Title").GetComponent<UILabel>().text).ToArray());
+		}
+
+		[Fact]
+		public void PartyAndBaseArtsShowTheGuildsUnits()
+		{
+			OpenMenu();
+			Run("send " + Menu + " OnUnitTap", "wait 3");
+			const string party = "Title/L2/GuildBattlePartyEditPage/PartyPanel/Tween/EditPanel/Scroll View/Grid/1/Unit/";
+			Assert.Equal("37", Label(party + "0/Status/Lv"));
+			Assert.True(Program.Find(party + "1/Empty").activeSelf);
+
+			Run("send Title/Game OnBackTap", "wait 2", "send " + Menu + " OnArtTap", "wait 3");
+			const string arts = "Title/L2/GuildBattleArtEdit/ArtEditPanel/Scroll View/Content/ArtInfo/ArtList/";
+			Assert.Equal("剣士レオン", Label(arts + "1/nameLabel"));
+			Assert.Equal("ローラン", Label(arts + "1/ownerLabel"));
+			Assert.Equal("未設定", Label(arts + "2/nameLabel"));
+		}
+
+		[Fact]
+		public void MasterSavesTheBattleSettings()
+		{
+			OpenMenu();
+			Run("send " + Menu + " OnGuildBattleTap", "wait 3");
+			const string setting = "Title/L2/GuildBattleSettingPage/SettingPanel/";
+			Assert.Equal("フェーズ2 18:00〜18:30", Label(setting + "TimeSetting/Popup_1/Label"));
+			Run("tap " + setting + "WeekDay/Sunday", "send " + setting + "TimeSetting/Popup_2 set_value フェーズ3 21:00〜21:30", "wait 1",
+				"send Title/Game OnBackTap", "wait 3");
+			var saved = Seed.GuildBattleSettingOf(1);
+			Assert.Equal(new[] { 2, 3 }, saved.Phases);
+			Assert.Equal(new[] { 0, 1, 3, 5 }, saved.WeekDays);
+		}
+
+		[Fact]
+		public void OnlyTheMasterMaySaveSettingsAndThreePhasesAreTooMany()
+		{
+			OpenGuild();
+			var request = new API.SaveGuildBattleSettingsRequest { Phases = new System.Collections.Generic.List<object> { 1, 2, 3 },
+				WeekDays = Enumerable.Repeat<object>(true, 7).ToList() };
+			API.Requester.StartWith(request);
+			Run("wait 2");
+			Assert.Equal("ギルドバトルの設定が正しくありません", Label("Popup/Window/Message"));
+
+			OpenGuild("GUILDMEMB2");
+			request.Phases = new System.Collections.Generic.List<object> { 1 };
+			API.Requester.StartWith(request);
+			Run("wait 2");
+			Assert.Equal("この操作をする権限がありません", Label("Popup/Window/Message"));
+			Assert.Equal(new[] { 2 }, Seed.GuildBattleSettingOf(1).Phases);
+		}
+
+		[Fact]
+		public void TheGuildsButtonFollowsTheBattlesClock()
+		{
+			OpenGuild();
+			Assert.StartsWith("開催まで\n00:0", Label(Button + "/Label"));
+			Run("tap " + Button, "wait 2");
+			const string popup = "Title/L5/EnemyGuildInfoPopUp/PopUp/";
+			Assert.Equal("紅蓮の牙", Label(popup + "Name/Label"));
+			Assert.Equal("ガロ", Label(popup + "Master/Value/Label"));
+
+			BattleBeginsIn(-60);
+			OpenGuild();
+			Assert.StartsWith("第1フェーズ\n開催中\n残り時間28:", Label(Button + "/Label"));
+
+			BattleBeginsIn(-3000);
+			OpenGuild();
+			Assert.Equal("本日の開催は終了しました", Label(Button + "/Label"));
+			Run("tap " + Button, "wait 1");
+			Assert.Equal("本日のギルドバトルは終了しました。", Label("Popup/Window/Message"));
+		}
+
+		[Fact]
+		public void EnteringTheBattleLoadsItsConstantsAndInformation()
+		{
+			BattleBeginsIn(-60);
+			OpenGuild();
+			Run("tap " + Button, "wait 5");
+			Assert.Equal("GuildBattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			var battle = SingletonMonoBehaviour<GuildBattle>.Instance;
+			Assert.Equal(5, battle.ConstData.PollingInterval);
+			Assert.Equal("紅蓮の牙", battle.Information.EnemyGuild.Name);
+			Assert.Equal("暁の騎士団", battle.Information.AllyGuild.Name);
+			Assert.Equal(5, UserService.Instance.Player.BattlePoint);
+		}
+
+		[Fact]
+		public void ChatPostsToTheGuildsLogAndAnEmptyMessageIsRefused()
+		{
+			BattleBeginsIn(-60);
+			OpenGuild();
+			var battle = SingletonMonoBehaviour<GuildBattle>.Instance;
+			battle.Prepare();
+			var chat = GameObject.Find("GuildBattleChat").AddComponent<GuildBattleChat>();
+			chat.Prepare();
+			GameFixture.Wait(chat.PostTextMessage("拠点Bへ向かいます"));
+			Assert.Equal(new[] { "拠点Aから攻めましょう", "了解です", "拠点Bへ向かいます" },
+				battle.Fetch.ChatLogs.OrderBy(l => int.Parse(l.Id)).Select(l => l.Message).ToArray());
+
+			chat.PostTextMessage(" ");
+			Run("wait 2");
+			Assert.Equal("メッセージを入力してください", Label("Popup/Window/Message"));
+			Assert.Equal(6, Seed.GuildBattle.Logs.Count);
+		}
+	}
+}
