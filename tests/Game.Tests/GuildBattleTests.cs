@@ -173,17 +173,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EnteringTheBattleLoadsItsConstantsAndInformation()
+		public void TheMapShowsBothGuildsGpLogsAndBp()
 		{
 			BattleBeginsIn(-60);
 			OpenGuild();
-			Run("tap " + Button, "wait 5");
+			Run("tap " + Button, "wait 8");
 			Assert.Equal("GuildBattleController", GameKit.LocateService.Instance.CurrentControllerName);
-			var battle = SingletonMonoBehaviour<GuildBattle>.Instance;
-			Assert.Equal(5, battle.ConstData.PollingInterval);
-			Assert.Equal("紅蓮の牙", battle.Information.EnemyGuild.Name);
-			Assert.Equal("暁の騎士団", battle.Information.AllyGuild.Name);
-			Assert.Equal(5, UserService.Instance.Player.BattlePoint);
+			const string layer = "GuildBattle/GuildBattleManager/uiLayer/";
+			Assert.Equal("紅蓮の牙", Label(layer + "header/enemyGuildNameLabel"));
+			Assert.Equal("2000", Label(layer + "header/allyGPLabel"));
+			Assert.Equal("2400", Label(layer + "header/enemyGPLabel"));
+			Assert.Equal("5/5", Label(layer + "footer/bpLabel"));
+			Assert.Equal("1500", Label(layer + "page/B/enemyGPLabel"));
+			Assert.Equal("[FFFFFF]暁の騎士団が拠点Aで1200GPを獲得しました[-]", Label(layer + "page/quickSystemLog/Scroll View/grid/0/Label"));
+
+			Seed.GuildBattle.Gp[2] = 700;
+			Run("wait 6");
+			Assert.Equal("2700", Label(layer + "header/allyGPLabel"));
+			Assert.Equal("700", Label(layer + "page/C/allyGPLabel"));
 		}
 
 		[Fact]
