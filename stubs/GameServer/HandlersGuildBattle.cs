@@ -135,9 +135,11 @@ namespace GameServer
 			return player.GuildBattleParties;
 		}
 
-		// API.PartyResponse of a guild-battle party: five members, the last one the support.
+		const string EmptySlot = "dummy";
+
+		// API.PartyResponse of a guild-battle party: five members, the last one the support; empty places hold the game's dummy unit.
 		static Dictionary<string, object> GuildBattlePartyShape(Party party) {
-			return Map("a", party.Id, "b", party.LeaderId, "c", party.MemberIds.Cast<object>().Concat(Enumerable.Repeat<object>(null, 5 - party.MemberIds.Count)).ToList());
+			return Map("a", party.Id, "b", party.LeaderId, "c", party.MemberIds.Cast<object>().Concat(Enumerable.Repeat<object>(EmptySlot, 5 - party.MemberIds.Count)).ToList());
 		}
 
 		// BattlePartiesResponse: a Parties, b Units, c Updates.
@@ -157,7 +159,7 @@ namespace GameServer
 			}
 			foreach (Dictionary<string, object> edited in (List<object>)request["a"]) {
 				var party = parties.FirstOrDefault(p => p.Id == Int(edited, "id"));
-				var ids = ((List<object>)edited["member_ids"]).Select(id => id as string).Where(id => !string.IsNullOrEmpty(id)).ToList();
+				var ids = ((List<object>)edited["member_ids"]).Select(id => id as string).Where(id => !string.IsNullOrEmpty(id) && id != EmptySlot).ToList();
 				var leader = Str(edited, "leader_id");
 				if (party == null || player.FindUnit(leader) == null || ids.Any(id => player.FindUnit(id) == null)) {
 					throw new ApiError(400, "パーティの編成が正しくありません");
@@ -307,14 +309,15 @@ namespace GameServer
 			var m = RunningGuildBattle(call, out guild);
 			var seed = call.State.Seed;
 			var player = call.Player;
-			var ability = seed.GuildBattleAbilityMasters.FirstOrDefault(a => a.Id == player.GuildBattleAbilityId) ?? seed.GuildBattleAbilityMasters[0];
+			var ability = seed.GuildBattleAbilityMasters.FirstOrDefault(a => a.Id == player.GuildBattleAbilityId);
 			return Map(
 				"a", m.Id.ToString(),
 				"b", BattleGuildShape(seed, EnemyOf(seed, m, guild)),
 				"c", BattleGuildShape(seed, guild),
 				"d", BattlePointUpdates(seed, player),
-				"e", Map("a", Map("a", ability.AbilityGauge, "b", ability.Description, "c", ability.Id, "d", player.GuildBattleAbilityLevel(ability.Id),
-					"e", ability.Name, "f", 0, "g", ability.TimeCount)));
+				"e", Map("a", ability == null ? Map("a", 0, "b", string.Empty, "c", -1, "d", 0, "e", string.Empty, "f", 0, "g", 0)
+					: Map("a", ability.AbilityGauge, "b", ability.Description, "c", ability.Id, "d", player.GuildBattleAbilityLevel(ability.Id),
+						"e", ability.Name, "f", player.GuildBattleAbilityProgress, "g", ability.TimeCount)));
 		}
 
 		static Dictionary<string, object> GpShape(List<int> gp) {
@@ -389,6 +392,133 @@ namespace GameServer
 			m.Logs.Add(new GuildBattleLog { Id = m.Logs.Select(l => l.Id).DefaultIfEmpty(0).Max() + 1, GuildId = guild.Id, UserName = call.Player.Name,
 				Message = message, CreatedAt = State.Now() });
 			return Map("a", LogsShape(m, guild.Id, Str(request, "a")));
+		}
+	
+		// BattleStartRequest: a BaseId, b BattleId, c DifficultId. Spends the BP and starts a fight at an enemy base:
+		// BattleStartResponse: a Ailments, b BattleRegulation, c BattleStage, d DropItems, e Enemies, f GuildAbilities, g Party,
+		// h QuestSessionId, i Units, j Updates, k Waves (one boss wave without enemies).
+		static Dictionary<string, object> BattleStart(Call call, Dictionary<string, object> request) {
+			Guild guild;
+			var m = RunningGuildBattle(call, out guild);
+			var seed = call.State.Seed;
+			var player = call.Player;
+			int baseId = Int(request, "a"), difficulty = Int(request, "c");
+			if (Str(request, "b") != m.Id.ToString()) {
+				throw new ApiError(400, "ギルドバトルが終了しました");
+			}
+			if (baseId < 1 || baseId > 3 || difficulty < 1 || difficulty > seed.GuildBattleConsts.WinGp.Count) {
+				throw new ApiError(400, "拠点を選択してください");
+			}
+			if (player.BattlePoint < seed.GuildBattleConsts.NecessityBp) {
+				throw new ApiError(400, "BPが足りません");
+			}
+			player.BattlePoint -= seed.GuildBattleConsts.NecessityBp;
+			player.GuildBattleSession = new GuildBattleSession { Id = System.Guid.NewGuid().ToString("N"), BaseId = baseId, Difficulty = difficulty };
+			var party = GuildBattleParties(player).First();
+			return Map(
+				"a", new List<object>(),
+				"b", Map("a", 1f, "b", new Dictionary<string, object>(), "c", new Dictionary<string, object>()),
+				"c", Map("a", seed.GuildBattleConsts.BattleBg, "d", 0, "e", 0, "f", "拠点" + (char)('A' + baseId - 1)),
+				"d", new List<object>(),
+				"e", new List<object>(),
+				"f", new List<object>(),
+				"g", GuildBattlePartyShape(party),
+				"h", player.GuildBattleSession.Id,
+				"i", List(new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null), u => UnitShape(seed, u)),
+				"j", BattlePointUpdates(seed, player),
+				"k", new List<object> { Map("b", 2, "c", new List<object>()) });
+		}
+
+		// BattleResultRequest: b Cleared, f QuestSessionId. A win adds the difficulty's GP to the guild's base, a system line and ability gauge.
+		// BattleResultResponse: g GuildPoint (Current, Value), j Updates.
+		static Dictionary<string, object> BattleResult(Call call, Dictionary<string, object> request) {
+			GuildMember self;
+			var guild = OwnGuild(call, out self);
+			var player = call.Player;
+			var session = player.GuildBattleSession;
+			if (session == null || session.Id != Str(request, "f")) {
+				throw new ApiError(400, "バトルの情報が見つかりません");
+			}
+			player.GuildBattleSession = null;
+			var seed = call.State.Seed;
+			var m = OwnGuildBattle(call, guild);
+			if (m == null) {
+				throw new ApiError(400, "ギルドバトルが終了しました");
+			}
+			int gp = Bool(request, "b") && m.IsBattle(State.Now()) ? seed.GuildBattleConsts.WinGp[session.Difficulty - 1] : 0;
+			int index = (guild.Id == m.GuildId ? 0 : 3) + session.BaseId - 1;
+			if (gp > 0) {
+				m.Gp[index] += gp;
+				player.GuildBattleAbilityProgress += seed.GuildBattleConsts.AbilityGaugePerWin;
+				m.Logs.Add(new GuildBattleLog { Id = m.Logs.Select(l => l.Id).DefaultIfEmpty(0).Max() + 1, ColorCode = "FFFFFF", CreatedAt = State.Now(),
+					Message = string.Format("{0}が拠点{1}で{2}GPを獲得しました", player.Name, (char)('A' + session.BaseId - 1), gp) });
+			}
+			return Map("g", Map("a", m.Gp[index], "c", gp), "j", BattlePointUpdates(seed, player));
+		}
+
+		// CureBattlePointResponse: a Updates, b Wallet. BP back to the maximum for stones (free stones first); 1001 without enough.
+		static Dictionary<string, object> CureBattlePoint(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			var consts = call.State.Seed.GuildBattleConsts;
+			if (player.FreeStone + player.PayStone < consts.CureBpAmount) {
+				throw new ApiError(1001, "ルナストーンが足りません。");
+			}
+			int free = System.Math.Min(player.FreeStone, consts.CureBpAmount);
+			player.FreeStone -= free;
+			player.PayStone -= consts.CureBpAmount - free;
+			player.BattlePoint = consts.MaxBattlePoint;
+			return Map("a", BattlePointUpdates(call.State.Seed, player), "b", WalletShape(player));
+		}
+
+		// BattleUseAbilityResponse: a AbilityEffect, b GuildAbilities, c UserAbility. The equipped ability works for the guild for its time.
+		static Dictionary<string, object> BattleUseAbility(Call call, Dictionary<string, object> request) {
+			Guild guild;
+			var m = RunningGuildBattle(call, out guild);
+			var seed = call.State.Seed;
+			var player = call.Player;
+			var ability = seed.GuildBattleAbilityMasters.FirstOrDefault(a => a.Id == player.GuildBattleAbilityId);
+			if (ability == null) {
+				throw new ApiError(400, "現在ギルドアビリティを装着していません");
+			}
+			if (player.GuildBattleAbilityProgress < ability.AbilityGauge) {
+				throw new ApiError(400, "アビリティポイントが足りません");
+			}
+			int now = State.Now();
+			player.GuildBattleAbilityProgress -= ability.AbilityGauge;
+			var used = new GuildBattleUsedAbility { GuildId = guild.Id, AbilityId = ability.Id, Level = player.GuildBattleAbilityLevel(ability.Id), UserId = player.Id,
+				BeginAt = now, EndAt = now + ability.TimeCount };
+			m.UsedAbilities.Add(used);
+			return Map(
+				"a", Map("a", ability.Description, "b", false, "c", used.Level, "d", ability.Name, "e", player.Leader.MasterId, "f", player.Id),
+				"b", List(m.UsedAbilities.Where(a => a.GuildId == guild.Id && a.EndAt > now).OrderByDescending(a => a.BeginAt).Take(5), a => UsedAbilityShape(seed, a, now)),
+				"c", Map("a", used.EndAt));
+		}
+
+		// BattleDetailInformationsResponse: a Arts (the enemy's bases), b Party, c Units (the party's).
+		static Dictionary<string, object> BattleDetailInformations(Call call, Dictionary<string, object> request) {
+			Guild guild;
+			var m = RunningGuildBattle(call, out guild);
+			var seed = call.State.Seed;
+			var enemy = EnemyOf(seed, m, guild);
+			var player = call.Player;
+			var party = GuildBattleParties(player).First();
+			return Map(
+				"a", List(Enumerable.Range(1, 3), b => {
+					var shape = BattleBaseShape(seed, enemy, b);
+					var art = seed.GuildArts.FirstOrDefault(a => a.GuildId == enemy.Id && a.BaseId == b);
+					var unit = art == null ? null : seed.FindGuildPlayer(art.UserId).FindUnit(art.UnitId);
+					return Map("a", shape["a"], "b", b, "c", 1, "d", "拠点" + (char)('A' + b - 1), "e", shape["c"], "f", m.GpOf(enemy.Id)[b - 1],
+						"g", shape["d"], "h", 2, "i", 0f, "j", shape["f"], "k", unit == null ? string.Empty : seed.UnitMaster(unit.MasterId).Name);
+				}),
+				"b", GuildBattlePartyShape(party),
+				"c", List(new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null), u => UnitShape(seed, u)));
+		}
+
+		// GuildBattleAbilityItemsResponse: a GuildAbilities (the masters, gauge and value by level).
+		static Dictionary<string, object> GuildBattleAbilityItems(Call call, Dictionary<string, object> request) {
+			return Map("a", List(call.State.Seed.GuildBattleAbilityMasters, a => Map(
+				"a", Enumerable.Repeat((object)a.AbilityGauge, a.MaxLevel).ToList(), "b", a.Description, "c", a.Id, "d", a.MaxLevel, "e", a.Name,
+				"f", 1, "g", a.TimeCount, "h", a.Id, "i", Enumerable.Range(1, a.MaxLevel).Select(l => (object)(a.Val * l)).ToList())));
 		}
 	}
 }

@@ -31,6 +31,8 @@ namespace GameServer
 		public List<GuildBattleAbilityLevel> GuildBattleAbilities = new List<GuildBattleAbilityLevel>();
 		public int GuildBattlePartyId = 1;
 		public int BattlePoint = 5;
+		public int GuildBattleAbilityProgress;
+		public GuildBattleSession GuildBattleSession;
 		public List<Party> GuildBattleParties = new List<Party>();
 
 		public int GuildBattleAbilityLevel(int id) {
@@ -91,8 +93,20 @@ namespace GameServer
 		}
 	}
 
+	// A fight at a base, from its start to its result.
+	public sealed class GuildBattleSession
+	{
+		public string Id;
+		public int BaseId;
+		public int Difficulty;
+	}
+
 	public sealed class GuildBattleConsts
 	{
+		// GP won at a base by difficulty (standard, expert, ultimate) and the ability gauge a win fills.
+		public List<int> WinGp;
+		public int AbilityGaugePerWin;
+		public string BattleBg;
 		public int PollingInterval;
 		public string BgmPath;
 		public string FeverBgmPath;
