@@ -299,6 +299,10 @@ namespace GameServer
 				"d", guild.Name, "e", guild.RankName ?? string.Empty, "f", guild.Rating);
 		}
 
+		static GuildBattleAbilityMaster EquippedAbility(Seed seed, Player player) {
+			return seed.GuildBattleAbilityMasters.FirstOrDefault(a => a.Id == player.GuildBattleAbilityId);
+		}
+
 		static List<object> BattlePointUpdates(Seed seed, Player player) {
 			return new List<object> { Map("a", "battle_point", "b", player.BattlePoint), Map("a", "max_battle_point", "b", seed.GuildBattleConsts.MaxBattlePoint) };
 		}
@@ -309,7 +313,7 @@ namespace GameServer
 			var m = RunningGuildBattle(call, out guild);
 			var seed = call.State.Seed;
 			var player = call.Player;
-			var ability = seed.GuildBattleAbilityMasters.FirstOrDefault(a => a.Id == player.GuildBattleAbilityId);
+			var ability = EquippedAbility(seed, player);
 			return Map(
 				"a", m.Id.ToString(),
 				"b", BattleGuildShape(seed, EnemyOf(seed, m, guild)),
@@ -377,6 +381,12 @@ namespace GameServer
 				"g", user.FindUnit(user.CurrentParty.LeaderId).MasterId, "h", user.Id, "i", user.Name);
 		}
 
+		static void AddLog(GuildBattleMatch m, GuildBattleLog log) {
+			log.Id = m.Logs.Select(l => l.Id).DefaultIfEmpty(0).Max() + 1;
+			log.CreatedAt = State.Now();
+			m.Logs.Add(log);
+		}
+
 		// PostBattleMessageRequest: a LastChatMessageId, b Message. PostBattleMessageResponse: a Messages after the id given, the new one last.
 		static Dictionary<string, object> PostBattleMessage(Call call, Dictionary<string, object> request) {
 			GuildMember self;
@@ -389,8 +399,7 @@ namespace GameServer
 			if (string.IsNullOrWhiteSpace(message)) {
 				throw new ApiError(400, "メッセージを入力してください");
 			}
-			m.Logs.Add(new GuildBattleLog { Id = m.Logs.Select(l => l.Id).DefaultIfEmpty(0).Max() + 1, GuildId = guild.Id, UserName = call.Player.Name,
-				Message = message, CreatedAt = State.Now() });
+			AddLog(m, new GuildBattleLog { GuildId = guild.Id, UserName = call.Player.Name, Message = message });
 			return Map("a", LogsShape(m, guild.Id, Str(request, "a")));
 		}
 	
@@ -450,22 +459,16 @@ namespace GameServer
 			if (gp > 0) {
 				m.Gp[index] += gp;
 				player.GuildBattleAbilityProgress += seed.GuildBattleConsts.AbilityGaugePerWin;
-				m.Logs.Add(new GuildBattleLog { Id = m.Logs.Select(l => l.Id).DefaultIfEmpty(0).Max() + 1, ColorCode = "FFFFFF", CreatedAt = State.Now(),
-					Message = string.Format("{0}が拠点{1}で{2}GPを獲得しました", player.Name, (char)('A' + session.BaseId - 1), gp) });
+				AddLog(m, new GuildBattleLog { ColorCode = "FFFFFF", Message = string.Format("{0}が拠点{1}で{2}GPを獲得しました", player.Name, (char)('A' + session.BaseId - 1), gp) });
 			}
 			return Map("g", Map("a", m.Gp[index], "c", gp), "j", BattlePointUpdates(seed, player));
 		}
 
-		// CureBattlePointResponse: a Updates, b Wallet. BP back to the maximum for stones (free stones first); 1001 without enough.
+		// CureBattlePointResponse: a Updates, b Wallet. BP back to the maximum for stones.
 		static Dictionary<string, object> CureBattlePoint(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var consts = call.State.Seed.GuildBattleConsts;
-			if (player.FreeStone + player.PayStone < consts.CureBpAmount) {
-				throw new ApiError(1001, "ルナストーンが足りません。");
-			}
-			int free = System.Math.Min(player.FreeStone, consts.CureBpAmount);
-			player.FreeStone -= free;
-			player.PayStone -= consts.CureBpAmount - free;
+			SpendStones(player, consts.CureBpAmount);
 			player.BattlePoint = consts.MaxBattlePoint;
 			return Map("a", BattlePointUpdates(call.State.Seed, player), "b", WalletShape(player));
 		}
@@ -476,7 +479,7 @@ namespace GameServer
 			var m = RunningGuildBattle(call, out guild);
 			var seed = call.State.Seed;
 			var player = call.Player;
-			var ability = seed.GuildBattleAbilityMasters.FirstOrDefault(a => a.Id == player.GuildBattleAbilityId);
+			var ability = EquippedAbility(seed, player);
 			if (ability == null) {
 				throw new ApiError(400, "現在ギルドアビリティを装着していません");
 			}

@@ -172,41 +172,120 @@ namespace Game.Tests
 			Assert.Equal("本日のギルドバトルは終了しました。", Label("Popup/Window/Message"));
 		}
 
-		[Fact]
-		public void TheMapShowsBothGuildsGpLogsAndBp()
+		const string Layer = "GuildBattle/GuildBattleManager/uiLayer/";
+
+		// Opens the battle's map a minute into the battle, the how-to-play popup closed.
+		void OpenBattle()
 		{
 			BattleBeginsIn(-60);
 			OpenGuild();
-			Run("tap " + Button, "wait 8");
+			Run("tap " + Button, "wait 8", "tap " + Layer + "l5Transform/EventHowToPlayPopup/okButton", "wait 1");
+		}
+
+		GameServer.Player Master {
+			get { return Seed.FindGuildPlayer("guild0001"); }
+		}
+
+		[Fact]
+		public void TheMapShowsBothGuildsGpLogsAndBp()
+		{
+			OpenBattle();
 			Assert.Equal("GuildBattleController", GameKit.LocateService.Instance.CurrentControllerName);
-			const string layer = "GuildBattle/GuildBattleManager/uiLayer/";
-			Assert.Equal("紅蓮の牙", Label(layer + "header/enemyGuildNameLabel"));
-			Assert.Equal("2000", Label(layer + "header/allyGPLabel"));
-			Assert.Equal("2400", Label(layer + "header/enemyGPLabel"));
-			Assert.Equal("5/5", Label(layer + "footer/bpLabel"));
-			Assert.Equal("1500", Label(layer + "page/B/enemyGPLabel"));
-			Assert.Equal("[FFFFFF]暁の騎士団が拠点Aで1200GPを獲得しました[-]", Label(layer + "page/quickSystemLog/Scroll View/grid/0/Label"));
+			Assert.Equal("紅蓮の牙", Label(Layer + "header/enemyGuildNameLabel"));
+			Assert.Equal("2000", Label(Layer + "header/allyGPLabel"));
+			Assert.Equal("2400", Label(Layer + "header/enemyGPLabel"));
+			Assert.Equal("5/5", Label(Layer + "footer/bpLabel"));
+			Assert.Equal("1500", Label(Layer + "page/B/enemyGPLabel"));
+			Assert.Equal("[FFFFFF]暁の騎士団が拠点Aで1200GPを獲得しました[-]", Label(Layer + "page/quickSystemLog/Scroll View/grid/0/Label"));
 
 			Seed.GuildBattle.Gp[2] = 700;
 			Run("wait 6");
-			Assert.Equal("2700", Label(layer + "header/allyGPLabel"));
-			Assert.Equal("700", Label(layer + "page/C/allyGPLabel"));
+			Assert.Equal("2700", Label(Layer + "header/allyGPLabel"));
+			Assert.Equal("700", Label(Layer + "page/C/allyGPLabel"));
+		}
+
+		[Fact]
+		public void TheDetailPopupShowsTheEnemyBasesAndTheParty()
+		{
+			OpenBattle();
+			Run("tap " + Layer + "footer/detailButton", "wait 3");
+			const string popup = "Title/L5/BattleDetailPopup/";
+			Assert.Equal("剣士レオン", Label(popup + "areaInfo/A/unitNameLabel"));
+			Assert.Equal("GP 1500", Label(popup + "areaInfo/B/gpLabel"));
+			Run("tap " + popup + "partyInfoTabButton", "wait 1");
+			Assert.Equal("Lv37", Label(popup + "partyInfo/0/levelLabel"));
+			Assert.Equal("聖女の祈り", Label(popup + "partyInfo/leaderSkillNameLabel"));
+		}
+
+		[Fact]
+		public void AFightAtABaseSpendsBpAndAWonResultAddsGp()
+		{
+			OpenBattle();
+			Run("tap " + Layer + "footer/battleButton", "wait 1");
+			Assert.Equal("拠点を選択してください", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "tap " + Layer + "page/B/button", "wait 1", "tap " + Layer + "footer/battleButton", "wait 1");
+			Assert.Equal("拠点B(スタンダード)に出撃しますか\n（消費 1BP / 現在 5BP）", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 5");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(4, Master.BattlePoint);
+			Assert.Equal(2, Master.GuildBattleSession.BaseId);
+
+			var result = new API.BattleResultRequest { Cleared = true, GameType = (int)Battle.GameType.GuildBattle, QuestSessionId = Master.GuildBattleSession.Id };
+			GameFixture.Wait(API.Requester.StartWith(result));
+			Assert.Equal(900, Seed.GuildBattle.Gp[1]);
+			Assert.Equal("ローランが拠点Bで100GPを獲得しました", Seed.GuildBattle.Logs.Last().Message);
+			Assert.Null(Master.GuildBattleSession);
+		}
+
+		[Fact]
+		public void BpIsCuredForStonesAndTooFewStonesOfferTheShop()
+		{
+			Master.BattlePoint = 0;
+			Master.FreeStone = 3;
+			OpenBattle();
+			Run("tap " + Layer + "page/A/button", "wait 1", "tap " + Layer + "footer/battleButton", "wait 1");
+			Assert.Equal("ルナストーンを5個使ってBPを全回復しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal("ルナストーンが不足しています\nショップへ行きますか?", Label("Popup/Window/Message"));
+
+			Run("tap Popup/Window/CancelButton", "wait 1");
+			Master.FreeStone = 30;
+			Run("tap " + Layer + "footer/battleButton", "wait 1", "tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal("5/5", Label(Layer + "footer/bpLabel"));
+			Assert.Equal(25, Master.FreeStone);
+		}
+
+		[Fact]
+		public void AnAbilityNeedsToBeEquippedAndWorksForTheGuild()
+		{
+			OpenBattle();
+			Run("tap " + Layer + "footer/abilityButton", "wait 1");
+			Assert.Equal("現在ギルドアビリティを装着していません", Label("Popup/Window/Message"));
+
+			Master.GuildBattleAbilityId = 3;
+			Master.GuildBattleAbilityProgress = 100;
+			OpenBattle();
+			Run("tap " + Layer + "footer/abilityButton", "wait 1");
+			Assert.Equal("疾風の行軍(Lv1)を発動しますか?", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal(20, Master.GuildBattleAbilityProgress);
+			Assert.Equal(3, Seed.GuildBattle.UsedAbilities.Single().AbilityId);
+			Assert.Equal(3, SingletonMonoBehaviour<GuildBattle>.Instance.Fetch.GuildAbilities[0].Id);
 		}
 
 		[Fact]
 		public void ChatPostsToTheGuildsLogAndAnEmptyMessageIsRefused()
 		{
-			BattleBeginsIn(-60);
-			OpenGuild();
-			var battle = SingletonMonoBehaviour<GuildBattle>.Instance;
-			battle.Prepare();
-			var chat = GameObject.Find("GuildBattleChat").AddComponent<GuildBattleChat>();
-			chat.Prepare();
-			GameFixture.Wait(chat.PostTextMessage("拠点Bへ向かいます"));
-			Assert.Equal(new[] { "拠点Aから攻めましょう", "了解です", "拠点Bへ向かいます" },
-				battle.Fetch.ChatLogs.OrderBy(l => int.Parse(l.Id)).Select(l => l.Message).ToArray());
+			OpenBattle();
+			Run("tap " + Layer + "footer/logButton", "wait 1", "tap " + Layer + "log/chatTabButton",
+				"send " + Layer + "log/chatInput set_value 拠点Cを狙います", "tap " + Layer + "log/sendButton", "wait 2");
+			const string grid = Layer + "log/chat/Scroll View/grid/";
+			Assert.Equal("拠点Cを狙います", Label(grid + "0/Text"));
+			Assert.Equal("ローラン", Label(grid + "0/Name"));
+			Assert.Equal("了解です", Label(grid + "1/Text"));
+			Assert.Equal("拠点Cを狙います", Seed.GuildBattle.Logs.Last().Message);
 
-			chat.PostTextMessage(" ");
+			Program.Find(Layer + "log/chat").GetComponent<GuildBattleChat>().PostTextMessage(" ");
 			Run("wait 2");
 			Assert.Equal("メッセージを入力してください", Label("Popup/Window/Message"));
 			Assert.Equal(6, Seed.GuildBattle.Logs.Count);
