@@ -438,8 +438,8 @@ namespace GameServer
 				"k", new List<object> { Map("b", 2, "c", new List<object>()) });
 		}
 
-		// BattleResultRequest: b Cleared, f QuestSessionId. A win adds the difficulty's GP to the guild's base, a system line and ability gauge.
-		// BattleResultResponse: g GuildPoint (Current, Value), j Updates.
+		// BattleResultRequest: b Cleared, f QuestSessionId. A win adds the difficulty's GP (half again in fever) to the guild's side of the base,
+		// a system line and ability gauge. BattleResultResponse: b BaseInformation (the enemy base's unit), g GuildPoint, j Updates.
 		static Dictionary<string, object> BattleResult(Call call, Dictionary<string, object> request) {
 			GuildMember self;
 			var guild = OwnGuild(call, out self);
@@ -454,14 +454,22 @@ namespace GameServer
 			if (m == null) {
 				throw new ApiError(400, "ギルドバトルが終了しました");
 			}
-			int gp = Bool(request, "b") && m.IsBattle(State.Now()) ? seed.GuildBattleConsts.WinGp[session.Difficulty - 1] : 0;
+			int now = State.Now();
+			bool fever = m.FeverBeginAt <= now && now < m.FeverEndAt;
+			int reward = Bool(request, "b") && m.IsBattle(now) ? seed.GuildBattleConsts.WinGp[session.Difficulty - 1] : 0;
+			int gp = fever ? reward * 3 / 2 : reward;
 			int index = (guild.Id == m.GuildId ? 0 : 3) + session.BaseId - 1;
 			if (gp > 0) {
 				m.Gp[index] += gp;
 				player.GuildBattleAbilityProgress += seed.GuildBattleConsts.AbilityGaugePerWin;
 				AddLog(m, new GuildBattleLog { ColorCode = "FFFFFF", Message = string.Format("{0}が拠点{1}で{2}GPを獲得しました", player.Name, (char)('A' + session.BaseId - 1), gp) });
 			}
-			return Map("g", Map("a", m.Gp[index], "c", gp), "j", BattlePointUpdates(seed, player));
+			var enemyBase = BattleBaseShape(seed, EnemyOf(seed, m, guild), session.BaseId);
+			var art = seed.GuildArts.FirstOrDefault(a => a.GuildId == EnemyOf(seed, m, guild).Id && a.BaseId == session.BaseId);
+			return Map(
+				"b", Map("a", enemyBase["a"], "b", enemyBase["b"], "c", enemyBase["d"], "d", art == null ? "未設定" : seed.UnitMaster(seed.FindGuildPlayer(art.UserId).FindUnit(art.UnitId).MasterId).Name),
+				"g", Map("a", m.Gp[index], "b", Map("base_effect", "1.0", "facility", "1.0", "fever", fever ? "1.5" : "1.0"), "c", gp, "d", Map("reward", reward)),
+				"j", BattlePointUpdates(seed, player));
 		}
 
 		// CureBattlePointResponse: a Updates, b Wallet. BP back to the maximum for stones.

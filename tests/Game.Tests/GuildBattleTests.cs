@@ -230,9 +230,13 @@ namespace Game.Tests
 			Assert.Equal(4, Master.BattlePoint);
 			Assert.Equal(2, Master.GuildBattleSession.BaseId);
 
+			// What BattleManager sends and hands on after a won fight.
 			var result = new API.BattleResultRequest { Cleared = true, GameType = (int)Battle.GameType.GuildBattle, QuestSessionId = Master.GuildBattleSession.Id };
-			GameFixture.Wait(API.Requester.StartWith(result));
+			API.BattleResultResponse response = null;
+			GameFixture.Wait(API.Requester.StartWith(result).Done(r => response = (API.BattleResultResponse)r));
 			Assert.Equal(900, Seed.GuildBattle.Gp[1]);
+			Assert.Equal(100, response.GuildPoint.Value);
+			Assert.Equal("未設定", response.BaseInformation.UnitName);
 			Assert.Equal("ローランが拠点Bで100GPを獲得しました", Seed.GuildBattle.Logs.Last().Message);
 			Assert.Null(Master.GuildBattleSession);
 		}
