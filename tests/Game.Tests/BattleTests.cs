@@ -20,6 +20,7 @@ namespace Game.Tests
 		public void AutoPlaysTheQuestToItsResultWithCoinsRankUpAndHelper()
 		{
 			StartNewPlayer(game);
+			var books = UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1);
 			OpenStage();
 			OpenHelpers(0);
 			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8");
@@ -42,7 +43,7 @@ namespace Game.Tests
 			Assert.Equal("2", Label("Title/Game/headerObject/Rank/Number"));
 			Assert.Equal((1000 + coin).ToString("N0"), Label("Title/Game/headerObject/RightBG/Mira"));
 			Assert.Equal("60", Label("Title/Game/headerObject/RightBG/LunaStone"));
-			Assert.Equal(1, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
+			Assert.Equal(books + 1, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
 		}
 	}
 }

@@ -122,7 +122,7 @@ namespace Game.Tests
 			Run("tap " + Tab + "2", "wait 2", "tap " + Category + "2/centerButton/button", "wait 3");
 			Assert.Equal("× 1", Label(Ticket + "Scroll View/Grid/1/Item/Number"));
 			Assert.Equal("× 2", Label(Ticket + "Scroll View/Grid/2/Item/Number"));
-			Assert.Equal("チケット1枚でコールする", Label(Ticket + "Button"));
+			Assert.Equal("チケット1枚でコールする", Program.Find(Ticket + "Button").GetComponentInChildren<UILabel>().text);
 
 			Run("tap " + Ticket + "Button", "wait 1");
 			Assert.Equal("プレミアムチケットを1枚使用してプレミアムコールを行いますか？", Label("Popup/Window/Message"));

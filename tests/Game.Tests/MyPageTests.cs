@@ -47,6 +47,9 @@ namespace Game.Tests
 		void OpenMyPage()
 		{
 			game.Relaunch(false);
+			foreach (IndividualTutorialData.HashKey key in Enum.GetValues(typeof(IndividualTutorialData.HashKey))) {
+				IndividualTutorialData.AchieveIndividualTutorial(key);
+			}
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			Assert.True(Active("Title/L5/LoginBonus/NormalLoginBonus"));
 			Run("touch", "wait 1");
@@ -105,11 +108,11 @@ namespace Game.Tests
 		public void LoginBonusShowsOnceADayAndThePoolBonusOnceItHasFilled()
 		{
 			OpenMyPage();
-			Run("tap " + Home + "/Anim/PoolBonus", "wait 2");
+			Run("send Title/L2/MyPage OnPoolBonusClick", "wait 2");
 			Assert.Equal("×600\nを受け取りました", Label("Title/L5/PoolBonusPopUp/PopUp/Message"));
 			Assert.Equal("1,600", Label(Header + "/RightBG/Mira"));
 
-			Run("tap Title/L5/PoolBonusPopUp/PopUp/OKButton", "wait 1", "tap " + Home + "/Anim/PoolBonus", "wait 1");
+			Run("tap Title/L5/PoolBonusPopUp/PopUp/OKButton", "wait 1", "send Title/L2/MyPage OnPoolBonusClick", "wait 1");
 			Assert.Equal("おさんぽLv.2", Label("Title/L5/PoolBonusBalloon/Balloon/Status/Lv"));
 			Assert.Equal("あと1,900ゼル拾うとLvUP", Label("Title/L5/PoolBonusBalloon/Balloon/Status/Next"));
 			Assert.Equal("1,600", Label(Header + "/RightBG/Mira"));

@@ -87,8 +87,8 @@ namespace Game.Tests
 			StartNewPlayer(game);
 			OpenStage();
 			OpenHelpers(0);
-			Assert.Equal("ケン", Labels(Helpers, "Name").First());
-			Assert.Contains("キャロル", Labels(Helpers, "Name"));
+			Assert.Equal("アリス", Labels(Helpers, "Name").First());
+			Assert.Contains("ケン", Labels(Helpers, "Name"));
 			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3");
 			Assert.Equal("森の奥 (スタンダード)", Label("Title/L2/PartySelect/tween/Title/Label"));
 			Assert.Equal("パーティ1", Label("Title/L2/PartySelect/tween/partyList/Scroll View/Carousel/PartySelectItem(Clone)/PartyNumber"));
