@@ -79,6 +79,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "r4" }, Rows("equipmentList"));
 
 			Tap("Title/L3/SubHeaderPanel/SubHeader/SortButton");
+			Tap(popup + "PopUpTab/FilterTab");
 			Tap(popup + "FilterSettingView/ClearAllButton");
 			Tap(popup + "OKButton");
 			game.Relaunch(true);
