@@ -88,5 +88,33 @@ namespace Game.Tests
 			Assert.Equal("レベル", Label("Title/L3/SubHeaderPanel/SubHeader/SortButton/Label"));
 			Assert.Equal(4, Rows("equipmentList").Length);
 		}
+
+		[Fact]
+		public void CompositeSpendsTheMaterialsAndRaisesTheLevel()
+		{
+			const string page = "Title/L2/RegaliaCompositePanel/";
+			const string footer = "Title/L3/FunctionFooter/Tween/Composition/";
+			OpenRegaliaList();
+			Tap("Title/L2/RegaliaListPanel/Tween/Tab/1");
+			TapRow("compositeList", "r2");
+			Program.Find(page + "regaliaList/grid").GetComponentsInChildren<RegaliaListRow>().First(r => r.target.Id == "r1").SendMessage("OnClick");
+			var stones = Program.Find(page + "materialList/grid").GetComponentInChildren<ItemCountIncrementRow>();
+			for (var i = 0; i < 3; i++) {
+				stones.transform.Find("plusButton").SendMessage("OnClick");
+			}
+			Run("wait 1");
+			Assert.Equal("800", Label(footer + "Amount/Number"));
+			Assert.Equal("225", Label(footer + "Exp/Number"));
+
+			Run("tap " + footer + "OK", "tap Popup/Window/OKButton", "wait 5");
+			Assert.Equal(3, User.RegaliaMap["r2"].Level);
+			Assert.False(User.RegaliaMap.ContainsKey("r1"));
+			Assert.Equal(200, User.Player.Coin);
+
+			Program.Find(page + "regaliaList/grid").GetComponentsInChildren<RegaliaListRow>().First(r => r.target.Id == "r3").SendMessage("OnClick");
+			stones.transform.Find("plusButton").SendMessage("OnClick");
+			Run("wait 1", "tap " + footer + "OK");
+			Assert.Equal("ゼルが足りません", Label("Popup/Window/Message"));
+		}
 	}
 }
