@@ -116,5 +116,44 @@ namespace Game.Tests
 			Run("wait 1", "tap " + footer + "OK");
 			Assert.Equal("ゼルが足りません", Label("Popup/Window/Message"));
 		}
+
+		// A unit of the shown unit list (a tap on its item).
+		static void TapUnit(string unitId)
+		{
+			var pages = Program.Find("Title/L2").GetComponentsInChildren<UnitListPage>();
+			pages[pages.Length - 1].GetComponentsInChildren<UnitListItem>().First(i => i.unit.Id == unitId).SendMessage("OnClick");
+			Run("wait 2");
+		}
+
+		[Fact]
+		public void EquipAndSlotUnlockShowOnTheUnitDetail()
+		{
+			const string slots = "Title/L2/UnitDetail/DetailBottomAnchors/DetailBottomTween/Regalia/";
+			OpenRegaliaList();
+			TapRow("equipmentList", "r3");
+			TapUnit("u4");
+			Assert.Equal("見習い騎士ルカに装備させますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("u4", User.RegaliaMap["r3"].BelongingId);
+			Assert.Equal("レガリア一覧", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
+
+			Run("send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory OnUnitListClick", "wait 3");
+			TapUnit("u4");
+			Assert.Equal("[FFFFFF][ノーマル][-] 騎士の盾 Lv.1", Label(slots + "Regalia1/titleLabel"));
+
+			Run("send Title/Game OnBackTap", "wait 2");
+			TapUnit("u6");
+			Tap(slots + "Regalia1");
+			Assert.Equal("解放の証（★★★）を1個所持しています\n1個使用して見習い騎士ルカの装備枠を解放させますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("見習い騎士ルカの装備枠が解放されました", Label("Popup/Window/Message"));
+			Assert.Equal(1, User.UnitMap["u6"].MaxRegaliaCount);
+
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Tap(slots + "Regalia2");
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("解放アイテムが足りません。", Label("Popup/Window/Message"));
+			Assert.Equal(1, User.UnitMap["u6"].MaxRegaliaCount);
+		}
 	}
 }
