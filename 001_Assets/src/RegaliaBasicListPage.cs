@@ -47,7 +47,7 @@ public class RegaliaBasicListPage : ObservablePage
 
 			RegaliaSortPopup.FilterSetting.Load();
 			this.sortSetting.Load();
-			Page.SortButtonLabel.text = this.sortSetting.SortByLabel;
+			((Page)this).UseSortButton(this.sortSetting.SortByLabel, OnClickSort);
             this.regalias = SingletonMonoBehaviour<UserService>.Instance.RegaliaMap.Values
                 .Where(regalia => this.builder.IsVisible(regalia) && this.builder.IsFiltered(regalia))
                 .ToList();
@@ -151,7 +151,7 @@ public class RegaliaBasicListPage : ObservablePage
 
 	void SortItemList()
 	{
-		Page.SortButtonLabel.text = this.sortSetting.SortByLabel;
+		((Page)this).UseSortButton(this.sortSetting.SortByLabel, OnClickSort);
 		this.itemPool.ItemList.Sort((a, b) => { return this.sortSetting.Compare(a.target, b.target); } );
 		this.UpdateItemList();
 	}

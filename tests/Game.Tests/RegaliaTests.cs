@@ -140,6 +140,13 @@ namespace Game.Tests
 			Run("send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory OnUnitListClick", "wait 3");
 			TapUnit("u4");
 			Assert.Equal("[FFFFFF][ノーマル][-] 騎士の盾 Lv.1", Label(slots + "Regalia1/titleLabel"));
+			Tap(slots + "Regalia1");
+			Assert.Equal("入手", Label("Title/L3/SubHeaderPanel/SubHeader/SortButton/Label"));
+			Program.Find("Title/L2/RegaliaBasicListPanel").GetComponentsInChildren<RegaliaListRow>().First(r => r.target.Id == "r1").SendMessage("OnClick");
+			Run("wait 3");
+			Assert.Equal("[FFFFFF][ノーマル][-] 騎士の剣 Lv.1", Label(slots + "Regalia1/titleLabel"));
+			Assert.Equal("u4", User.RegaliaMap["r1"].BelongingId);
+			Assert.Null(User.RegaliaMap["r3"].BelongingId);
 
 			Run("send Title/Game OnBackTap", "wait 2");
 			TapUnit("u6");
