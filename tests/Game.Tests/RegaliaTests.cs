@@ -162,5 +162,29 @@ namespace Game.Tests
 			Assert.Equal("解放アイテムが足りません。", Label("Popup/Window/Message"));
 			Assert.Equal(1, User.UnitMap["u6"].MaxRegaliaCount);
 		}
+
+		[Fact]
+		public void ServerRefusesFavouriteOrWornRegaliasAsMaterialsOrForSale()
+		{
+			game.Relaunch(false);
+			Run("tap Popup/Window/CancelButton", "wait 5");
+			var equip = new API.RegaliaEquipRequest { UnitId = "u4" };
+			equip.RegaliaIds.Add("r3");
+			API.Requester.StartWith(equip);
+			Run("wait 2");
+
+			var composite = new API.RegaliaCompositeRequest { RegaliaId = "r2" };
+			composite.MaterialRegaliaIds.Add("r3");
+			API.Requester.StartWith(composite);
+			Run("wait 2");
+			Assert.Equal("装備中やお気に入りのレガリアは素材にできません。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+
+			var sell = new API.RegaliaSellRequest();
+			sell.RegaliaIds.Add("r4");
+			API.Requester.StartWith(sell);
+			Run("wait 2");
+			Assert.Equal("装備中やお気に入りのレガリアは売却できません。", Label("Popup/Window/Message"));
+		}
 	}
 }
