@@ -1,4 +1,4 @@
-// Stand-in for the game server: the unit screens (list, sell, leader and helper, partners, detail, composition, evolution, party, dress-up).
+// Stand-in for the game server: the unit screens (list, sell, leader and helper, chat icon, awakening, partners, detail, composition, evolution, party, dress-up).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -124,21 +124,6 @@ namespace GameServer
 			unit.AwakeCount++;
 			unit.AwakeCountByItem++;
 			return Map("a", new List<object>(), "b", UnitShape(call.State.Seed, unit));
-		}
-
-		// UseUnlockPartnerItemRequest: a UnitId. Response: a Updates. One more partner slot for one item.
-		static Dictionary<string, object> UseUnlockPartnerItem(Call call, Dictionary<string, object> request) {
-			var unit = OwnUnit(call, Str(request, "a"));
-			var item = call.Player.Items.FirstOrDefault(i => i.Type == "unlock_partner_item" && i.Count > 0);
-			if (unit.UnlockPartnerCount >= call.State.Seed.UnitMaster(unit.MasterId).MaxPartnerCount) {
-				throw new ApiError(400, "これ以上パートナー枠を解放できません。");
-			}
-			if (item == null) {
-				throw new ApiError(400, "パートナー枠解放アイテムが足りません。");
-			}
-			item.Count--;
-			unit.UnlockPartnerCount++;
-			return Map("a", new List<object>());
 		}
 
 		// WatchedUnitNewBadgeRequest: a UnitIds. Response: a UpdateUnits (badges off).
