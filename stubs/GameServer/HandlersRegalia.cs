@@ -54,7 +54,7 @@ namespace GameServer
 			return shape;
 		}
 
-		static Regalia OwnRegalia(Call call, object id) {
+		static Regalia RegaliaOf(Call call, object id) {
 			var regalia = call.Player.AllRegalias.FirstOrDefault(r => r.Id == id as string);
 			if (regalia == null) {
 				throw new ApiError(404, "レガリアが見つかりません。");
@@ -76,12 +76,12 @@ namespace GameServer
 			var player = call.Player;
 			var seed = call.State.Seed;
 			var consts = seed.RegaliaConsts;
-			var target = OwnRegalia(call, Str(request, "c"));
+			var target = RegaliaOf(call, Str(request, "c"));
 			var master = seed.RegaliaMaster(target.MasterId);
 			var coef = consts.Rarities.Where(r => r.Id == master.RarityId).Select(r => r.CompositeCostCoef).DefaultIfEmpty(1f).First();
-			var materials = Strings(request, "b").Select(id => OwnRegalia(call, id)).Distinct().ToList();
-			var items = Strings(request, "a").Cast<Dictionary<string, object>>()
-				.Select(i => new { Item = player.FindItem("regalia_composite_material", Int(i, "id")), Count = Int(i, "count") }).ToList();
+			var materials = RequestList(request, "b").Select(id => RegaliaOf(call, id)).Distinct().ToList();
+			var items = RequestList(request, "a").Cast<Dictionary<string, object>>()
+				.Select(i => new { Item = player.ItemOf("regalia_composite_material", Int(i, "id")), Count = Int(i, "count") }).ToList();
 			if (materials.Count + items.Count == 0 || items.Any(i => i.Item == null || i.Count <= 0 || i.Item.Count < i.Count)) {
 				throw new ApiError(400, "素材が足りません。");
 			}
@@ -110,15 +110,15 @@ namespace GameServer
 				"a", materials.Select(r => (object)r.Id).ToList(),
 				"b", 1,
 				"c", new List<object> { RegaliaShape(seed, target, player.Wearer(target)) },
-				"d", new List<object> { Update("coin", player.Coin) });
+				"d", new List<object> { UpdateInfoShape("coin", player.Coin) });
 		}
 
 		// RegaliaEquipRequest: a RegaliaIds (one per slot, null for none), b UnitId. RegaliaEquipResponse: a UpdateRegalias, b UpdateUnits.
 		static Dictionary<string, object> RegaliaEquip(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var seed = call.State.Seed;
-			var unit = OwnUnit(call, Str(request, "b"));
-			var wanted = Strings(request, "a").Select(id => id == null ? null : OwnRegalia(call, id)).ToList();
+			var unit = UnitOf(call, Str(request, "b"));
+			var wanted = RequestList(request, "a").Select(id => id == null ? null : RegaliaOf(call, id)).ToList();
 			if (wanted.Count != unit.RegaliaSlots.Count || wanted.Where(r => r != null).Distinct().Count() != wanted.Count(r => r != null)) {
 				throw new ApiError(400, "装備枠が合いません。");
 			}
@@ -144,7 +144,7 @@ namespace GameServer
 
 		// RegaliaUnlockRequest: a UnitId. RegaliaUnlockResponse: a UpdateUnits. One more slot for a release item of the unit's rarity.
 		static Dictionary<string, object> RegaliaUnlock(Call call, Dictionary<string, object> request) {
-			var unit = OwnUnit(call, Str(request, "a"));
+			var unit = UnitOf(call, Str(request, "a"));
 			var rarity = call.State.Seed.UnitMaster(unit.MasterId).RarityId;
 			if (unit.RegaliaSlots.Count >= 3) {
 				throw new ApiError(400, "これ以上装備枠を解放できません。");
@@ -161,19 +161,19 @@ namespace GameServer
 		// RegaliaSellRequest: a RegaliaIds. RegaliaSellResponse: a Coin (gained), b RemoveRegaliaIds, c Updates.
 		static Dictionary<string, object> RegaliaSell(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
-			var regalias = Strings(request, "a").Select(id => OwnRegalia(call, id)).Distinct().ToList();
+			var regalias = RequestList(request, "a").Select(id => RegaliaOf(call, id)).Distinct().ToList();
 			if (regalias.Count == 0 || regalias.Any(r => r.Favorite || player.Wearer(r) != null)) {
 				throw new ApiError(400, "装備中やお気に入りのレガリアは売却できません。");
 			}
 			var coin = regalias.Sum(r => call.State.Seed.RegaliaMaster(r.MasterId).SellPrice * r.Level);
 			player.Regalias.RemoveAll(regalias.Contains);
 			player.Coin += coin;
-			return Map("a", coin, "b", regalias.Select(r => (object)r.Id).ToList(), "c", new List<object> { Update("coin", player.Coin) });
+			return Map("a", coin, "b", regalias.Select(r => (object)r.Id).ToList(), "c", new List<object> { UpdateInfoShape("coin", player.Coin) });
 		}
 
 		// RegaliaExpireNewBadgeRequest: a RegaliaIds. Response: a UpdateRegaliaIds.
 		static Dictionary<string, object> RegaliaExpireNewBadge(Call call, Dictionary<string, object> request) {
-			var regalias = Strings(request, "a").Select(id => OwnRegalia(call, id)).ToList();
+			var regalias = RequestList(request, "a").Select(id => RegaliaOf(call, id)).ToList();
 			regalias.ForEach(r => r.NewBadge = false);
 			return Map("a", regalias.Select(r => (object)r.Id).ToList());
 		}

@@ -7,7 +7,7 @@ namespace GameServer
 {
 	static partial class Handlers
 	{
-		static Unit OwnUnit(Call call, string id) {
+		static Unit UnitOf(Call call, string id) {
 			var unit = call.Player.FindUnit(id);
 			if (unit == null) {
 				throw new ApiError(404, "ユニットが見つかりません。");
@@ -15,11 +15,11 @@ namespace GameServer
 			return unit;
 		}
 
-		static Dictionary<string, object> Update(string key, object value) {
+		static Dictionary<string, object> UpdateInfoShape(string key, object value) {
 			return Map("a", key, "b", value);
 		}
 
-		static List<object> Strings(Dictionary<string, object> request, string key) {
+		static List<object> RequestList(Dictionary<string, object> request, string key) {
 			object value;
 			return request.TryGetValue(key, out value) && value is List<object> list ? list : new List<object>();
 		}
@@ -65,7 +65,7 @@ namespace GameServer
 		// SellUnitsRequest: a UnitIds. SellUnitsResponse: b SellUnitIds, c SellingPrice, d Updates.
 		static Dictionary<string, object> SellUnits(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
-			var units = Strings(request, "a").Select(id => OwnUnit(call, id as string)).Distinct().ToList();
+			var units = RequestList(request, "a").Select(id => UnitOf(call, id as string)).Distinct().ToList();
 			if (units.Count == 0) {
 				throw new ApiError(400, "売却するユニットを選んでください。");
 			}
@@ -81,13 +81,13 @@ namespace GameServer
 			});
 			player.Units.RemoveAll(units.Contains);
 			player.Coin += price;
-			return Map("b", units.Select(u => (object)u.Id).ToList(), "c", price, "d", new List<object> { Update("coin", player.Coin) });
+			return Map("b", units.Select(u => (object)u.Id).ToList(), "c", price, "d", new List<object> { UpdateInfoShape("coin", player.Coin) });
 		}
 
 		// UpdatePlayerUnitRequest: a Type (1 leader, 2 helper), b UnitId. UpdatePlayerUnitResponse: a HelperUnit, b LeaderUnit.
 		static Dictionary<string, object> UpdatePlayerUnit(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
-			var unit = OwnUnit(call, Str(request, "b"));
+			var unit = UnitOf(call, Str(request, "b"));
 			switch (Int(request, "a")) {
 			case 1: player.LeaderUnitId = unit.Id; break;
 			case 2: player.HelperUnitId = unit.Id; break;
@@ -117,8 +117,8 @@ namespace GameServer
 
 		// UseUnitExceedLimitItemRequest: a UnitId, b ItemId. Response: a Updates, b UpdateUnit (awakened once more).
 		static Dictionary<string, object> UseUnitExceedLimitItem(Call call, Dictionary<string, object> request) {
-			var unit = OwnUnit(call, Str(request, "a"));
-			if (!call.Player.Spend("unit_exceed_limit_item", Int(request, "b"), 1)) {
+			var unit = UnitOf(call, Str(request, "a"));
+			if (!call.Player.SpendItem("unit_exceed_limit_item", Int(request, "b"), 1)) {
 				throw new ApiError(400, "覚醒の書が足りません。");
 			}
 			unit.AwakeCount++;
@@ -128,24 +128,24 @@ namespace GameServer
 
 		// WatchedUnitNewBadgeRequest: a UnitIds. Response: a UpdateUnits (badges off).
 		static Dictionary<string, object> WatchedUnitNewBadge(Call call, Dictionary<string, object> request) {
-			var units = Strings(request, "a").Select(id => call.Player.FindUnit(id as string)).Where(u => u != null).ToList();
+			var units = RequestList(request, "a").Select(id => call.Player.FindUnit(id as string)).Where(u => u != null).ToList();
 			units.ForEach(u => u.NewBadge = false);
 			return Map("a", List(units, u => UnitShape(call.State.Seed, u)));
 		}
 
 		// SaveFavoriteUnitsRequest: a [{id, favorite}]. Response: a Result.
 		static Dictionary<string, object> SaveFavoriteUnits(Call call, Dictionary<string, object> request) {
-			foreach (Dictionary<string, object> info in Strings(request, "a")) {
-				OwnUnit(call, Str(info, "id")).Favorite = Bool(info, "favorite");
+			foreach (Dictionary<string, object> info in RequestList(request, "a")) {
+				UnitOf(call, Str(info, "id")).Favorite = Bool(info, "favorite");
 			}
 			return Map("a", true);
 		}
 
 		// SavePartnerRequest: a [{id, partner_ids}]. Response: a Updates.
 		static Dictionary<string, object> SavePartner(Call call, Dictionary<string, object> request) {
-			foreach (Dictionary<string, object> info in Strings(request, "a")) {
-				var unit = OwnUnit(call, Str(info, "id"));
-				var partners = Strings(info, "partner_ids").Select(id => OwnUnit(call, id as string).Id).ToList();
+			foreach (Dictionary<string, object> info in RequestList(request, "a")) {
+				var unit = UnitOf(call, Str(info, "id"));
+				var partners = RequestList(info, "partner_ids").Select(id => UnitOf(call, id as string).Id).ToList();
 				if (partners.Count > unit.UnlockPartnerCount || partners.Contains(unit.Id) || partners.Distinct().Count() != partners.Count) {
 					throw new ApiError(400, "パートナーに設定できません。");
 				}
@@ -158,12 +158,12 @@ namespace GameServer
 		// CompositeUnitResponse: a SuccessType, b Updates, c UpdateUnit.
 		static Dictionary<string, object> CompositeUnit(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
-			var unit = OwnUnit(call, Str(request, "c"));
+			var unit = UnitOf(call, Str(request, "c"));
 			var master = call.State.Seed.UnitMaster(unit.MasterId);
 			var level = Int(request, "a") == 1;
 			var type = level ? "unit_composite_material" : "unit_skill_material";
-			var uses = Strings(request, "b").Cast<Dictionary<string, object>>()
-				.Select(i => new { Item = player.FindItem(type, Int(i, "id")), Count = Int(i, "count") }).ToList();
+			var uses = RequestList(request, "b").Cast<Dictionary<string, object>>()
+				.Select(i => new { Item = player.ItemOf(type, Int(i, "id")), Count = Int(i, "count") }).ToList();
 			if (uses.Count == 0 || uses.Any(u => u.Item == null || u.Count <= 0 || u.Item.Count < u.Count)) {
 				throw new ApiError(400, "素材が足りません。");
 			}
@@ -195,23 +195,23 @@ namespace GameServer
 				unit.SkillExp = grown[1];
 				unit.SkillTotalExp += exp;
 			}
-			return Map("a", 1, "b", new List<object> { Update("coin", player.Coin) }, "c", UnitShape(call.State.Seed, unit));
+			return Map("a", 1, "b", new List<object> { UpdateInfoShape("coin", player.Coin) }, "c", UnitShape(call.State.Seed, unit));
 		}
 
 		// EvolutionUnitRequest: a EvolutionUnitId, b UnitId, c EvolutionAwakeCount.
 		// EvolutionUnitResponse: a EvolutionUnit, d Parties, g UpdateRegalias, h Updates. The unit keeps its id and level.
 		static Dictionary<string, object> EvolutionUnit(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
-			var unit = OwnUnit(call, Str(request, "b"));
+			var unit = UnitOf(call, Str(request, "b"));
 			var evolution = call.State.Seed.UnitMaster(unit.MasterId).Evolutions.FirstOrDefault(e => e.UnitId == Int(request, "a"));
 			if (evolution == null) {
 				throw new ApiError(400, "このユニットは進化できません。");
 			}
-			if (player.Coin < evolution.Cost || evolution.Items.Any(i => (player.FindItem("evolution_material", i.Id)?.Count ?? 0) < i.Count)) {
+			if (player.Coin < evolution.Cost || evolution.Items.Any(i => (player.ItemOf("evolution_material", i.Id)?.Count ?? 0) < i.Count)) {
 				throw new ApiError(400, "進化に必要な素材またはゼルが足りません。");
 			}
 			player.Coin -= evolution.Cost;
-			evolution.Items.ForEach(i => player.Spend("evolution_material", i.Id, i.Count));
+			evolution.Items.ForEach(i => player.SpendItem("evolution_material", i.Id, i.Count));
 			var master = call.State.Seed.UnitMaster(evolution.UnitId);
 			unit.MasterId = master.Id;
 			unit.SetLevel(master, Math.Min(unit.Level, master.MaxLevel));
@@ -219,7 +219,7 @@ namespace GameServer
 				"a", UnitShape(call.State.Seed, unit),
 				"d", List(player.Parties, PartyShape),
 				"g", new List<object>(),
-				"h", new List<object> { Update("coin", player.Coin) });
+				"h", new List<object> { UpdateInfoShape("coin", player.Coin) });
 		}
 
 		// FetchPartiesRequest: a CachedPartyIds. FetchPartiesResponse: a Parties, b Units (their members).
@@ -237,10 +237,10 @@ namespace GameServer
 				throw new ApiError(404, "パーティが見つかりません。");
 			}
 			var saved = new List<Party>();
-			foreach (Dictionary<string, object> info in Strings(request, "a")) {
+			foreach (Dictionary<string, object> info in RequestList(request, "a")) {
 				var party = player.Parties.FirstOrDefault(p => p.Id == Int(info, "id"));
 				var leader = player.FindUnit(Str(info, "leader_id"));
-				var members = Strings(info, "member_ids").Select(id => id as string).ToList();
+				var members = RequestList(info, "member_ids").Select(id => id as string).ToList();
 				if (party == null || leader == null || members.Any(id => id != null && id != "0" && player.FindUnit(id) == null)) {
 					throw new ApiError(400, "パーティに編成できないユニットがいます。");
 				}
@@ -250,15 +250,15 @@ namespace GameServer
 				player.Parties[player.Parties.FindIndex(p => p.Id == party.Id)] = party;
 			}
 			player.PartyId = primary.Id;
-			return Map("a", new List<object> { Update("party_id", player.PartyId) });
+			return Map("a", new List<object> { UpdateInfoShape("party_id", player.PartyId) });
 		}
 
 		// SaveDressupRequest: a BackId, b FaceId, c HeadId, d NeckId, e SkinId, f TailId, g UserUnitId (0: the part taken off).
 		// SaveDressupResponse: a UpdatedUnits, b Updates.
 		static Dictionary<string, object> SaveDressup(Call call, Dictionary<string, object> request) {
-			var unit = OwnUnit(call, Str(request, "g"));
+			var unit = UnitOf(call, Str(request, "g"));
 			var ids = new[] { "a", "b", "c", "d", "e", "f" }.Select(k => Int(request, k)).ToList();
-			if (ids.Any(id => id != 0 && (call.Player.FindItem("dressup_item", id)?.Count ?? 0) <= 0)) {
+			if (ids.Any(id => id != 0 && (call.Player.ItemOf("dressup_item", id)?.Count ?? 0) <= 0)) {
 				throw new ApiError(400, "持っていないパーツは着せられません。");
 			}
 			unit.Dressup = new Dressup { BackId = ids[0], FaceId = ids[1], HeadId = ids[2], NeckId = ids[3], SkinId = ids[4], TailId = ids[5] };

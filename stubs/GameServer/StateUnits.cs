@@ -27,13 +27,13 @@ namespace GameServer
 		public string LeaderUnitId;
 		public string HelperUnitId;
 
-		public Item FindItem(string type, int id) {
+		public Item ItemOf(string type, int id) {
 			return Items.FirstOrDefault(i => i.Type == type && i.Id == id);
 		}
 
 		// Spends count of the item; false (nothing spent) when the player has fewer.
-		public bool Spend(string type, int id, int count) {
-			var item = FindItem(type, id);
+		public bool SpendItem(string type, int id, int count) {
+			var item = ItemOf(type, id);
 			if (count < 0 || (count > 0 && (item == null || item.Count < count))) {
 				return false;
 			}
@@ -135,10 +135,10 @@ namespace GameServer
 	{
 		public int UnitId;
 		public int Cost;
-		public List<ItemCount> Items = new List<ItemCount>();
+		public List<EvolutionItem> Items = new List<EvolutionItem>();
 	}
 
-	public sealed class ItemCount
+	public sealed class EvolutionItem
 	{
 		public int Id;
 		public int Count;
