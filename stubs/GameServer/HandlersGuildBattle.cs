@@ -204,7 +204,8 @@ namespace GameServer
 			return Map("a", GuildArtsShape(call, guild));
 		}
 
-		// SaveGuildArtsRequest: a BaseArts (id, user_id, unit_id; masters and sub-masters), b ChoicedUnitIds (the caller's own units).
+		// SaveGuildArtsRequest: a BaseArts (id, user_id, unit_id: a shared art put on a base, none to clear it; masters and sub-masters),
+		// b ChoicedUnitIds (the caller's own units offered; an art taken back leaves its base).
 		static Dictionary<string, object> SaveGuildArts(Call call, Dictionary<string, object> request) {
 			GuildMember self;
 			var guild = OwnGuild(call, out self);
@@ -218,15 +219,18 @@ namespace GameServer
 			if (baseArts.Count > 0 && self.Role == GuildRole.Normal) {
 				throw new ApiError(403, "この操作をする権限がありません");
 			}
-			var now = State.Now();
-			seed.GuildArts.RemoveAll(a => a.GuildId == guild.Id && a.BaseId == 0 && a.UserId == player.Id);
-			seed.GuildArts.AddRange(chosen.Select(id => new GuildArt { GuildId = guild.Id, UserId = player.Id, UnitId = id, CreatedAt = now }));
-			foreach (Dictionary<string, object> art in baseArts) {
-				int baseId = Int(art, "id");
-				seed.GuildArts.RemoveAll(a => a.GuildId == guild.Id && a.BaseId == baseId);
-				var owner = seed.FindGuildPlayer(Str(art, "user_id"));
-				if (owner != null && owner.FindUnit(Str(art, "unit_id")) != null) {
-					seed.GuildArts.Add(new GuildArt { GuildId = guild.Id, BaseId = baseId, UserId = owner.Id, UnitId = Str(art, "unit_id"), CreatedAt = now });
+			seed.GuildArts.RemoveAll(a => a.GuildId == guild.Id && a.UserId == player.Id && !chosen.Contains(a.UnitId));
+			seed.GuildArts.AddRange(chosen.Where(id => !seed.GuildArts.Any(a => a.GuildId == guild.Id && a.UserId == player.Id && a.UnitId == id))
+				.Select(id => new GuildArt { GuildId = guild.Id, UserId = player.Id, UnitId = id, CreatedAt = State.Now() }));
+			foreach (Dictionary<string, object> baseArt in baseArts) {
+				int baseId = Int(baseArt, "id");
+				var art = seed.GuildArts.FirstOrDefault(a => a.GuildId == guild.Id && a.UserId == Str(baseArt, "user_id") && a.UnitId == Str(baseArt, "unit_id"));
+				if (baseId < 1 || baseId > 3 || art == null && !string.IsNullOrEmpty(Str(baseArt, "unit_id"))) {
+					throw new ApiError(400, "防衛アートが見つかりません");
+				}
+				seed.GuildArts.Where(a => a.GuildId == guild.Id && a.BaseId == baseId).ToList().ForEach(a => a.BaseId = 0);
+				if (art != null) {
+					art.BaseId = baseId;
 				}
 			}
 			return Map("a", GuildArtsShape(call, guild), "b", new List<object>());

@@ -205,7 +205,7 @@ namespace GameServer
 		public float MaxVal;
 	}
 
-	// A unit set on a base of a guild (BaseId 1-9), or chosen by its owner for the shared list (BaseId 0).
+	// A unit its owner offers to the guild's shared list; BaseId is the base it defends (0: none).
 	public sealed class GuildArt
 	{
 		public int GuildId;

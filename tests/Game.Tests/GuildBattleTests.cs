@@ -104,19 +104,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PartyAndBaseArtsShowTheGuildsUnits()
+		public void BaseArtsShowTheGuildsUnitsAndAMasterSetsOne()
 		{
 			OpenMenu();
-			Run("send " + Menu + " OnUnitTap", "wait 3");
-			const string party = "Title/L2/GuildBattlePartyEditPage/PartyPanel/Tween/EditPanel/Scroll View/Grid/1/Unit/";
-			Assert.Equal("37", Label(party + "0/Status/Lv"));
-			Assert.True(Program.Find(party + "1/Empty").activeSelf);
-
-			Run("send Title/Game OnBackTap", "wait 2", "send " + Menu + " OnArtTap", "wait 3");
+			Run("send " + Menu + " OnArtTap", "wait 3");
 			const string arts = "Title/L2/GuildBattleArtEdit/ArtEditPanel/Scroll View/Content/ArtInfo/ArtList/";
 			Assert.Equal("剣士レオン", Label(arts + "1/nameLabel"));
 			Assert.Equal("ローラン", Label(arts + "1/ownerLabel"));
 			Assert.Equal("未設定", Label(arts + "2/nameLabel"));
+
+			Run("tap " + arts + "2", "wait 3");
+			Assert.Equal("設定不可", Label("Title/L2/UnitList/grid/UnitListItem(Clone)/overlayObject/Label"));
+			Program.Find("Title/L2/UnitList/grid").transform.GetChild(1).gameObject.SendMessage("OnClick");
+			Run("wait 3");
+			Assert.Equal("セレナ", Label(arts + "2/ownerLabel"));
+			Assert.Equal("剣士レオン", Label(arts + "1/nameLabel"));
+			Assert.Equal(2, Seed.GuildArts.Single(a => a.UserId == "guild0004").BaseId);
+		}
+
+		[Fact]
+		public void PartyEditAddsAUnitAndSavesThePartyOnLeaving()
+		{
+			OpenMenu();
+			Run("send " + Menu + " OnUnitTap", "wait 3");
+			const string party = "Title/L2/GuildBattlePartyEditPage/PartyPanel/Tween/EditPanel/Scroll View/Grid/1/";
+			Assert.Equal("37", Label(party + "Unit/0/Status/Lv"));
+			Assert.True(Program.Find(party + "Unit/1/Empty").activeSelf);
+			Run("tap " + party + "Button", "wait 3");
+			Program.Find("Title/L2/UnitList/grid").transform.GetChild(1).gameObject.SendMessage("OnClick");
+			Run("wait 1");
+			Assert.Equal("Lv30", Label("Title/L3/FunctionFooter/GuildBattlePartyEdit/2/label"));
+			Run("tap Title/L3/FunctionFooter/GuildBattlePartyEdit/OK", "wait 2");
+			Assert.Equal("30", Label(party + "Unit/1/Status/Lv"));
+			Run("send Title/Game OnBackTap", "wait 3");
+			Assert.Equal(new[] { "g2" }, Master.GuildBattleParties[0].MemberIds);
 		}
 
 		[Fact]
