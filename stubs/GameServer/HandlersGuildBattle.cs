@@ -381,7 +381,7 @@ namespace GameServer
 		static Dictionary<string, object> UsedAbilityShape(Seed seed, GuildBattleUsedAbility a, int now) {
 			var user = seed.FindGuildPlayer(a.UserId);
 			var master = seed.GuildBattleAbilityMasters.First(x => x.Id == a.AbilityId);
-			return Map("a", a.BeginAt, "b", now - a.BeginAt, "c", a.EndAt, "d", a.AbilityId, "e", a.Level, "f", master.TimeCount,
+			return Map("a", a.BeginAt, "b", a.EndAt - now, "c", a.EndAt, "d", a.AbilityId, "e", a.Level, "f", master.TimeCount,
 				"g", user.FindUnit(user.CurrentParty.LeaderId).MasterId, "h", user.Id, "i", user.Name);
 		}
 

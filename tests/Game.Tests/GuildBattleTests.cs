@@ -226,8 +226,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheDetailPopupShowsTheEnemyBasesAndTheParty()
+		public void TheDetailPopupShowsTheEnemyBasesThePartyAndTheAbilitiesInEffect()
 		{
+			Seed.GuildBattle.UsedAbilities.Add(new GameServer.GuildBattleUsedAbility { GuildId = 1, AbilityId = 1, Level = 2, UserId = "guild0004",
+				BeginAt = GameServer.State.Now(), EndAt = GameServer.State.Now() + 45 });
 			OpenBattle();
 			Run("tap " + Layer + "footer/detailButton", "wait 3");
 			const string popup = "Title/L5/BattleDetailPopup/";
@@ -236,6 +238,10 @@ namespace Game.Tests
 			Run("tap " + popup + "partyInfoTabButton", "wait 1");
 			Assert.Equal("Lv37", Label(popup + "partyInfo/0/levelLabel"));
 			Assert.Equal("聖女の祈り", Label(popup + "partyInfo/leaderSkillNameLabel"));
+			Run("tap " + popup + "abilityInfoTabButton", "wait 1");
+			Assert.Equal("攻撃の号令", Label(popup + "abilityInfo/0/abilityNameLabel"));
+			Assert.Equal("セレナ", Label(popup + "abilityInfo/0/userNameLabel"));
+			Assert.StartsWith("効果時間 0:4", Label(popup + "abilityInfo/0/abilityTimeLabel"));
 		}
 
 		[Fact]
