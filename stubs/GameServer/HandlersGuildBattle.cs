@@ -344,7 +344,8 @@ namespace GameServer
 		}
 
 		// FetchBattlesRequest: a BattleId, b LastChatMessageId, c LastRequestAt, d LastSystemMessageId.
-		// FetchBattlesResponse: the battle's clock, GP, fever, logs since the ids given and the abilities in effect.
+		// FetchBattlesResponse: the battle's clock, GP, fever (its start effect once, when it began since the last request), logs since the ids
+		// given and the abilities in effect.
 		static Dictionary<string, object> FetchBattles(Call call, Dictionary<string, object> request) {
 			GuildMember self;
 			var guild = OwnGuild(call, out self);
@@ -364,7 +365,7 @@ namespace GameServer
 				"b", m.Id.ToString(),
 				"c", System.Math.Max(0, m.BattleEndAt - now),
 				"d", LogsShape(m, guild.Id, Str(request, "b")),
-				"e", Map("a", fever, "b", now >= m.BattleEndAt, "c", false),
+				"e", Map("a", fever && Int(request, "c") > 0 && Int(request, "c") < m.FeverBeginAt, "b", now >= m.BattleEndAt, "c", false),
 				"f", levels,
 				"g", GpShape(m.GpOf(enemy.Id)),
 				"h", Map("a", m.FeverBeginAt, "b", m.FeverEndAt, "c", fever ? 100 : System.Math.Min(99, System.Math.Max(0, (now - m.BattleBeginAt) * 100 / System.Math.Max(1, m.FeverAfterSeconds)))),

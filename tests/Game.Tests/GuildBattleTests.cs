@@ -208,7 +208,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheMapShowsBothGuildsGpLogsAndBp()
+		public void TheMapShowsBothGuildsGpLogsBpAndFeverFromThePolling()
 		{
 			OpenBattle();
 			Assert.Equal("GuildBattleController", GameKit.LocateService.Instance.CurrentControllerName);
@@ -223,6 +223,14 @@ namespace Game.Tests
 			Run("wait 6");
 			Assert.Equal("2700", Label(Layer + "header/allyGPLabel"));
 			Assert.Equal("700", Label(Layer + "page/C/allyGPLabel"));
+
+			const string background = Layer + "backgroundTransform/GuildBattleBackground/";
+			Assert.True(Program.Find(background + "backgroundObjectsNormal/moonObject").activeSelf);
+			Seed.GuildBattle.FeverAfterSeconds = GameServer.State.Now() + 1 - Seed.GuildBattle.BattleBeginAt;
+			System.Threading.Thread.Sleep(1100);
+			Run("wait 9");
+			Assert.False(Program.Find(background + "backgroundObjectsNormal/moonObject").activeSelf);
+			Assert.True(Program.Find(background + "backgroundObjectsFever/moonObject").activeSelf);
 		}
 
 		[Fact]
