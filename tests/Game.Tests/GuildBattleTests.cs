@@ -276,6 +276,30 @@ namespace Game.Tests
 			Assert.Null(Master.GuildBattleSession);
 		}
 
+		// The result page as BattleManager opens it after a won fight (the fight itself is the battle's).
+		[Fact]
+		public void TheResultPageCountsTheWonGpAndLeadsBackToTheBattle()
+		{
+			OpenBattle();
+			var start = new API.BattleStartRequest { BaseId = 3, BattleId = "1", DifficultId = 2 };
+			GameFixture.Wait(API.Requester.StartWith(start));
+			var result = new API.BattleResultRequest { Cleared = true, GameType = (int)Battle.GameType.GuildBattle, QuestSessionId = Master.GuildBattleSession.Id };
+			API.BattleResultResponse response = null;
+			GameFixture.Wait(API.Requester.StartWith(result).Done(r => response = (API.BattleResultResponse)r));
+			AppController.SwitchController("MyPageController", new System.Collections.Generic.Dictionary<string, object> {
+				{ "paramType", MyPageController.ParamType.GuildBattleResult }, { "response", response }, { "baseId", 3 }, { "difficultId", 2 } }, null);
+			Run("wait 8");
+			const string page = "Title/L2/GuildBattleQuestResultPanel/";
+			Assert.Equal("拠点C 未設定", Label(page + "titleLabel"));
+			Assert.Equal("（防衛Lv.1／0覚醒／エキスパート）", Label(page + "baseInformationLabel"));
+			Assert.Equal("200", Label(page + "guildPointTotalValueLabel"));
+			Assert.Equal(200, Seed.GuildBattle.Gp[2]);
+
+			Program.Find("Title/L2/GuildBattleQuestResultPanel").SendMessage("OnPress", true);
+			Run("wait 5");
+			Assert.Equal("GuildBattleController", GameKit.LocateService.Instance.CurrentControllerName);
+		}
+
 		[Fact]
 		public void BpIsCuredForStonesAndTooFewStonesOfferTheShop()
 		{
