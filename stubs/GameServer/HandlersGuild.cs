@@ -190,7 +190,7 @@ namespace GameServer
 			}
 			var info = GuildMembersShape(call, guild);
 			var battle = OwnGuildBattle(call, guild);
-			info["c"] = battle == null ? new List<object>() : new List<object> { GuildBattleFieldShape(call.State.Seed, battle, guild.Id) };
+			info["c"] = battle == null ? new List<object>() : new List<object> { GuildBattleFieldShape(call.State.Seed, battle, guild) };
 			return info;
 		}
 

@@ -19,8 +19,8 @@ namespace GameServer
 		}
 
 		// API.GuildBattleFieldResponse, seen from the guild given.
-		static Dictionary<string, object> GuildBattleFieldShape(Seed seed, GuildBattleMatch m, int guildId) {
-			var enemy = seed.Guilds.First(g => g.Id == (guildId == m.GuildId ? m.EnemyGuildId : m.GuildId));
+		static Dictionary<string, object> GuildBattleFieldShape(Seed seed, GuildBattleMatch m, Guild guild) {
+			var enemy = EnemyOf(seed, m, guild);
 			var now = State.Now();
 			return Map(
 				"a", m.BattleBeginAt,
@@ -43,7 +43,7 @@ namespace GameServer
 			var m = OwnGuildBattle(call, guild);
 			var schedules = new List<object>();
 			if (m != null && State.Now() < m.EndAt) {
-				schedules.Add(Map("a", m.BattleBeginAt, "b", m.BattleEndAt, "c", m.Id.ToString(), "d", guild.Id == m.GuildId ? m.EnemyGuildId : m.GuildId, "e", m.Id));
+				schedules.Add(Map("a", m.BattleBeginAt, "b", m.BattleEndAt, "c", m.Id.ToString(), "d", EnemyOf(call.State.Seed, m, guild).Id, "e", m.Id));
 			}
 			return Map("a", m == null ? State.Now() + 3600 : m.EndAt, "b", schedules);
 		}

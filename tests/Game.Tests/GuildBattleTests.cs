@@ -70,9 +70,9 @@ namespace Game.Tests
 				"send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnRealmTap", "wait 3");
 		}
 
-		void OpenMenu(string code = "GUILDMAST1")
+		void OpenMenu()
 		{
-			OpenGuild(code);
+			OpenGuild();
 			Run("send Title/L2/GuildCategoryPanel OnGuildBattleTap", "wait 3");
 		}
 
@@ -90,7 +90,7 @@ namespace Game.Tests
 			Assert.Equal("守りの陣を装備しました。", Label("Popup/Window/Message"));
 			Assert.True(Program.Find(grid + "2/Equipped").activeSelf);
 			Assert.False(Program.Find(grid + "1/Equipped").activeSelf);
-			Assert.Equal(2, Seed.FindGuildPlayer("guild0001").GuildBattleAbilityId);
+			Assert.Equal(2, Master.GuildBattleAbilityId);
 
 			Run("tap Popup/Window/OKButton", "send Title/Game OnBackTap", "wait 2", "send " + Menu + " OnBattleHistoryTap", "wait 3");
 			const string record = "Title/L2/GuildBattleHistoryPanel/GuildBattleHistory/List/1/Record/";
