@@ -19,8 +19,8 @@ namespace GameServer
 		}
 
 		// API.GuildBattleFieldResponse, seen from the guild given.
-		static Dictionary<string, object> GuildBattleFieldShape(Seed seed, GuildBattleMatch m, int guildId) {
-			var enemy = seed.Guilds.First(g => g.Id == (guildId == m.GuildId ? m.EnemyGuildId : m.GuildId));
+		static Dictionary<string, object> GuildBattleFieldShape(Seed seed, GuildBattleMatch m, Guild guild) {
+			var enemy = EnemyOf(seed, m, guild);
 			var now = State.Now();
 			return Map(
 				"a", m.BattleBeginAt,
@@ -43,7 +43,7 @@ namespace GameServer
 			var m = OwnGuildBattle(call, guild);
 			var schedules = new List<object>();
 			if (m != null && State.Now() < m.EndAt) {
-				schedules.Add(Map("a", m.BattleBeginAt, "b", m.BattleEndAt, "c", m.Id.ToString(), "d", guild.Id == m.GuildId ? m.EnemyGuildId : m.GuildId, "e", m.Id));
+				schedules.Add(Map("a", m.BattleBeginAt, "b", m.BattleEndAt, "c", m.Id.ToString(), "d", EnemyOf(call.State.Seed, m, guild).Id, "e", m.Id));
 			}
 			return Map("a", m == null ? State.Now() + 3600 : m.EndAt, "b", schedules);
 		}
@@ -204,7 +204,8 @@ namespace GameServer
 			return Map("a", GuildArtsShape(call, guild));
 		}
 
-		// SaveGuildArtsRequest: a BaseArts (id, user_id, unit_id; masters and sub-masters), b ChoicedUnitIds (the caller's own units).
+		// SaveGuildArtsRequest: a BaseArts (id, user_id, unit_id: a shared art put on a base, none to clear it; masters and sub-masters),
+		// b ChoicedUnitIds (the caller's own units offered; an art taken back leaves its base).
 		static Dictionary<string, object> SaveGuildArts(Call call, Dictionary<string, object> request) {
 			GuildMember self;
 			var guild = OwnGuild(call, out self);
@@ -218,15 +219,18 @@ namespace GameServer
 			if (baseArts.Count > 0 && self.Role == GuildRole.Normal) {
 				throw new ApiError(403, "この操作をする権限がありません");
 			}
-			var now = State.Now();
-			seed.GuildArts.RemoveAll(a => a.GuildId == guild.Id && a.BaseId == 0 && a.UserId == player.Id);
-			seed.GuildArts.AddRange(chosen.Select(id => new GuildArt { GuildId = guild.Id, UserId = player.Id, UnitId = id, CreatedAt = now }));
-			foreach (Dictionary<string, object> art in baseArts) {
-				int baseId = Int(art, "id");
-				seed.GuildArts.RemoveAll(a => a.GuildId == guild.Id && a.BaseId == baseId);
-				var owner = seed.FindGuildPlayer(Str(art, "user_id"));
-				if (owner != null && owner.FindUnit(Str(art, "unit_id")) != null) {
-					seed.GuildArts.Add(new GuildArt { GuildId = guild.Id, BaseId = baseId, UserId = owner.Id, UnitId = Str(art, "unit_id"), CreatedAt = now });
+			seed.GuildArts.RemoveAll(a => a.GuildId == guild.Id && a.UserId == player.Id && !chosen.Contains(a.UnitId));
+			seed.GuildArts.AddRange(chosen.Where(id => !seed.GuildArts.Any(a => a.GuildId == guild.Id && a.UserId == player.Id && a.UnitId == id))
+				.Select(id => new GuildArt { GuildId = guild.Id, UserId = player.Id, UnitId = id, CreatedAt = State.Now() }));
+			foreach (Dictionary<string, object> baseArt in baseArts) {
+				int baseId = Int(baseArt, "id");
+				var art = seed.GuildArts.FirstOrDefault(a => a.GuildId == guild.Id && a.UserId == Str(baseArt, "user_id") && a.UnitId == Str(baseArt, "unit_id"));
+				if (baseId < 1 || baseId > 3 || art == null && !string.IsNullOrEmpty(Str(baseArt, "unit_id"))) {
+					throw new ApiError(400, "防衛アートが見つかりません");
+				}
+				seed.GuildArts.Where(a => a.GuildId == guild.Id && a.BaseId == baseId).ToList().ForEach(a => a.BaseId = 0);
+				if (art != null) {
+					art.BaseId = baseId;
 				}
 			}
 			return Map("a", GuildArtsShape(call, guild), "b", new List<object>());
@@ -340,7 +344,8 @@ namespace GameServer
 		}
 
 		// FetchBattlesRequest: a BattleId, b LastChatMessageId, c LastRequestAt, d LastSystemMessageId.
-		// FetchBattlesResponse: the battle's clock, GP, fever, logs since the ids given and the abilities in effect.
+		// FetchBattlesResponse: the battle's clock, GP, fever (its start effect once, when it began since the last request), logs since the ids
+		// given and the abilities in effect.
 		static Dictionary<string, object> FetchBattles(Call call, Dictionary<string, object> request) {
 			GuildMember self;
 			var guild = OwnGuild(call, out self);
@@ -360,7 +365,7 @@ namespace GameServer
 				"b", m.Id.ToString(),
 				"c", System.Math.Max(0, m.BattleEndAt - now),
 				"d", LogsShape(m, guild.Id, Str(request, "b")),
-				"e", Map("a", fever, "b", now >= m.BattleEndAt, "c", false),
+				"e", Map("a", fever && Int(request, "c") > 0 && Int(request, "c") < m.FeverBeginAt, "b", now >= m.BattleEndAt, "c", false),
 				"f", levels,
 				"g", GpShape(m.GpOf(enemy.Id)),
 				"h", Map("a", m.FeverBeginAt, "b", m.FeverEndAt, "c", fever ? 100 : System.Math.Min(99, System.Math.Max(0, (now - m.BattleBeginAt) * 100 / System.Math.Max(1, m.FeverAfterSeconds)))),
@@ -377,7 +382,7 @@ namespace GameServer
 		static Dictionary<string, object> UsedAbilityShape(Seed seed, GuildBattleUsedAbility a, int now) {
 			var user = seed.FindGuildPlayer(a.UserId);
 			var master = seed.GuildBattleAbilityMasters.First(x => x.Id == a.AbilityId);
-			return Map("a", a.BeginAt, "b", now - a.BeginAt, "c", a.EndAt, "d", a.AbilityId, "e", a.Level, "f", master.TimeCount,
+			return Map("a", a.BeginAt, "b", a.EndAt - now, "c", a.EndAt, "d", a.AbilityId, "e", a.Level, "f", master.TimeCount,
 				"g", user.FindUnit(user.CurrentParty.LeaderId).MasterId, "h", user.Id, "i", user.Name);
 		}
 

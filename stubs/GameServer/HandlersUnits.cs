@@ -241,7 +241,7 @@ namespace GameServer
 				var party = player.Parties.FirstOrDefault(p => p.Id == Int(info, "id"));
 				var leader = player.FindUnit(Str(info, "leader_id"));
 				var members = RequestList(info, "member_ids").Select(id => id as string).ToList();
-				if (party == null || leader == null || members.Any(id => id != null && id != "0" && player.FindUnit(id) == null)) {
+				if (party == null || leader == null || members.Any(id => id != null && id != "0" && id != "dummy" && player.FindUnit(id) == null)) {
 					throw new ApiError(400, "パーティに編成できないユニットがいます。");
 				}
 				saved.Add(new Party { Id = party.Id, LeaderId = leader.Id, MemberIds = members });

@@ -70,9 +70,9 @@ namespace Game.Tests
 				"send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnRealmTap", "wait 3");
 		}
 
-		void OpenMenu(string code = "GUILDMAST1")
+		void OpenMenu()
 		{
-			OpenGuild(code);
+			OpenGuild();
 			Run("send Title/L2/GuildCategoryPanel OnGuildBattleTap", "wait 3");
 		}
 
@@ -90,7 +90,7 @@ namespace Game.Tests
 			Assert.Equal("守りの陣を装備しました。", Label("Popup/Window/Message"));
 			Assert.True(Program.Find(grid + "2/Equipped").activeSelf);
 			Assert.False(Program.Find(grid + "1/Equipped").activeSelf);
-			Assert.Equal(2, Seed.FindGuildPlayer("guild0001").GuildBattleAbilityId);
+			Assert.Equal(2, Master.GuildBattleAbilityId);
 
 			Run("tap Popup/Window/OKButton", "send Title/Game OnBackTap", "wait 2", "send " + Menu + " OnBattleHistoryTap", "wait 3");
 			const string record = "Title/L2/GuildBattleHistoryPanel/GuildBattleHistory/List/1/Record/";
@@ -104,19 +104,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PartyAndBaseArtsShowTheGuildsUnits()
+		public void BaseArtsShowTheGuildsUnitsAndAMasterSetsOne()
 		{
 			OpenMenu();
-			Run("send " + Menu + " OnUnitTap", "wait 3");
-			const string party = "Title/L2/GuildBattlePartyEditPage/PartyPanel/Tween/EditPanel/Scroll View/Grid/1/Unit/";
-			Assert.Equal("37", Label(party + "0/Status/Lv"));
-			Assert.True(Program.Find(party + "1/Empty").activeSelf);
-
-			Run("send Title/Game OnBackTap", "wait 2", "send " + Menu + " OnArtTap", "wait 3");
+			Run("send " + Menu + " OnArtTap", "wait 3");
 			const string arts = "Title/L2/GuildBattleArtEdit/ArtEditPanel/Scroll View/Content/ArtInfo/ArtList/";
 			Assert.Equal("剣士レオン", Label(arts + "1/nameLabel"));
 			Assert.Equal("ローラン", Label(arts + "1/ownerLabel"));
 			Assert.Equal("未設定", Label(arts + "2/nameLabel"));
+
+			Run("tap " + arts + "2", "wait 3");
+			Assert.Equal("設定不可", Label("Title/L2/UnitList/grid/UnitListItem(Clone)/overlayObject/Label"));
+			Program.Find("Title/L2/UnitList/grid").transform.GetChild(1).gameObject.SendMessage("OnClick");
+			Run("wait 3");
+			Assert.Equal("セレナ", Label(arts + "2/ownerLabel"));
+			Assert.Equal("剣士レオン", Label(arts + "1/nameLabel"));
+			Assert.Equal(2, Seed.GuildArts.Single(a => a.UserId == "guild0004").BaseId);
+		}
+
+		[Fact]
+		public void PartyEditAddsAUnitAndSavesThePartyOnLeaving()
+		{
+			OpenMenu();
+			Run("send " + Menu + " OnUnitTap", "wait 3");
+			const string party = "Title/L2/GuildBattlePartyEditPage/PartyPanel/Tween/EditPanel/Scroll View/Grid/1/";
+			Assert.Equal("37", Label(party + "Unit/0/Status/Lv"));
+			Assert.True(Program.Find(party + "Unit/1/Empty").activeSelf);
+			Run("tap " + party + "Button", "wait 3");
+			Program.Find("Title/L2/UnitList/grid").transform.GetChild(1).gameObject.SendMessage("OnClick");
+			Run("wait 1");
+			Assert.Equal("Lv30", Label("Title/L3/FunctionFooter/GuildBattlePartyEdit/2/label"));
+			Run("tap Title/L3/FunctionFooter/GuildBattlePartyEdit/OK", "wait 2");
+			Assert.Equal("30", Label(party + "Unit/1/Status/Lv"));
+			Run("send Title/Game OnBackTap", "wait 3");
+			Assert.Equal(new[] { "g2" }, Master.GuildBattleParties[0].MemberIds);
 		}
 
 		[Fact]
@@ -187,7 +208,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheMapShowsBothGuildsGpLogsAndBp()
+		public void TheMapShowsBothGuildsGpLogsBpAndFeverFromThePolling()
 		{
 			OpenBattle();
 			Assert.Equal("GuildBattleController", GameKit.LocateService.Instance.CurrentControllerName);
@@ -202,11 +223,21 @@ namespace Game.Tests
 			Run("wait 6");
 			Assert.Equal("2700", Label(Layer + "header/allyGPLabel"));
 			Assert.Equal("700", Label(Layer + "page/C/allyGPLabel"));
+
+			const string background = Layer + "backgroundTransform/GuildBattleBackground/";
+			Assert.True(Program.Find(background + "backgroundObjectsNormal/moonObject").activeSelf);
+			Seed.GuildBattle.FeverAfterSeconds = GameServer.State.Now() + 1 - Seed.GuildBattle.BattleBeginAt;
+			System.Threading.Thread.Sleep(1100);
+			Run("wait 9");
+			Assert.False(Program.Find(background + "backgroundObjectsNormal/moonObject").activeSelf);
+			Assert.True(Program.Find(background + "backgroundObjectsFever/moonObject").activeSelf);
 		}
 
 		[Fact]
-		public void TheDetailPopupShowsTheEnemyBasesAndTheParty()
+		public void TheDetailPopupShowsTheEnemyBasesThePartyAndTheAbilitiesInEffect()
 		{
+			Seed.GuildBattle.UsedAbilities.Add(new GameServer.GuildBattleUsedAbility { GuildId = 1, AbilityId = 1, Level = 2, UserId = "guild0004",
+				BeginAt = GameServer.State.Now(), EndAt = GameServer.State.Now() + 45 });
 			OpenBattle();
 			Run("tap " + Layer + "footer/detailButton", "wait 3");
 			const string popup = "Title/L5/BattleDetailPopup/";
@@ -215,6 +246,10 @@ namespace Game.Tests
 			Run("tap " + popup + "partyInfoTabButton", "wait 1");
 			Assert.Equal("Lv37", Label(popup + "partyInfo/0/levelLabel"));
 			Assert.Equal("聖女の祈り", Label(popup + "partyInfo/leaderSkillNameLabel"));
+			Run("tap " + popup + "abilityInfoTabButton", "wait 1");
+			Assert.Equal("攻撃の号令", Label(popup + "abilityInfo/0/abilityNameLabel"));
+			Assert.Equal("セレナ", Label(popup + "abilityInfo/0/userNameLabel"));
+			Assert.StartsWith("効果時間 0:4", Label(popup + "abilityInfo/0/abilityTimeLabel"));
 		}
 
 		[Fact]
@@ -239,6 +274,30 @@ namespace Game.Tests
 			Assert.Equal("未設定", response.BaseInformation.UnitName);
 			Assert.Equal("ローランが拠点Bで100GPを獲得しました", Seed.GuildBattle.Logs.Last().Message);
 			Assert.Null(Master.GuildBattleSession);
+		}
+
+		// The result page as BattleManager opens it after a won fight (the fight itself is the battle's).
+		[Fact]
+		public void TheResultPageCountsTheWonGpAndLeadsBackToTheBattle()
+		{
+			OpenBattle();
+			var start = new API.BattleStartRequest { BaseId = 3, BattleId = "1", DifficultId = 2 };
+			GameFixture.Wait(API.Requester.StartWith(start));
+			var result = new API.BattleResultRequest { Cleared = true, GameType = (int)Battle.GameType.GuildBattle, QuestSessionId = Master.GuildBattleSession.Id };
+			API.BattleResultResponse response = null;
+			GameFixture.Wait(API.Requester.StartWith(result).Done(r => response = (API.BattleResultResponse)r));
+			AppController.SwitchController("MyPageController", new System.Collections.Generic.Dictionary<string, object> {
+				{ "paramType", MyPageController.ParamType.GuildBattleResult }, { "response", response }, { "baseId", 3 }, { "difficultId", 2 } }, null);
+			Run("wait 8");
+			const string page = "Title/L2/GuildBattleQuestResultPanel/";
+			Assert.Equal("拠点C 未設定", Label(page + "titleLabel"));
+			Assert.Equal("（防衛Lv.1／0覚醒／エキスパート）", Label(page + "baseInformationLabel"));
+			Assert.Equal("200", Label(page + "guildPointTotalValueLabel"));
+			Assert.Equal(200, Seed.GuildBattle.Gp[2]);
+
+			Program.Find("Title/L2/GuildBattleQuestResultPanel").SendMessage("OnPress", true);
+			Run("wait 5");
+			Assert.Equal("GuildBattleController", GameKit.LocateService.Instance.CurrentControllerName);
 		}
 
 		[Fact]
