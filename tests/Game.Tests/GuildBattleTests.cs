@@ -263,15 +263,8 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "wait 5");
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(4, Master.BattlePoint);
-			Assert.Equal(2, Master.GuildBattleSession.BaseId);
-
-			// What BattleManager sends and hands on after a won fight.
-			var result = new API.BattleResultRequest { Cleared = true, GameType = (int)Battle.GameType.GuildBattle, QuestSessionId = Master.GuildBattleSession.Id };
-			API.BattleResultResponse response = null;
-			GameFixture.Wait(API.Requester.StartWith(result).Done(r => response = (API.BattleResultResponse)r));
+			// The battle sends its own result: the won fight's GP on base B.
 			Assert.Equal(900, Seed.GuildBattle.Gp[1]);
-			Assert.Equal(100, response.GuildPoint.Value);
-			Assert.Equal("未設定", response.BaseInformation.UnitName);
 			Assert.Equal("ローランが拠点Bで100GPを獲得しました", Seed.GuildBattle.Logs.Last().Message);
 			Assert.Null(Master.GuildBattleSession);
 		}

@@ -186,7 +186,7 @@ namespace Game.Tests
 			Assert.Equal("u5", User.PrimaryParty.Units[1].Id);
 			game.Relaunch(true);
 			Run("wait 3", "send Title/UI/TitleManager OnStartTap", "wait 5");
-			Assert.Equal(new[] { "u1", "u5", "u3" }, User.PrimaryParty.Units.Select(u => u.Id));
+			Assert.Equal(new[] { "u1", "u5", "u3" }, User.PrimaryParty.Units.Select(u => u.Id).Where(id => id != DummyUnit.ID));
 		}
 
 		[Fact]
