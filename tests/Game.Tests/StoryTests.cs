@@ -202,9 +202,10 @@ namespace Game.Tests
 			Assert.Equal((int)TutorialStep.Story2, ServerPlayer.TutorialStep);
 			Run("tap " + Story, "wait 2", "tap " + Story, "wait 5");
 
-			// My page, area and stage: the guide's messages, then its arrow on the button to tap (null).
+			// My page, area and stage: the guide's messages, then a tap where its arrow points (null).
 			foreach (var message in new[] { "ここがマイページだよ。", "クエストに出発しよう！", null, "行きたいエリアを選んでね。", null, "ステージを選んでね。", null }) {
 				if (message == null) {
+					UICamera.lastWorldPosition = Program.Find("Title/CommonUI/TutorialArrow(Clone)").GetComponent<TutorialGuide>().bindTransform.position;
 					Run("send Title/CommonUI/TutorialArrow(Clone) OnTap", "wait 5");
 					continue;
 				}
