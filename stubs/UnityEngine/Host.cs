@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace UnityEngine
@@ -56,7 +57,7 @@ namespace UnityEngine
 		}
 
 		public static IEnumerable<GameObject> RootObjects {
-			get { return Engine.ActiveScene.roots.ToArray(); }
+			get { return new[] { Engine.ActiveScene }.Concat(Engine.Scenes.Where(s => s != Engine.ActiveScene && s != Engine.DontDestroyScene)).SelectMany(s => s.roots).ToArray(); }
 		}
 	}
 }

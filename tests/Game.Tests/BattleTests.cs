@@ -23,11 +23,11 @@ namespace Game.Tests
 			OpenStage();
 			OpenHelpers(0);
 			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8");
-			Assert.Equal("1/2", Label("Title/Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+			Assert.Equal("1/2", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
 
-			Run("tap Title/Battle/BattleManager/uiLayer/header/autoButton/button", "wait 90");
-			Assert.Equal("2/2", Label("Title/Battle/BattleManager/uiLayer/header/waveNumberLabel"));
-			Run("tap Title/Battle/L4/questClear(Clone)", "wait 10");
+			Run("tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 90");
+			Assert.Equal("2/2", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+			Run("tap Battle/L4/questClear(Clone)", "wait 10");
 			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal("森の奥", Label(Result + "Result/QuestTitle"));
 			Assert.Equal("80", Label(Result + "Result/Reward/Number"));

@@ -149,5 +149,26 @@ namespace Game.Tests
 			StartTheHardQuestWithTooLittleAp();
 			Assert.Equal("ルナストーンが足りません。\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
 		}
+
+		[Fact]
+		public void AcceptingTheResumePromptBringsTheQuestBackAsItWas()
+		{
+			const string Monster = "Title/UnitManager/Monster/1/unitNav/hpGauge/label";
+			StartNewPlayer(game);
+			OpenStage();
+			OpenHelpers(0);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8",
+				"tap Battle/BattleManager/uiLayer/footer/turnOverlay/attackButton", "wait 5");
+			var hp = Label(Monster);
+			Assert.NotEqual("300", hp);
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal("中断したクエストがあります。再開しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 10");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal("1/2", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+			Assert.Equal(hp, Label(Monster));
+		}
 	}
 }

@@ -298,6 +298,7 @@ namespace API
         {
             if (value == null) { writer.WriteNil(); }
             else if (value is string) { writer.Write((string)value); }
+            else if (value is byte[]) { writer.Write((byte[])value); }
             else if (value is bool) { writer.Write((bool)value); }
             else if (value is int) { writer.Write((int)value); }
             else if (value is long) { writer.Write((long)value); }

@@ -46,6 +46,7 @@ public class Battle
         TurnStore = new TurnStore(this);
         ComboStore = new ComboStore(this);
         SphereStore = new SphereStore(this);
+        SphereStore.Prepare();
         MeasurementStore = new MeasurementStore(this);
         TakingBox = new TakingBox(this);
         Timer = new BattleTimer(this);

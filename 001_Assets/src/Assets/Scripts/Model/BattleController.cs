@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UniRx;
 
 /// <summary>
 /// クエストのバトル画面のコントローラ.
@@ -24,7 +25,7 @@ public class BattleController : AppController
         resourceService.WillFetch(questProgressData.Stage.AssetBundlePaths.ToList(), 0);
         resourceService.WillFetch(questProgressData.Configuration.AssetBundlePaths, 0);
         SceneManager.LoadScene("Battle", LoadSceneMode.Additive);
-        resourceService.Fetch().Done(() => completion.Invoke(true));
+        resourceService.Fetch().Done(() => Observable.NextFrame().Subscribe(_ => completion.Invoke(true)));
     }
 
     public override void OnLSResume()

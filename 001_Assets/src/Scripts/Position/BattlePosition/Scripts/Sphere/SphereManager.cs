@@ -42,7 +42,6 @@ public class SphereManager : BattleMonoBehaviour
 	public void Prepare()
 	{
 		var store = Battle.SphereStore;
-		store.Prepare();
 
 		var footer = UILayer.Footer;
 		if (Battle.IsMulti) {
