@@ -59,7 +59,7 @@ namespace Player
 			}
 			switch (words[0]) {
 			case "show":
-				Console.Write(Show(words.Length > 1 ? Find(words[1]) : null));
+				Console.Write(Show(words.Length > 1 ? Find(line.Substring(words[0].Length).Trim()) : null));
 				break;
 			case "tap":
 				Send(new[] { words[0], line.Substring(words[0].Length).Trim() }, 1, "OnClick", null);

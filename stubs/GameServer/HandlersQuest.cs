@@ -204,6 +204,33 @@ namespace GameServer
 				"af", new List<object> { StageShape(stage) });
 		}
 
+		// QuestInfosRequest: a DifficultTypeId (0: every difficulty), b StageId. QuestInfosResponse: a QuestInfos (QuestInfoQuestResponse:
+		// b Monsters (a MonsterMaster, b IsBoss), c QuestId, d RewardItems (a ItemMaster, b QualityTypeId)), b StageId.
+		static Dictionary<string, object> QuestInfos(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			int stageId = Int(request, "b"), difficulty = Int(request, "a");
+			var stage = call.Player.Stages.FirstOrDefault(s => s.Id == stageId);
+			if (stage == null) {
+				throw new ApiError(404, "このステージは選べません。");
+			}
+			var quests = stage.Quests.Where(q => difficulty == 0 || q.DifficultTypeId == difficulty)
+				.Select(q => seed.QuestBattles.FirstOrDefault(b => b.QuestId == q.Id)).Where(b => b != null);
+			return Map(
+				"a", List(quests, b => {
+					var enemies = b.Waves.SelectMany(w => w.Enemies).ToList();
+					return Map(
+						"b", List(enemies.GroupBy(e => e.MonsterId), g => {
+							var m = seed.Monster(g.Key);
+							return Map("a", Map("a", m.Id, "b", m.AttributeId, "d", m.Id, "e", m.Name, "f", new Dictionary<string, object>(), "g", m.SizeTypeId,
+								"h", new List<object>()), "b", g.Any(e => e.Boss));
+						}),
+						"c", b.QuestId,
+						"d", List(enemies.Where(e => e.Drop != null).Select(e => e.Drop).GroupBy(d => d.Type + d.ItemId).Select(g => g.First()), d => Map(
+							"a", Map("a", d.ItemId, "b", d.ItemId, "c", d.Name, "d", d.TypeId, "e", State.Plain(d.Params)), "b", 0)));
+				}),
+				"b", stage.Id);
+		}
+
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.
 		static void SpendStamina(Seed seed, Player player, int cost) {
 			int now = State.Now();

@@ -170,5 +170,29 @@ namespace Game.Tests
 			Assert.Equal("1/2", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
 			Assert.Equal(hp, Label(Monster));
 		}
+
+		[Fact]
+		public void QuestInfoShowsTheBossMonstersAndDropsOfEachDifficulty()
+		{
+			const string Info = "Title/L5/QuestInfoPopup/PopUp/";
+			StartNewPlayer(game);
+			OpenStage();
+			var items = Program.Find(Difficulties + "/QuestListItem(Clone)").transform.parent;
+			items.GetChild(1).Find("Quest/InfoButton").gameObject.SendMessage("OnClick");
+			Run("wait 3");
+			Assert.Equal("森の奥", Label(Info + "StageName"));
+			Assert.Equal(new[] { "スタンダード", "エキスパート" }, Labels(Info + "Tab", "Label"));
+			Assert.Equal(new[] { 1, 2, 0 }, Counts(Info + "Scroll View/InfoDetail"));
+
+			Run("tap " + Info + "Tab/0", "wait 2");
+			Assert.Equal(new[] { 1, 1, 1 }, Counts(Info + "Scroll View/InfoDetail"));
+		}
+
+		// Bosses, monsters and items listed in the quest info.
+		static int[] Counts(string detail)
+		{
+			return new[] { "Boss", "Monsters", "Items" }.Select(part => Program.Find(detail + "/" + part).transform.Cast<UnityEngine.Transform>()
+				.Count(t => t.name.EndsWith("(Clone)"))).ToArray();
+		}
 	}
 }
