@@ -44,5 +44,41 @@ namespace Game.Tests
 			Assert.Equal("60", Label("Title/Game/headerObject/RightBG/LunaStone"));
 			Assert.Equal(1, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
 		}
+
+		// The first battle of a new player: the leader (1200 HP, speed 100) against a slime (300 HP, speed 80).
+		static Battle StartBattle(GameFixture game)
+		{
+			StartNewPlayer(game);
+			OpenStage();
+			OpenHelpers(0);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8");
+			return BattleManager.Instance.Battle;
+		}
+
+		static BattleParamKeyMap Param(params object[] pairs)
+		{
+			var map = new System.Collections.Generic.Dictionary<string, object>();
+			for (int i = 0; i < pairs.Length; i += 2) {
+				map[((int)(BattleParamKey)pairs[i]).ToString()] = pairs[i + 1];
+			}
+			return new BattleParamKeyMap(map);
+		}
+
+		[Fact]
+		public void FixedAndMaxHpDamageHealAndWaitFollowTheRules()
+		{
+			var battle = StartBattle(game);
+			var leader = battle.HeroParty.Units[0];
+			var slime = battle.MonsterParty.Units[0];
+			Assert.Equal(300, slime.CurrentMaxHp);
+
+			Assert.Equal(50, BattleUtil.ComputeFixedDamage(leader, slime, Param(BattleParamKey.DmgFixedValue, 50), null).Amount);
+			Assert.Equal(75, BattleUtil.ComputeDamagePerTargetMax(leader, slime, Param(BattleParamKey.DmgPerTargetMax, 0.25f), null).Amount);
+			Assert.Equal(60, BattleUtil.ComputeDamagePerTargetMax(leader, slime, Param(BattleParamKey.DmgPerTargetMax, 0.25f, BattleParamKey.DmgLimit, 60), null).Amount);
+			Assert.Equal(120, BattleUtil.ComputeHealPerMaxAmount(leader, 0.1f));
+			Assert.Equal(1, BattleUtil.ComputeHealPerMaxAmount(slime, 0f));
+			Assert.Equal(5000, BattleUtil.ComputeQuickActionWaitTime(leader));
+			Assert.Equal(6000, BattleUtil.ComputeQuickActionWaitTime(slime));
+		}
 	}
 }
