@@ -218,7 +218,7 @@ namespace GameServer
 				"b", a.AchievementPersent,
 				"c", new List<object>(),
 				"d", a.Id,
-				"e", Map("a", a.ChapterId, "b", a.DisplayOrder, "c", a.Id, "d", false, "e", a.Last, "f", a.Name, "h", a.NamePrefix),
+				"e", AreaConditionParts(a, Map("a", a.ChapterId, "b", a.DisplayOrder, "c", a.Id, "d", false, "e", a.Last, "f", a.Name, "h", a.NamePrefix)),
 				"f", a.Status);
 		}
 

@@ -231,6 +231,20 @@ namespace GameServer
 				"b", stage.Id);
 		}
 
+		// AreaMasterDataResponse "g" PlayAreaCondition (a AreaId, c Id, d Requirements (b ClearedArea, d DayOfWeek), e UnlockItem
+		// (a Count, b ItemId, c Name)) for an area with a play condition.
+		static Dictionary<string, object> AreaConditionParts(Area a, Dictionary<string, object> shape) {
+			var c = a.PlayCondition;
+			if (c != null) {
+				var requirements = Map("b", c.ClearedArea);
+				if (c.DayOfWeek != null) {
+					requirements["d"] = c.DayOfWeek.Cast<object>().ToList();
+				}
+				shape["g"] = Map("a", a.Id, "c", a.Id, "d", requirements, "e", Map("a", c.UnlockItemCount, "b", c.UnlockItemId, "c", c.UnlockItemName ?? string.Empty));
+			}
+			return shape;
+		}
+
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.
 		static void SpendStamina(Seed seed, Player player, int cost) {
 			int now = State.Now();

@@ -326,7 +326,7 @@ namespace GameServer
 		public int Status;
 	}
 
-	public sealed class Area
+	public sealed partial class Area
 	{
 		public int Id;
 		public int ChapterId;

@@ -105,6 +105,21 @@ namespace GameServer
 		public Drop Drop;
 	}
 
+	// What an area needs before it can be played: another area cleared, certain days of the week, an unlock key.
+	public sealed partial class Area
+	{
+		public PlayCondition PlayCondition;
+	}
+
+	public sealed class PlayCondition
+	{
+		public int ClearedArea;
+		public List<int> DayOfWeek;
+		public int UnlockItemId;
+		public int UnlockItemCount;
+		public string UnlockItemName;
+	}
+
 	public sealed partial class Stage
 	{
 		public Dictionary<string, int> StatusMap = new Dictionary<string, int>();

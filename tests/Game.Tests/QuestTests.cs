@@ -194,5 +194,23 @@ namespace Game.Tests
 			return new[] { "Boss", "Monsters", "Items" }.Select(part => Program.Find(detail + "/" + part).transform.Cast<UnityEngine.Transform>()
 				.Count(t => t.name.EndsWith("(Clone)"))).ToArray();
 		}
+
+		[Fact]
+		public void SubStoryTrialAndDemoMenusListTheirAreasAndASubStoryWaitsForItsCondition()
+		{
+			const string Menu = "Title/L2/TrialQuestSelect/AreaAnchor/Tween/Scroll View/grid/EventListItem(Clone)";
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnSubStoryQuestClick", "wait 3", "tap " + Menu + "[0]/uiButton", "wait 3",
+				"tap Title/L2/SubStoryChapterSelect/ListAnchor/Tween/Scroll View/grid/EventListItem(Clone)/uiButton", "wait 3");
+			const string SubStoryArea = "Title/L2/StageSelect/EventChapterListAnchor/Tween/Scroll View/grid/0/";
+			Assert.Equal("在りし日の故郷", Label(SubStoryArea + "chapterLabel"));
+			Assert.False(Program.Find(SubStoryArea + "button").GetComponent<UIButton>().isEnabled);
+
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnSubStoryQuestClick", "wait 3", "tap " + Menu + "[1]/uiButton", "wait 3");
+			Assert.Equal(1, Program.Find("Title/L2/TrialQuestChapterSelect/AreaAnchor/Tween/Scroll View/grid").transform.childCount);
+
+			Run("send Title/Game OnDemoQuestClick", "wait 3");
+			Assert.Equal(new[] { "体験の森" }, Labels("Title/L2/DemoQuestAreaSelect/AreaAnchor/Tween/Scroll View/grid", "TitleLabel"));
+		}
 	}
 }
