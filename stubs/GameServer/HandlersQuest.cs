@@ -245,6 +245,30 @@ namespace GameServer
 			return shape;
 		}
 
+		// QuestRetryRequest: a QuestId, b QuestSessionId, c GameType. QuestRetryResponse: a Wallet. The party carries on for the stage's stones.
+		static Dictionary<string, object> QuestRetry(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			int questId = Int(request, "a");
+			var session = player.QuestSessions.FirstOrDefault(s => s.Id == Str(request, "b") && s.QuestId == questId);
+			var stage = player.Stages.FirstOrDefault(s => s.Quests.Any(q => q.Id == questId));
+			if (session == null || stage == null || stage.ContinueStones <= 0) {
+				throw new ApiError(404, "このクエストは続けられません。");
+			}
+			SpendStones(player, stage.ContinueStones);
+			session.RetryCount++;
+			return Map("a", WalletShape(player));
+		}
+
+		// Free stones go first; too few is the shop's error (1001).
+		static void SpendStones(Player player, int price) {
+			if (player.FreeStone + player.PayStone < price) {
+				throw new ApiError(1001, "ルナストーンが足りません。");
+			}
+			int free = Math.Min(player.FreeStone, price);
+			player.FreeStone -= free;
+			player.PayStone -= price - free;
+		}
+
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.
 		static void SpendStamina(Seed seed, Player player, int cost) {
 			int now = State.Now();
@@ -298,13 +322,7 @@ namespace GameServer
 		// CureStaminaResponse: a Wallet, b Updates. AP back to the maximum for stones (free stones first).
 		static Dictionary<string, object> CureStamina(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
-			int price = call.State.Seed.CureStaminaStones;
-			if (player.FreeStone + player.PayStone < price) {
-				throw new ApiError(1001, "ルナストーンが足りません。");
-			}
-			int free = Math.Min(player.FreeStone, price);
-			player.FreeStone -= free;
-			player.PayStone -= price - free;
+			SpendStones(player, call.State.Seed.CureStaminaStones);
 			player.Stamina = player.MaxStamina;
 			player.StaminaUpdatedAt = State.Now();
 			return Map("a", WalletShape(player), "b", StaminaUpdates(player));

@@ -124,6 +124,8 @@ namespace GameServer
 	{
 		public Dictionary<string, int> StatusMap = new Dictionary<string, int>();
 		public int BestCombo;
+		// Stones for carrying on after the party falls (none: the quest cannot be continued).
+		public int ContinueStones;
 	}
 
 	public sealed partial class Player

@@ -80,5 +80,26 @@ namespace Game.Tests
 			Assert.Equal(5000, BattleUtil.ComputeQuickActionWaitTime(leader));
 			Assert.Equal(6000, BattleUtil.ComputeQuickActionWaitTime(slime));
 		}
+
+		[Fact]
+		public void AFallenPartyCarriesOnForStonesAndGivingUpEndsTheQuest()
+		{
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "tap Title/L2/MainStoryChapterAreaSelect/AreaAnchor/Tween/Chapter1/Areas/2/button", "wait 3",
+				"tap Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest", "wait 3");
+			OpenHelpers(0);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8",
+				"tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 200");
+			Assert.Equal("ルナストーンを5個使用して\n回復しますか？\n(現在の所持個数50個)", Label("Popup/Window/Message"));
+
+			Run("tap Popup/Window/OKButton", "wait 5");
+			Assert.Equal(45, UserService.Instance.Player.Wallet.Count);
+			Assert.Equal("1200", Label("Title/UnitManager/Hero/1/unitNav/hpGauge/label"));
+
+			Run("tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 200", "tap Popup/Window/CancelButton", "wait 20",
+				"tap Battle/BattleManager/uiLayer/gameOverAnimation", "wait 8");
+			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(new[] { "湖畔" }, Labels("Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid", "TitleLabel"));
+		}
 	}
 }

@@ -27,7 +27,7 @@ namespace Game.Tests
 			return go.GetComponent<UILabel>().text;
 		}
 
-		static string[] Labels(string grid, string label)
+		internal static string[] Labels(string grid, string label)
 		{
 			var go = Program.Find(grid);
 			Assert.True(go != null, "missing " + grid);

@@ -279,6 +279,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
             {
                 // 撤退ボタンを復帰
                 UILayer.BattleMenu.SetLock(false);
+                UILayer.Footer.Unlock();
 
                 // 再開
                 TurnManager.RetryWave();
