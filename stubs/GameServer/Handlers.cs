@@ -235,8 +235,10 @@ namespace GameServer
 				"k", s.Name,
 				"m", List(s.Quests, q => Map("a", q.Cost, "b", q.DifficultTypeId, "c", q.Id, "d", s.Id, "e", q.WaveCount)),
 				"s", s.ContinueStones > 0,
+				"u", List(s.ScoreBonuses, b => (object)b.Id),
 				"v", s.ContinueStones);
-			return Map("a", s.Id, "b", master, "d", s.Status, "e", s.StatusMap.ToDictionary(e => e.Key, e => (object)e.Value));
+			return Map("a", s.Id, "b", master, "d", s.Status, "e", s.StatusMap.ToDictionary(e => e.Key, e => (object)e.Value),
+				"f", s.ScoreBonuses.Where(b => s.BestScore >= b.Point).Select(b => (object)b.Id).ToList(), "g", s.BestScore);
 		}
 
 		static Dictionary<string, object> ItemShape(Item item) {

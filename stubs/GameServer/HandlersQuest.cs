@@ -113,6 +113,11 @@ namespace GameServer
 				return Map("c", area.Id, "d", area.Name, "g", new List<object>(), "j", List(player.Items, ItemShape), "n", new List<object>(), "u", new List<object>());
 			}
 			var battle = seed.QuestBattles.First(b => b.QuestId == questId);
+			if (stage.ScoreBonuses.Count > 0) {
+				object data;
+				var score = request.TryGetValue("j", out data) ? data as Dictionary<string, object> : null;
+				stage.BestScore = Math.Max(stage.BestScore, score == null ? 0 : Int(score, "damage_total") + 100 * Int(score, "combo_max"));
+			}
 			stage.StatusMap[stage.Quests.First(q => q.Id == questId).DifficultTypeId.ToString()] = 2;
 			stage.Status = Math.Max(stage.Status, 2);
 			var areaStages = player.Stages.Where(s => s.AreaId == area.Id).ToList();
@@ -267,6 +272,36 @@ namespace GameServer
 			int free = Math.Min(player.FreeStone, price);
 			player.FreeStone -= free;
 			player.PayStone -= price - free;
+		}
+
+		// StageScoreRankingsRequest: a StageId. StageScoreRankingsResponse: a Rankings (RankingResponse: b Name, c Point, d Rank,
+		// e UserId, f LeaderUnitMasterId, g Level, h RealmId, i Degree).
+		static Dictionary<string, object> StageScoreRankings(Call call, Dictionary<string, object> request) {
+			int stageId = Int(request, "a");
+			return Map("a", call.State.ScoreRanking(stageId).Select((p, i) => (object)Map(
+				"b", p.Name,
+				"c", p.Stages.First(s => s.Id == stageId).BestScore,
+				"d", i + 1,
+				"e", p.Id,
+				"f", p.Leader == null ? 0 : p.Leader.MasterId,
+				"g", p.Rank,
+				"h", p.RealmId,
+				"i", DegreeShape(p.Degree))).ToList());
+		}
+
+		// StageScoreBonusesRequest: a StageId. StageScoreBonusesResponse: a Bonuses (ScoreAchievementBonusResponse: a Count, b Id,
+		// c Item, d NecessaryPointText, e Rank).
+		static Dictionary<string, object> StageScoreBonuses(Call call, Dictionary<string, object> request) {
+			var stage = call.Player.Stages.FirstOrDefault(s => s.Id == Int(request, "a"));
+			if (stage == null) {
+				throw new ApiError(404, "このステージは選べません。");
+			}
+			return Map("a", List(stage.ScoreBonuses, b => Map(
+				"a", b.Count,
+				"b", b.Id,
+				"c", Map("a", b.ItemId, "b", b.ItemId, "c", b.ItemName, "d", b.ItemTypeId),
+				"d", b.Point.ToString("N0") + "pt以上",
+				"e", b.Rank)));
 		}
 
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.

@@ -11,6 +11,12 @@ namespace GameServer
 			return players.Where(p => p != player && !player.FriendIds.Contains(p.Id)).OrderByDescending(p => p.Rank);
 		}
 
+		// The players who scored on the stage, the best first.
+		public IEnumerable<Player> ScoreRanking(int stageId) {
+			return players.Where(p => p.Stages.Any(s => s.Id == stageId && s.BestScore > 0))
+				.OrderByDescending(p => p.Stages.First(s => s.Id == stageId).BestScore);
+		}
+
 		public Player FindPlayer(string id) {
 			return players.FirstOrDefault(p => p.Id == id);
 		}
@@ -105,6 +111,17 @@ namespace GameServer
 		public Drop Drop;
 	}
 
+	public sealed class ScoreBonus
+	{
+		public int Id;
+		public string Rank;
+		public int Point;
+		public int ItemTypeId;
+		public int ItemId;
+		public string ItemName;
+		public int Count;
+	}
+
 	// What an area needs before it can be played: another area cleared, certain days of the week, an unlock key.
 	public sealed partial class Area
 	{
@@ -126,6 +143,9 @@ namespace GameServer
 		public int BestCombo;
 		// Stones for carrying on after the party falls (none: the quest cannot be continued).
 		public int ContinueStones;
+		// A score stage ranks its players by their best score and gives bonuses at the score ranks.
+		public List<ScoreBonus> ScoreBonuses = new List<ScoreBonus>();
+		public int BestScore;
 	}
 
 	public sealed partial class Player

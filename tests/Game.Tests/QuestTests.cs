@@ -212,5 +212,18 @@ namespace Game.Tests
 			Run("send Title/Game OnDemoQuestClick", "wait 3");
 			Assert.Equal(new[] { "体験の森" }, Labels("Title/L2/DemoQuestAreaSelect/AreaAnchor/Tween/Scroll View/grid", "TitleLabel"));
 		}
+
+		[Fact]
+		public void AScoreStageShowsItsRankingAndScoreBonuses()
+		{
+			const string Panel = "Title/L2/StageScoreRankingPanel/";
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "tap " + Areas + "1/button", "wait 3", "tap " + Stages + "/QuestListItem(Clone)/Quest/Button", "wait 3");
+			Assert.Equal("0pt", Label(Panel + "rankingList/scoreLabel"));
+			Assert.Equal("ボブ", Label(Panel + "rankingList/rankingScrollView/table/0000/nameLabel"));
+			Assert.Equal("2,400pt", Label(Panel + "rankingList/rankingScrollView/table/0000/pointLabel"));
+			Assert.Equal(new[] { "ルナストーンx5", "ゼルx1,000" }, Labels(Panel + "bonusList/scrollView/table", "itemLabel"));
+			Assert.Equal(new[] { "3,000pt以上", "1,500pt以上" }, Labels(Panel + "bonusList/scrollView/table", "pointLabel"));
+		}
 	}
 }
