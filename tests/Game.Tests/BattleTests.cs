@@ -101,5 +101,28 @@ namespace Game.Tests
 			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(new[] { "湖畔" }, Labels("Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid", "TitleLabel"));
 		}
+
+		[Fact]
+		public void ChainsLastWhileEveryActionChainsAndCombosFeedTheMeasurement()
+		{
+			var battle = StartBattle(game);
+			var leader = battle.HeroParty.Units[0];
+			var combo = battle.ComboStore;
+			combo.ClearChain();
+			Assert.False(combo.IsChainable);
+
+			combo.IncrementChain(leader, true);
+			combo.IncrementChain(leader, true);
+			Assert.Equal(1, combo.ChainCount);
+			Assert.True(combo.IsChainable);
+			combo.IncrementChain(leader, false);
+			Assert.False(combo.IsChainable);
+
+			combo.ClearCombo();
+			combo.IncrementCombo(3);
+			combo.IncrementCombo();
+			Assert.Equal(4, combo.ComboCount);
+			Assert.True(battle.MeasurementStore.MaxComboCount >= 4);
+		}
 	}
 }
