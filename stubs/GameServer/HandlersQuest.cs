@@ -11,7 +11,7 @@ namespace GameServer
 
 		// QuestStartRequest: b GameType, h QuestId (companions and party are the client's business here).
 		// QuestStartResponse: a Ailments, b DropItems, c Enemies, d FeverMode, e HelpedAt, f MultiUsers, h QuestSessionId,
-		// j Updates, k Waves, l BattleRegulation, n BattleStage. The quest's waves and enemies from the seed; each enemy's drop
+		// j Updates, k Waves, l BattleRegulation, n BattleStage. The status effects, the quest's waves and enemies from the seed; each enemy's drop
 		// is decided here by its rate and kept in the session with the coins for the result.
 		static Dictionary<string, object> QuestStart(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
@@ -46,7 +46,7 @@ namespace GameServer
 			}
 
 			return Map(
-				"a", new List<object>(),
+				"a", List(seed.Ailments, a => Map("a", a.Grade, "b", a.Id, "c", State.Plain(a.Parameters), "d", a.SeriesId, "e", a.TypeId)),
 				"b", List(session.Drops, d => DropShape(d.Drop, d.EnemyId)),
 				"c", enemies,
 				"d", 0,

@@ -27,11 +27,22 @@ namespace GameServer
 		public int CureStaminaStones;
 		public int FirstMeetingStones;
 		public List<Monster> Monsters;
+		public List<AilmentMaster> Ailments;
 		public List<QuestBattle> QuestBattles;
 
 		public Monster Monster(int id) {
 			return Monsters.First(m => m.Id == id);
 		}
+	}
+
+	// A status effect the battle knows (series: poison 1, attack up 10, attack down 16 ...; type: ailment 1, buff 2, debuff 3).
+	public sealed class AilmentMaster
+	{
+		public int Id;
+		public int SeriesId;
+		public int TypeId;
+		public int Grade;
+		public Dictionary<string, object> Parameters;
 	}
 
 	// The enemies of a quest wave by wave, and what clearing it gives.

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 using static Game.Tests.QuestTests;
 
@@ -123,6 +124,31 @@ namespace Game.Tests
 			combo.IncrementCombo();
 			Assert.Equal(4, combo.ComboCount);
 			Assert.True(battle.MeasurementStore.MaxComboCount >= 4);
+		}
+
+		static Ailment Effect(int id, int turn)
+		{
+			return Ailment.Create(id, Param(BattleParamKey.Turn, turn));
+		}
+
+		[Fact]
+		public void AilmentsOverrideTheirSeriesBuffsStackToThreeAndTheOppositeDebuffCancelsOne()
+		{
+			StartBattle(game);
+			var effects = new System.Collections.Generic.List<Ailment>();
+			effects.Merge(Effect(1, 3));
+			effects.Merge(Effect(1, 5));
+			Assert.Single(effects);
+			Assert.Equal(5, effects[0].Turn);
+
+			for (int i = 0; i < 4; i++) {
+				effects.Merge(Effect(10, 3));
+			}
+			Assert.Equal(3, effects.WhereBySeries(AilmentSeries.BuffAttack).Count());
+
+			effects.Merge(Effect(16, 2));
+			Assert.Equal(2, effects.WhereBySeries(AilmentSeries.BuffAttack).Count());
+			Assert.Empty(effects.WhereBySeries(AilmentSeries.DebuffAttack));
 		}
 	}
 }
