@@ -41,9 +41,11 @@ namespace Game.Tests
 			}
 		}
 
+		// A new player at the my page; the battles' dice start the same every time.
 		internal static void StartNewPlayer(GameFixture game)
 		{
 			game.Relaunch(false);
+			UnityEngine.Random.InitState(1);
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 		}
 
