@@ -28,6 +28,8 @@ namespace Game.Tests
 
 			Run("tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 90");
 			Assert.Equal("2/2", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+			Assert.Equal("55", Label("Battle/BattleManager/uiLayer/header/coinCounter/label"));
+			Assert.Equal("1", Label("Battle/BattleManager/uiLayer/header/boxCounter/label"));
 			Run("tap Battle/L4/questClear(Clone)", "wait 10");
 			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal("森の奥", Label(Result + "Result/QuestTitle"));

@@ -327,11 +327,26 @@ public class UnitActor : BattleMonoBehaviour
 		}
 		Unit.ChangeStateForce(global::Unit.State.WaitDeath);
 		Marker.HideAll(true);
+		TakeDrops();
 		if (!isActiveAndEnabled) {
 			OnDeathFinished();
 			return;
 		}
 		Animation.Death().Done(() => StartCoroutine(DeathFadeCoroutine()));
+	}
+
+	/// <summary>
+	/// 倒した敵のドロップを宝箱に入れる.
+	/// </summary>
+	void TakeDrops()
+	{
+		if (Unit.IsPlayerSide || Unit.DropItem == null) {
+			return;
+		}
+		Unit.DropItem.DropItems.ForEach(Battle.TakingBox.Add);
+		UILayer.Header.CoinCounter.Set(Battle.TakingBox.CoinCount);
+		UILayer.Header.BoxCounter.Set(Battle.TakingBox.DropItems.Count);
+		UILayer.Header.UnitCounter.Set(Battle.TakingBox.ArtEggs.Count);
 	}
 
 	IEnumerator DeathFadeCoroutine()
