@@ -214,11 +214,13 @@ namespace GameServer
 
 		static Dictionary<string, object> AreaShape(Area a) {
 			return Map(
-				"a", new List<object>(),
+				"a", a.AchievedClearBonusIds.Cast<object>().ToList(),
 				"b", a.AchievementPersent,
-				"c", new List<object>(),
+				"c", List(a.ClearBonuses, b => Map("a", a.Id, "b", b.Count, "c", b.Id, "d", Map("a", b.ItemId, "b", b.ItemId, "c", b.ItemName, "d", b.ItemTypeId),
+					"e", b.Percentage)),
 				"d", a.Id,
-				"e", AreaConditionParts(a, Map("a", a.ChapterId, "b", a.DisplayOrder, "c", a.Id, "d", false, "e", a.Last, "f", a.Name, "h", a.NamePrefix)),
+				"e", AreaConditionParts(a, Map("a", a.ChapterId, "b", a.DisplayOrder, "c", a.Id, "d", a.ClearBonuses.Count > 0, "e", a.Last, "f", a.Name,
+					"h", a.NamePrefix)),
 				"f", a.Status);
 		}
 

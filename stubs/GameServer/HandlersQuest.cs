@@ -96,8 +96,9 @@ namespace GameServer
 		// (now and after each rank-up), n NewUnits, q NextExps (now and after each rank-up), t Title, u UpdatedUnits (the party's, with
 		// the exp they got), v Updates, w UserExp (before the gain), aa MultiResult (the helper, whether a friend request can go
 		// to them, luna stones for a first meeting), af UpdatedStages.
-		// A retire or a loss only ends the session. A clear gives the quest's and the enemies' coins with the combo bonus (2% a combo up to 50), the drops, the player's and
-		// the party's exp, and marks the difficulty cleared.
+		// A retire or a loss only ends the session. A clear gives the quest's and the enemies' coins with the combo bonus (2% a combo
+		// up to 50), the drops, the player's and the party's exp, the area's clear bonuses (stones or coins) that its achievement
+		// reaches, and marks the difficulty cleared.
 		static Dictionary<string, object> QuestResult(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var seed = call.State.Seed;
@@ -122,6 +123,14 @@ namespace GameServer
 			stage.Status = Math.Max(stage.Status, 2);
 			var areaStages = player.Stages.Where(s => s.AreaId == area.Id).ToList();
 			area.AchievementPersent = 100 * areaStages.Count(s => s.Status >= 2) / areaStages.Count;
+			foreach (var bonus in area.ClearBonuses.Where(b => b.Percentage <= area.AchievementPersent && !area.AchievedClearBonusIds.Contains(b.Id))) {
+				area.AchievedClearBonusIds.Add(bonus.Id);
+				if (bonus.ItemTypeId == 1) {
+					player.FreeStone += bonus.Count;
+				} else {
+					player.Coin += bonus.Count;
+				}
+			}
 
 			int maxCombo = Int(request, "d");
 			float comboRate = 1f + Math.Min(maxCombo, 50) * 0.02f;
@@ -180,7 +189,7 @@ namespace GameServer
 				}
 			}
 			return Map(
-				"a", new List<object>(),
+				"a", area.AchievedClearBonusIds.Cast<object>().ToList(),
 				"b", area.AchievementPersent,
 				"c", area.Id,
 				"d", area.Name,

@@ -137,6 +137,19 @@ namespace GameServer
 	public sealed partial class Area
 	{
 		public PlayCondition PlayCondition;
+		// Given once the area's achievement (its stages cleared, in percent) reaches each bonus's percentage.
+		public List<ClearBonus> ClearBonuses = new List<ClearBonus>();
+		public List<int> AchievedClearBonusIds = new List<int>();
+	}
+
+	public sealed class ClearBonus
+	{
+		public int Id;
+		public int Percentage;
+		public int ItemTypeId;
+		public int ItemId;
+		public string ItemName;
+		public int Count;
 	}
 
 	public sealed class PlayCondition

@@ -18,7 +18,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AutoPlaysTheQuestToItsResultWithCoinsRankUpAndHelper()
+		public void AutoPlaysTheQuestToItsResultWithCoinsRankUpHelperAndAreaBonus()
 		{
 			StartNewPlayer(game);
 			OpenStage();
@@ -43,7 +43,8 @@ namespace Game.Tests
 			Run("tap Title/L5/MultiFriendPopup/okButton", "wait 3", "tap " + Result + "Button/EndButton", "wait 5");
 
 			Assert.Equal("2", Label("Title/Game/headerObject/Rank/Number"));
-			Assert.Equal((1000 + coin).ToString("N0"), Label("Title/Game/headerObject/RightBG/Mira"));
+			Assert.Equal((1000 + coin + 500).ToString("N0"), Label("Title/Game/headerObject/RightBG/Mira"));
+			Assert.Equal("達成率 50%", Label("Title/L2/StageSelect/AreaInformationAnchor/achievementLabel"));
 			Assert.Equal("60", Label("Title/Game/headerObject/RightBG/LunaStone"));
 			Assert.Equal(1, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
 		}

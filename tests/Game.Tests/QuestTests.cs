@@ -74,6 +74,9 @@ namespace Game.Tests
 
 			Run("tap " + Areas + "1/button", "wait 3");
 			Assert.Equal("始まりの森", Label("Title/L2/StageSelect/AreaInformationAnchor/areaTitleLabel"));
+			Assert.Equal("達成率 0%", Label("Title/L2/StageSelect/AreaInformationAnchor/achievementLabel"));
+			Run("send Title/L2/StageSelect/AreaInformationAnchor OnMissionClick", "wait 2");
+			Assert.Equal(new[] { "ゼルx500", "ルナストーンx5" }, Labels("Title/L5/MissionPopUp/grid", "itemLabel"));
 			Assert.Equal(new[] { "森の奥", "森の入口" }, Labels(Stages, "TitleLabel"));
 			Assert.Equal(new[] { "ゴブリン", "スライム" }, Labels(Stages, "EnemyName"));
 
