@@ -313,6 +313,25 @@ namespace GameServer
 				"e", b.Rank)));
 		}
 
+		// UseUnlockQuestItemRequest: a AreaId. UseUnlockQuestItemResponse: a LastQuestUnlockedAt, b LastUnlockAreaId, c Updates,
+		// d LastUnlockAvailableMinutes. The area's keys open it for the key's minutes (the area opened before closes).
+		static Dictionary<string, object> UseUnlockQuestItem(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			var area = player.Areas.FirstOrDefault(a => a.Id == Int(request, "a"));
+			var condition = area == null ? null : area.PlayCondition;
+			if (condition == null || condition.UnlockItemId == 0) {
+				throw new ApiError(404, "このエリアは鍵で開けられません。");
+			}
+			var key = player.Items.FirstOrDefault(i => i.Type == "unlock_quest_item" && i.Id == condition.UnlockItemId);
+			if (key == null || key.Count < condition.UnlockItemCount) {
+				throw new ApiError(400, condition.UnlockItemName + "が不足しています。");
+			}
+			key.Count -= condition.UnlockItemCount;
+			player.LastUnlockAreaId = area.Id;
+			player.LastQuestUnlockedAt = State.Now();
+			return Map("a", player.LastQuestUnlockedAt, "b", area.Id, "c", new List<object>(), "d", State.Plain(key.Params)["available_minute"]);
+		}
+
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.
 		static void SpendStamina(Seed seed, Player player, int cost) {
 			int now = State.Now();

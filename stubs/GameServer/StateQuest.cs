@@ -176,6 +176,9 @@ namespace GameServer
 	{
 		public List<string> FriendIds = new List<string>();
 		public List<string> MetPlayerIds = new List<string>();
+		// The area last opened with a key, until when (opened at + minutes).
+		public int LastUnlockAreaId;
+		public int LastQuestUnlockedAt;
 
 		public Unit Leader {
 			get { return CurrentParty == null ? null : FindUnit(CurrentParty.LeaderId); }

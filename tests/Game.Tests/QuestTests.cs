@@ -230,5 +230,22 @@ namespace Game.Tests
 			Assert.Equal(new[] { "ルナストーンx5", "ゼルx1,000" }, Labels(Panel + "bonusList/scrollView/table", "itemLabel"));
 			Assert.Equal(new[] { "3,000pt以上", "1,500pt以上" }, Labels(Panel + "bonusList/scrollView/table", "pointLabel"));
 		}
+
+		[Fact]
+		public void AKeyOpensALockedWeekAreaForItsMinutes()
+		{
+			const string Week = "/AreaAnchor/Tween/Scroll View/grid";
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnWeekQuestClick", "wait 3");
+			Assert.Equal(2, Program.Find("Title/L2/WeekQuestAreaSelect" + Week).transform.childCount);
+
+			Run("tap Title/L2/WeekQuestAreaSelect" + Week + "/EventListItem(Clone)[1]/uiButton", "wait 3",
+				"tap Title/L2/UnlockQuestAreaSelect" + Week + "/EventListItem(Clone)/uiButton", "wait 2");
+			Assert.Equal("現在銀の鍵を2個所持しています\n鍵を1個使用して\nクエストを解放しますか？\n挑戦可能時間：15分", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal(3, Program.Find("Title/L2/WeekQuestAreaSelect[1]" + Week).transform.childCount);
+			Assert.Equal("あと15分", Labels("Title/L2/WeekQuestAreaSelect[1]" + Week, "timeLabel")[0]);
+			Assert.Equal(14, UserService.Instance.Player.UnlockQuestInformation.LastUnlockAreaId);
+		}
 	}
 }
