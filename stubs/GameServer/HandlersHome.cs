@@ -105,9 +105,9 @@ namespace GameServer
 				"i", t.ShortName);
 		}
 
-		// CampaignListResponse: a QuestCampaigns, b TrainingCampaigns, c LunaStoneCampaigns (none are running).
+		// CampaignListResponse: a QuestCampaigns, b TrainingCampaigns, c LunaStoneCampaigns (the seed's quest campaigns).
 		static Dictionary<string, object> CampaignList(Call call, Dictionary<string, object> request) {
-			return Map("a", new List<object>(), "b", new List<object>(), "c", new List<object>());
+			return Map("a", List(call.State.Seed.QuestCampaigns, QuestCampaignShape), "b", new List<object>(), "c", new List<object>());
 		}
 
 		// LoginBonusResponse: a CheckedAt, b LoginBonuses (none are offered), c BuyableLoginBonusItem.

@@ -11,8 +11,9 @@ namespace GameServer
 
 		// QuestStartRequest: b GameType, h QuestId (companions and party are the client's business here).
 		// QuestStartResponse: a Ailments, b DropItems, c Enemies, d FeverMode, e HelpedAt, f MultiUsers, h QuestSessionId,
-		// j Updates, k Waves, l BattleRegulation, n BattleStage. The status effects, the quest's waves and enemies from the seed; each enemy's drop
-		// is decided here by its rate and kept in the session with the coins for the result.
+		// j Updates, k Waves, l BattleRegulation, n BattleStage. The AP is halved by a running campaign for the chapter's type. The
+		// status effects, the quest's waves and enemies come from the seed; each enemy's drop is decided here by its rate and kept
+		// in the session with the coins for the result.
 		static Dictionary<string, object> QuestStart(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var seed = call.State.Seed;
@@ -23,7 +24,9 @@ namespace GameServer
 				throw new ApiError(404, "このクエストは選べません。");
 			}
 			var quest = stage.Quests.First(q => q.Id == questId);
-			SpendStamina(seed, player, quest.Cost);
+			var chapter = player.Chapters.First(c => c.Id == player.Areas.First(a => a.Id == stage.AreaId).ChapterId);
+			bool half = seed.QuestCampaigns.Any(c => c.TypeId == 1 && c.IsRunning(State.Now()) && c.TargetQuestTypes.Contains(chapter.Type));
+			SpendStamina(seed, player, half ? (quest.Cost + 1) / 2 : quest.Cost);
 
 			var session = new QuestSession { Id = Guid.NewGuid().ToString("N"), QuestId = questId, GameType = Int(request, "b") };
 			player.QuestSessions.RemoveAll(s => s.GameType == session.GameType);
@@ -330,6 +333,11 @@ namespace GameServer
 			player.LastUnlockAreaId = area.Id;
 			player.LastQuestUnlockedAt = State.Now();
 			return Map("a", player.LastQuestUnlockedAt, "b", area.Id, "c", new List<object>(), "d", State.Plain(key.Params)["available_minute"]);
+		}
+
+		// QuestCampaignResponse: a BeginAt, b EndAt, c Name, d TargetQuestType, e TypeId.
+		static Dictionary<string, object> QuestCampaignShape(QuestCampaign c) {
+			return Map("a", c.BeginAt, "b", c.EndAt, "c", c.Name, "d", c.TargetQuestTypes.Cast<object>().ToList(), "e", c.TypeId);
 		}
 
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.

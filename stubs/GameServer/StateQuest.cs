@@ -28,10 +28,25 @@ namespace GameServer
 		public int FirstMeetingStones;
 		public List<Monster> Monsters;
 		public List<AilmentMaster> Ailments;
+		public List<QuestCampaign> QuestCampaigns = new List<QuestCampaign>();
 		public List<QuestBattle> QuestBattles;
 
 		public Monster Monster(int id) {
 			return Monsters.First(m => m.Id == id);
+		}
+	}
+
+	// A quest campaign for the chapters of some types (type 1: the quests cost half their AP, rounded up).
+	public sealed class QuestCampaign
+	{
+		public string Name;
+		public int TypeId;
+		public List<int> TargetQuestTypes;
+		public int BeginAt;
+		public int EndAt;
+
+		public bool IsRunning(int now) {
+			return BeginAt <= now && now < EndAt;
 		}
 	}
 

@@ -247,5 +247,20 @@ namespace Game.Tests
 			Assert.Equal("あと15分", Labels("Title/L2/WeekQuestAreaSelect[1]" + Week, "timeLabel")[0]);
 			Assert.Equal(14, UserService.Instance.Player.UnlockQuestInformation.LastUnlockAreaId);
 		}
+
+		[Fact]
+		public void AHalfApCampaignHalvesTheCostOfTheWeekQuests()
+		{
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnWeekQuestClick", "wait 3",
+				"tap Title/L2/WeekQuestAreaSelect/AreaAnchor/Tween/Scroll View/grid/EventListItem(Clone)[0]/uiButton", "wait 3");
+			Assert.Equal("曜日の遺跡", Label("Title/L2/StageSelect/AreaInformationAnchor/areaTitleLabel"));
+			Assert.Equal("3", Label(Difficulties + "/QuestListItem(Clone)/Quest/Stamina/Label"));
+
+			OpenHelpers(0);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 5");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(17, UserService.Instance.Player.CurrentStamina);
+		}
 	}
 }
