@@ -1,6 +1,7 @@
 using System.Linq;
 using Xunit;
 using static Game.Tests.QuestTests;
+using Program = Player.Program;
 
 namespace Game.Tests
 {
@@ -152,6 +153,19 @@ namespace Game.Tests
 			effects.Merge(Effect(16, 2));
 			Assert.Equal(2, effects.WhereBySeries(AilmentSeries.BuffAttack).Count());
 			Assert.Empty(effects.WhereBySeries(AilmentSeries.DebuffAttack));
+		}
+
+		[Fact]
+		public void SpeedAndAutoButtonsSetTheBattleTimer()
+		{
+			var battle = StartBattle(game);
+			Assert.False(battle.Timer.IsHighSpeed);
+			Run("tap Battle/BattleManager/uiLayer/header/speedButton/button", "wait 1");
+			Assert.True(battle.Timer.IsHighSpeed);
+			Run("tap Battle/BattleManager/uiLayer/header/speedButton/button", "tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 1");
+			Assert.False(battle.Timer.IsHighSpeed);
+			Assert.True(battle.Timer.IsAuto);
+			Assert.False(Program.Find("Battle/BattleManager/uiLayer/footer/turnOverlay/attackButton").GetComponent<UIButton>().isEnabled);
 		}
 	}
 }
