@@ -90,7 +90,7 @@ namespace GameServer
 				"d", player.MigrationCode,
 				"e", List(player.Parties, PartyShape),
 				"f", call.State.Seed.ServerVersion,
-				"g", List(player.Stages, StageShape),
+				"g", List(player.Stages, s => StageShape(call.State.Seed, s)),
 				"h", List(player.Units, u => UnitShape(call.State.Seed, u)),
 				"i", UserShape(call.State.Seed, player));
 		}

@@ -218,7 +218,7 @@ namespace GameServer
 					Map("a", "stamina", "b", player.Stamina) },
 				"w", userExp,
 				"aa", multiResult,
-				"af", new List<object> { StageShape(stage) });
+				"af", new List<object> { StageShape(seed, stage) });
 		}
 
 		// QuestInfosRequest: a DifficultTypeId (0: every difficulty), b StageId. QuestInfosResponse: a QuestInfos (QuestInfoQuestResponse:
@@ -338,6 +338,15 @@ namespace GameServer
 		// QuestCampaignResponse: a BeginAt, b EndAt, c Name, d TargetQuestType, e TypeId.
 		static Dictionary<string, object> QuestCampaignShape(QuestCampaign c) {
 			return Map("a", c.BeginAt, "b", c.EndAt, "c", c.Name, "d", c.TargetQuestTypes.Cast<object>().ToList(), "e", c.TypeId);
+		}
+
+		// The stage with its NPC helpers: UserStageResponse "c" NpcList (NonPlayerCharacterResponse: a LeaderUnit, b QuestId, c HelperUnit).
+		static Dictionary<string, object> StageShape(Seed seed, Stage s) {
+			var shape = StageShape(s);
+			if (s.Npcs.Count > 0) {
+				shape["c"] = List(s.Npcs, n => Map("a", UnitShape(seed, n.Unit), "b", n.QuestId, "c", UnitShape(seed, n.Unit)));
+			}
+			return shape;
 		}
 
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.

@@ -137,6 +137,12 @@ namespace GameServer
 		public Drop Drop;
 	}
 
+	public sealed class Npc
+	{
+		public int QuestId;
+		public Unit Unit;
+	}
+
 	public sealed class ScoreBonus
 	{
 		public int Id;
@@ -185,6 +191,8 @@ namespace GameServer
 		// A score stage ranks its players by their best score and gives bonuses at the score ranks.
 		public List<ScoreBonus> ScoreBonuses = new List<ScoreBonus>();
 		public int BestScore;
+		// Helpers of the stage's quests that are not players (a trial stage offers only these).
+		public List<Npc> Npcs = new List<Npc>();
 	}
 
 	public sealed partial class Player

@@ -262,5 +262,22 @@ namespace Game.Tests
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(17, UserService.Instance.Player.CurrentStamina);
 		}
+
+		[Fact]
+		public void ATrialTowerQuestOffersItsNpcHelpersAndStarts()
+		{
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnSubStoryQuestClick", "wait 3",
+				"tap Title/L2/TrialQuestSelect/AreaAnchor/Tween/Scroll View/grid/EventListItem(Clone)[1]/uiButton", "wait 3",
+				"tap Title/L2/TrialQuestChapterSelect/AreaAnchor/Tween/Scroll View/grid/EventListItem(Clone)/uiButton", "wait 3",
+				"tap Title/L2/StageSelect/EventChapterListAnchor/Tween/Scroll View/grid/0/button", "wait 3",
+				"tap Title/L2/StageSelect[1]/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest", "wait 3");
+			Assert.Equal(new[] { "聖女セシリア", "盾騎士ガルド" }, Labels(Helpers, "Name"));
+
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3");
+			Assert.Equal("塔の入口", Label("Title/L2/PartySelect/tween/Title/Label"));
+			Run("send Title/L2/PartySelect OnQuestStartClick", "wait 8");
+			Assert.Equal("1/3", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+		}
 	}
 }
