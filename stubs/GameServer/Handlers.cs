@@ -229,11 +229,13 @@ namespace GameServer
 
 		static Dictionary<string, object> AreaShape(Area a) {
 			return Map(
-				"a", new List<object>(),
+				"a", a.AchievedClearBonusIds.Cast<object>().ToList(),
 				"b", a.AchievementPersent,
-				"c", new List<object>(),
+				"c", List(a.ClearBonuses, b => Map("a", a.Id, "b", b.Count, "c", b.Id, "d", Map("a", b.ItemId, "b", b.ItemId, "c", b.ItemName, "d", b.ItemTypeId),
+					"e", b.Percentage)),
 				"d", a.Id,
-				"e", Map("a", a.ChapterId, "b", a.DisplayOrder, "c", a.Id, "d", false, "e", a.Last, "f", a.Name, "h", a.NamePrefix),
+				"e", AreaConditionParts(a, Map("a", a.ChapterId, "b", a.DisplayOrder, "c", a.Id, "d", a.ClearBonuses.Count > 0, "e", a.Last, "f", a.Name,
+					"h", a.NamePrefix)),
 				"f", a.Status);
 		}
 
@@ -248,8 +250,12 @@ namespace GameServer
 				"i", s.Last,
 				"j", s.MaskId,
 				"k", s.Name,
-				"m", List(s.Quests, q => Map("a", q.Cost, "b", q.DifficultTypeId, "c", q.Id, "d", s.Id, "e", q.WaveCount)));
-			return Map("a", s.Id, "b", master, "d", s.Status, "e", s.StatusMap.ToDictionary(e => e.Key, e => (object)e.Value));
+				"m", List(s.Quests, q => Map("a", q.Cost, "b", q.DifficultTypeId, "c", q.Id, "d", s.Id, "e", q.WaveCount)),
+				"s", s.ContinueStones > 0,
+				"u", List(s.ScoreBonuses, b => (object)b.Id),
+				"v", s.ContinueStones);
+			return Map("a", s.Id, "b", master, "d", s.Status, "e", s.StatusMap.ToDictionary(e => e.Key, e => (object)e.Value),
+				"f", s.ScoreBonuses.Where(b => s.BestScore >= b.Point).Select(b => (object)b.Id).ToList(), "g", s.BestScore);
 		}
 
 		static Dictionary<string, object> ItemShape(Item item) {

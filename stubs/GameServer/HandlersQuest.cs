@@ -11,8 +11,9 @@ namespace GameServer
 
 		// QuestStartRequest: b GameType, h QuestId (companions and party are the client's business here).
 		// QuestStartResponse: a Ailments, b DropItems, c Enemies, d FeverMode, e HelpedAt, f MultiUsers, h QuestSessionId,
-		// j Updates, k Waves, l BattleRegulation, n BattleStage. The quest's waves and enemies from the seed; each enemy's drop
-		// is decided here by its rate and kept in the session with the coins for the result.
+		// j Updates, k Waves, l BattleRegulation, n BattleStage. The AP is halved by a running campaign for the chapter's type. The
+		// status effects, the quest's waves and enemies come from the seed; each enemy's drop is decided here by its rate and kept
+		// in the session with the coins for the result.
 		static Dictionary<string, object> QuestStart(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var seed = call.State.Seed;
@@ -23,7 +24,9 @@ namespace GameServer
 				throw new ApiError(404, "このクエストは選べません。");
 			}
 			var quest = stage.Quests.First(q => q.Id == questId);
-			SpendStamina(seed, player, quest.Cost);
+			var chapter = player.Chapters.First(c => c.Id == player.Areas.First(a => a.Id == stage.AreaId).ChapterId);
+			bool half = seed.QuestCampaigns.Any(c => c.TypeId == 1 && c.IsRunning(State.Now()) && c.TargetQuestTypes.Contains(chapter.Type));
+			SpendStamina(seed, player, half ? (quest.Cost + 1) / 2 : quest.Cost);
 
 			var session = new QuestSession { Id = Guid.NewGuid().ToString("N"), QuestId = questId, GameType = Int(request, "b") };
 			player.QuestSessions.RemoveAll(s => s.GameType == session.GameType);
@@ -46,7 +49,7 @@ namespace GameServer
 			}
 
 			return WithStageStory(call, stage, Map(
-				"a", new List<object>(),
+				"a", List(seed.Ailments, a => Map("a", a.Grade, "b", a.Id, "c", State.Plain(a.Parameters), "d", a.SeriesId, "e", a.TypeId)),
 				"b", List(session.Drops, d => DropShape(d.Drop, d.EnemyId)),
 				"c", enemies,
 				"d", 0,
@@ -96,8 +99,9 @@ namespace GameServer
 		// (now and after each rank-up), n NewUnits, q NextExps (now and after each rank-up), t Title, u UpdatedUnits (the party's, with
 		// the exp they got), v Updates, w UserExp (before the gain), aa MultiResult (the helper, whether a friend request can go
 		// to them, luna stones for a first meeting), af UpdatedStages.
-		// A retire or a loss only ends the session. A clear gives the quest's and the enemies' coins with the combo bonus (2% a combo up to 50), the drops, the player's and
-		// the party's exp, and marks the difficulty cleared.
+		// A retire or a loss only ends the session. A clear gives the quest's and the enemies' coins with the combo bonus (2% a combo
+		// up to 50), the drops, the player's and the party's exp, the area's clear bonuses (stones or coins) that its achievement
+		// reaches, and marks the difficulty cleared.
 		static Dictionary<string, object> QuestResult(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var seed = call.State.Seed;
@@ -113,10 +117,23 @@ namespace GameServer
 				return Map("c", area.Id, "d", area.Name, "g", new List<object>(), "j", List(player.Items, ItemShape), "n", new List<object>(), "u", new List<object>());
 			}
 			var battle = seed.QuestBattles.First(b => b.QuestId == questId);
+			if (stage.ScoreBonuses.Count > 0) {
+				object data;
+				var score = request.TryGetValue("j", out data) ? data as Dictionary<string, object> : null;
+				stage.BestScore = Math.Max(stage.BestScore, score == null ? 0 : Int(score, "damage_total") + 100 * Int(score, "combo_max"));
+			}
 			stage.StatusMap[stage.Quests.First(q => q.Id == questId).DifficultTypeId.ToString()] = 2;
 			stage.Status = Math.Max(stage.Status, 2);
 			var areaStages = player.Stages.Where(s => s.AreaId == area.Id).ToList();
 			area.AchievementPersent = 100 * areaStages.Count(s => s.Status >= 2) / areaStages.Count;
+			foreach (var bonus in area.ClearBonuses.Where(b => b.Percentage <= area.AchievementPersent && !area.AchievedClearBonusIds.Contains(b.Id))) {
+				area.AchievedClearBonusIds.Add(bonus.Id);
+				if (bonus.ItemTypeId == 1) {
+					player.FreeStone += bonus.Count;
+				} else {
+					player.Coin += bonus.Count;
+				}
+			}
 
 			int maxCombo = Int(request, "d");
 			float comboRate = 1f + Math.Min(maxCombo, 50) * 0.02f;
@@ -175,7 +192,7 @@ namespace GameServer
 				}
 			}
 			return Map(
-				"a", new List<object>(),
+				"a", area.AchievedClearBonusIds.Cast<object>().ToList(),
 				"b", area.AchievementPersent,
 				"c", area.Id,
 				"d", area.Name,
@@ -201,7 +218,125 @@ namespace GameServer
 					Map("a", "stamina", "b", player.Stamina) },
 				"w", userExp,
 				"aa", multiResult,
-				"af", new List<object> { StageShape(stage) });
+				"af", new List<object> { StageShape(seed, stage) });
+		}
+
+		// QuestInfosRequest: a DifficultTypeId (0: every difficulty), b StageId. QuestInfosResponse: a QuestInfos (QuestInfoQuestResponse:
+		// b Monsters (a MonsterMaster, b IsBoss), c QuestId, d RewardItems (a ItemMaster, b QualityTypeId)), b StageId.
+		static Dictionary<string, object> QuestInfos(Call call, Dictionary<string, object> request) {
+			var seed = call.State.Seed;
+			int stageId = Int(request, "b"), difficulty = Int(request, "a");
+			var stage = call.Player.Stages.FirstOrDefault(s => s.Id == stageId);
+			if (stage == null) {
+				throw new ApiError(404, "このステージは選べません。");
+			}
+			var quests = stage.Quests.Where(q => difficulty == 0 || q.DifficultTypeId == difficulty)
+				.Select(q => seed.QuestBattles.FirstOrDefault(b => b.QuestId == q.Id)).Where(b => b != null);
+			return Map(
+				"a", List(quests, b => {
+					var enemies = b.Waves.SelectMany(w => w.Enemies).ToList();
+					return Map(
+						"b", List(enemies.GroupBy(e => e.MonsterId), g => {
+							var m = seed.Monster(g.Key);
+							return Map("a", Map("a", m.Id, "b", m.AttributeId, "d", m.Id, "e", m.Name, "f", new Dictionary<string, object>(), "g", m.SizeTypeId,
+								"h", new List<object>()), "b", g.Any(e => e.Boss));
+						}),
+						"c", b.QuestId,
+						"d", List(enemies.Where(e => e.Drop != null).Select(e => e.Drop).GroupBy(d => d.Type + d.ItemId).Select(g => g.First()), d => Map(
+							"a", Map("a", d.ItemId, "b", d.ItemId, "c", d.Name, "d", d.TypeId, "e", State.Plain(d.Params)), "b", 0)));
+				}),
+				"b", stage.Id);
+		}
+
+		// AreaMasterDataResponse "g" PlayAreaCondition (a AreaId, c Id, d Requirements (b ClearedArea, d DayOfWeek), e UnlockItem
+		// (a Count, b ItemId, c Name)) for an area with a play condition.
+		static Dictionary<string, object> AreaConditionParts(Area a, Dictionary<string, object> shape) {
+			var c = a.PlayCondition;
+			if (c != null) {
+				var requirements = Map("b", c.ClearedArea);
+				if (c.DayOfWeek != null) {
+					requirements["d"] = c.DayOfWeek.Cast<object>().ToList();
+				}
+				shape["g"] = Map("a", a.Id, "c", a.Id, "d", requirements, "e", Map("a", c.UnlockItemCount, "b", c.UnlockItemId, "c", c.UnlockItemName ?? string.Empty));
+			}
+			return shape;
+		}
+
+		// QuestRetryRequest: a QuestId, b QuestSessionId, c GameType. QuestRetryResponse: a Wallet. The party carries on for the stage's stones.
+		static Dictionary<string, object> QuestRetry(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			int questId = Int(request, "a");
+			var session = player.QuestSessions.FirstOrDefault(s => s.Id == Str(request, "b") && s.QuestId == questId);
+			var stage = player.Stages.FirstOrDefault(s => s.Quests.Any(q => q.Id == questId));
+			if (session == null || stage == null || stage.ContinueStones <= 0) {
+				throw new ApiError(404, "このクエストは続けられません。");
+			}
+			SpendStones(player, stage.ContinueStones);
+			session.RetryCount++;
+			return Map("a", WalletShape(player));
+		}
+
+		// StageScoreRankingsRequest: a StageId. StageScoreRankingsResponse: a Rankings (RankingResponse: b Name, c Point, d Rank,
+		// e UserId, f LeaderUnitMasterId, g Level, h RealmId, i Degree).
+		static Dictionary<string, object> StageScoreRankings(Call call, Dictionary<string, object> request) {
+			int stageId = Int(request, "a");
+			return Map("a", call.State.ScoreRanking(stageId).Select((p, i) => (object)Map(
+				"b", p.Name,
+				"c", p.Stages.First(s => s.Id == stageId).BestScore,
+				"d", i + 1,
+				"e", p.Id,
+				"f", p.Leader == null ? 0 : p.Leader.MasterId,
+				"g", p.Rank,
+				"h", p.RealmId,
+				"i", DegreeShape(p.Degree))).ToList());
+		}
+
+		// StageScoreBonusesRequest: a StageId. StageScoreBonusesResponse: a Bonuses (ScoreAchievementBonusResponse: a Count, b Id,
+		// c Item, d NecessaryPointText, e Rank).
+		static Dictionary<string, object> StageScoreBonuses(Call call, Dictionary<string, object> request) {
+			var stage = call.Player.Stages.FirstOrDefault(s => s.Id == Int(request, "a"));
+			if (stage == null) {
+				throw new ApiError(404, "このステージは選べません。");
+			}
+			return Map("a", List(stage.ScoreBonuses, b => Map(
+				"a", b.Count,
+				"b", b.Id,
+				"c", Map("a", b.ItemId, "b", b.ItemId, "c", b.ItemName, "d", b.ItemTypeId),
+				"d", b.Point.ToString("N0") + "pt以上",
+				"e", b.Rank)));
+		}
+
+		// UseUnlockQuestItemRequest: a AreaId. UseUnlockQuestItemResponse: a LastQuestUnlockedAt, b LastUnlockAreaId, c Updates,
+		// d LastUnlockAvailableMinutes. The area's keys open it for the key's minutes (the area opened before closes).
+		static Dictionary<string, object> UseUnlockQuestItem(Call call, Dictionary<string, object> request) {
+			var player = call.Player;
+			var area = player.Areas.FirstOrDefault(a => a.Id == Int(request, "a"));
+			var condition = area == null ? null : area.PlayCondition;
+			if (condition == null || condition.UnlockItemId == 0) {
+				throw new ApiError(404, "このエリアは鍵で開けられません。");
+			}
+			var key = player.Items.FirstOrDefault(i => i.Type == "unlock_quest_item" && i.Id == condition.UnlockItemId);
+			if (key == null || key.Count < condition.UnlockItemCount) {
+				throw new ApiError(400, condition.UnlockItemName + "が不足しています。");
+			}
+			key.Count -= condition.UnlockItemCount;
+			player.LastUnlockAreaId = area.Id;
+			player.LastQuestUnlockedAt = State.Now();
+			return Map("a", player.LastQuestUnlockedAt, "b", area.Id, "c", new List<object>(), "d", State.Plain(key.Params)["available_minute"]);
+		}
+
+		// QuestCampaignResponse: a BeginAt, b EndAt, c Name, d TargetQuestType, e TypeId.
+		static Dictionary<string, object> QuestCampaignShape(QuestCampaign c) {
+			return Map("a", c.BeginAt, "b", c.EndAt, "c", c.Name, "d", c.TargetQuestTypes.Cast<object>().ToList(), "e", c.TypeId);
+		}
+
+		// The stage with its NPC helpers: UserStageResponse "c" NpcList (NonPlayerCharacterResponse: a LeaderUnit, b QuestId, c HelperUnit).
+		static Dictionary<string, object> StageShape(Seed seed, Stage s) {
+			var shape = StageShape(s);
+			if (s.Npcs.Count > 0) {
+				shape["c"] = List(s.Npcs, n => Map("a", UnitShape(seed, n.Unit), "b", n.QuestId, "c", UnitShape(seed, n.Unit)));
+			}
+			return shape;
 		}
 
 		// AP recovers by one every StaminaRecoverySeconds up to the maximum; the quest's cost comes off what is there now.
@@ -240,13 +375,7 @@ namespace GameServer
 		// CureStaminaResponse: a Wallet, b Updates. AP back to the maximum for stones (free stones first).
 		static Dictionary<string, object> CureStamina(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
-			int price = call.State.Seed.CureStaminaStones;
-			if (player.FreeStone + player.PayStone < price) {
-				throw new ApiError(1001, "ルナストーンが足りません。");
-			}
-			int free = Math.Min(player.FreeStone, price);
-			player.FreeStone -= free;
-			player.PayStone -= price - free;
+			SpendStones(player, call.State.Seed.CureStaminaStones);
 			player.Stamina = player.MaxStamina;
 			player.StaminaUpdatedAt = State.Now();
 			return Map("a", WalletShape(player), "b", StaminaUpdates(player));

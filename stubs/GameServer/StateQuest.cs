@@ -10,6 +10,12 @@ namespace GameServer
 		public IEnumerable<Player> Guests(Player player) {
 			return players.Where(p => p != player && !player.FriendIds.Contains(p.Id)).OrderByDescending(p => p.Rank);
 		}
+
+		// The players who scored on the stage, the best first.
+		public IEnumerable<Player> ScoreRanking(int stageId) {
+			return players.Where(p => p.Stages.Any(s => s.Id == stageId && s.BestScore > 0))
+				.OrderByDescending(p => p.Stages.First(s => s.Id == stageId).BestScore);
+		}
 	}
 
 	public sealed partial class Seed
@@ -17,11 +23,37 @@ namespace GameServer
 		public int CureStaminaStones;
 		public int FirstMeetingStones;
 		public List<Monster> Monsters;
+		public List<AilmentMaster> Ailments;
+		public List<QuestCampaign> QuestCampaigns = new List<QuestCampaign>();
 		public List<QuestBattle> QuestBattles;
 
 		public Monster Monster(int id) {
 			return Monsters.First(m => m.Id == id);
 		}
+	}
+
+	// A quest campaign for the chapters of some types (type 1: the quests cost half their AP, rounded up).
+	public sealed class QuestCampaign
+	{
+		public string Name;
+		public int TypeId;
+		public List<int> TargetQuestTypes;
+		public int BeginAt;
+		public int EndAt;
+
+		public bool IsRunning(int now) {
+			return BeginAt <= now && now < EndAt;
+		}
+	}
+
+	// A status effect the battle knows (series: poison 1, attack up 10, attack down 16 ...; type: ailment 1, buff 2, debuff 3).
+	public sealed class AilmentMaster
+	{
+		public int Id;
+		public int SeriesId;
+		public int TypeId;
+		public int Grade;
+		public Dictionary<string, object> Parameters;
 	}
 
 	// The enemies of a quest wave by wave, and what clearing it gives.
@@ -101,15 +133,70 @@ namespace GameServer
 		public Drop Drop;
 	}
 
+	public sealed class Npc
+	{
+		public int QuestId;
+		public Unit Unit;
+	}
+
+	public sealed class ScoreBonus
+	{
+		public int Id;
+		public string Rank;
+		public int Point;
+		public int ItemTypeId;
+		public int ItemId;
+		public string ItemName;
+		public int Count;
+	}
+
+	// What an area needs before it can be played: another area cleared, certain days of the week, an unlock key.
+	public sealed partial class Area
+	{
+		public PlayCondition PlayCondition;
+		// Given once the area's achievement (its stages cleared, in percent) reaches each bonus's percentage.
+		public List<ClearBonus> ClearBonuses = new List<ClearBonus>();
+		public List<int> AchievedClearBonusIds = new List<int>();
+	}
+
+	public sealed class ClearBonus
+	{
+		public int Id;
+		public int Percentage;
+		public int ItemTypeId;
+		public int ItemId;
+		public string ItemName;
+		public int Count;
+	}
+
+	public sealed class PlayCondition
+	{
+		public int ClearedArea;
+		public List<int> DayOfWeek;
+		public int UnlockItemId;
+		public int UnlockItemCount;
+		public string UnlockItemName;
+	}
+
 	public sealed partial class Stage
 	{
 		public Dictionary<string, int> StatusMap = new Dictionary<string, int>();
 		public int BestCombo;
+		// Stones for carrying on after the party falls (none: the quest cannot be continued).
+		public int ContinueStones;
+		// A score stage ranks its players by their best score and gives bonuses at the score ranks.
+		public List<ScoreBonus> ScoreBonuses = new List<ScoreBonus>();
+		public int BestScore;
+		// Helpers of the stage's quests that are not players (a trial stage offers only these).
+		public List<Npc> Npcs = new List<Npc>();
 	}
 
 	public sealed partial class Player
 	{
 		public List<string> MetPlayerIds = new List<string>();
+		// The area last opened with a key, until when (opened at + minutes).
+		public int LastUnlockAreaId;
+		public int LastQuestUnlockedAt;
 
 		public Unit Leader {
 			get { return CurrentParty == null ? null : FindUnit(CurrentParty.LeaderId); }

@@ -1,5 +1,7 @@
+using System.Linq;
 using Xunit;
 using static Game.Tests.QuestTests;
+using Program = Player.Program;
 
 namespace Game.Tests
 {
@@ -17,18 +19,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AutoPlaysTheQuestToItsResultWithCoinsRankUpAndHelper()
+		public void AutoPlaysTheQuestToItsResultWithCoinsRankUpHelperAndAreaBonus()
 		{
 			StartNewPlayer(game);
 			var books = UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1);
 			OpenStage();
 			OpenHelpers(0);
 			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8");
-			Assert.Equal("1/2", Label("Title/Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+			Assert.Equal("1/2", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
 
-			Run("tap Title/Battle/BattleManager/uiLayer/header/autoButton/button", "wait 90");
-			Assert.Equal("2/2", Label("Title/Battle/BattleManager/uiLayer/header/waveNumberLabel"));
-			Run("tap Title/Battle/L4/questClear(Clone)", "wait 10");
+			Run("tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 90");
+			Assert.Equal("2/2", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+			Assert.Equal("55", Label("Battle/BattleManager/uiLayer/header/coinCounter/label"));
+			Assert.Equal("1", Label("Battle/BattleManager/uiLayer/header/boxCounter/label"));
+			Run("tap Battle/L4/questClear(Clone)", "wait 10");
 			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal("森の奥", Label(Result + "Result/QuestTitle"));
 			Assert.Equal("80", Label(Result + "Result/Reward/Number"));
@@ -41,9 +45,128 @@ namespace Game.Tests
 			Run("tap Title/L5/MultiFriendPopup/okButton", "wait 3", "tap " + Result + "Button/EndButton", "wait 5");
 
 			Assert.Equal("2", Label("Title/Game/headerObject/Rank/Number"));
-			Assert.Equal((1000 + coin).ToString("N0"), Label("Title/Game/headerObject/RightBG/Mira"));
+			Assert.Equal((1000 + coin + 500).ToString("N0"), Label("Title/Game/headerObject/RightBG/Mira"));
+			Assert.Equal("達成率 50%", Label("Title/L2/StageSelect/AreaInformationAnchor/achievementLabel"));
 			Assert.Equal("60", Label("Title/Game/headerObject/RightBG/LunaStone"));
 			Assert.Equal(books + 1, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
+		}
+
+		// The first battle of a new player: the leader (1200 HP, speed 100) against a slime (300 HP, speed 80).
+		static Battle StartBattle(GameFixture game)
+		{
+			StartNewPlayer(game);
+			OpenStage();
+			OpenHelpers(0);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8");
+			return BattleManager.Instance.Battle;
+		}
+
+		static BattleParamKeyMap Param(params object[] pairs)
+		{
+			var map = new System.Collections.Generic.Dictionary<string, object>();
+			for (int i = 0; i < pairs.Length; i += 2) {
+				map[((int)(BattleParamKey)pairs[i]).ToString()] = pairs[i + 1];
+			}
+			return new BattleParamKeyMap(map);
+		}
+
+		[Fact]
+		public void FixedAndMaxHpDamageHealAndWaitFollowTheRules()
+		{
+			var battle = StartBattle(game);
+			var leader = battle.HeroParty.Units[0];
+			var slime = battle.MonsterParty.Units[0];
+			Assert.Equal(300, slime.CurrentMaxHp);
+
+			Assert.Equal(50, BattleUtil.ComputeFixedDamage(leader, slime, Param(BattleParamKey.DmgFixedValue, 50), null).Amount);
+			Assert.Equal(75, BattleUtil.ComputeDamagePerTargetMax(leader, slime, Param(BattleParamKey.DmgPerTargetMax, 0.25f), null).Amount);
+			Assert.Equal(60, BattleUtil.ComputeDamagePerTargetMax(leader, slime, Param(BattleParamKey.DmgPerTargetMax, 0.25f, BattleParamKey.DmgLimit, 60), null).Amount);
+			Assert.Equal(120, BattleUtil.ComputeHealPerMaxAmount(leader, 0.1f));
+			Assert.Equal(1, BattleUtil.ComputeHealPerMaxAmount(slime, 0f));
+			Assert.Equal(5000, BattleUtil.ComputeQuickActionWaitTime(leader));
+			Assert.Equal(6000, BattleUtil.ComputeQuickActionWaitTime(slime));
+		}
+
+		[Fact]
+		public void AFallenPartyCarriesOnForStonesAndGivingUpEndsTheQuest()
+		{
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "tap Title/L2/MainStoryChapterAreaSelect/AreaAnchor/Tween/Chapter1/Areas/2/button", "wait 3",
+				"tap Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest", "wait 3");
+			OpenHelpers(0);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8",
+				"tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 200");
+			Assert.Equal("ルナストーンを5個使用して\n回復しますか？\n(現在の所持個数50個)", Label("Popup/Window/Message"));
+
+			Run("tap Popup/Window/OKButton", "wait 5");
+			Assert.Equal(45, UserService.Instance.Player.Wallet.Count);
+			Assert.Equal("1200", Label("Title/UnitManager/Hero/1/unitNav/hpGauge/label"));
+
+			Run("tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 200", "tap Popup/Window/CancelButton", "wait 20",
+				"tap Battle/BattleManager/uiLayer/gameOverAnimation", "wait 8");
+			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(new[] { "湖畔" }, Labels("Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid", "TitleLabel"));
+		}
+
+		[Fact]
+		public void ChainsLastWhileEveryActionChainsAndCombosFeedTheMeasurement()
+		{
+			var battle = StartBattle(game);
+			var leader = battle.HeroParty.Units[0];
+			var combo = battle.ComboStore;
+			combo.ClearChain();
+			Assert.False(combo.IsChainable);
+
+			combo.IncrementChain(leader, true);
+			combo.IncrementChain(leader, true);
+			Assert.Equal(1, combo.ChainCount);
+			Assert.True(combo.IsChainable);
+			combo.IncrementChain(leader, false);
+			Assert.False(combo.IsChainable);
+
+			combo.ClearCombo();
+			combo.IncrementCombo(3);
+			combo.IncrementCombo();
+			Assert.Equal(4, combo.ComboCount);
+			Assert.True(battle.MeasurementStore.MaxComboCount >= 4);
+		}
+
+		static Ailment Effect(int id, int turn)
+		{
+			return Ailment.Create(id, Param(BattleParamKey.Turn, turn));
+		}
+
+		[Fact]
+		public void AilmentsOverrideTheirSeriesBuffsStackToThreeAndTheOppositeDebuffCancelsOne()
+		{
+			StartBattle(game);
+			var effects = new System.Collections.Generic.List<Ailment>();
+			effects.Merge(Effect(1, 3));
+			effects.Merge(Effect(1, 5));
+			Assert.Single(effects);
+			Assert.Equal(5, effects[0].Turn);
+
+			for (int i = 0; i < 4; i++) {
+				effects.Merge(Effect(10, 3));
+			}
+			Assert.Equal(3, effects.WhereBySeries(AilmentSeries.BuffAttack).Count());
+
+			effects.Merge(Effect(16, 2));
+			Assert.Equal(2, effects.WhereBySeries(AilmentSeries.BuffAttack).Count());
+			Assert.Empty(effects.WhereBySeries(AilmentSeries.DebuffAttack));
+		}
+
+		[Fact]
+		public void SpeedAndAutoButtonsSetTheBattleTimer()
+		{
+			var battle = StartBattle(game);
+			Assert.False(battle.Timer.IsHighSpeed);
+			Run("tap Battle/BattleManager/uiLayer/header/speedButton/button", "wait 1");
+			Assert.True(battle.Timer.IsHighSpeed);
+			Run("tap Battle/BattleManager/uiLayer/header/speedButton/button", "tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 1");
+			Assert.False(battle.Timer.IsHighSpeed);
+			Assert.True(battle.Timer.IsAuto);
+			Assert.False(Program.Find("Battle/BattleManager/uiLayer/footer/turnOverlay/attackButton").GetComponent<UIButton>().isEnabled);
 		}
 	}
 }

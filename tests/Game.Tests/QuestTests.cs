@@ -27,7 +27,7 @@ namespace Game.Tests
 			return go.GetComponent<UILabel>().text;
 		}
 
-		static string[] Labels(string grid, string label)
+		internal static string[] Labels(string grid, string label)
 		{
 			var go = Program.Find(grid);
 			Assert.True(go != null, "missing " + grid);
@@ -41,9 +41,11 @@ namespace Game.Tests
 			}
 		}
 
+		// A new player at the my page; the battles' dice start the same every time.
 		internal static void StartNewPlayer(GameFixture game)
 		{
 			game.Relaunch(false);
+			UnityEngine.Random.InitState(1);
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 		}
 
@@ -72,6 +74,9 @@ namespace Game.Tests
 
 			Run("tap " + Areas + "1/button", "wait 3");
 			Assert.Equal("始まりの森", Label("Title/L2/StageSelect/AreaInformationAnchor/areaTitleLabel"));
+			Assert.Equal("達成率 0%", Label("Title/L2/StageSelect/AreaInformationAnchor/achievementLabel"));
+			Run("send Title/L2/StageSelect/AreaInformationAnchor OnMissionClick", "wait 2");
+			Assert.Equal(new[] { "ゼルx500", "ルナストーンx5" }, Labels("Title/L5/MissionPopUp/grid", "itemLabel"));
 			Assert.Equal(new[] { "森の奥", "森の入口" }, Labels(Stages, "TitleLabel"));
 			Assert.Equal(new[] { "ゴブリン", "スライム" }, Labels(Stages, "EnemyName"));
 
@@ -148,6 +153,131 @@ namespace Game.Tests
 			}
 			StartTheHardQuestWithTooLittleAp();
 			Assert.Equal("ルナストーンが足りません。\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
+		}
+
+		[Fact]
+		public void AcceptingTheResumePromptBringsTheQuestBackAsItWas()
+		{
+			const string Monster = "Title/UnitManager/Monster/1/unitNav/hpGauge/label";
+			StartNewPlayer(game);
+			OpenStage();
+			OpenHelpers(0);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8",
+				"tap Battle/BattleManager/uiLayer/footer/turnOverlay/attackButton", "wait 5");
+			var hp = Label(Monster);
+			Assert.NotEqual("300", hp);
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal("中断したクエストがあります。再開しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 10");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal("1/2", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+			Assert.Equal(hp, Label(Monster));
+		}
+
+		[Fact]
+		public void QuestInfoShowsTheBossMonstersAndDropsOfEachDifficulty()
+		{
+			const string Info = "Title/L5/QuestInfoPopup/PopUp/";
+			StartNewPlayer(game);
+			OpenStage();
+			var items = Program.Find(Difficulties + "/QuestListItem(Clone)").transform.parent;
+			items.GetChild(1).Find("Quest/InfoButton").gameObject.SendMessage("OnClick");
+			Run("wait 3");
+			Assert.Equal("森の奥", Label(Info + "StageName"));
+			Assert.Equal(new[] { "スタンダード", "エキスパート" }, Labels(Info + "Tab", "Label"));
+			Assert.Equal(new[] { 1, 2, 0 }, Counts(Info + "Scroll View/InfoDetail"));
+
+			Run("tap " + Info + "Tab/0", "wait 2");
+			Assert.Equal(new[] { 1, 1, 1 }, Counts(Info + "Scroll View/InfoDetail"));
+		}
+
+		// Bosses, monsters and items listed in the quest info.
+		static int[] Counts(string detail)
+		{
+			return new[] { "Boss", "Monsters", "Items" }.Select(part => Program.Find(detail + "/" + part).transform.Cast<UnityEngine.Transform>()
+				.Count(t => t.name.EndsWith("(Clone)"))).ToArray();
+		}
+
+		[Fact]
+		public void SubStoryTrialAndDemoMenusListTheirAreasAndASubStoryWaitsForItsCondition()
+		{
+			const string Menu = "Title/L2/TrialQuestSelect/AreaAnchor/Tween/Scroll View/grid/EventListItem(Clone)";
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnSubStoryQuestClick", "wait 3", "tap " + Menu + "[0]/uiButton", "wait 3",
+				"tap Title/L2/SubStoryChapterSelect/ListAnchor/Tween/Scroll View/grid/EventListItem(Clone)/uiButton", "wait 3");
+			const string SubStoryArea = "Title/L2/StageSelect/EventChapterListAnchor/Tween/Scroll View/grid/0/";
+			Assert.Equal("在りし日の故郷", Label(SubStoryArea + "chapterLabel"));
+			Assert.False(Program.Find(SubStoryArea + "button").GetComponent<UIButton>().isEnabled);
+
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnSubStoryQuestClick", "wait 3", "tap " + Menu + "[1]/uiButton", "wait 3");
+			Assert.Equal(1, Program.Find("Title/L2/TrialQuestChapterSelect/AreaAnchor/Tween/Scroll View/grid").transform.childCount);
+
+			Run("send Title/Game OnDemoQuestClick", "wait 3");
+			Assert.Equal(new[] { "体験の森" }, Labels("Title/L2/DemoQuestAreaSelect/AreaAnchor/Tween/Scroll View/grid", "TitleLabel"));
+		}
+
+		[Fact]
+		public void AScoreStageShowsItsRankingAndScoreBonuses()
+		{
+			const string Panel = "Title/L2/StageScoreRankingPanel/";
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "tap " + Areas + "1/button", "wait 3", "tap " + Stages + "/QuestListItem(Clone)/Quest/Button", "wait 3");
+			Assert.Equal("0pt", Label(Panel + "rankingList/scoreLabel"));
+			Assert.Equal("ボブ", Label(Panel + "rankingList/rankingScrollView/table/0000/nameLabel"));
+			Assert.Equal("2,400pt", Label(Panel + "rankingList/rankingScrollView/table/0000/pointLabel"));
+			Assert.Equal(new[] { "ルナストーンx5", "ゼルx1,000" }, Labels(Panel + "bonusList/scrollView/table", "itemLabel"));
+			Assert.Equal(new[] { "3,000pt以上", "1,500pt以上" }, Labels(Panel + "bonusList/scrollView/table", "pointLabel"));
+		}
+
+		[Fact]
+		public void AKeyOpensALockedWeekAreaForItsMinutes()
+		{
+			const string Week = "/AreaAnchor/Tween/Scroll View/grid";
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnWeekQuestClick", "wait 3");
+			Assert.Equal(2, Program.Find("Title/L2/WeekQuestAreaSelect" + Week).transform.childCount);
+
+			Run("tap Title/L2/WeekQuestAreaSelect" + Week + "/EventListItem(Clone)[1]/uiButton", "wait 3",
+				"tap Title/L2/UnlockQuestAreaSelect" + Week + "/EventListItem(Clone)/uiButton", "wait 2");
+			Assert.Equal("現在銀の鍵を2個所持しています\n鍵を1個使用して\nクエストを解放しますか？\n挑戦可能時間：15分", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal(3, Program.Find("Title/L2/WeekQuestAreaSelect[1]" + Week).transform.childCount);
+			Assert.Equal("あと15分", Labels("Title/L2/WeekQuestAreaSelect[1]" + Week, "timeLabel")[0]);
+			Assert.Equal(14, UserService.Instance.Player.UnlockQuestInformation.LastUnlockAreaId);
+		}
+
+		[Fact]
+		public void AHalfApCampaignHalvesTheCostOfTheWeekQuests()
+		{
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnWeekQuestClick", "wait 3",
+				"tap Title/L2/WeekQuestAreaSelect/AreaAnchor/Tween/Scroll View/grid/EventListItem(Clone)[0]/uiButton", "wait 3");
+			Assert.Equal("曜日の遺跡", Label("Title/L2/StageSelect/AreaInformationAnchor/areaTitleLabel"));
+			Assert.Equal("3", Label(Difficulties + "/QuestListItem(Clone)/Quest/Stamina/Label"));
+
+			OpenHelpers(0);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 5");
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(17, UserService.Instance.Player.CurrentStamina);
+		}
+
+		[Fact]
+		public void ATrialTowerQuestOffersItsNpcHelpersAndStarts()
+		{
+			StartNewPlayer(game);
+			Run("send Title/Game OnQuestTap", "wait 3", "send Title/Game OnSubStoryQuestClick", "wait 3",
+				"tap Title/L2/TrialQuestSelect/AreaAnchor/Tween/Scroll View/grid/EventListItem(Clone)[1]/uiButton", "wait 3",
+				"tap Title/L2/TrialQuestChapterSelect/AreaAnchor/Tween/Scroll View/grid/EventListItem(Clone)/uiButton", "wait 3",
+				"tap Title/L2/StageSelect/EventChapterListAnchor/Tween/Scroll View/grid/0/button", "wait 3",
+				"tap Title/L2/StageSelect[1]/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest", "wait 3");
+			Assert.Equal(new[] { "聖女セシリア", "盾騎士ガルド" }, Labels(Helpers, "Name"));
+
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3");
+			Assert.Equal("塔の入口", Label("Title/L2/PartySelect/tween/Title/Label"));
+			Run("send Title/L2/PartySelect OnQuestStartClick", "wait 8");
+			Assert.Equal("1/3", Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
 		}
 	}
 }
