@@ -39,7 +39,7 @@ namespace GameServer
 			return RankingPointShape(EventOf(call, request), call.Player);
 		}
 
-		// The event part of a cleared quest's result, for QuestResult to call: a quest of an open event's chapter earns ten points
+		// The event part of a cleared quest's result: a quest of an open event's chapter earns ten points
 		// for each AP it cost (a delivery event's points are delivery items); point bonuses passed go to the present box.
 		// QuestResultResponse z EventPointResult (a AcquirePoint, b BasePoint, c EventId, d FeverRate, e PointBonuses, f RankingPoint,
 		// g RareRate, h MultiRate), ab DeliveryEventPointResult (a AcquirePoint, b EventId, c PartyUnits, d DeliveryItemId,

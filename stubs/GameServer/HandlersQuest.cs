@@ -191,7 +191,7 @@ namespace GameServer
 					unit.Atk = master.BaseAtk + (master.MaxAtk - master.BaseAtk) * (unit.Level - 1) / (master.MaxLevel - 1);
 				}
 			}
-			return Map(
+			var result = Map(
 				"a", area.AchievedClearBonusIds.Cast<object>().ToList(),
 				"b", area.AchievementPersent,
 				"c", area.Id,
@@ -219,6 +219,8 @@ namespace GameServer
 				"w", userExp,
 				"aa", multiResult,
 				"af", new List<object> { StageShape(seed, stage) });
+			EventQuestResult(call, questId, result);
+			return result;
 		}
 
 		// QuestInfosRequest: a DifficultTypeId (0: every difficulty), b StageId. QuestInfosResponse: a QuestInfos (QuestInfoQuestResponse:
