@@ -248,7 +248,8 @@ namespace GameServer
 				"i", s.Last,
 				"j", s.MaskId,
 				"k", s.Name,
-				"m", List(s.Quests, q => Map("a", q.Cost, "b", q.DifficultTypeId, "c", q.Id, "d", s.Id, "e", q.WaveCount)));
+				"m", List(s.Quests, q => Map("a", q.Cost, "b", q.DifficultTypeId, "c", q.Id, "d", s.Id, "e", q.WaveCount)),
+				"r", s.MultiCondition);
 			return Map("a", s.Id, "b", master, "d", s.Status, "e", s.StatusMap.ToDictionary(e => e.Key, e => (object)e.Value));
 		}
 

@@ -151,7 +151,7 @@ namespace GameServer
 					item.Count += d.Count;
 				}
 			}
-			var helpers = new[] { call.State.FindPlayer(Str(request, "g")) }.Where(p => p != null && p != player).ToList();
+			var helpers = new[] { call.State.FindPlayer(Str(request, "g")) }.Concat(session.MemberIds.Select(call.State.FindPlayer)).Where(p => p != null && p != player).ToList();
 			var firstMet = helpers.Where(p => !player.MetPlayerIds.Contains(p.Id)).ToList();
 			player.MetPlayerIds.AddRange(firstMet.Select(p => p.Id));
 			int meetingBonus = firstMet.Count * seed.FirstMeetingStones;

@@ -1,93 +1,103 @@
-// Stand-in for Photon PUN: PhotonNetwork as an offline client (no server: connecting fails, the local player is alone and master, rooms exist only when made here).
+// Stand-in for Photon PUN: PhotonNetwork, speaking for the current PhotonClient (the game's, or one a test uses) of the in-process cloud.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static class PhotonNetwork
 {
-	static readonly PhotonPlayer localPlayer = new PhotonPlayer(1, true);
-	static Room currentRoom;
-
 	public static HashSet<GameObject> SendMonoMessageTargets;
 
-	public static PhotonPlayer player {
-		get { return localPlayer; }
+	static PhotonClient client {
+		get { return PhotonClient.Current; }
 	}
 
+	public static PhotonPlayer player {
+		get { return client.Player; }
+	}
+
+	// The member who joined first (outside a room the local player alone).
 	public static PhotonPlayer masterClient {
-		get { return localPlayer; }
+		get { return client.Room == null ? client.Player : client.Players.OrderBy(p => p.ID).First(); }
 	}
 
 	public static bool isMasterClient {
-		get { return true; }
+		get { return masterClient == player; }
 	}
 
 	public static PhotonPlayer[] playerList {
-		get { return new[] { localPlayer }; }
+		get { return client.Room == null ? new[] { client.Player } : client.Players.ToArray(); }
 	}
 
 	public static PhotonPlayer[] otherPlayers {
-		get { return new PhotonPlayer[0]; }
+		get { return playerList.Where(p => p != player).ToArray(); }
 	}
 
 	public static Room room {
-		get { return currentRoom; }
+		get { return client.Room; }
 	}
 
 	public static bool inRoom {
-		get { return currentRoom != null; }
+		get { return client.Room != null; }
+	}
+
+	public static bool connected {
+		get { return client.Connected; }
 	}
 
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
-		Debug.Log("Photon: no server to connect to (offline)");
-		SendMonoMessage("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
-		return false;
+		var connecting = client;
+		connecting.Connected = true;
+		connecting.Later(() => connecting.Callback("OnJoinedLobby", null));
+		return true;
 	}
 
 	public static void Disconnect()
 	{
-		LeaveRoom();
-		SendMonoMessage("OnDisconnectedFromPhoton", null);
+		client.Disconnect();
 	}
 
 	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
 	{
-		if (currentRoom != null) {
-			Debug.LogError("CreateRoom failed: already in room " + currentRoom.name);
-			return false;
-		}
-		currentRoom = new Room(string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions);
-		SendMonoMessage("OnCreatedRoom", null);
-		SendMonoMessage("OnJoinedRoom", null);
-		return true;
+		return client.Create(string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions);
+	}
+
+	public static bool JoinRoom(string roomName)
+	{
+		return client.Join(roomName);
 	}
 
 	public static bool LeaveRoom()
 	{
-		if (currentRoom == null) {
+		var leaving = client;
+		if (!leaving.Leave()) {
 			return false;
 		}
-		currentRoom = null;
-		SendMonoMessage("OnLeftRoom", null);
+		leaving.Later(() => leaving.Callback("OnLeftRoom", null));
 		return true;
 	}
 
+	// The cloud's rooms, for a connected client outside a room.
 	public static RoomInfo[] GetRoomList()
 	{
-		return currentRoom != null ? new RoomInfo[] { currentRoom } : new RoomInfo[0];
+		return client.Connected && client.Room == null ? PhotonClient.ListRooms() : new RoomInfo[0];
 	}
 
 	public static void SendOutgoingCommands()
 	{
 	}
 
+	// The master client makes another member leave the room.
 	public static bool CloseConnection(PhotonPlayer kickPlayer)
 	{
-		if (kickPlayer == null || kickPlayer.isLocal) {
+		if (kickPlayer == null || kickPlayer.isLocal || !isMasterClient) {
 			Debug.LogError("CloseConnection: no remote player to close");
+			return false;
 		}
-		return false;
+		PhotonClient kicked = client.CloudRoomJoined.Members.FirstOrDefault(m => m.Player.ID == kickPlayer.ID);
+		kicked.Later(() => { kicked.Leave(); kicked.Callback("OnLeftRoom", null); });
+		return true;
 	}
 
 	public static void CacheSendMonoMessageTargets(Type type)

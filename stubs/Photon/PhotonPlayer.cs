@@ -1,21 +1,26 @@
-// Stand-in for Photon PUN: PhotonPlayer (the one local player of the offline client, with its custom properties).
+// Stand-in for Photon PUN: PhotonPlayer (a client's view of a player in its room, or of itself outside one, with custom properties).
 using ExitGames.Client.Photon;
 
 public class PhotonPlayer
 {
-	readonly Hashtable properties = new Hashtable();
+	readonly Hashtable properties;
+	readonly PhotonClient client;
 
-	internal PhotonPlayer(int id, bool isLocal)
+	internal PhotonPlayer(PhotonClient client, int id, string name, Hashtable customProperties = null)
 	{
+		this.client = client;
 		ID = id;
-		this.isLocal = isLocal;
+		this.name = name;
+		properties = customProperties ?? new Hashtable();
 	}
 
 	public int ID { get; private set; }
 
 	public string name { get; set; }
 
-	public bool isLocal { get; private set; }
+	public bool isLocal {
+		get { return client.Player == this; }
+	}
 
 	public bool isMasterClient {
 		get { return PhotonNetwork.masterClient == this; }
@@ -30,8 +35,12 @@ public class PhotonPlayer
 		if (propertiesToSet == null) {
 			return;
 		}
-		properties.Merge(propertiesToSet);
-		PhotonNetwork.SendMonoMessage("OnPhotonPlayerPropertiesChanged", new object[] { this, propertiesToSet });
+		if (client.Room == null) {
+			properties.Merge(propertiesToSet);
+			client.Callback("OnPhotonPlayerPropertiesChanged", new object[] { this, propertiesToSet });
+			return;
+		}
+		client.SetPlayerProperties(this, propertiesToSet);
 	}
 
 	public override string ToString()

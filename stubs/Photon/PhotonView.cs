@@ -1,4 +1,4 @@
-// Stand-in for Photon PUN: PhotonView RPCs (run at once on this client for targets that include it), PunRPC, PhotonTargets, PhotonMessageInfo, PhotonStream.
+// Stand-in for Photon PUN: PhotonView RPCs (run at once on this client for targets that include it, sent to the room's other members), PunRPC, PhotonTargets, PhotonMessageInfo, PhotonStream.
 using System;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -8,10 +8,12 @@ public class PhotonView : UnityEngine.MonoBehaviour
 {
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
-		if (target == PhotonTargets.Others) {
-			return;
+		if (target == PhotonTargets.All) {
+			Execute(methodName, parameters, PhotonNetwork.player);
 		}
-		Execute(methodName, parameters);
+		if (PhotonNetwork.inRoom) {
+			PhotonClient.Current.SendRpc(this, methodName, parameters, other => true);
+		}
 	}
 
 	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
@@ -21,14 +23,16 @@ public class PhotonView : UnityEngine.MonoBehaviour
 			return;
 		}
 		if (targetPlayer.isLocal) {
-			Execute(methodName, parameters);
+			Execute(methodName, parameters, PhotonNetwork.player);
+		} else if (PhotonNetwork.inRoom) {
+			PhotonClient.Current.SendRpc(this, methodName, parameters, other => other.Player.ID == targetPlayer.ID);
 		}
 	}
 
-	void Execute(string methodName, object[] parameters)
+	internal void Execute(string methodName, object[] parameters, PhotonPlayer sender)
 	{
 		parameters = parameters ?? new object[0];
-		var info = new PhotonMessageInfo(PhotonNetwork.player, this);
+		var info = new PhotonMessageInfo(sender, this);
 		if (!Execute(GetComponents<UnityEngine.MonoBehaviour>(), methodName, parameters, info)
 			&& !(gameObject.placeholder && Execute(transform.root.GetComponentsInChildren<UnityEngine.MonoBehaviour>(true), methodName, parameters, info))) {
 			Debug.LogError("PhotonView on " + gameObject.name + " has no method \"" + methodName + "\" marked with [PunRPC] that takes " + parameters.Length + " arguments");

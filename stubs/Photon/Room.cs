@@ -1,13 +1,16 @@
-// Stand-in for Photon PUN: RoomInfo, Room, RoomOptions and TypedLobby for rooms made locally by the offline client.
+// Stand-in for Photon PUN: RoomInfo (a room of the cloud as listed), Room (a client's copy of the room it is in), RoomOptions and TypedLobby.
 using ExitGames.Client.Photon;
 
 public class RoomInfo
 {
-	protected readonly Hashtable properties = new Hashtable();
+	protected readonly Hashtable properties;
 
-	internal RoomInfo(string roomName)
+	internal int count;
+
+	internal RoomInfo(string roomName, Hashtable customProperties = null)
 	{
 		name = roomName;
+		properties = customProperties ?? new Hashtable();
 	}
 
 	public string name { get; private set; }
@@ -15,7 +18,7 @@ public class RoomInfo
 	public byte maxPlayers { get; set; }
 
 	public int playerCount {
-		get { return PhotonNetwork.room == this ? PhotonNetwork.playerList.Length : 0; }
+		get { return PhotonNetwork.room == this ? PhotonNetwork.playerList.Length : count; }
 	}
 
 	public Hashtable customProperties {
@@ -25,23 +28,16 @@ public class RoomInfo
 
 public class Room : RoomInfo
 {
-	internal Room(string roomName, RoomOptions options) : base(roomName)
+	internal Room(string roomName, byte maxPlayerCount, Hashtable customProperties) : base(roomName, customProperties)
 	{
-		if (options != null) {
-			maxPlayers = options.maxPlayers;
-			if (options.customRoomProperties != null) {
-				properties.Merge(options.customRoomProperties);
-			}
-		}
+		maxPlayers = maxPlayerCount;
 	}
 
 	public void SetCustomProperties(Hashtable propertiesToSet)
 	{
-		if (propertiesToSet == null) {
-			return;
+		if (propertiesToSet != null && PhotonNetwork.room == this) {
+			PhotonClient.Current.SetRoomProperties(propertiesToSet);
 		}
-		properties.Merge(propertiesToSet);
-		PhotonNetwork.SendMonoMessage("OnPhotonCustomRoomPropertiesChanged", propertiesToSet);
 	}
 }
 

@@ -31,7 +31,6 @@ public class MultiTopPage : Page {
 
 	public override void Teardown() {
 		foreach (var item in this.transform.GetComponentsInChildren<QuestListItem>()) {
-			item.Teardown();
 			Object.Destroy(item.gameObject);
 		}
 		this.SlideOutAll().Done(() => this.Disable());

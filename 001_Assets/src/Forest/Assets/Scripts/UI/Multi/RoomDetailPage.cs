@@ -83,6 +83,9 @@ public class RoomDetailPage : ObservablePage {
 
 	private System.Collections.IEnumerator EnterRoomAsCoroutine() {
 		PhotonNetwork.player.name = RoomModel.LocalUserId;
+		if (!PhotonNetwork.connected) {
+			PhotonNetwork.ConnectUsingSettings(Setting.Instance.PhotonClientVersion);
+		}
 
 		if (RoomModel.IsHost) {
 			// サーバーにルームを登録してIDをもらう
@@ -108,6 +111,7 @@ public class RoomDetailPage : ObservablePage {
 				Page.GoBackPage();
 				yield break;
 			}
+			PhotonNetwork.JoinRoom(parameter.RoomId);
 		}
 
 		while (!PhotonNetwork.inRoom) {

@@ -1,0 +1,49 @@
+// Stand-in for the game server: multi rooms (the hosts' settings, found by the room list) and who played a multi quest together.
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	public sealed partial class State
+	{
+		List<MultiRoom> multiRooms;
+		public int LastMultiRoomNumber;
+
+		// The rooms open now, from the seed's rooms on first use.
+		public List<MultiRoom> MultiRooms {
+			get { return multiRooms ?? (multiRooms = new List<MultiRoom>(Seed.MultiRooms ?? new List<MultiRoom>())); }
+		}
+	}
+
+	public sealed partial class Seed
+	{
+		public List<MultiRoom> MultiRooms;
+	}
+
+	public sealed class MultiRoom
+	{
+		public string Id;
+		public string HostId;
+		public int QuestId;
+		public int MaxPlayerCount;
+		public int PlayStyle;
+		public int PartyRecruit;
+		public int BattleSpeed;
+		public bool FriendOnly;
+		public bool GuildOnly;
+		public bool IsPrivate;
+		public string Password;
+		public string Version;
+		public bool Started;
+		public List<string> GuestIds = new List<string>();
+	}
+
+	public sealed partial class Stage
+	{
+		public int MultiCondition;
+	}
+
+	public sealed partial class QuestSession
+	{
+		public List<string> MemberIds = new List<string>();
+	}
+}

@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using System.Linq;
+using ExitGames.Client.Photon;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>Multi rooms from the my page: the host's settings and room, the room list and its search, the lobby as both members
+	/// see it; the second member is a second client of the same Photon stand-in cloud, driven by the test.</summary>
+	[Collection("Game")]
+	public class MultiTests : System.IDisposable
+	{
+		const string Top = "Title/L2/MultiTopPanel/AreaAnchor/Tween/";
+		const string Rooms = "Title/L2/MultiRoomListPanel/MultiRoomList/";
+		const string Lobby = "Title/L2/NewMultiLobbyPanel/";
+
+		readonly GameFixture game;
+		readonly PhotonClient guest = new PhotonClient();
+
+		public MultiTests(GameFixture game)
+		{
+			this.game = game;
+			QuestTests.StartNewPlayer(game);
+		}
+
+		public void Dispose()
+		{
+			using (guest.Use()) {
+				PhotonNetwork.Disconnect();
+			}
+			PhotonNetwork.Disconnect();
+		}
+
+		static void Tap(string path, float wait = 3)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			go.SendMessage("OnClick");
+			Program.Wait(wait);
+		}
+
+		static string[] Labels(string path, string name)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponentsInChildren<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
+		}
+
+		// From the my page to the multi settings popup of the first difficulty of 竜の巣穴, the stage select's switch on multi.
+		static void OpenSettings()
+		{
+			QuestTests.Run("send Title/Game OnMultiTap", "wait 3");
+			Tap(Top + "Scroll View/grid/QuestListItem(Clone)/Quest");
+			Tap("Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest");
+			Tap("Title/L2/StageSelect[1]/AreaInformationAnchor/soloMultiSwitch/SwitchButton", 1);
+			Tap("Title/L2/StageSelect[1]/DifficultyAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest");
+		}
+
+		// The guest client, named as a seed player, joins the room and offers its units.
+		void Join(string roomName, string userId, params string[] unitIds)
+		{
+			using (guest.Use()) {
+				PhotonNetwork.player.name = userId;
+				PhotonNetwork.ConnectUsingSettings("1.0");
+				Assert.True(PhotonNetwork.JoinRoom(roomName));
+				PhotonNetwork.player.SetCustomProperties(new Hashtable { { "SelectedUnitIds", unitIds }, { "IsReady", false } });
+			}
+			Program.Wait(3);
+		}
+
+		[Fact]
+		public void TheHostsSettingsMakeARoomThatAnotherClientFindsWithItsProperties()
+		{
+			OpenSettings();
+			Tap("Title/L5/MultiSettingPopup/settingButton");
+			const string Setting = "Title/L5/MultiHostSettingPopUp/";
+			QuestTests.Run("send " + Setting + "playStylePopupList set_value 初心者OK", "send " + Setting + "playerCountPopupList set_value 3人");
+			Tap(Setting + "privateSwitchButton", 1);
+			Program.Find(Setting + "passwordLabel").GetComponent<UILabel>().text = "1234";
+			Tap(Setting + "okButton");
+
+			var room = game.Server.State.MultiRooms.Single(r => r.HostId == UserService.Instance.Player.Id);
+			Assert.Equal(new object[] { 501111, 3, 1, true, "1234" }, new object[] { room.QuestId, room.MaxPlayerCount, room.PlayStyle, room.IsPrivate, room.Password });
+			Assert.Equal(new[] { "あなた", "あなた", "2P", "2P", "3P", "3P" }, Labels(Lobby + "Party", "LabelNumber"));
+			using (guest.Use()) {
+				PhotonNetwork.ConnectUsingSettings("1.0");
+				var listed = PhotonNetwork.GetRoomList().Single(r => r.name == room.Id);
+				Assert.Equal(new[] { 3, 1 }, new[] { listed.maxPlayers, listed.playerCount });
+				Assert.True(PhotonNetwork.JoinRoom(room.Id));
+				Assert.Equal(new object[] { 501111, 3, 1, true, "1234" }, new[] { "QuestId", "PlayerCount", "PlayStyle", "IsPrivate", "Password" }
+					.Select(key => PhotonNetwork.room.customProperties[key]));
+			}
+		}
+
+		// The room list's hosts, top to bottom.
+		static string[] Hosts()
+		{
+			return Labels(Rooms + "List/Scroll View/Grid", "Name");
+		}
+
+		[Fact]
+		public void TheRoomListFollowsTheSearchConditionsAndThePassword()
+		{
+			QuestTests.Run("send Title/Game OnMultiTap", "wait 3");
+			Tap(Top + "RoomSearchButton");
+			Assert.Equal(new[] { "ケン", "ボブ" }, Hosts());
+			Assert.Equal(new[] { "1/3", "1/2" }, Labels(Rooms + "List/Scroll View/Grid", "Number"));
+
+			Tap(Rooms + "ConfigButton", 1);
+			QuestTests.Run("send Title/L5/MultiRoomSearchPanel/battleSpeedPopupList set_value 倍速");
+			Tap("Title/L5/MultiRoomSearchPanel/okButton");
+			Assert.Equal(new[] { "ボブ" }, Hosts());
+
+			Tap(Rooms + "PassButton", 1);
+			QuestTests.Run("send Title/L5/PasswordPopup/passwordInput set_value 2580");
+			Tap("Title/L5/PasswordPopup/okButton");
+			Assert.Equal(new[] { "アリス" }, Hosts());
+
+			// The seed's rooms have no Photon room: joining one is refused.
+			Tap(Rooms + "List/Scroll View/Grid/MultiRoomListItem(Clone)");
+			Assert.StartsWith("ルームが見つかりませんでした。", QuestTests.Label("Popup/Window/Message"));
+		}
+	}
+}
