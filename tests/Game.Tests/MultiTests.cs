@@ -121,5 +121,56 @@ namespace Game.Tests
 			Tap(Rooms + "List/Scroll View/Grid/MultiRoomListItem(Clone)");
 			Assert.StartsWith("ルームが見つかりませんでした。", QuestTests.Label("Popup/Window/Message"));
 		}
+
+		// The host's room for two, made from the settings popup; its id.
+		string HostRoom()
+		{
+			OpenSettings();
+			Tap("Title/L5/MultiSettingPopup/playWith2PButton");
+			return game.Server.State.MultiRooms.Single(r => r.HostId == UserService.Instance.Player.Id).Id;
+		}
+
+		[Fact]
+		public void BothMembersSeeTheLobbyWithTheirUnitsAndTheGuestsReadiness()
+		{
+			Join(HostRoom(), "seedfriend0002", "f2");
+			var host = UserService.Instance.Player.Id;
+			var hostUnits = UserService.Instance.PartyMap[UserService.Instance.Player.PartyId].AssignedUnits.Select(u => u.Id);
+			Assert.Equal(new[] { "1", "1", "1", "35", "-", "-" }, Labels(Lobby + "Party/Unit", "Lv"));
+			Program.Wait(1);
+			using (guest.Use()) {
+				Assert.Equal(new[] { host, "seedfriend0002" }, (string[])PhotonNetwork.room.customProperties["PlayerIds"]);
+				Assert.Equal(hostUnits.Concat(new[] { "f2", "", "" }), (string[])PhotonNetwork.room.customProperties["SelectedUnitIds"]);
+				Assert.True(PhotonNetwork.masterClient.name == host && !PhotonNetwork.isMasterClient);
+			}
+
+			Tap(Lobby + "StartButton", 1);
+			Assert.Equal("準備ができていない参加者がいます。", QuestTests.Label("Popup/Window/Message"));
+			QuestTests.Run("tap Popup/Window/OKButton");
+			using (guest.Use()) {
+				PhotonNetwork.player.SetCustomProperties(new Hashtable { { "IsReady", true } });
+			}
+			Program.Wait(1);
+			Assert.True(Program.Find(Lobby).GetComponent<RoomDetailPage>().RoomModel.AllGuestReady);
+		}
+
+		[Fact]
+		public void TheHostStartsTheQuestForTheRoomAndTheBattleBegins()
+		{
+			var roomId = HostRoom();
+			Join(roomId, "seedfriend0002", "f2");
+			using (guest.Use()) {
+				PhotonNetwork.player.SetCustomProperties(new Hashtable { { "IsReady", true } });
+			}
+			Program.Wait(1);
+			Tap(Lobby + "StartButton", 5);
+			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
+			var room = game.Server.State.MultiRooms.Single(r => r.Id == roomId);
+			Assert.True(room.Started);
+			Assert.Equal(10, UserService.Instance.Player.CurrentStamina);
+			using (guest.Use()) {
+				Assert.Equal((int)RoomState.Playing, PhotonNetwork.room.customProperties["RoomState"]);
+			}
+		}
 	}
 }
