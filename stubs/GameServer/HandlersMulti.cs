@@ -81,20 +81,21 @@ namespace GameServer
 			if (room != null) {
 				room.GuestIds = users.Select(p => p.Id).Take(room.MaxPlayerCount - 1).ToList();
 			}
-			return Map("a", List(users, p => MultiUserShape(call, p)));
+			return Map("a", List(users, p => MultiUserShape(call, p, p.Units)));
 		}
 
 		// MultiUserResponse: a Units, b UserId, d RealmId, e Degree.
-		static Dictionary<string, object> MultiUserShape(Call call, Player p) {
-			var shape = Map("a", List(p.Units, u => UnitShape(call.State.Seed, u)), "b", p.Id, "d", p.RealmId);
+		static Dictionary<string, object> MultiUserShape(Call call, Player p, IEnumerable<Unit> units) {
+			var shape = Map("a", List(units, u => UnitShape(call.State.Seed, u)), "b", p.Id, "d", p.RealmId);
 			if (p.Degree != null) {
 				shape["e"] = DegreeShape(p);
 			}
 			return shape;
 		}
 
-		// MultiQuestStartRequest: b QuestId, c UnitIds, d UserCount, e UserIds (the host first), f RoomId. The host's room starts; the
-		// quest starts as a solo one does (the host's AP, the waves), its session keeping the members for the result.
+		// MultiQuestStartRequest: b QuestId, c UnitIds (each member's share of the six places in turn), d UserCount, e UserIds (the host
+		// first), f RoomId. The host's room starts; the quest starts as a solo one does (the host's AP, the waves), its session keeping
+		// the members for the result; each member comes with the units it brings.
 		// MultiQuestStartResponse: a Ailments, b BattleRegulation, c DropItems, d Enemies, e FeverMode, f MultiUsers, g QuestSessionId,
 		// h Story, i Updates, j Waves, m BattleStage.
 		static Dictionary<string, object> MultiQuestStart(Call call, Dictionary<string, object> request) {
@@ -111,8 +112,10 @@ namespace GameServer
 			var session = call.Player.QuestSessions.Last();
 			session.MemberIds = userIds.Where(id => id != call.Player.Id).ToList();
 			var members = userIds.Select(call.State.FindPlayer).Where(p => p != null).ToList();
+			var unitIds = ((List<object>)request["c"]).Cast<string>().ToList();
+			int perMember = unitIds.Count / room.MaxPlayerCount;
 			var response = Map("a", solo["a"], "b", solo["l"], "c", solo["b"], "d", solo["c"], "e", solo["d"],
-				"f", List(members, p => MultiUserShape(call, p)), "g", solo["h"], "i", solo["j"], "j", solo["k"], "k", 0, "m", solo["n"]);
+				"f", members.Select((p, i) => (object)MultiUserShape(call, p, unitIds.Skip(i * perMember).Take(perMember).Select(p.FindUnit).Where(u => u != null))).ToList(), "g", solo["h"], "i", solo["j"], "j", solo["k"], "k", 0, "m", solo["n"]);
 			if (solo.ContainsKey("i")) {
 				response["h"] = solo["i"];
 			}

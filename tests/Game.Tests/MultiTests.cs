@@ -17,6 +17,7 @@ namespace Game.Tests
 
 		readonly GameFixture game;
 		readonly PhotonClient guest = new PhotonClient();
+		readonly PhotonClient third = new PhotonClient();
 
 		public MultiTests(GameFixture game)
 		{
@@ -26,10 +27,11 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			using (guest.Use()) {
-				PhotonNetwork.Disconnect();
+			foreach (var client in new[] { guest, third, PhotonClient.Game }) {
+				using (client.Use()) {
+					PhotonNetwork.Disconnect();
+				}
 			}
-			PhotonNetwork.Disconnect();
 		}
 
 		static void Tap(string path, float wait = 3)
@@ -60,7 +62,12 @@ namespace Game.Tests
 		// The guest client, named as a seed player, joins the room and offers its units.
 		void Join(string roomName, string userId, params string[] unitIds)
 		{
-			using (guest.Use()) {
+			Join(guest, roomName, userId, unitIds);
+		}
+
+		static void Join(PhotonClient client, string roomName, string userId, params string[] unitIds)
+		{
+			using (client.Use()) {
 				PhotonNetwork.player.name = userId;
 				PhotonNetwork.ConnectUsingSettings("1.0");
 				Assert.True(PhotonNetwork.JoinRoom(roomName));
@@ -122,11 +129,11 @@ namespace Game.Tests
 			Assert.StartsWith("ルームが見つかりませんでした。", QuestTests.Label("Popup/Window/Message"));
 		}
 
-		// The host's room for two, made from the settings popup; its id.
-		string HostRoom()
+		// The host's room for two (or three), made from the settings popup; its id.
+		string HostRoom(string button = "playWith2PButton")
 		{
 			OpenSettings();
-			Tap("Title/L5/MultiSettingPopup/playWith2PButton");
+			Tap("Title/L5/MultiSettingPopup/" + button);
 			return game.Server.State.MultiRooms.Single(r => r.HostId == UserService.Instance.Player.Id).Id;
 		}
 
@@ -159,11 +166,7 @@ namespace Game.Tests
 		{
 			var roomId = HostRoom();
 			Join(roomId, "seedfriend0002", "f2");
-			using (guest.Use()) {
-				PhotonNetwork.player.SetCustomProperties(new Hashtable { { "IsReady", true } });
-			}
-			Program.Wait(1);
-			Tap(Lobby + "StartButton", 5);
+			StartQuest(guest);
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			var room = game.Server.State.MultiRooms.Single(r => r.Id == roomId);
 			Assert.True(room.Started);
@@ -171,6 +174,50 @@ namespace Game.Tests
 			using (guest.Use()) {
 				Assert.Equal((int)RoomState.Playing, PhotonNetwork.room.customProperties["RoomState"]);
 			}
+			// The host's quest is kept for a resume, with both members and the units each brings.
+			var saved = (MultiQuestProgressData)QuestProgressData.CreateFromPrefs();
+			Assert.Equal(game.Server.State.FindPlayer(UserService.Instance.Player.Id).QuestSessions.Single().Id, saved.QuestSessionId);
+			Assert.Equal(roomId, saved.RoomParameter.RoomId);
+			Assert.Equal(new[] { 3, 1 }, saved.Response.MultiUsers.Select(u => u.Units.Count));
+		}
+
+		// The guests get ready and the host starts the quest.
+		static void StartQuest(params PhotonClient[] guests)
+		{
+			foreach (var client in guests) {
+				using (client.Use()) {
+					PhotonNetwork.player.SetCustomProperties(new Hashtable { { "IsReady", true } });
+				}
+			}
+			Program.Wait(1);
+			Tap(Lobby + "StartButton", 5);
+		}
+
+		// After a cleared multi quest (its result sent and the result page opened as BattleManager does), the friend popup lists the
+		// members, a friend request goes to the one who is no friend yet, and both first meetings give their bonus.
+		[Fact]
+		public void AfterTheMultiQuestTheMembersCanBeAskedAsFriendsAndTheFirstMeetingsGiveABonus()
+		{
+			var roomId = HostRoom("playWith3PButton");
+			Join(roomId, "seedfriend0002", "f2");
+			Join(third, roomId, "seedplayer0002", "b1");
+			StartQuest(guest, third);
+			var saved = (MultiQuestProgressData)QuestProgressData.CreateFromPrefs();
+			var request = new API.QuestResultRequest { GameType = (int)Battle.GameType.Multi, QuestId = 501111, QuestSessionId = saved.QuestSessionId, Cleared = true };
+			API.QuestResultResponse response = null;
+			GameFixture.Wait(API.Requester.StartWith(request).Done(r => response = (API.QuestResultResponse)r));
+			AppController.SwitchController("MyPageController", new Dictionary<string, object> {
+				{ "paramType", MyPageController.ParamType.BattleResult }, { "questId", 501111 }, { "response", response }, { "companion", null },
+				{ "gameType", Battle.GameType.Multi }, { "isMasterClient", true }, { "isFirstClear", true }, { "isClear", true } }, null);
+			QuestTests.Run("wait 8", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
+			const string Popup = "Title/L5/MultiFriendPopup/grid/";
+			Assert.Equal(new[] { "ケン", "ボブ" }, Labels(Popup, "userNameLabel"));
+			Assert.False(Program.Find(Popup + "friendItemPrefab(Clone)/applicationButton").activeInHierarchy);
+			Assert.Equal("初めて出会ったプレイヤーが2人いたので、\nルナストーンを20個プレゼント！", QuestTests.Label(Popup + "bonusItemPrefab(Clone)/messageLabel"));
+
+			Tap(Popup + "friendItemPrefab(Clone)[1]/applicationButton");
+			Assert.Equal("ボブにフレンド申請を行いました", QuestTests.Label("Popup/Window/Message"));
+			Assert.Contains(game.Server.State.FindPlayer("seedplayer0002").FriendApplications, a => a.PlayerId == UserService.Instance.Player.Id);
 		}
 	}
 }
