@@ -109,6 +109,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheRoomListFollowsTheSearchConditionsAndThePassword()
 		{
+			game.Server.State.MultiRooms.RemoveAll(r => !r.Id.StartsWith("seedroom"));
 			QuestTests.Run("send Title/Game OnMultiTap", "wait 3");
 			Tap(Top + "RoomSearchButton");
 			Assert.Equal(new[] { "ケン", "ボブ" }, Hosts());
