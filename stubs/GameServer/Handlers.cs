@@ -251,6 +251,7 @@ namespace GameServer
 				"j", s.MaskId,
 				"k", s.Name,
 				"m", List(s.Quests, q => Map("a", q.Cost, "b", q.DifficultTypeId, "c", q.Id, "d", s.Id, "e", q.WaveCount)),
+				"r", s.MultiCondition,
 				"s", s.ContinueStones > 0,
 				"u", List(s.ScoreBonuses, b => (object)b.Id),
 				"v", s.ContinueStones);
