@@ -2,6 +2,7 @@ using System.Linq;
 using Xunit;
 using static Game.Tests.QuestTests;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {

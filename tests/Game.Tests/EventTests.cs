@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {
@@ -19,12 +20,6 @@ namespace Game.Tests
 		readonly GameFixture game;
 
 		public EventTests(GameFixture game) => this.game = game;
-
-		static string Label(string path) => Program.Find(path).GetComponent<UILabel>().text;
-
-		static bool Active(string path) => Program.Find(path)?.activeInHierarchy == true;
-
-		static void Run(params string[] lines) => System.Array.ForEach(lines, line => Program.Run(line));
 
 		// A new player on the event list of the quest menu; then the event in that place of the list (by display order).
 		int OpenEvent(int index)

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {
@@ -14,20 +15,6 @@ namespace Game.Tests
 		public FriendTests(GameFixture game)
 		{
 			this.game = game;
-		}
-
-		static string Label(string path)
-		{
-			var go = Program.Find(path);
-			Assert.True(go != null, "missing " + path);
-			return go.GetComponent<UILabel>().text;
-		}
-
-		static void Run(params string[] lines)
-		{
-			foreach (var line in lines) {
-				Program.Run(line);
-			}
 		}
 
 		// A tap on an object whose path has spaces (the Player's commands split at spaces).

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {
@@ -17,26 +18,6 @@ namespace Game.Tests
 		public GachaTests(GameFixture game)
 		{
 			this.game = game;
-		}
-
-		static string Label(string path)
-		{
-			var go = Program.Find(path);
-			Assert.True(go != null, "missing " + path);
-			return go.GetComponent<UILabel>().text;
-		}
-
-		static bool Active(string path)
-		{
-			var go = Program.Find(path);
-			return go != null && go.activeInHierarchy;
-		}
-
-		static void Run(params string[] lines)
-		{
-			foreach (var line in lines) {
-				Program.Run(line);
-			}
 		}
 
 		void OpenMyPage(bool again = false)

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {
@@ -39,20 +40,6 @@ namespace Game.Tests
 		{
 			var battle = Seed.GuildBattle;
 			battle.BeginAt = GameServer.State.Now() + seconds - battle.WaitSeconds;
-		}
-
-		static void Run(params string[] lines)
-		{
-			foreach (var line in lines) {
-				Program.Run(line);
-			}
-		}
-
-		static string Label(string path)
-		{
-			var go = Program.Find(path);
-			Assert.True(go != null, "missing " + path);
-			return go.GetComponent<UILabel>().text;
 		}
 
 		// Takes over a seed account of the guild 暁の騎士団 and opens the guild's home.

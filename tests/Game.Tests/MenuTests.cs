@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {
@@ -20,24 +21,10 @@ namespace Game.Tests
 			this.game = game;
 		}
 
-		static string Label(string path)
-		{
-			var go = Program.Find(path);
-			Assert.True(go != null, "missing " + path);
-			return go.GetComponent<UILabel>().text;
-		}
-
 		// A tap on a child whose path has a space (the Player's commands split at spaces).
 		static void Tap(string root, string path)
 		{
 			Program.Find(root).transform.Find(path).SendMessage("OnClick");
-		}
-
-		static void Run(params string[] lines)
-		{
-			foreach (var line in lines) {
-				Program.Run(line);
-			}
 		}
 
 		// A new player on the other menu, then the route sent as its button would.

@@ -52,7 +52,7 @@ namespace Game.Tests
 		// From the my page to the multi settings popup of the first difficulty of 竜の巣穴, the stage select's switch on multi.
 		static void OpenSettings()
 		{
-			QuestTests.Run("send Title/Game OnMultiTap", "wait 3");
+			Ui.Run("send Title/Game OnMultiTap", "wait 3");
 			Tap(Top + "Scroll View/grid/QuestListItem(Clone)/Quest");
 			Tap("Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest");
 			Tap("Title/L2/StageSelect[1]/AreaInformationAnchor/soloMultiSwitch/SwitchButton", 1);
@@ -82,7 +82,7 @@ namespace Game.Tests
 			OpenSettings();
 			Tap("Title/L5/MultiSettingPopup/settingButton");
 			const string Setting = "Title/L5/MultiHostSettingPopUp/";
-			QuestTests.Run("send " + Setting + "playStylePopupList set_value 初心者OK", "send " + Setting + "playerCountPopupList set_value 3人");
+			Ui.Run("send " + Setting + "playStylePopupList set_value 初心者OK", "send " + Setting + "playerCountPopupList set_value 3人");
 			Tap(Setting + "privateSwitchButton", 1);
 			Program.Find(Setting + "passwordLabel").GetComponent<UILabel>().text = "1234";
 			Tap(Setting + "okButton");
@@ -110,24 +110,24 @@ namespace Game.Tests
 		public void TheRoomListFollowsTheSearchConditionsAndThePassword()
 		{
 			game.Server.State.MultiRooms.RemoveAll(r => !r.Id.StartsWith("seedroom"));
-			QuestTests.Run("send Title/Game OnMultiTap", "wait 3");
+			Ui.Run("send Title/Game OnMultiTap", "wait 3");
 			Tap(Top + "RoomSearchButton");
 			Assert.Equal(new[] { "ケン", "ボブ" }, Hosts());
 			Assert.Equal(new[] { "1/3", "1/2" }, Labels(Rooms + "List/Scroll View/Grid", "Number"));
 
 			Tap(Rooms + "ConfigButton", 1);
-			QuestTests.Run("send Title/L5/MultiRoomSearchPanel/battleSpeedPopupList set_value 倍速");
+			Ui.Run("send Title/L5/MultiRoomSearchPanel/battleSpeedPopupList set_value 倍速");
 			Tap("Title/L5/MultiRoomSearchPanel/okButton");
 			Assert.Equal(new[] { "ボブ" }, Hosts());
 
 			Tap(Rooms + "PassButton", 1);
-			QuestTests.Run("send Title/L5/PasswordPopup/passwordInput set_value 2580");
+			Ui.Run("send Title/L5/PasswordPopup/passwordInput set_value 2580");
 			Tap("Title/L5/PasswordPopup/okButton");
 			Assert.Equal(new[] { "アリス" }, Hosts());
 
 			// The seed's rooms have no Photon room: joining one is refused.
 			Tap(Rooms + "List/Scroll View/Grid/MultiRoomListItem(Clone)");
-			Assert.StartsWith("ルームが見つかりませんでした。", QuestTests.Label("Popup/Window/Message"));
+			Assert.StartsWith("ルームが見つかりませんでした。", Ui.Label("Popup/Window/Message"));
 		}
 
 		// The host's room for two (or three), made from the settings popup; its id.
@@ -153,8 +153,8 @@ namespace Game.Tests
 			}
 
 			Tap(Lobby + "StartButton", 1);
-			Assert.Equal("準備ができていない参加者がいます。", QuestTests.Label("Popup/Window/Message"));
-			QuestTests.Run("tap Popup/Window/OKButton");
+			Assert.Equal("準備ができていない参加者がいます。", Ui.Label("Popup/Window/Message"));
+			Ui.Run("tap Popup/Window/OKButton");
 			using (guest.Use()) {
 				PhotonNetwork.player.SetCustomProperties(new Hashtable { { "IsReady", true } });
 			}
@@ -210,14 +210,14 @@ namespace Game.Tests
 			AppController.SwitchController("MyPageController", new Dictionary<string, object> {
 				{ "paramType", MyPageController.ParamType.BattleResult }, { "questId", 501111 }, { "response", response }, { "companion", null },
 				{ "gameType", Battle.GameType.Multi }, { "isMasterClient", true }, { "isFirstClear", true }, { "isClear", true } }, null);
-			QuestTests.Run("wait 8", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
+			Ui.Run("wait 8", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
 			const string Popup = "Title/L5/MultiFriendPopup/grid/";
 			Assert.Equal(new[] { "ケン", "ボブ" }, Labels(Popup, "userNameLabel"));
 			Assert.False(Program.Find(Popup + "friendItemPrefab(Clone)/applicationButton").activeInHierarchy);
-			Assert.Equal("初めて出会ったプレイヤーが2人いたので、\nルナストーンを20個プレゼント！", QuestTests.Label(Popup + "bonusItemPrefab(Clone)/messageLabel"));
+			Assert.Equal("初めて出会ったプレイヤーが2人いたので、\nルナストーンを20個プレゼント！", Ui.Label(Popup + "bonusItemPrefab(Clone)/messageLabel"));
 
 			Tap(Popup + "friendItemPrefab(Clone)[1]/applicationButton");
-			Assert.Equal("ボブにフレンド申請を行いました", QuestTests.Label("Popup/Window/Message"));
+			Assert.Equal("ボブにフレンド申請を行いました", Ui.Label("Popup/Window/Message"));
 			Assert.Contains(game.Server.State.FindPlayer("seedplayer0002").FriendApplications, a => a.PlayerId == UserService.Instance.Player.Id);
 		}
 	}

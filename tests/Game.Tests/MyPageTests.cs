@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {
@@ -21,26 +22,6 @@ namespace Game.Tests
 		public MyPageTests(GameFixture game)
 		{
 			this.game = game;
-		}
-
-		static string Label(string path)
-		{
-			var go = Program.Find(path);
-			Assert.True(go != null, "missing " + path);
-			return go.GetComponent<UILabel>().text;
-		}
-
-		static bool Active(string path)
-		{
-			var go = Program.Find(path);
-			return go != null && go.activeInHierarchy;
-		}
-
-		static void Run(params string[] lines)
-		{
-			foreach (var line in lines) {
-				Program.Run(line);
-			}
 		}
 
 		// A new player on the my page; the day's login bonus shows first and a touch closes it.

@@ -1,6 +1,7 @@
 using System.Linq;
 using Xunit;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {
@@ -20,25 +21,11 @@ namespace Game.Tests
 			this.game = game;
 		}
 
-		internal static string Label(string path)
-		{
-			var go = Program.Find(path);
-			Assert.True(go != null, "missing " + path);
-			return go.GetComponent<UILabel>().text;
-		}
-
 		internal static string[] Labels(string grid, string label)
 		{
 			var go = Program.Find(grid);
 			Assert.True(go != null, "missing " + grid);
 			return go.GetComponentsInChildren<UILabel>().Where(l => l.name == label).Select(l => l.text).ToArray();
-		}
-
-		internal static void Run(params string[] lines)
-		{
-			foreach (var line in lines) {
-				Program.Run(line);
-			}
 		}
 
 		// A new player at the my page; the battles' dice start the same every time.

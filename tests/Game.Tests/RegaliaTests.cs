@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {
@@ -16,25 +17,11 @@ namespace Game.Tests
 			this.game = game;
 		}
 
-		static void Run(params string[] lines)
-		{
-			foreach (var line in lines) {
-				Program.Run(line);
-			}
-		}
-
 		void OpenRegaliaList()
 		{
 			game.Relaunch(false);
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
 				"send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory OnRegaliaClick", "wait 3");
-		}
-
-		static string Label(string path)
-		{
-			var go = Program.Find(path);
-			Assert.True(go != null, "missing " + path);
-			return go.GetComponent<UILabel>().text;
 		}
 
 		static UserService User

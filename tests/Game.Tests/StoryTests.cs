@@ -1,6 +1,7 @@
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
+using static Game.Tests.Ui;
 
 namespace Game.Tests
 {
@@ -14,12 +15,6 @@ namespace Game.Tests
 		readonly GameFixture game;
 
 		public StoryTests(GameFixture game) => this.game = game;
-
-		static string Label(string path) => Program.Find(path).GetComponent<UILabel>().text;
-
-		static bool Active(string path) => Program.Find(path)?.activeInHierarchy == true;
-
-		static void Run(params string[] lines) => System.Array.ForEach(lines, line => Program.Run(line));
 
 		// A new player past the tutorial, on the my page.
 		void StartNewPlayer()

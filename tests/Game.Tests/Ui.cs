@@ -1,0 +1,30 @@
+using UnityEngine;
+using Xunit;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>What the tests read and do in the Player: a label's text, whether an object shows, command lines.</summary>
+	static class Ui
+	{
+		public static string Label(string path)
+		{
+			var go = Program.Find(path);
+			Assert.True(go != null, "missing " + path);
+			return go.GetComponent<UILabel>().text;
+		}
+
+		public static bool Active(string path)
+		{
+			var go = Program.Find(path);
+			return go != null && go.activeInHierarchy;
+		}
+
+		public static void Run(params string[] lines)
+		{
+			foreach (var line in lines) {
+				Program.Run(line);
+			}
+		}
+	}
+}
