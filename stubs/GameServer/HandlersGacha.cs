@@ -25,12 +25,12 @@ namespace GameServer
 			return Map("a", List(seed.TicketGachas, g => GachaShape(seed, call.Player, g)));
 		}
 
-		// GachaDetailRequest: a Id. GachaDetailResponse: a GachaRates (a RarityId, b Rate), b Lineups (BallLineupResponse).
+		// GachaDetailRequest: a Id. GachaDetailResponse: a GachaRates (a RarityId, b Rate, a fraction of the seed's percent), b Lineups (BallLineupResponse).
 		static Dictionary<string, object> GachaDetail(Call call, Dictionary<string, object> request) {
 			var seed = call.State.Seed;
 			var gacha = FindGachaOrFail(seed, Int(request, "a"));
 			return Map(
-				"a", List(gacha.Rates, r => Map("a", r.RarityId, "b", r.Rate)),
+				"a", List(gacha.Rates, r => Map("a", r.RarityId, "b", r.Rate / 100f)),
 				"b", List(gacha.Lineup.Select(seed.UnitMaster), m => Map(
 					"a", m.Name,
 					"b", m.RarityId,
@@ -311,24 +311,13 @@ namespace GameServer
 				throw new ApiError(404, "このページはありません。");
 			}
 			return Map(
-				"a", List(boutique.Trades, t => Map(
-					"a", t.BeginAt, "b", t.EndAt, "c", t.Id,
-					"d", TradeItemShape(t.Item), "e", t.ItemCount,
-					"f", Map("b", t.Item.Name, "c", State.Plain(t.Item.Params)),
-					"g", boutique.PageId,
-					"h", TradeItemShape(t.PrimaryTradeItem), "i", t.PrimaryTradeItemCount,
-					"k", 0, "l", t.TabIndex, "m", t.TradeLimitCount)),
+				"a", ItemTradesOf(call, boutique.PageId),
 				"b", List(call.Player.Items.Where(i => i.Count > 0), ItemShape),
 				"c", UnitMasterShape(seed.UnitMaster(boutique.UnitMasterId)),
 				"d", Map("a", boutique.PageId, "b", boutique.Name, "c", new List<object>(), "d", boutique.BalloonText, "e", boutique.PageDescription));
 		}
 
-		// ItemMasterResponse: a ChildMasterId, b Id, c Name, d TypeId, e Params.
-		static Dictionary<string, object> TradeItemShape(TradeItem item) {
-			return Map("a", item.ChildMasterId, "b", item.Id, "c", item.Name, "d", item.TypeId, "e", State.Plain(item.Params));
-		}
-
-		// Lucky bags: bought with stones up to their limit; the rewards go to the player's items.
+		// Lucky bags: bought with stones up to their limit; the rewards go to the present box.
 
 		// FetchFukubukurosResponse: a FukubukuroItems, b Fukubukuros (FukubukuroResponse: a BeginAt, b Bgm, c EndAt, d Id, e Name).
 		static Dictionary<string, object> FetchFukubukuros(Call call, Dictionary<string, object> request) {
@@ -356,12 +345,9 @@ namespace GameServer
 			SpendStones(player, item.Cost);
 			player.FukubukuroBought[item.Id] = bought + 1;
 			foreach (var reward in item.Rewards) {
-				var owned = player.Items.FirstOrDefault(i => i.Type == reward.Item.Type && i.Id == reward.Item.Id);
-				if (owned == null) {
-					owned = new Item { Id = reward.Item.Id, Type = reward.Item.Type, Name = reward.Item.Name, Params = reward.Item.Params };
-					player.Items.Add(owned);
-				}
-				owned.Count += reward.Item.Count;
+				player.Presents.Add(PresentOf(new Reward {
+					ItemTypeId = reward.TypeId, ChildMasterId = reward.Item.Id, Type = reward.Item.Type, ItemName = reward.Item.Name,
+					ItemCount = reward.Item.Count, ItemParams = reward.Item.Params }, bag.Name + "の" + item.Name + "です。"));
 			}
 			return Map("a", List(bag.Items, i => FukubukuroItemShape(player, bag, i)), "b", WalletShape(player));
 		}

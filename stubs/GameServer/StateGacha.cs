@@ -105,7 +105,7 @@ namespace GameServer
 		public List<int> Ceilings;
 	}
 
-	// The boutique: dress-up items traded for medals (an item trade page shown with a unit wearing them).
+	// The boutique: dress-up items traded for medals (an item trade page shown with a unit wearing them; its trades are the item trades of its page).
 	public sealed class Boutique
 	{
 		public int PageId;
@@ -113,29 +113,6 @@ namespace GameServer
 		public string BalloonText;
 		public string PageDescription;
 		public int UnitMasterId;
-		public List<BoutiqueTrade> Trades;
-	}
-
-	public sealed class BoutiqueTrade
-	{
-		public int Id;
-		public int TabIndex;
-		public TradeItem Item;
-		public int ItemCount;
-		public TradeItem PrimaryTradeItem;
-		public int PrimaryTradeItemCount;
-		public int TradeLimitCount;
-		public int BeginAt;
-		public int EndAt;
-	}
-
-	public sealed class TradeItem
-	{
-		public int Id;
-		public int TypeId;
-		public int ChildMasterId;
-		public string Name;
-		public Dictionary<string, object> Params;
 	}
 
 	// A lucky bag: items sold for stones a limited number of times, each a set of rewards.

@@ -94,6 +94,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LineupHeaderShowsTheRatesOnTheRarityIconsThePrefabHolds()
+		{
+			OpenGachaTop();
+			var prefab = Resources.Load<GameObject>("Scout/Prefabs/CallDetailPanel").transform;
+			prefab.GetComponent<CallDetailPage>().RarityIcons = Enumerable.Range(0, 4).Select(i => prefab.Find("Rates/" + i).GetComponent<UnitRarityIcon>()).ToList();
+
+			Run("tap " + Category + "1/lineupButton", "wait 3");
+			const string Rates = "Title/L2/CallDetailPanel/Rates/";
+			Assert.Equal(new[] { "Rarity3", "Rarity4", "Rarity5" }, Enumerable.Range(0, 3).Select(i => Program.Find(Rates + i).GetComponent<UISprite>().spriteName));
+			Assert.Equal(new[] { "70", "25", "5" }, Enumerable.Range(0, 3).Select(i => new string(Label(Rates + i + "/Label").TakeWhile(char.IsDigit).ToArray())));
+			Assert.False(Active(Rates + "3"));
+		}
+
+		[Fact]
 		public void FreeCallDrawsAUnitFromTheLineupAndItJoinsTheUnits()
 		{
 			OpenGachaTop();
@@ -291,6 +305,9 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "wait 1");
 			Assert.Equal(25, Stones);
 			Assert.False(bag.ItemsMap[11].Buyable);
+			Run("send Title/Game OnPresentClick", "wait 2");
+			Assert.Equal(new[] { 3, 1 }, UserService.Instance.Presents.Where(p => p.Message == "新春福袋のチケット福袋です。").Select(p => p.Count));
+			Run("send Title/L5/PresentPopUp OnClose", "wait 1");
 
 			row.Prepare(popup, bag.ItemsMap[12]);
 			Run("tap Title/L5/Row/purchaseButton", "wait 1", "tap Popup/Window/OKButton", "wait 1");
@@ -309,6 +326,45 @@ namespace Game.Tests
 			Assert.Equal("メダルで着せ替えアイテムと交換できます。", Label(Clothes + "Select/DescriptionLine/Empty/Label"));
 			Assert.True(Active(Clothes + "Character/Unit/UnitMotion"));
 			Assert.Equal("10", Label(Clothes + "MedalAnchor/Medal2/Number"));
+		}
+
+		/// <summary>Acts as the boutique's prefabs: the panel's carousels under Item and the row prefab's item slots.</summary>
+		static void BoutiquePrefabs()
+		{
+			var panel = Resources.Load<GameObject>("ShoppingMall/Prefabs/BoutiquePanel").transform;
+			foreach (DressupPositionType position in System.Enum.GetValues(typeof(DressupPositionType))) {
+				panel.Find("ChangeOfClothes/Select/Item/" + (int)position).GetComponent<BoutiqueCarousel>();
+			}
+			var row = Resources.Load<GameObject>("ShoppingMall/Prefabs/BoutiqueListRow").transform;
+			typeof(BoutiqueListRow).GetField("itemList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(row.GetComponent<BoutiqueListRow>(), Enumerable.Range(0, 10).Select(i => row.Find("Item" + i)).ToList());
+		}
+
+		[Fact]
+		public void BoutiqueTradesDressMedalsForAnItemOnce()
+		{
+			const string Clothes = "Title/L2/BoutiquePanel/ChangeOfClothes/";
+			const string Description = Clothes + "Select/Description/";
+			OpenMyPage();
+			BoutiquePrefabs();
+			Run("send Title/Game OnShoppingMallTap", "wait 3", "send Title/L2/ShoppingMall OnDressupItemTap", "wait 5");
+			Assert.False(Active(Clothes + "Select/Item/1/Scroll View/grid/1/Item1"));
+
+			Run("tap " + Clothes + "Select/Item/1/Scroll View/grid/1/Item0", "wait 1");
+			Assert.Equal("銀のティアラ", Label(Description + "TitleLabel"));
+			Run("tap " + Description + "Medal1/Primary", "wait 1", "tap Title/L5/ItemTradePopup/okButton");
+			Assert.Equal("銀のティアラを\nドレスメダル6枚で\n交換しますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 2");
+			Assert.Equal("銀のティアラ×1を受け取りました。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 3");
+			Assert.Equal("4", Label(Clothes + "MedalAnchor/Medal2/Number"));
+			Assert.Equal(1, UserService.Instance.GetItemCount(ItemType.DressupItem, 4));
+			Assert.False(Program.Find(Description + "Medal1/Primary").GetComponent<UIButton>().isEnabled);
+
+			Run("tap " + Clothes + "Select/Item/4/Scroll View/grid/1/Item0", "wait 1");
+			Assert.Equal("天使の羽", Label(Description + "TitleLabel"));
+			Assert.Equal("ドレスメダル8枚", Label(Description + "Medal1/Cost"));
+			Assert.False(Program.Find(Description + "Medal1/Primary").GetComponent<UIButton>().isEnabled);
 		}
 
 		[Fact]
