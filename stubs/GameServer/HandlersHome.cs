@@ -76,6 +76,7 @@ namespace GameServer
 				"a", b.BannerId,
 				"b", b.BeginAt,
 				"c", b.Command,
+				"d", b.CommandId,
 				"e", b.CommandType,
 				"f", b.Description,
 				"g", b.EndAt,

@@ -151,11 +151,13 @@ namespace GameServer
 		}
 
 		// StartDashAchievementListResponse: a Achievements, b CurrentStepId, c ReceiveBonusArchivementIds. Listing them hands
-		// out the rewards of cleared achievements (and of a step whose achievements are all received) to the present box.
+		// out the rewards of cleared achievements (and of a step whose achievements are all received) to the present box; the
+		// current step is the one the player stood at before, where the popup plays what was received now.
 		static Dictionary<string, object> StartDashAchievementList(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var all = call.State.Seed.StartDashAchievements;
 			var now = new List<object>();
+			var open = all.Where(a => a.IsCompleteBonus && !player.ReceivedAchievementIds.Contains(a.Id)).Select(a => a.StepId).ToList();
 			foreach (var achievement in all.Where(a => !player.ReceivedAchievementIds.Contains(a.Id))) {
 				var step = all.Where(a => a.StepId == achievement.StepId && !a.IsCompleteBonus);
 				bool cleared = achievement.IsCompleteBonus ? step.All(a => player.ReceivedAchievementIds.Contains(a.Id)) : player.ClearedAchievementIds.Contains(achievement.Id);
@@ -165,7 +167,6 @@ namespace GameServer
 					now.Add(achievement.Id);
 				}
 			}
-			var open = all.Where(a => a.IsCompleteBonus && !player.ReceivedAchievementIds.Contains(a.Id)).Select(a => a.StepId).ToList();
 			return Map(
 				"a", List(all, a => Map(
 					"a", a.ChildMasterId,

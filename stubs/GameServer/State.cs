@@ -405,6 +405,7 @@ namespace GameServer
 		public string Description;
 		public string CommandType;
 		public string Command;
+		public int CommandId;
 		public string HomeLocation;
 		public int SortOrder;
 		public bool Information;

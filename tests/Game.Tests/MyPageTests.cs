@@ -43,13 +43,14 @@ namespace Game.Tests
 			}
 		}
 
-		// A new player on the my page; the day's login bonus shows first and a touch closes it.
-		void OpenMyPage()
+		// A new player on the my page; the day's login bonus shows first and a touch closes it. The prefabs may be set up first.
+		void OpenMyPage(Action prefabs = null)
 		{
 			game.Relaunch(false);
 			foreach (IndividualTutorialData.HashKey key in Enum.GetValues(typeof(IndividualTutorialData.HashKey))) {
 				IndividualTutorialData.AchieveIndividualTutorial(key);
 			}
+			prefabs?.Invoke();
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			Assert.True(Active("Title/L5/LoginBonus/NormalLoginBonus"));
 			Run("touch", "wait 1");
@@ -177,6 +178,80 @@ namespace Game.Tests
 				UserService.Instance.Presents.Select(p => p.Message).Where(m => m.StartsWith("ミッション")));
 		}
 	
+		static void SetSerialized(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+		}
+
+		/// <summary>Acts as the start-dash popup's prefab: its step tabs and panels "1" to "4" and a poster for each step achievement.</summary>
+		void StartDashPrefab()
+		{
+			var prefab = Resources.Load<GameObject>("MyPage/Prefabs/StartDashAchievementPopup").transform;
+			var popup = prefab.GetComponent<StartDashAchievementPopup>();
+			var steps = Enumerable.Range(1, 4).ToList();
+			SetSerialized(popup, "tabObjectList", steps.Select(i => prefab.Find("Tab/" + i).GetComponent<UIToggle>()).ToList());
+			SetSerialized(popup, "panelObjectList", steps.Select(i => prefab.Find("Panel/" + i).gameObject).ToList());
+			SetSerialized(popup, "achievementPosterList", game.Server.State.Seed.StartDashAchievements.Where(a => !a.IsCompleteBonus).Select(a => {
+				var poster = prefab.Find("Panel/" + a.StepId + "/Poster" + a.Id).GetComponent<StartDashAchievementPoster>();
+				SetSerialized(poster, "id", a.Id);
+				return poster;
+			}).ToList());
+		}
+
+		[Fact]
+		public void StartDashStampsTheClearedAchievementsThenAsksForAReview()
+		{
+			const string Popup = "Title/L5/StartDashAchievementPopup/";
+			OpenMyPage();
+			StartDashPrefab();
+			Run("send Title/Game OnStartMissionClick", "wait 2");
+			var bonuses = new System.Collections.Generic.List<string>();
+			for (var i = 0; i < 4; i++) {
+				bonuses.Add((Active(Popup + "Panel/1") ? "1 " : "2 ") + Label("Title/L5/MissionBonusItem/PopUp/GetItem/ItemName"));
+				Run("touch", "wait 2");
+			}
+			Assert.Equal(new[] { "1 ルナストーン×5", "1 ミラ×1000", "1 ルナストーン×20", "2 ミラ×2000" }, bonuses);
+			Run("wait 1");
+
+			Assert.False(Active(Popup));
+			Run("tap Title/L5/ReviewPopup/PopUp/OK", "wait 1");
+			Assert.Equal(Setting.Instance.StoreURL, Application.LastOpenedURL);
+			Assert.False(Active("Title/L5/ReviewPopup"));
+			Run("send Title/Game OnPresentClick", "wait 2");
+			Assert.Equal(4, UserService.Instance.Presents.Count(p => p.Message.StartsWith("スタートダッシュミッション")));
+		}
+
+		[Fact]
+		public void StartDashPosterJumpsToThePlayerInformation()
+		{
+			OpenMyPage();
+			StartDashPrefab();
+			Run("send Title/Game OnStartMissionClick", "wait 2", "touch", "wait 1", "touch", "wait 2", "touch", "wait 2", "touch", "wait 3",
+				"tap Title/L5/ReviewPopup/PopUp/Cancel", "wait 1", "send Title/Game OnStartMissionClick", "wait 2");
+			Assert.True(Active("Title/L5/StartDashAchievementPopup/Panel/2"));
+			Run("tap Title/L5/StartDashAchievementPopup/Tab/1", "wait 1");
+			Assert.True(Active("Title/L5/StartDashAchievementPopup/Panel/1"));
+			Run("send Title/L5/StartDashAchievementPopup ToPlayerDetailPage", "wait 3");
+			Assert.IsType<PlayerInformationPage>(Page.current);
+		}
+
+		[Fact]
+		public void HomeBannersShowByTheirPlaceAndATapFollowsTheCommand()
+		{
+			const string Primary = Home + "/Campaign/HomePrimaryBannerBadge(Clone)";
+			OpenMyPage(() => {
+				Resources.Load<GameObject>("MyPage/Prefabs/HomePrimaryBannerBadge").GetComponent<HomeBanner>().location = Banner.Location.Primary;
+				Resources.Load<GameObject>("MyPage/Prefabs/HomeQuestBannerBadge").GetComponent<HomeBanner>().location = Banner.Location.Quest;
+			});
+			var shown = Program.Find(Primary).GetComponentInChildren<UICenterOnChild>().transform;
+			Assert.Equal(2, shown.childCount);
+			Assert.Equal(1, Program.Find(Home + "/HomeQuestBannerBadge(Clone)").GetComponentInChildren<UICenterOnChild>().transform.childCount);
+
+			shown.GetChild(1).SendMessage("OnClick");
+			Run("wait 3");
+			Assert.Equal(4, Assert.IsType<CallCategoryPage>(Page.current).PreparedGachaInterfaceId);
+		}
+
 		[Fact]
 		public void NewsLoadsTheInformationPagesAndTheirLinksReachTheGame()
 		{
