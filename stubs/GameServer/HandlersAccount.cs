@@ -140,15 +140,13 @@ namespace GameServer
 			return Map("a", true);
 		}
 
-		// TutorialCurrentRequest: a TutorialStep (the device's). TutorialCurrentResponse: a Messages, b TutorialStep, c Units.
+		// TutorialCurrentRequest: a TutorialStep (the device's). TutorialCurrentResponse: a Messages, b TutorialStep, c Units (the tutorial battles' own six).
 		static Dictionary<string, object> TutorialCurrent(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
-			var party = player.CurrentParty;
-			IEnumerable<Unit> units = party == null ? Enumerable.Empty<Unit>() : new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null);
 			return Map(
 				"a", SimpleMessages(call.State.Seed, m => m.ScenarioId < 100),
 				"b", player.TutorialStep,
-				"c", List(units, u => UnitShape(call.State.Seed, u)));
+				"c", List(call.State.Seed.TutorialUnits, u => UnitShape(call.State.Seed, u)));
 		}
 
 		// QuestResumeRequest: a QuestId, b QuestSessionId, c GameType. QuestResumeResponse: a RetryCount.

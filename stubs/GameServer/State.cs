@@ -294,7 +294,7 @@ namespace GameServer
 		public Skill Skill;
 	}
 
-	public sealed class Skill
+	public sealed partial class Skill
 	{
 		public string Name;
 		public string Description;

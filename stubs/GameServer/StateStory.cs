@@ -8,6 +8,7 @@ namespace GameServer
 	{
 		public List<StoryData> Stories;
 		public List<SimpleMessage> SimpleMessages;
+		public List<Unit> TutorialUnits;
 
 		public StoryData FindStory(int id) {
 			return Stories.FirstOrDefault(s => s.Id == id);
@@ -26,6 +27,15 @@ namespace GameServer
 		public bool IsLocked(StoryData story) {
 			return story.UnlockItemId != 0 && !UnlockedStoryIds.Contains(story.Id);
 		}
+	}
+
+	// How an active skill hits (the tutorial's first battle has its leader use one).
+	public sealed partial class Skill
+	{
+		public int TargetId;
+		public int AtkRange;
+		public int AtkReach;
+		public List<Dictionary<string, object>> BaseParamMap;
 	}
 
 	public sealed class StoryData

@@ -148,7 +148,7 @@ public class ChainReticleEffect : MonoBehaviour
 
 	public ChainReticleFrame GetChainFrame( string name )
 	{
-		return this.chainFrameList.Find( chainFrame => chainFrame.Name == name );
+		return this.chainFrameList.Find( chainFrame => chainFrame.Name == name ) ?? new ChainReticleFrame { Name = name };
 	}
 
 	private void OnValidate()
