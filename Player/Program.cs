@@ -65,6 +65,8 @@ namespace Player
 				Console.Write(Show(words.Length > 1 ? Find(words[1]) : null));
 				break;
 			case "tap":
+				var tapped = Find(line.Substring(words[0].Length).Trim());
+				UICamera.lastWorldPosition = tapped != null ? tapped.transform.position : UICamera.lastWorldPosition;
 				Send(new[] { words[0], line.Substring(words[0].Length).Trim() }, 1, "OnClick", null);
 				break;
 			case "send":

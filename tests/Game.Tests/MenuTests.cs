@@ -267,7 +267,7 @@ namespace Game.Tests
 			Assert.Equal(game.Server.State.Seed.UnitMasters.Count, grid.childCount);
 			Assert.True(grid.Find("1001").GetComponent<UIButton>().isEnabled);
 			Assert.False(grid.Find("1004").GetComponent<UIButton>().isEnabled);
-			Assert.Equal("No.004", grid.Find("1004/Number").GetComponent<UILabel>().text);
+			Assert.Equal("No." + (game.Server.State.Seed.UnitMasters.Count(m => m.Id < 1004) + 1).ToString("D3"), grid.Find("1004/Number").GetComponent<UILabel>().text);
 		}
 	
 		[Fact]

@@ -1,10 +1,12 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Program = Player.Program;
 
 namespace Game.Tests
 {
-	/// <summary>Stories and the tutorial, driven from the Player: the story scene, the archive, tutorial stills and tips, the tutorial's steps.</summary>
+	/// <summary>Stories and the tutorial, driven from the Player: the story scene, the archive, tutorial stills and tips, the tutorial's steps and battles.</summary>
 	[Collection("Game")]
 	public class StoryTests
 	{
@@ -230,6 +232,95 @@ namespace Game.Tests
 			Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 3");
 			Assert.Equal((int)TutorialStep.Finished, ServerPlayer.TutorialStep);
 			Assert.False(TutorialService.Instance.IsTutorial());
+		}
+
+		const string Message = "Title/MessageWindow/Window(Clone)/messageLabel";
+		const string Arrow = "Title/CommonUI/TutorialArrow(Clone)";
+		const string Result = "Title/L2/NewQuestResultPanel";
+
+		static string Controller => GameKit.LocateService.Instance.CurrentControllerName;
+
+		// Plays a tutorial battle as a player follows its guide: reads and closes each message, taps where the arrow points,
+		// attacks when a hero waits and the battle lets the player act freely; then taps the clear. Gives the messages read.
+		static List<string> PlayGuidedBattle(bool freeAttacks)
+		{
+			var messages = new List<string>();
+			for (var i = 0; i < 300 && Controller == "BattleController"; i++) {
+				var clear = new[] { "Title/L4/questClear(Clone)", "Title/Battle/L4/questClear(Clone)" }.FirstOrDefault(path => Program.Find(path) != null);
+				var guide = Program.Find(Arrow)?.GetComponent<TutorialGuide>();
+				if (clear != null) {
+					Run("tap " + clear, "wait 10");
+				} else if (Program.Find(Message) != null) {
+					Run("wait 1");
+					var text = Label(Message);
+					if (messages.Count > 0 && text.StartsWith(messages[messages.Count - 1])) {
+						messages.RemoveAt(messages.Count - 1);
+					}
+					messages.Add(text);
+					Run("send Title/MessageWindow OnTap", "wait 0.5");
+				} else if (guide != null && guide.bindTransform != null) {
+					TapGuide(guide);
+				} else {
+					Run(freeAttacks ? "tap Battle/BattleManager/uiLayer/footer/turnOverlay/attackButton" : "wait 1", "wait 3");
+				}
+			}
+			return messages;
+		}
+
+		// A tap where the guide's arrow points.
+		static void TapGuide(TutorialGuide guide)
+		{
+			if (guide != null && guide.bindTransform != null) {
+				UICamera.lastWorldPosition = guide.bindTransform.position;
+				Run("send " + Arrow + " OnTap");
+			}
+			Run("wait 2");
+		}
+
+		[Fact]
+		public void SignUpPlaysBothGuidedBattlesToTheMyPage()
+		{
+			const string Name = "Title/L2/PlayerNameInputPanel/PopUp";
+			SignUpIntoTheTutorial();
+			Run("send Title/UI/TitleManager OnStartTap", "wait 5", "tap Title/UI/TermsOfServicePopup/Window/AgreeButton", "wait 3",
+				"send " + Name + "/PlayerName/Text set_value ハルト", "tap " + Name + "/OK", "wait 3",
+				"send Title/L2/TutorialRealmSelectPanel OnExecuteButtonClick", "wait 1", "tap Popup/Window/OKButton", "wait 10");
+			Assert.Equal("BattleController", Controller);
+			Assert.Equal(2, BattleManager.Instance.Battle.HeroParty.AssignedUnits.Count);
+
+			// Attack, attack chain and skill chain; the battle's end saves the next step and its story plays.
+			var first = PlayGuidedBattle(false);
+			Assert.Equal(new[] { "敵が現れた！攻撃ボタンで攻撃しよう。", "上に並んでいるのが行動の順番だよ。", "次は仲間の番だ。攻撃しよう！", "タイミングよくタップすると連撃になるよ。" }, first.GetRange(0, 4));
+			Assert.Contains("連撃成功！とどめを刺そう。", first);
+			Assert.Equal("スキルでも連撃できるよ。", first[first.IndexOf("スキルを使ってみよう。") + 1]);
+			Assert.Equal((int)TutorialStep.Story1, ServerPlayer.TutorialStep);
+			Assert.Equal("なんとか勝てたね。", Label(Story + "/Window/Wood/Label"));
+
+			// Stories, the my page's guide to the first stage, its story, then the second battle: guard, wait and sphere.
+			Run("tap " + Story, "wait 2", "tap " + Story, "wait 5", "tap " + Story, "wait 2", "tap " + Story, "wait 5");
+			for (var i = 0; i < 20 && Controller == "MyPageController"; i++) {
+				if (Program.Find(Message) != null) {
+					Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 1");
+				} else {
+					TapGuide(Program.Find(Arrow)?.GetComponent<TutorialGuide>());
+				}
+			}
+			Run("tap " + Story, "wait 1", "tap " + Story, "wait 5");
+			Assert.Equal("BattleController", Controller);
+			var second = PlayGuidedBattle(true);
+			Assert.Contains("敵の攻撃に合わせてタップするとガードできるよ。", second);
+			Assert.Contains("待機すると防御を上げて順番を見送れるよ。", second);
+			Assert.Contains("溜まったスフィアを使ってみよう。", second);
+
+			// The result, the ending talk, and the my page past the tutorial.
+			Assert.Equal("森の入口", Label(Result + "/QuestResult/Result/QuestTitle"));
+			Run("send " + Result + " OnPress true", "wait 3", "send " + Result + " OnPress true", "wait 3", "tap Title/L5/MultiFriendPopup/okButton", "wait 3",
+				"tap " + Result + "/QuestResult/Button/EndButton", "wait 5");
+			Assert.Equal("これで君も一人前の騎士だ！", Label(Message));
+			Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 5");
+			Assert.Equal((int)TutorialStep.Finished, ServerPlayer.TutorialStep);
+			Assert.False(TutorialService.Instance.IsTutorial());
+			Assert.True(Program.Find("Title/L2/MyPage").activeInHierarchy);
 		}
 
 		static string[] Names(string path)

@@ -45,5 +45,9 @@ public class BattleController : AppController
 
     public override void OnLSDestroy()
     {
+        var battleRoot = SingletonMonoBehaviour<BattleManager>.Instance.transform.parent.gameObject;
+        battleRoot.SetActive(false);
+        Destroy(battleRoot);
+        SceneManager.UnloadScene("Battle");
     }
 }

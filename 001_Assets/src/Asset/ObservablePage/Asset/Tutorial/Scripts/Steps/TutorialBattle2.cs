@@ -15,7 +15,8 @@ public class TutorialBattle2 : TutorialBattleBase {
 
     yield return WaitWaveStart();
 
-    // ガード: 敵の攻撃に合わせてタップする.
+    // ガード: 2つ目のウェーブで、ハルの次に動く敵の攻撃に合わせてタップする.
+    yield return WaitWaveStart();
     this.SetUnitInvincible(true);
     yield return this.ShowTutorialMessage(TutorialMessageId.BattleGuard1);
 
@@ -34,6 +35,7 @@ public class TutorialBattle2 : TutorialBattleBase {
     yield return this.ShowTutorialMessage(TutorialMessageId.BattleWait1);
     yield return this.FocusWaitButton();
     yield return WaitTurnSync();
+    this.SetUnitInvincible(false);
 
     // スフィア: ガードで溜まったスフィアを使う.
     yield return WaitWaveStart();
@@ -42,7 +44,6 @@ public class TutorialBattle2 : TutorialBattleBase {
     yield return this.ShowTutorialMessage(TutorialMessageId.BattleSphere2);
 
     this.RecoverHeroHp();
-    this.SetUnitInvincible(false);
 
     InvisibleOverlay.Instance.Hide();
     yield break;
