@@ -323,6 +323,15 @@ namespace Game.Tests
 			Assert.True(Program.Find("Title/L2/MyPage").activeInHierarchy);
 		}
 
+		[Fact]
+		public void ARestartAtTheFirstQuestResumesItsBattle()
+		{
+			ResumeTheTutorialAt(TutorialStep.Quest1);
+			Assert.Equal("BattleController", Controller);
+			Assert.Equal("敵が現れた！攻撃ボタンで攻撃しよう。", Label(Message));
+			Assert.Equal(TutorialBattleBase.HARU_ID, BattleManager.Instance.Battle.HeroParty.AssignedUnits[0].MasterId);
+		}
+
 		static string[] Names(string path)
 		{
 			var t = Program.Find(path).transform;
