@@ -24,8 +24,8 @@ namespace GameServer
 				throw new ApiError(404, "このクエストは選べません。");
 			}
 			var quest = stage.Quests.First(q => q.Id == questId);
-			var chapter = player.Chapters.First(c => c.Id == player.Areas.First(a => a.Id == stage.AreaId).ChapterId);
-			bool half = seed.QuestCampaigns.Any(c => c.TypeId == 1 && c.IsRunning(State.Now()) && c.TargetQuestTypes.Contains(chapter.Type));
+			var chapter = player.Chapters.FirstOrDefault(c => c.Id == player.Areas.First(a => a.Id == stage.AreaId).ChapterId);
+			bool half = chapter != null && seed.QuestCampaigns.Any(c => c.TypeId == 1 && c.IsRunning(State.Now()) && c.TargetQuestTypes.Contains(chapter.Type));
 			SpendStamina(seed, player, half ? (quest.Cost + 1) / 2 : quest.Cost);
 
 			var session = new QuestSession { Id = Guid.NewGuid().ToString("N"), QuestId = questId, GameType = Int(request, "b") };

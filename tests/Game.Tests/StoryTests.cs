@@ -241,7 +241,7 @@ namespace Game.Tests
 		{
 			var messages = new List<string>();
 			for (var i = 0; i < 300 && Controller == "BattleController"; i++) {
-				var clear = new[] { "Title/L4/questClear(Clone)", "Title/Battle/L4/questClear(Clone)" }.FirstOrDefault(path => Program.Find(path) != null);
+				var clear = new[] { "Title/L4/questClear(Clone)", "Title/Battle/L4/questClear(Clone)", "Battle/L4/questClear(Clone)" }.FirstOrDefault(path => Program.Find(path) != null);
 				var guide = Program.Find(Arrow)?.GetComponent<TutorialGuide>();
 				if (clear != null) {
 					Run("tap " + clear, "wait 10");
