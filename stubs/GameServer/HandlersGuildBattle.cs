@@ -429,18 +429,33 @@ namespace GameServer
 			player.BattlePoint -= seed.GuildBattleConsts.NecessityBp;
 			player.GuildBattleSession = new GuildBattleSession { Id = System.Guid.NewGuid().ToString("N"), BaseId = baseId, Difficulty = difficulty };
 			var party = GuildBattleParties(player).First();
+			var defender = Defender(seed, EnemyOf(seed, m, guild), baseId, difficulty);
+			var enemy = new QuestWaveEnemy { MonsterId = defender.Id, PositionId = 1, Boss = true };
 			return Map(
 				"a", new List<object>(),
 				"b", Map("a", 1f, "b", new Dictionary<string, object>(), "c", new Dictionary<string, object>()),
 				"c", Map("a", seed.GuildBattleConsts.BattleBg, "d", 0, "e", 0, "f", "拠点" + (char)('A' + baseId - 1)),
 				"d", new List<object>(),
-				"e", new List<object>(),
+				"e", new List<object> { QuestEnemyShape(defender, 1, enemy) },
 				"f", new List<object>(),
 				"g", GuildBattlePartyShape(party),
 				"h", player.GuildBattleSession.Id,
 				"i", List(new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null), u => UnitShape(seed, u)),
 				"j", BattlePointUpdates(seed, player),
-				"k", new List<object> { Map("b", 2, "c", new List<object>()) });
+				"k", new List<object> { Map("a", new List<object>(), "b", 2, "c", new List<object> { Map("a", 0, "b", 1, "c", enemy.PositionId) }) });
+		}
+
+		// The base's defending unit: the difficulty's monster, with the name, HP and attack of the unit the enemy guild set on the base.
+		static Monster Defender(Seed seed, Guild enemyGuild, int baseId, int difficulty) {
+			var monster = seed.Monster(seed.GuildBattleConsts.DefenderMonsterIds[difficulty - 1]);
+			var art = seed.GuildArts.FirstOrDefault(a => a.GuildId == enemyGuild.Id && a.BaseId == baseId);
+			var unit = art == null ? null : seed.FindGuildPlayer(art.UserId).FindUnit(art.UnitId);
+			if (unit == null) {
+				return monster;
+			}
+			return new Monster { Id = monster.Id, Name = seed.UnitMaster(unit.MasterId).Name, AttributeId = seed.UnitMaster(unit.MasterId).AttributeId,
+				SizeTypeId = monster.SizeTypeId, Hp = unit.Hp, Atk = unit.Atk, Speed = monster.Speed, DfRate = monster.DfRate, MaxSp = monster.MaxSp,
+				Ai = monster.Ai, Motions = monster.Motions };
 		}
 
 		// BattleResultRequest: b Cleared, f QuestSessionId. A win adds the difficulty's GP (half again in fever) to the guild's side of the base,

@@ -105,6 +105,8 @@ namespace GameServer
 	{
 		// GP won at a base by difficulty (standard, expert, ultimate) and the ability gauge a win fills.
 		public List<int> WinGp;
+		// The monster defending a base by difficulty (a unit the enemy guild set on the base lends it its name, HP and attack).
+		public List<int> DefenderMonsterIds;
 		public int AbilityGaugePerWin;
 		public string BattleBg;
 		public int PollingInterval;

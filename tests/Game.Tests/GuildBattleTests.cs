@@ -258,35 +258,22 @@ namespace Game.Tests
 			OpenBattle();
 			Run("tap " + Layer + "footer/battleButton", "wait 1");
 			Assert.Equal("拠点を選択してください", Label("Popup/Window/Message"));
-			Run("tap Popup/Window/OKButton", "tap " + Layer + "page/B/button", "wait 1", "tap " + Layer + "footer/battleButton", "wait 1");
-			Assert.Equal("拠点B(スタンダード)に出撃しますか\n（消費 1BP / 現在 5BP）", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "tap " + Layer + "page/A/button", "wait 1", "tap " + Layer + "footer/battleButton", "wait 1");
+			Assert.Equal("拠点A(スタンダード)に出撃しますか\n（消費 1BP / 現在 5BP）", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 5");
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(4, Master.BattlePoint);
-			// The battle sends its own result: the won fight's GP on base B.
-			Assert.Equal(900, Seed.GuildBattle.Gp[1]);
-			Assert.Equal("ローランが拠点Bで100GPを獲得しました", Seed.GuildBattle.Logs.Last().Message);
-			Assert.Null(Master.GuildBattleSession);
-		}
+			// The enemy guild's 剣士レオン (3000 HP) defends base A.
+			Assert.Equal(3000, BattleManager.Instance.Battle.MonsterParty.Units[0].CurrentMaxHp);
 
-		// The result page as BattleManager opens it after a won fight (the fight itself is the battle's).
-		[Fact]
-		public void TheResultPageCountsTheWonGpAndLeadsBackToTheBattle()
-		{
-			OpenBattle();
-			var start = new API.BattleStartRequest { BaseId = 3, BattleId = "1", DifficultId = 2 };
-			GameFixture.Wait(API.Requester.StartWith(start));
-			var result = new API.BattleResultRequest { Cleared = true, GameType = (int)Battle.GameType.GuildBattle, QuestSessionId = Master.GuildBattleSession.Id };
-			API.BattleResultResponse response = null;
-			GameFixture.Wait(API.Requester.StartWith(result).Done(r => response = (API.BattleResultResponse)r));
-			AppController.SwitchController("MyPageController", new System.Collections.Generic.Dictionary<string, object> {
-				{ "paramType", MyPageController.ParamType.GuildBattleResult }, { "response", response }, { "baseId", 3 }, { "difficultId", 2 } }, null);
-			Run("wait 8");
+			Run("tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 90", "tap Battle/L4/BattleClear(Clone)", "wait 10");
 			const string page = "Title/L2/GuildBattleQuestResultPanel/";
-			Assert.Equal("拠点C 未設定", Label(page + "titleLabel"));
-			Assert.Equal("（防衛Lv.1／0覚醒／エキスパート）", Label(page + "baseInformationLabel"));
-			Assert.Equal("200", Label(page + "guildPointTotalValueLabel"));
-			Assert.Equal(200, Seed.GuildBattle.Gp[2]);
+			Assert.Equal("拠点A 剣士レオン", Label(page + "titleLabel"));
+			Assert.Equal("（防衛Lv.1／0覚醒／スタンダード）", Label(page + "baseInformationLabel"));
+			Assert.Equal("100", Label(page + "guildPointTotalValueLabel"));
+			Assert.Equal(1300, Seed.GuildBattle.Gp[0]);
+			Assert.Equal("ローランが拠点Aで100GPを獲得しました", Seed.GuildBattle.Logs.Last().Message);
+			Assert.Null(Master.GuildBattleSession);
 
 			Program.Find("Title/L2/GuildBattleQuestResultPanel").SendMessage("OnPress", true);
 			Run("wait 5");
