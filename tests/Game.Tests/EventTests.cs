@@ -78,7 +78,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void NormalEventQuestFromTheAreaSelectStartsTheBattle()
+		public void NormalEventQuestFromTheAreaSelectIsPlayedToItsPointsPopup()
 		{
 			OpenEvent(1);
 			Assert.Equal("ミラ×2000", Label("Title/L2/NormalEventTopPanel/scoreSummary/nextBonusLabel"));
@@ -94,6 +94,47 @@ namespace Game.Tests
 			Run("send Title/L2/PartySelect OnQuestStartClick", "wait 5");
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(102111, UserService.Instance.ChallengingQuest.questId);
+			PlayToTheEventPopup("Battle/L4");
+			const string Popup = "Title/L5/EventQuestResultPopup/";
+			Assert.Equal("50pt", Label(Popup + "acquirePointLabel"));
+			Assert.Equal("50pt", Label(Popup + "totalPointLabel"));
+			Assert.Equal("ミラ×2000", Label(Popup + "nextBonusNameLabel"));
+			Assert.Equal("150pt", Label(Popup + "nextBonusPointLabel"));
+
+			Run("tap " + Popup + "okButton", "wait 1", "tap Title/L2/NewQuestResultPanel/QuestResult/Button/EndButton", "wait 5");
+			Assert.False(Active("Title/L5/EventQuestResultPopup"));
+			Assert.True(Active("Title/L2/StageSelect/StageListAnchor"));
+			Assert.Equal(50, UserService.Instance.GetEventById(2).UserData.Point);
+		}
+
+		// The auto battle to its clear, then the quest result's pages and the friend popup, up to the event's own popup.
+		static void PlayToTheEventPopup(string l4)
+		{
+			Run("tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 90", "tap " + l4 + "/questClear(Clone)", "wait 10",
+				"send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3",
+				"send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "tap Title/L5/MultiFriendPopup/okButton", "wait 5");
+		}
+
+		[Fact]
+		public void AQuestDuringTheDeliveryEventBringsItsDeliveryItems()
+		{
+			QuestTests.StartNewPlayer(game);
+			OpenFromNews(4);
+			Run("tap Title/L4/Story", "wait 2", "tap Title/L4/Story", "wait 3", "tap " + HowToPlay, "wait 1", "send " + Caravan + " OnClickQuest", "wait 3",
+				"tap Title/L2/MainStoryChapterAreaSelect/AreaAnchor/Tween/Chapter1/Areas/1/button", "wait 3",
+				"tap Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest", "wait 3");
+			QuestTests.OpenHelpers(0);
+			Run("tap " + QuestTests.Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8");
+			// The delivery's story made a Title/L4, the L4 that the clear's animation finds first.
+			PlayToTheEventPopup("Title/L4");
+			const string Popup = "Title/L5/CaravanEventQuestResultPopup/";
+			Assert.Equal("交易品", Label(Popup + "deliveryItemNameLabel"));
+			Assert.Equal("50個獲得", Label(Popup + "basePointLabel"));
+			Assert.Equal("50個", Label(Popup + "acuirePointLabel"));
+
+			Run("tap " + Popup + "okButton", "wait 1", "tap Title/L2/NewQuestResultPanel/QuestResult/Button/EndButton", "wait 5");
+			OpenFromNews(4);
+			Assert.Equal("400", Label(Caravan + "/bonusSummary/pointLabel"));
 		}
 
 		[Fact]
