@@ -44,7 +44,7 @@ namespace GameServer
 		// point bonuses passed go to the present box.
 		// QuestResultResponse z EventPointResult (a AcquirePoint, b BasePoint, c EventId, d FeverRate, e PointBonuses, f RankingPoint,
 		// g RareRate, h MultiRate), ab DeliveryEventPointResult (a AcquirePoint, b EventId, c PartyUnits, d DeliveryItemId,
-		// e DeliveryItemName, f DeliveryItemUnitName, g BasePoint, h FeverRate, i RareRate, j SpecialRate).
+		// e DeliveryItemName, f DeliveryItemUnitName, g BasePoint, h FeverRate, i RareRate, j SpecialRate); the party units (d Rate, e UserUnit) are the current party's.
 		static void EventQuestResult(Call call, int questId, Dictionary<string, object> result) {
 			var player = call.Player;
 			var stage = player.Stages.FirstOrDefault(s => s.Quests.Any(q => q.Id == questId));
@@ -60,7 +60,9 @@ namespace GameServer
 				int had;
 				player.DeliveryPoints.TryGetValue(e.EventId, out had);
 				player.DeliveryPoints[e.EventId] = had + point;
-				result["ab"] = Map("a", point, "b", e.EventId, "c", new List<object>(), "d", e.DeliveryItemId, "e", e.DeliveryItemName, "f", e.DeliveryItemUnitName,
+				var party = player.CurrentParty;
+				var units = new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null);
+				result["ab"] = Map("a", point, "b", e.EventId, "c", List(units, u => Map("d", 0f, "e", UnitShape(call.State.Seed, u))), "d", e.DeliveryItemId, "e", e.DeliveryItemName, "f", e.DeliveryItemUnitName,
 					"g", point, "h", 1f, "i", 1f, "j", 1f);
 				return;
 			}

@@ -131,6 +131,7 @@ namespace Game.Tests
 			Assert.Equal("交易品", Label(Popup + "deliveryItemNameLabel"));
 			Assert.Equal("50個獲得", Label(Popup + "basePointLabel"));
 			Assert.Equal("50個", Label(Popup + "acuirePointLabel"));
+			Assert.True(Active(Popup + "unitTransform/2/Rare/3"));
 
 			Run("tap " + Popup + "okButton", "wait 1", "tap Title/L2/NewQuestResultPanel/QuestResult/Button/EndButton", "wait 5");
 			OpenFromNews(4);
