@@ -40,16 +40,18 @@ namespace GameServer
 		}
 
 		// The event part of a cleared quest's result: a quest of an open event's chapter earns ten points
-		// for each AP it cost (a delivery event's points are delivery items); point bonuses passed go to the present box.
+		// for each AP it cost, any other quest the running delivery event's delivery items (its top's quest button opens the quest map);
+		// point bonuses passed go to the present box.
 		// QuestResultResponse z EventPointResult (a AcquirePoint, b BasePoint, c EventId, d FeverRate, e PointBonuses, f RankingPoint,
 		// g RareRate, h MultiRate), ab DeliveryEventPointResult (a AcquirePoint, b EventId, c PartyUnits, d DeliveryItemId,
-		// e DeliveryItemName, f DeliveryItemUnitName, g BasePoint, h FeverRate, i RareRate, j SpecialRate).
+		// e DeliveryItemName, f DeliveryItemUnitName, g BasePoint, h FeverRate, i RareRate, j SpecialRate); the party units (d Rate, e UserUnit) are the current party's.
 		static void EventQuestResult(Call call, int questId, Dictionary<string, object> result) {
 			var player = call.Player;
 			var stage = player.Stages.FirstOrDefault(s => s.Quests.Any(q => q.Id == questId));
 			var area = stage == null ? null : player.Areas.FirstOrDefault(a => a.Id == stage.AreaId);
 			int now = State.Now();
-			var e = area == null ? null : call.State.Seed.Events.FirstOrDefault(ev => ev.ChapterId == area.ChapterId && ev.BeginAt <= now && now < ev.EndAt);
+			var running = call.State.Seed.Events.Where(ev => ev.BeginAt <= now && now < ev.EndAt).ToList();
+			var e = area == null ? null : running.FirstOrDefault(ev => ev.ChapterId == area.ChapterId) ?? running.FirstOrDefault(ev => ev.Type == "delivery");
 			if (e == null) {
 				return;
 			}
@@ -58,7 +60,9 @@ namespace GameServer
 				int had;
 				player.DeliveryPoints.TryGetValue(e.EventId, out had);
 				player.DeliveryPoints[e.EventId] = had + point;
-				result["ab"] = Map("a", point, "b", e.EventId, "c", new List<object>(), "d", e.DeliveryItemId, "e", e.DeliveryItemName, "f", e.DeliveryItemUnitName,
+				var party = player.CurrentParty;
+				var units = new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null);
+				result["ab"] = Map("a", point, "b", e.EventId, "c", List(units, u => Map("d", 0f, "e", UnitShape(call.State.Seed, u))), "d", e.DeliveryItemId, "e", e.DeliveryItemName, "f", e.DeliveryItemUnitName,
 					"g", point, "h", 1f, "i", 1f, "j", 1f);
 				return;
 			}
