@@ -213,8 +213,7 @@ namespace Game.Tests
 
 			const string background = Layer + "backgroundTransform/GuildBattleBackground/";
 			Assert.True(Program.Find(background + "backgroundObjectsNormal/moonObject").activeSelf);
-			Seed.GuildBattle.FeverAfterSeconds = GameServer.State.Now() + 1 - Seed.GuildBattle.BattleBeginAt;
-			System.Threading.Thread.Sleep(1100);
+			Seed.GuildBattle.FeverAfterSeconds = GameServer.State.Now() - Seed.GuildBattle.BattleBeginAt;
 			Run("wait 9");
 			Assert.False(Program.Find(background + "backgroundObjectsNormal/moonObject").activeSelf);
 			Assert.True(Program.Find(background + "backgroundObjectsFever/moonObject").activeSelf);
