@@ -11,7 +11,7 @@ namespace GameServer
 
 		// QuestStartRequest: b GameType, h QuestId (companions and party are the client's business here).
 		// QuestStartResponse: a Ailments, b DropItems, c Enemies, d FeverMode, e HelpedAt, f MultiUsers, h QuestSessionId,
-		// j Updates, k Waves, l BattleRegulation, n BattleStage. The AP is halved by a running campaign for the chapter's type. The
+		// j Updates, k Waves, l BattleRegulation (the guard's windows and damage cuts by result), n BattleStage. The AP is halved by a running campaign for the chapter's type. The
 		// status effects, the quest's waves and enemies come from the seed; each enemy's drop is decided here by its rate and kept
 		// in the session with the coins for the result.
 		static Dictionary<string, object> QuestStart(Call call, Dictionary<string, object> request) {
@@ -58,7 +58,8 @@ namespace GameServer
 				"h", session.Id,
 				"j", StaminaUpdates(player),
 				"k", waves,
-				"l", Map("a", 1f, "b", new Dictionary<string, object>(), "c", new Dictionary<string, object>()),
+				"l", Map("a", 1f, "b", seed.GuardDamageCutRates.ToDictionary(r => r.Key, r => (object)r.Value),
+					"c", seed.GuardThresholds.ToDictionary(t => t.Key, t => (object)t.Value)),
 				"n", Map("a", stage.BattleBgId + "_0", "d", stage.MaskId, "e", stage.Id, "f", stage.Name)));
 		}
 

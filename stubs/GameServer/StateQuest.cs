@@ -26,6 +26,8 @@ namespace GameServer
 		public List<AilmentMaster> Ailments;
 		public List<QuestCampaign> QuestCampaigns = new List<QuestCampaign>();
 		public List<QuestBattle> QuestBattles;
+		public Dictionary<string, float> GuardThresholds = new Dictionary<string, float>();
+		public Dictionary<string, float> GuardDamageCutRates = new Dictionary<string, float>();
 
 		public Monster Monster(int id) {
 			return Monsters.First(m => m.Id == id);

@@ -52,7 +52,7 @@ namespace Game.Tests
 		}
 
 		// The first battle of a new player: the leader (1200 HP, speed 100) against a slime (300 HP, speed 80).
-		static Battle StartBattle(GameFixture game)
+		internal static Battle StartBattle(GameFixture game)
 		{
 			StartNewPlayer(game);
 			OpenStage();

@@ -428,6 +428,12 @@ public class HeadQuarter : Photon.MonoBehaviour {
         }
     }
 
+    [PunRPC]
+    void OnReceiveActivateSphereRPC(SphereActivateCommand command) {
+        command.Snapshot.Apply (this.Battle, false);
+        this.BattleManager.SphereManager.Execute (command);
+    }
+
     public void SendStampMessage(int stampId) {
         int playerIndex = this.Battle.LocalPlayer.playerIndex;
         Request ("OnReceiveStampMessageRPC", playerIndex, stampId);

@@ -90,7 +90,7 @@ public class SphereManager : BattleMonoBehaviour
 	}
 
 	/// <summary>
-	/// 使えるスフィアを source の効果で発動する.
+	/// 使えるスフィアを source の効果で発動する(マスターの BattleServer に頼む).
 	/// </summary>
 	public void Activate(Sphere sphere, UnitActor source)
 	{
@@ -98,8 +98,14 @@ public class SphereManager : BattleMonoBehaviour
 			return;
 		}
 
-		var command = sphere.CreateActivateCommand(source.Unit);
-		Battle.MeasurementStore.UseSphere();
+		HeadQuarter.RequestToMaster("ActivateSphereRPC", sphere.Id, source.Unit.UniqueId);
+	}
+
+	/// <summary>
+	/// サーバーで作られた発動コマンドを再生する.
+	/// </summary>
+	public void Execute(SphereActivateCommand command)
+	{
 		command.ExecuteAsync()
 			.Subscribe(executed => onSphereActivated.OnNext(executed))
 			.AddTo(this);

@@ -1,0 +1,60 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.BattleTests;
+using static Game.Tests.QuestTests;
+using Program = Player.Program;
+
+namespace Game.Tests
+{
+	/// <summary>The battle's HUD and the player's commands besides attack and wait: guard and spheres, fever, the pause menu.</summary>
+	[Collection("Game")]
+	public class BattleHudTests
+	{
+		const string Footer = "Battle/BattleManager/uiLayer/footer/";
+
+		readonly GameFixture game;
+
+		public BattleHudTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		// The heroes wait until the enemy attacks; the guard is tapped a little before the hit (the seed's perfect window is 0.15 s).
+		static void WaitAndGuard(float beforeHit)
+		{
+			var guard = Program.Find(Footer + "guardOverlay").GetComponent<Collider>();
+			while (!guard.enabled) {
+				Run("tap " + Footer + "turnOverlay/waitButton/button");
+			}
+			Host.Run(0.27f - beforeHit);
+			Run("send " + Footer + "guardOverlay OnPress true", "wait 5");
+		}
+
+		[Fact]
+		public void GuardsFillSpheresThatTheHeroActivates()
+		{
+			var battle = StartBattle(game);
+			WaitAndGuard(0.27f);
+			Assert.Equal(GuardResult.Good, GuardManager.Instance.LatestResult);
+			Assert.Equal(new[] { 15 }, battle.SphereStore.Local.SphereList.Select(s => s.Cost));
+			for (int i = 0; i < 3; i++) {
+				WaitAndGuard(0.1f);
+			}
+			Assert.Equal(GuardResult.Perfect, GuardManager.Instance.LatestResult);
+			var spheres = battle.SphereStore.Local.SphereList;
+			Assert.Equal(new[] { 100, 5 }, spheres.Select(s => s.Cost));
+			Assert.Equal(SphereType.Charge, spheres[0].Type);
+
+			var turnOverlay = BattleManager.Instance.UILayer.Footer.TurnOverlay;
+			turnOverlay.OnExecuteSphereActivate(spheres[1]);
+			Run("wait 3");
+			Assert.Equal(0, battle.MeasurementStore.SphereUseCount);
+			turnOverlay.OnExecuteSphereActivate(spheres[0]);
+			Run("wait 3");
+			Assert.Equal(1, battle.MeasurementStore.SphereUseCount);
+			Assert.Equal(new[] { 5 }, battle.SphereStore.Local.SphereList.Select(s => s.Cost));
+			Assert.All(battle.HeroParty.LiveUnits, hero => Assert.Equal(hero.CurrentMaxSp, hero.CurrentSp));
+		}
+	}
+}
