@@ -11,9 +11,10 @@ namespace GameServer
 
 		// QuestStartRequest: b GameType, h QuestId (companions and party are the client's business here).
 		// QuestStartResponse: a Ailments, b DropItems, c Enemies, d FeverMode, e HelpedAt, f MultiUsers, h QuestSessionId,
-		// j Updates, k Waves, l BattleRegulation (the guard's windows and damage cuts by result), n BattleStage. The AP is halved by a running campaign for the chapter's type. The
-		// status effects, the quest's waves and enemies come from the seed; each enemy's drop is decided here by its rate and kept
-		// in the session with the coins for the result.
+		// j Updates, k Waves, l BattleRegulation (the guard's windows and damage cuts by result), n BattleStage. The AP is halved
+		// by a running campaign for the chapter's type. The fever mode (super fever 2, fever 1, none 0) is cast by the quest's
+		// rates and names the battle background. The status effects, the quest's waves and enemies come from the seed; each
+		// enemy's drop is decided here by its rate and kept in the session with the coins for the result.
 		static Dictionary<string, object> QuestStart(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var seed = call.State.Seed;
@@ -32,6 +33,8 @@ namespace GameServer
 			player.QuestSessions.RemoveAll(s => s.GameType == session.GameType);
 			player.QuestSessions.Add(session);
 
+			double feverDice = Dice.NextDouble();
+			int fever = feverDice < battle.SuperFeverRate ? 2 : feverDice < battle.SuperFeverRate + battle.FeverRate ? 1 : 0;
 			var enemies = new List<object>();
 			var waves = new List<object>();
 			foreach (var wave in battle.Waves) {
@@ -52,7 +55,7 @@ namespace GameServer
 				"a", List(seed.Ailments, a => Map("a", a.Grade, "b", a.Id, "c", State.Plain(a.Parameters), "d", a.SeriesId, "e", a.TypeId)),
 				"b", List(session.Drops, d => DropShape(d.Drop, d.EnemyId)),
 				"c", enemies,
-				"d", 0,
+				"d", fever,
 				"e", 0,
 				"f", new List<object>(),
 				"h", session.Id,
@@ -60,7 +63,7 @@ namespace GameServer
 				"k", waves,
 				"l", Map("a", 1f, "b", seed.GuardDamageCutRates.ToDictionary(r => r.Key, r => (object)r.Value),
 					"c", seed.GuardThresholds.ToDictionary(t => t.Key, t => (object)t.Value)),
-				"n", Map("a", stage.BattleBgId + "_0", "d", stage.MaskId, "e", stage.Id, "f", stage.Name)));
+				"n", Map("a", stage.BattleBgId + "_" + fever, "d", stage.MaskId, "e", stage.Id, "f", stage.Name)));
 		}
 
 		// QuestEnemyResponse (with MonsterMasterDataResponse "j" and MonsterMotionResponse "o").

@@ -65,6 +65,8 @@ namespace GameServer
 		public int Coin;
 		public int Exp;
 		public int UnitExp;
+		public float FeverRate;
+		public float SuperFeverRate;
 		public List<QuestWave> Waves;
 	}
 

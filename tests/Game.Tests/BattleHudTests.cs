@@ -56,5 +56,23 @@ namespace Game.Tests
 			Assert.Equal(new[] { 5 }, battle.SphereStore.Local.SphereList.Select(s => s.Cost));
 			Assert.All(battle.HeroParty.LiveUnits, hero => Assert.Equal(hero.CurrentMaxSp, hero.CurrentSp));
 		}
+
+		[Fact]
+		public void AFeverQuestPlaysItsFeverOnAFeverBackgroundAndResumesInFever()
+		{
+			StartNewPlayer(game);
+			OpenStage();
+			OpenHelpers(1);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick");
+			Assert.True(Host.RunUntil(() => Program.Find("Battle/BattleManager/uiLayer/layer4/Fever1") != null, 10));
+			Run("wait 5", "tap " + Footer + "turnOverlay/attackButton", "wait 5");
+			Assert.Null(Program.Find("Battle/BattleManager/uiLayer/layer4/Fever1"));
+			Assert.Equal("Sprites/Background/Battle/1_1", BattleManager.Instance.Battle.Stage.BackgroundAssetPath);
+
+			game.Relaunch(true);
+			Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5", "tap Popup/Window/OKButton", "wait 10");
+			Assert.Equal(Fever.Mode.Fever, BattleManager.Instance.Battle.QuestProgressData.FeverMode);
+			Assert.Equal("Sprites/Background/Battle/1_1", BattleManager.Instance.Battle.Stage.BackgroundAssetPath);
+		}
 	}
 }
