@@ -74,5 +74,22 @@ namespace Game.Tests
 			Assert.Equal(Fever.Mode.Fever, BattleManager.Instance.Battle.QuestProgressData.FeverMode);
 			Assert.Equal("Sprites/Background/Battle/1_1", BattleManager.Instance.Battle.Stage.BackgroundAssetPath);
 		}
+
+		[Fact]
+		public void ThePauseMenuShowsTheBattleAndRetiresToTheStages()
+		{
+			const string Menu = "Battle/BattleManager/uiLayer/battleMenu/topPage/";
+			var battle = StartBattle(game);
+			Run("tap " + Footer + "turnOverlay/attackButton", "wait 5", "tap Battle/BattleManager/uiLayer/header/menuButton", "wait 1");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal("森の奥", Label(Menu + "title/stageNameLabel"));
+			Assert.Equal("Wave 1/2", Label(Menu + "title/waveNumberLabel"));
+
+			Run("send " + Menu + " OnClickRetire", "wait 1");
+			Assert.Equal("バトルを途中でリタイアすると\nこのバトルで獲得した\nゼル、アイテムを入手できませんが、\n本当にリタイアしますか？", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 20", "tap Battle/BattleManager/uiLayer/gameOverAnimation", "wait 8");
+			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal(new[] { "森の奥", "森の入口" }, Labels("Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid", "TitleLabel"));
+		}
 	}
 }

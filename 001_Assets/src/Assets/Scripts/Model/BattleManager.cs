@@ -183,6 +183,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 
     public void Retire()
     {
+        UILayer.BattleMenu.SetLock(true);
         this.TeardownWhenGameOverAsync();
     }
 

@@ -3,6 +3,8 @@ using UniRx;
 
 public class BattleMenuPanel : BattlePageController {
 
+    [SerializeField] new BattleMenuPage topPage;
+
     bool isLock = false;
 
     public void Show()
