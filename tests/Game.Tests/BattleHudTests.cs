@@ -91,5 +91,28 @@ namespace Game.Tests
 			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(new[] { "森の奥", "森の入口" }, Labels("Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid", "TitleLabel"));
 		}
+
+		[Fact]
+		public void TheHelpPageOpensFromTheMenuAndBackLeadsToTheBattle()
+		{
+			StartBattle(game);
+			Run("tap Battle/BattleManager/uiLayer/header/menuButton", "wait 1");
+			var menu = BattleManager.Instance.UILayer.BattleMenu;
+			var top = menu.GetComponentInChildren<BattleMenuPage>();
+			var help = menu.GetComponentInChildren<BattleHelpPage>(true);
+			top.OnClickHelp();
+			Run("wait 1");
+			Assert.False(top.gameObject.activeSelf);
+			Assert.True(help.gameObject.activeSelf);
+
+			help.OnClickBack();
+			Run("wait 1");
+			Assert.False(help.gameObject.activeSelf);
+			Assert.True(top.gameObject.activeSelf);
+			top.OnClickBack();
+			Run("wait 1");
+			Assert.False(menu.gameObject.activeSelf);
+			Assert.Equal(1f, Time.timeScale);
+		}
 	}
 }
