@@ -203,16 +203,16 @@ namespace GameServer
 		// API.UnitActiveSkillResponse.
 		static Dictionary<string, object> SkillShape(Skill s) {
 			return Map(
-				"a", 0,
-				"b", 0,
-				"c", new List<object>(),
+				"a", s.AtkRange,
+				"b", s.AtkReach,
+				"c", List(s.BaseParamMap, State.Plain),
 				"d", new List<object>(),
 				"e", s.Description,
 				"f", s.MaxGauge,
 				"g", s.MaxLevel,
 				"h", 0,
 				"i", s.Name,
-				"j", 0,
+				"j", s.TargetId,
 				"k", 0);
 		}
 

@@ -300,6 +300,8 @@ namespace GameServer
 		public string Description;
 		public int MaxGauge;
 		public int MaxLevel;
+		public int TargetId, AtkRange, AtkReach;
+		public List<Dictionary<string, object>> BaseParamMap = new List<Dictionary<string, object>>();
 	}
 
 	public sealed class Party

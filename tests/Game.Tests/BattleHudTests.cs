@@ -114,5 +114,22 @@ namespace Game.Tests
 			Assert.False(menu.gameObject.activeSelf);
 			Assert.Equal(1f, Time.timeScale);
 		}
+
+		[Fact]
+		// ミナ (attack 350, the first to fill her gauge while the party waits) rains arrows on the slime (300 HP) with 120 % of her attack.
+		public void AHeroWithAFullGaugeHitsWithItsSkill()
+		{
+			var battle = StartBattle(game);
+			var slime = battle.MonsterParty.Units[0];
+			var skill = Program.Find(Footer + "turnOverlay/skillButton").GetComponent<UIButton>();
+			for (int i = 0; i < 20 && !skill.isEnabled; i++) {
+				Run("tap " + Footer + "turnOverlay/waitButton/button", "wait 3");
+			}
+			var archer = battle.HeroParty.Units[1];
+			Assert.Equal(archer.CurrentMaxSp, archer.CurrentSp);
+			Run("tap " + Footer + "turnOverlay/skillButton", "wait 8");
+			Assert.Equal(0, archer.CurrentSp);
+			Assert.Equal(300 - 179, slime.CurrentHp);
+		}
 	}
 }
