@@ -131,5 +131,25 @@ namespace Game.Tests
 			Assert.Equal(0, archer.CurrentSp);
 			Assert.Equal(300 - 179, slime.CurrentHp);
 		}
+
+		// The hard 森の奥 opens with a spider (speed 130) whose fang poisons (ailment 1, for 3 turns, always hitting); poison takes 5 % of
+		// the maximum HP at the end of each of the poisoned hero's turns.
+		[Fact]
+		public void ASpidersFangPoisonsTheHeroItBites()
+		{
+			StartNewPlayer(game);
+			OpenStage();
+			OpenHelpers(1);
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 10");
+			var archer = BattleManager.Instance.Battle.HeroParty.Units[1];
+			Run("tap " + Footer + "turnOverlay/waitButton/button", "wait 4");
+			Assert.Equal(new[] { "1:3" }, archer.AilmentList.Select(a => a.Id + ":" + a.Turn));
+			var hp = archer.CurrentHp;
+			for (int i = 0; i < 3; i++) {
+				Run("tap " + Footer + "turnOverlay/waitButton/button", "wait 4");
+			}
+			Assert.Equal(new[] { "1:2" }, archer.AilmentList.Select(a => a.Id + ":" + a.Turn));
+			Assert.Equal(hp - 50, archer.CurrentHp);
+		}
 	}
 }

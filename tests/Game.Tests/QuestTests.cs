@@ -187,7 +187,7 @@ namespace Game.Tests
 			Run("wait 3");
 			Assert.Equal("森の奥", Label(Info + "StageName"));
 			Assert.Equal(new[] { "スタンダード", "エキスパート" }, Labels(Info + "Tab", "Label"));
-			Assert.Equal(new[] { 1, 2, 0 }, Counts(Info + "Scroll View/InfoDetail"));
+			Assert.Equal(new[] { 1, 3, 0 }, Counts(Info + "Scroll View/InfoDetail"));
 
 			Run("tap " + Info + "Tab/0", "wait 2");
 			Assert.Equal(new[] { 1, 1, 1 }, Counts(Info + "Scroll View/InfoDetail"));

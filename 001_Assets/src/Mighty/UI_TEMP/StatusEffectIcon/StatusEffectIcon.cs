@@ -38,7 +38,7 @@ public class StatusEffectIcon : BattleMonoBehaviour
 	Dictionary<int, IconPart> iconPartMap;
 	public Dictionary<int, IconPart> IconPartMap {
 		get {
-			if (iconPartMap == null && iconPartList.Count > 0) {
+			if (iconPartMap == null) {
 				iconPartMap = iconPartList.ToDictionary(x => (int)x.ailmentId);
 			}
 
