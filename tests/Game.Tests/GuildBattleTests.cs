@@ -182,12 +182,43 @@ namespace Game.Tests
 
 		const string Layer = "GuildBattle/GuildBattleManager/uiLayer/";
 
-		// Opens the battle's map a minute into the battle, the how-to-play popup closed.
+		// Opens the battle's map a minute into the battle (the tap sent without the Player's wait, so that the scene is set up as it loads), the how-to-play popup closed.
 		void OpenBattle()
 		{
 			BattleBeginsIn(-60);
 			OpenGuild();
-			Run("tap " + Button, "wait 8", "tap " + Layer + "l5Transform/EventHowToPlayPopup/okButton", "wait 1");
+			Program.Find(Button).SendMessage("OnClick");
+			BattleScene();
+			Run("wait 8", "tap " + Layer + "l5Transform/EventHowToPlayPopup/okButton", "wait 1");
+		}
+
+		static readonly string[] Bases = { "A", "B", "C" };
+
+		// Sets a serialized list of the owner to its children of those names (the components T on them).
+		static void Serialize<T>(Component owner, string field, System.Collections.Generic.IEnumerable<object> names) where T : Component
+		{
+			owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(owner, names.Select(n => owner.transform.Find(n.ToString()).GetComponent<T>()).ToList());
+		}
+
+		/// <summary>Acts as the GuildBattle scene as it loads, before the map is prepared: the page's base items and the smoke and sword effects' bases A-C.</summary>
+		static void BattleScene()
+		{
+			Assert.True(Host.RunUntil(() => Program.Find("GuildBattle") != null, 8));
+			var manager = GameObject.Find("/GuildBattle/GuildBattleManager").GetComponent<GuildBattleManager>();
+			Serialize<GuildBattlePageAreaItem>(manager.UILayer.Page, "areaItemList", Bases);
+			var effects = manager.EffectManager.transform;
+			Serialize<Transform>(effects.Find("smokeEffect").GetComponent<GuildBattleSmokeEffect>(), "smokeParentTransformList", Bases);
+			Serialize<Transform>(effects.Find("swordEffect").GetComponent<GuildBattleSwordEffect>(), "swordParentTransformList", Bases);
+		}
+
+		/// <summary>Acts as the detail popup of the title scene: its base items A-C, party items 0-5 and ability items 0-4.</summary>
+		static void DetailPopup()
+		{
+			var popup = GuildBattleDetailPopup.Instance;
+			Serialize<GuildBattleAreaInfoItem>(popup.AreaInfo, "areaItems", Bases);
+			Serialize<GuildBattlePartyInfoItem>(popup.PartyInfo, "unitInfos", Enumerable.Range(0, GuildBattle.PARTY_MAX).Cast<object>());
+			Serialize<GuildBattleAbilityInfoItem>(popup.AbilityInfo, "abilityItems", Enumerable.Range(0, GuildBattle.ABILITY_MAX).Cast<object>());
 		}
 
 		GameServer.Player Master {
@@ -226,6 +257,7 @@ namespace Game.Tests
 			Seed.GuildBattle.UsedAbilities.Add(new GameServer.GuildBattleUsedAbility { GuildId = 1, AbilityId = 1, Level = 2, UserId = "guild0004",
 				BeginAt = GameServer.State.Now(), EndAt = GameServer.State.Now() + 45 });
 			OpenBattle();
+			DetailPopup();
 			Run("tap " + Layer + "footer/detailButton", "wait 3");
 			const string popup = "Title/L5/BattleDetailPopup/";
 			Assert.Equal("剣士レオン", Label(popup + "areaInfo/A/unitNameLabel"));

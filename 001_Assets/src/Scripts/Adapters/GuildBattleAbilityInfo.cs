@@ -40,7 +40,7 @@ public class GuildBattleAbilityInfo : MonoBehaviour
         // アビリティ一覧
         for (int i = 0; i < abilityDataList.Count; i++)
         {
-            GuildBattleAbilityInfoItem abilityItem = abilityItems.Count > 0 ? abilityItems[i] : transform.Find(i.ToString()).GetComponent<GuildBattleAbilityInfoItem>();
+            GuildBattleAbilityInfoItem abilityItem = abilityItems[i];
             GuildBattleGuildAbilityData abilityData = abilityDataList[i];
             if (abilityData.IsOutOfTime)
             {

@@ -20,7 +20,7 @@ public class GuildBattleAreaInfo : MonoBehaviour
         // 拠点一覧
         for (var i = 1; i <= GuildBattle.AREA_MAX; i++)
         {
-            GuildBattleAreaInfoItem item = areaItems.Count > 0 ? areaItems[i - 1] : transform.Find(GuildBattle.ToAreaType(i).ToString()).GetComponent<GuildBattleAreaInfoItem>();
+            GuildBattleAreaInfoItem item = areaItems[i - 1];
             GuildBattleDetailArtData artData = SingletonMonoBehaviour<GuildBattle>.Instance.GetArtDetail(GuildBattle.ToAreaType(i));
             item.Prepare(artData);
             item.UpdateViewOnce();

@@ -43,6 +43,6 @@ public class GuildBattleSmokeEffect : MonoBehaviour {
     }
 
     private Transform GetSmokeEffect(GuildBattle.AreaType areaType) {
-        return smokeParentTransformList.Count > 0 ? smokeParentTransformList[(int)areaType - 1] : transform.Find(areaType.ToString());
+        return smokeParentTransformList[(int)areaType - 1];
     }
 }

@@ -44,6 +44,6 @@ public class GuildBattleSwordEffect : MonoBehaviour {
     }
 
     private Transform GetSwordEffect(GuildBattle.AreaType areaType) {
-        return swordParentTransformList.Count > 0 ? swordParentTransformList[(int)areaType - 1] : transform.Find(areaType.ToString());
+        return swordParentTransformList[(int)areaType - 1];
     }
 }

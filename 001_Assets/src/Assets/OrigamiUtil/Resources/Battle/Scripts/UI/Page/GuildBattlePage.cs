@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 using UniRx;
@@ -56,10 +55,6 @@ public class GuildBattlePage : GuildBattleUIBase
 	/// </summary>
 	public void Prepare()
 	{
-		if (areaItemList.Count == 0)
-		{
-			areaItemList = ART_POSITIONS.Select((_, i) => transform.Find(GuildBattle.ToAreaType(i + 1).ToString()).GetComponent<GuildBattlePageAreaItem>()).ToList();
-		}
 		PrepareAreaButton(GuildBattle.AreaType.A);
 		PrepareAreaButton(GuildBattle.AreaType.B);
 		PrepareAreaButton(GuildBattle.AreaType.C);

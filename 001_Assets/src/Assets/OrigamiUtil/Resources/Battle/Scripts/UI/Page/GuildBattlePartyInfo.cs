@@ -146,7 +146,7 @@ public class GuildBattlePartyInfo : MonoBehaviour
 			bool isEmpty = !TryGetUnit(i, out unit);
 			bool isLeader = (i == 0);
 			bool isSupport = (i == GuildBattle.SUPPORT_UNIT_INDEX - 1);
-			(UnitInfos.Count > 0 ? UnitInfos[i] : transform.Find(i.ToString()).GetComponent<GuildBattlePartyInfoItem>()).Prepare(unit, isEmpty, isLeader, isSupport);
+			UnitInfos[i].Prepare(unit, isEmpty, isLeader, isSupport);
 		}
 
 		Unit leaderUnit = GetLeaderUnit();
