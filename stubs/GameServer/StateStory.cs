@@ -29,15 +29,6 @@ namespace GameServer
 		}
 	}
 
-	// How an active skill hits (the tutorial's first battle has its leader use one).
-	public sealed partial class Skill
-	{
-		public int TargetId;
-		public int AtkRange;
-		public int AtkReach;
-		public List<Dictionary<string, object>> BaseParamMap;
-	}
-
 	public sealed class StoryData
 	{
 		public int Id;

@@ -3,6 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Game.Tests.BattleTests;
 using static Game.Tests.QuestTests;
+using static Game.Tests.Ui;
 using Program = Player.Program;
 
 namespace Game.Tests
