@@ -76,11 +76,20 @@ namespace Game.Tests
 			Assert.Equal("Sprites/Background/Battle/1_1", BattleManager.Instance.Battle.Stage.BackgroundAssetPath);
 		}
 
+		// As the battle scene holds it: the menu panel's top page is its menu page (a blank scene gives the base page).
+		static void MenuPageOfTheScene()
+		{
+			var panel = BattleManager.Instance.UILayer.BattleMenu;
+			typeof(BattlePageController).GetField("topPage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(panel, panel.transform.Find("topPage").GetComponent<BattleMenuPage>());
+		}
+
 		[Fact]
 		public void ThePauseMenuShowsTheBattleAndRetiresToTheStages()
 		{
 			const string Menu = "Battle/BattleManager/uiLayer/battleMenu/topPage/";
 			var battle = StartBattle(game);
+			MenuPageOfTheScene();
 			Run("tap " + Footer + "turnOverlay/attackButton", "wait 5", "tap Battle/BattleManager/uiLayer/header/menuButton", "wait 1");
 			Assert.Equal(0f, Time.timeScale);
 			Assert.Equal("森の奥", Label(Menu + "title/stageNameLabel"));
@@ -97,6 +106,7 @@ namespace Game.Tests
 		public void TheHelpPageOpensFromTheMenuAndBackLeadsToTheBattle()
 		{
 			StartBattle(game);
+			MenuPageOfTheScene();
 			Run("tap Battle/BattleManager/uiLayer/header/menuButton", "wait 1");
 			var menu = BattleManager.Instance.UILayer.BattleMenu;
 			var top = menu.GetComponentInChildren<BattleMenuPage>();

@@ -244,7 +244,7 @@ namespace Game.Tests
 
 			const string background = Layer + "backgroundTransform/GuildBattleBackground/";
 			Assert.True(Program.Find(background + "backgroundObjectsNormal/moonObject").activeSelf);
-			Seed.GuildBattle.FeverAfterSeconds = GameServer.State.Now() - Seed.GuildBattle.BattleBeginAt;
+			Seed.GuildBattle.FeverAfterSeconds = GameServer.State.Now() - 1 - Seed.GuildBattle.BattleBeginAt;
 			Run("wait 9");
 			Assert.False(Program.Find(background + "backgroundObjectsNormal/moonObject").activeSelf);
 			Assert.True(Program.Find(background + "backgroundObjectsFever/moonObject").activeSelf);

@@ -3,8 +3,6 @@ using UniRx;
 
 public class BattleMenuPanel : BattlePageController {
 
-    [SerializeField] new BattleMenuPage topPage;
-
     bool isLock = false;
 
     public void Show()
