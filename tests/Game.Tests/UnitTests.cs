@@ -213,6 +213,25 @@ namespace Game.Tests
 			Assert.True(User.UnitMap["u4"].IsFavorite);
 		}
 
+		[Fact]
+		public void DetailPlaysTheUnitsStory()
+		{
+			const string story = "Title/L4/Story";
+			const string button = "Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/StoryAnchors/Story";
+			OpenUnitMenu("OnUnitListClick");
+			Tap("u1");
+			Assert.False(Active(button));
+			Run("send Title/Game OnBackTap", "wait 2");
+			Tap("u4");
+			Assert.True(Active(button));
+			Run("send Title/L2/UnitDetail OnStoryClick", "wait 3");
+			Assert.Equal("今日も素振り千回だ！", Label(story + "/Window/Wood/Label"));
+			Assert.Equal("ルカ", Label(story + "/Character/Center/Name/Label"));
+			Run("tap " + story, "wait 2", "tap " + story, "wait 1");
+			Assert.False(Active(story));
+			Assert.Equal("見習い騎士ルカ", Label("Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName"));
+		}
+
 		static UnitSortPopup OpenSortPopup()
 		{
 			Run("tap Title/L3/SubHeaderPanel/SubHeader/SortButton", "wait 1");
