@@ -136,7 +136,7 @@ namespace GameServer
 		static Dictionary<string, object> UnitShape(Seed seed, Unit u) {
 			var master = seed.UnitMaster(u.MasterId);
 			return UnitParts(seed, u, Map(
-				"a", new List<object>(),
+				"a", UnitAbilitiesShape(master, u),
 				"b", u.Atk,
 				"c", u.AwakeCount,
 				"d", 0,
@@ -168,7 +168,7 @@ namespace GameServer
 		// API.UnitMasterDataResponse (optional BaseEffect "k" and LeaderSkill "q" left out).
 		static Dictionary<string, object> UnitMasterShape(UnitMaster m) {
 			return UnitMasterParts(m, Map(
-				"a", new List<object>(),
+				"a", List(m.Abilities, AbilityShape),
 				"b", SkillShape(m.Skill),
 				"c", m.AddSellPrice,
 				"d", m.Id,

@@ -66,6 +66,17 @@ namespace GameServer
 				"n", Map("a", stage.BattleBgId + "_" + fever, "d", stage.MaskId, "e", stage.Id, "f", stage.Name)));
 		}
 
+		// AbilityResponse: a BaseParamMap, c GrowParamMap, d Id, e IsShowStatusParam, f LvupTable, g MaxLevel, h Name, i TargetId, j TimingId, k TypeId.
+		static Dictionary<string, object> AbilityShape(Ability a) {
+			return Map("a", a.BaseParamMap.ToDictionary(p => p.Key, p => State.Plain(p.Value)), "c", new Dictionary<string, object>(), "d", a.Id, "e", 1, "f", new List<object>(),
+				"g", 1, "h", a.Name, "i", a.TargetId, "j", a.TimingId, "k", a.TypeId);
+		}
+
+		// UnitAbilityResponse of a unit: a Ability, b Level (0 while locked by the awake count), c RequiredAwakeCount.
+		static List<object> UnitAbilitiesShape(UnitMaster m, Unit u) {
+			return List(m.Abilities, a => Map("a", AbilityShape(a), "b", u.AwakeCount >= a.RequiredAwakeCount ? 1 : 0, "c", a.RequiredAwakeCount));
+		}
+
 		// QuestEnemyResponse (with MonsterMasterDataResponse "j" and MonsterMotionResponse "o").
 		static Dictionary<string, object> QuestEnemyShape(Monster m, int id, QuestWaveEnemy enemy) {
 			return Map(

@@ -213,5 +213,18 @@ namespace GameServer
 		public int AtkRange;
 		public int AtkReach;
 		public List<float> AtkRates;
+		public List<Ability> Abilities = new List<Ability>();
+	}
+
+	// A passive ability of a unit: at which timing (AbilityTiming) what it does (base_param_map), unlocked at an awake count.
+	public sealed class Ability
+	{
+		public int Id;
+		public string Name;
+		public int TargetId;
+		public int TimingId;
+		public int TypeId;
+		public int RequiredAwakeCount;
+		public Dictionary<string, object> BaseParamMap = new Dictionary<string, object>();
 	}
 }

@@ -132,6 +132,16 @@ namespace Game.Tests
 			Assert.True(battle.MeasurementStore.MaxComboCount >= 4);
 		}
 
+		[Fact]
+		public void APassiveAttackUpOfTheCommonTimingRaisesTheAttackFromTheBattleStart()
+		{
+			var battle = StartBattle(game);
+			var leader = battle.HeroParty.Units[0];
+			Assert.Equal("剣士の心得 Lv1", leader.CommonStatusEffect.StatusEffectList.Single().Name);
+			Assert.Equal(360f, leader.CurrentAttack);
+			Assert.Equal(350f, battle.HeroParty.Units[1].CurrentAttack);
+		}
+
 		static Ailment Effect(int id, int turn)
 		{
 			return Ailment.Create(id, Param(BattleParamKey.Turn, turn));

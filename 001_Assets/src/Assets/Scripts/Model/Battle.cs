@@ -54,6 +54,10 @@ public class Battle
         var heroParty = questProgressData.BuildHeroParty(this);
         AssignHeroParty(heroParty);
         questProgressData.ApplyCommonStatusEffect(this, heroParty);
+        foreach (var unit in heroParty.AssignedUnits) {
+            unit.PassiveStatusEffect.PrepareCache();
+            unit.CurrentHp = unit.GaugeHp = unit.CurrentMaxHp;
+        }
         UnitStore.SetHeroParty(heroParty);
 
         BuildWaves();
