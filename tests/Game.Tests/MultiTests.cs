@@ -182,6 +182,92 @@ namespace Game.Tests
 			Assert.Equal(new[] { 3, 1 }, saved.Response.MultiUsers.Select(u => u.Units.Count));
 		}
 
+		// The host and the guest (its client kept in step as the guest's game would) play the quest through HeadQuarter's RPCs: both
+		// reach the battle's Ready phase, the guest's unit attacks on its turns, and the host's turns and waves reach the guest.
+		[Fact]
+		public void TheHostAndTheGuestPlayTheQuestInStepToItsResult()
+		{
+			Join(HostRoom(), "seedfriend0002", "f2");
+			using (guest.Use()) {
+				PhotonNetwork.player.SetCustomProperties(new Hashtable { { "IsReady", true } });
+			}
+			Program.Wait(1);
+			Tap(Lobby + "StartButton", 0);
+			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle") != null, 8));
+			FooterOfTheScene();
+			Assert.True(UnityEngine.Host.RunUntil(() => { InStep(); return Program.Find("Battle/L4/questClear(Clone)") != null; }, 300));
+			var guestUnit = Battle.Instance.HeroParty.AssignedUnits.Single(u => !u.OwnerPlayer.isMe).UniqueId;
+			var received = guest.Received.Select(r => r.Key).ToList();
+			Assert.Contains(guest.Received, r => r.Key == "ExecuteAttackRPC" && ((AttackActionCommand)((object[])r.Value)[0]).SourceUnitId == guestUnit);
+			Assert.Equal(1, received.Count(k => k == "MoveNextWaveRPC"));
+			Assert.Contains("OnDamageRPC", received);
+
+			Ui.Run("wait 3", "tap Battle/L4/questClear(Clone)");
+			UnityEngine.Host.RunUntil(() => { InStep(); return false; }, 10);
+			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
+			Assert.Equal("竜の巣穴", Ui.Label("Title/L2/NewQuestResultPanel/QuestResult/Result/QuestTitle"));
+			Assert.Null(QuestProgressData.CreateFromPrefs());
+		}
+
+		// As the battle scene holds it: the multi footer's number labels, time limits and balloon anchors, one a player.
+		static void FooterOfTheScene()
+		{
+			var footer = UnityEngine.GameObject.Find("Battle/BattleManager").GetComponent<BattleManager>().UILayer.Footer.MultiFooter;
+			var players = Enumerable.Range(0, 3);
+			footer.playerNumberLabels = players.Select(i => footer.transform.Find("playerNumberLabel" + i).GetComponent<UILabel>()).ToArray();
+			footer.timeLimitLabels = players.Select(i => footer.transform.Find("timeLimitLabel" + i).GetComponent<UILabel>()).ToArray();
+			footer.balloonAnchors = players.Select(i => footer.transform.Find("balloonAnchor" + i)).ToArray();
+		}
+
+		// The guest's game keeps in step with the host: what the host's client sets for the members to sync, the guest sets too
+		// (the secret code its own).
+		void InStep()
+		{
+			using (guest.Use()) {
+				var host = PhotonNetwork.masterClient.customProperties;
+				var changes = new Hashtable();
+				foreach (var key in new[] { "battle.ready", "wavePhase", "waveIndex", "turnSyncCount" }) {
+					if (host.ContainsKey(key) && !Equals(host[key], PhotonNetwork.player.customProperties[key])) {
+						changes[key] = host[key];
+					}
+				}
+				if (host.ContainsKey("secretCode") && !PhotonNetwork.player.customProperties.ContainsKey("secretCode")) {
+					changes["secretCode"] = 4321;
+				}
+				if (changes.Count > 0) {
+					PhotonNetwork.player.SetCustomProperties(changes);
+				}
+				// On its unit's turn the guest attacks the first monster standing; a chain that its unit could follow, it lets go.
+				for (; guestRead < guest.Received.Count; guestRead++) {
+					var received = guest.Received[guestRead];
+					var next = received.Key == "OnStartNextTurnRPC" ? (HeadQuarter.NextTurn)((object[])received.Value)[0] : null;
+					var command = received.Key.StartsWith("Execute") ? ((object[])received.Value)[0] as TurnActionCommand : null;
+					if (next == null && command == null) {
+						continue;
+					}
+					var view = HeadQuarter.Instance.photonView;
+					if (command is EnemyActionCommand) {
+						int index = Battle.Instance.PlayerList.Single(p => !p.isMe).playerIndex;
+						foreach (var frame in command.ActionList.SelectMany(a => a.DamageFrameList)) {
+							view.RPC("DamageRPC", PhotonNetwork.masterClient, new GuardResultInfo(index, GuardResult.Untouched, frame));
+						}
+					}
+					var turn = TurnManager.Instance.FindTurn(next != null ? next.NextTurnId : command.NextTurnId);
+					var unit = turn != null ? Battle.Instance.UnitStore.FindUnit(turn.SourceUnitId) : null;
+					if (unit == null || !unit.IsPlayerSide || unit.OwnerPlayer.isMe) {
+						continue;
+					}
+					if (next != null) {
+						view.RPC("PrepareAttackRPC", PhotonNetwork.masterClient, turn, Battle.Instance.MonsterParty.LiveUnits.First().UniqueId, false);
+					} else {
+						view.RPC("StopChainRPC", PhotonTargets.Others, command.TurnId);
+					}
+				}
+			}
+		}
+
+		int guestRead;
+
 		// The guests get ready and the host starts the quest.
 		static void StartQuest(params PhotonClient[] guests)
 		{

@@ -538,7 +538,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 
         yield return WaveManager.PrepareWaveAsObservable(this.Battle.WaveIndex).ToYieldInstruction();
 
-        yield return gameClient.SyncReadyAsObservable(HeadQuarter.Phase.Ready);
+        yield return gameClient.SyncReadyAsObservable(HeadQuarter.Phase.Ready).ToYieldInstruction();
 
         // バトル開始準備ができた
         LoadingManager.Instance.Hide();
