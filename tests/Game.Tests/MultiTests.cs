@@ -188,13 +188,7 @@ namespace Game.Tests
 		public void TheHostAndTheGuestPlayTheQuestInStepToItsResult()
 		{
 			Join(HostRoom(), "seedfriend0002", "f2");
-			using (guest.Use()) {
-				PhotonNetwork.player.SetCustomProperties(new Hashtable { { "IsReady", true } });
-			}
-			Program.Wait(1);
-			Tap(Lobby + "StartButton", 0);
-			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle") != null, 8));
-			FooterOfTheScene();
+			StartQuest(guest);
 			Assert.True(UnityEngine.Host.RunUntil(() => { InStep(); return Program.Find("Battle/L4/questClear(Clone)") != null; }, 300));
 			var guestUnit = Battle.Instance.HeroParty.AssignedUnits.Single(u => !u.OwnerPlayer.isMe).UniqueId;
 			var received = guest.Received.Select(r => r.Key).ToList();
@@ -207,6 +201,33 @@ namespace Game.Tests
 			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal("竜の巣穴", Ui.Label("Title/L2/NewQuestResultPanel/QuestResult/Result/QuestTitle"));
 			Assert.Null(QuestProgressData.CreateFromPrefs());
+		}
+
+		// The host's battle progress is saved turn by turn; after a restart the title offers to resume it, and the battle comes back
+		// at its wave with its monsters' HP (without the room, the host plays it on) to its result.
+		[Fact]
+		public void AfterARestartTheHostsMultiBattleComesBackAsSavedAndGoesOnToItsResult()
+		{
+			const string Monster = "Title/UnitManager/Monster/1/unitNav/hpGauge/label";
+			Join(HostRoom(), "seedfriend0002", "f2");
+			StartQuest(guest);
+			Assert.True(UnityEngine.Host.RunUntil(() => { InStep(); return Ui.Label("Battle/BattleManager/uiLayer/header/waveNumberLabel") == "2/2"; }, 200));
+			var hp = Ui.Label(Monster);
+
+			game.Relaunch(true);
+			Ui.Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Assert.Equal("中断したクエストがあります。再開しますか？", Ui.Label("Popup/Window/Message"));
+			Tap("Popup/Window/OKButton", 0);
+			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle") != null, 8));
+			FooterOfTheScene();
+			Program.Wait(3);
+			Assert.Equal(Battle.GameType.Multi, Battle.Instance.Type);
+			Assert.Equal("2/2", Ui.Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
+			Assert.Equal(hp, Ui.Label(Monster));
+
+			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle/L4/questClear(Clone)") != null, 200));
+			Ui.Run("wait 3", "tap Battle/L4/questClear(Clone)", "wait 10");
+			Assert.Equal("竜の巣穴", Ui.Label("Title/L2/NewQuestResultPanel/QuestResult/Result/QuestTitle"));
 		}
 
 		// As the battle scene holds it: the multi footer's number labels, time limits and balloon anchors, one a player.
@@ -268,7 +289,7 @@ namespace Game.Tests
 
 		int guestRead;
 
-		// The guests get ready and the host starts the quest.
+		// The guests get ready, the host starts the quest and the battle scene loads.
 		static void StartQuest(params PhotonClient[] guests)
 		{
 			foreach (var client in guests) {
@@ -277,7 +298,10 @@ namespace Game.Tests
 				}
 			}
 			Program.Wait(1);
-			Tap(Lobby + "StartButton", 5);
+			Tap(Lobby + "StartButton", 0);
+			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle") != null, 8));
+			FooterOfTheScene();
+			Program.Wait(1);
 		}
 
 		// After a cleared multi quest (its result sent and the result page opened as BattleManager does), the friend popup lists the
