@@ -230,6 +230,21 @@ namespace Game.Tests
 			Assert.Equal("竜の巣穴", Ui.Label("Title/L2/NewQuestResultPanel/QuestResult/Result/QuestTitle"));
 		}
 
+		// A guest who leaves mid-battle hands its unit to the host, who plays on alone to the result.
+		[Fact]
+		public void WhenTheGuestLeavesTheHostTakesOverItsUnitAndPlaysOn()
+		{
+			Join(HostRoom(), "seedfriend0002", "f2");
+			StartQuest(guest);
+			Assert.True(UnityEngine.Host.RunUntil(() => { InStep(); return guest.Received.Any(r => r.Key == "ExecuteAttackRPC"); }, 100));
+			using (guest.Use()) {
+				PhotonNetwork.Disconnect();
+			}
+			Program.Wait(1);
+			Assert.True(Battle.Instance.HeroParty.AssignedUnits.All(u => u.OwnerPlayer.isMe));
+			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle/L4/questClear(Clone)") != null, 300));
+		}
+
 		// As the battle scene holds it: the multi footer's number labels, time limits and balloon anchors, one a player.
 		static void FooterOfTheScene()
 		{
