@@ -90,11 +90,7 @@ namespace GameServer
 			for (int i = 0; i < draws; i++) {
 				var master = DrawGachaUnit(seed, gacha);
 				bool isNew = !player.Units.Any(u => u.MasterId == master.Id);
-				var unit = new Unit {
-					Id = "g" + Guid.NewGuid().ToString("N").Substring(0, 12), MasterId = master.Id, Level = 1, NextExp = 100,
-					Hp = master.BaseHp, Atk = master.BaseAtk, SkillLevel = 1, CreatedAt = now
-				};
-				player.Units.Add(unit);
+				var unit = player.GiveUnit(master);
 				newUnits.Add(UnitShape(seed, unit));
 				results.Add(Map("a", 1, "c", Map("b", unit.Id, "c", master.Id, "d", master.RarityId, "e", isNew ? 1 : 0)));
 			}

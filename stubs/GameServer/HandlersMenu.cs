@@ -190,7 +190,7 @@ namespace GameServer
 			bool primary = Bool(request, "b") || trade.Secondary == null;
 			var cost = primary ? trade.Primary : trade.Secondary;
 			int total = (primary ? trade.PrimaryCount : trade.SecondaryCount) * count;
-			var held = player.Items.FirstOrDefault(i => i.Type == cost.Type && i.Id == cost.ChildMasterId);
+			var held = player.ItemOf(cost.Type, cost.ChildMasterId);
 			if (held == null || held.Count < total) {
 				throw new ApiError(400, cost.Name + "が足りません。");
 			}
@@ -255,18 +255,11 @@ namespace GameServer
 			if (item.TypeId == UnitItemTypeId) {
 				var master = call.State.Seed.UnitMaster(item.ChildMasterId);
 				for (int i = 0; i < count; i++) {
-					player.Units.Add(new Unit {
-						Id = Guid.NewGuid().ToString("N"), MasterId = master.Id, Level = 1, NextExp = 100,
-						Hp = master.BaseHp, Atk = master.BaseAtk, SkillLevel = 1, CreatedAt = State.Now() });
+					player.GiveUnit(master);
 				}
 				return;
 			}
-			var held = player.Items.FirstOrDefault(i => i.Type == item.Type && i.Id == item.ChildMasterId);
-			if (held == null) {
-				held = new Item { Id = item.ChildMasterId, Type = item.Type, Name = item.Name, Params = item.Params };
-				player.Items.Add(held);
-			}
-			held.Count += count;
+			player.GiveItem(item.Type, item.ChildMasterId, item.Name, item.Params, count);
 		}
 
 		// API.ItemMasterResponse: a ChildMasterId, b Id, c Name, d TypeId, e Params.

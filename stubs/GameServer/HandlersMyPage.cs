@@ -240,22 +240,11 @@ namespace GameServer
 			case UnitType:
 				var master = seed.UnitMaster(present.ChildMasterId);
 				for (int i = 0; i < present.Count; i++) {
-					var unit = new Unit {
-						Id = Guid.NewGuid().ToString("N").Substring(0, 12), MasterId = master.Id, Level = 1, NextExp = 100,
-						Hp = master.BaseHp, Atk = master.BaseAtk, SkillLevel = 1, CreatedAt = State.Now()
-					};
-					player.Units.Add(unit);
-					units.Add(unit);
+					units.Add(player.GiveUnit(master));
 				}
 				break;
 			default:
-				var item = player.Items.FirstOrDefault(it => it.Type == present.Type && it.Id == present.ChildMasterId);
-				if (item == null) {
-					item = new Item { Id = present.ChildMasterId, Type = present.Type, Name = present.Name, Params = present.Params };
-					player.Items.Add(item);
-				}
-				item.Count += present.Count;
-				items.Add(item);
+				items.Add(player.GiveItem(present.Type, present.ChildMasterId, present.Name, present.Params, present.Count));
 				break;
 			}
 		}

@@ -176,12 +176,7 @@ namespace GameServer
 				.Select(d => (object)d.Drop.ItemId).Distinct().ToList();
 			foreach (var dropped in session.Drops) {
 				var d = dropped.Drop;
-				var item = player.Items.FirstOrDefault(i => i.Type == d.Type && i.Id == d.ItemId);
-				if (item == null) {
-					player.Items.Add(new Item { Id = d.ItemId, Type = d.Type, Name = d.Name, Count = d.Count, Params = d.Params });
-				} else {
-					item.Count += d.Count;
-				}
+				player.GiveItem(d.Type, d.ItemId, d.Name, d.Params, d.Count);
 			}
 			var helpers = new[] { call.State.FindPlayer(Str(request, "g")) }.Concat(session.MemberIds.Select(call.State.FindPlayer)).Where(p => p != null && p != player).ToList();
 			var firstMet = helpers.Where(p => !player.MetPlayerIds.Contains(p.Id)).ToList();
@@ -332,7 +327,7 @@ namespace GameServer
 			if (condition == null || condition.UnlockItemId == 0) {
 				throw new ApiError(404, "このエリアは鍵で開けられません。");
 			}
-			var key = player.Items.FirstOrDefault(i => i.Type == "unlock_quest_item" && i.Id == condition.UnlockItemId);
+			var key = player.ItemOf("unlock_quest_item", condition.UnlockItemId);
 			if (key == null || key.Count < condition.UnlockItemCount) {
 				throw new ApiError(400, condition.UnlockItemName + "が不足しています。");
 			}

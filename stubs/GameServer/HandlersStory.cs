@@ -21,7 +21,7 @@ namespace GameServer
 			if (story == null || story.StageId != Int(request, "a") || !player.IsReleased(story) || !player.IsLocked(story)) {
 				throw new ApiError(404, "解放できるストーリーがありません。");
 			}
-			var item = player.Items.FirstOrDefault(i => i.Type == "unlock_story_item" && i.Id == story.UnlockItemId);
+			var item = player.ItemOf("unlock_story_item", story.UnlockItemId);
 			if (item == null || item.Count < story.UnlockCount) {
 				throw new ApiError(400, story.UnlockItemName + "が不足しています。");
 			}

@@ -13,6 +13,27 @@ namespace GameServer
 			return Items.FirstOrDefault(i => i.Type == type && i.Id == id);
 		}
 
+		// Adds count of the item, held from now on if it was not; the held item.
+		public Item GiveItem(string type, int id, string name, Dictionary<string, object> parameters, int count) {
+			var item = ItemOf(type, id);
+			if (item == null) {
+				item = new Item { Id = id, Type = type, Name = name, Params = parameters };
+				Items.Add(item);
+			}
+			item.Count += count;
+			return item;
+		}
+
+		// A new unit of the master at level 1, held from now on.
+		public Unit GiveUnit(UnitMaster master) {
+			var unit = new Unit {
+				Id = Guid.NewGuid().ToString("N").Substring(0, 12), MasterId = master.Id, Level = 1, NextExp = 100,
+				Hp = master.BaseHp, Atk = master.BaseAtk, SkillLevel = 1, CreatedAt = State.Now()
+			};
+			Units.Add(unit);
+			return unit;
+		}
+
 		// Spends count of the item; false (nothing spent) when the player has fewer.
 		public bool SpendItem(string type, int id, int count) {
 			var item = ItemOf(type, id);
