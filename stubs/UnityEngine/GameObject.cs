@@ -172,9 +172,9 @@ namespace UnityEngine
 			if (result.Count == 0 && placeholder && Placeholders.CanAdd(typeof(T)) && typeof(T) != typeof(Component)
 				&& typeof(T) != typeof(Behaviour) && typeof(T) != typeof(MonoBehaviour)) {
 				// Parts made from prefabs under a placeholder carry it, as a list's items would; else a new placeholder child, named by
-				// its index as list items are, unless the type is one that only a list's items carry (the lists find their items by it).
+				// its index as list items are.
 				var parts = transform.children.Select(t => t.gameObject).Where(g => g.placeholder && (includeInactive || g.activeSelf)).ToList();
-				if (parts.Count == 0 && typeof(T).Name != "UIDragScrollView") {
+				if (parts.Count == 0) {
 					parts.Add(Placeholders.Create(transform.childCount.ToString(), transform));
 				}
 				foreach (var part in parts) {
