@@ -127,6 +127,11 @@ namespace GameServer
 				"v", c.BattleBgmId);
 		}
 
+		// API.UpdateInfoResponse: a Key, b Value.
+		static Dictionary<string, object> UpdateInfoShape(string key, object value) {
+			return Map("a", key, "b", value);
+		}
+
 		// API.WalletResponse: FreeCount, PayCount.
 		static Dictionary<string, object> WalletShape(Player p) {
 			return Map("a", p.FreeStone, "b", p.PayStone);

@@ -70,7 +70,7 @@ namespace GameServer
 					throw new ApiError(400, "コールPtが足りません。");
 				}
 				player.FreeGachaPoint -= gacha.Cost * count;
-				updates.Add(Map("a", "free_gacha_point", "b", player.FreeGachaPoint));
+				updates.Add(UpdateInfoShape("free_gacha_point", player.FreeGachaPoint));
 				draws = count;
 			} else if (gacha.PayType == Gacha.PayTicket) {
 				var ticket = player.Items.FirstOrDefault(i => i.Type == "gacha_ticket" && Convert.ToInt32(State.Plain(i.Params)["gacha_id"]) == gacha.Id);

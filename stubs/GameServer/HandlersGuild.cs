@@ -347,7 +347,7 @@ namespace GameServer
 			}
 			facility.Point += value;
 			return Map("a", GuildFacilityShape(call.State.Seed, facility), "b", new List<object> {
-				training ? Map("a", "contribution_amount", "b", player.ContributionAmount) : Map("a", "coin", "b", player.Coin) });
+				training ? UpdateInfoShape("contribution_amount", player.ContributionAmount) : UpdateInfoShape("coin", player.Coin) });
 		}
 
 		// GuildMemberDropoutResponse: a Result, b Updates. The master leaves last (the guild ends) or hands over first.
@@ -363,7 +363,7 @@ namespace GameServer
 			}
 			var player = call.Player;
 			player.GuildJoinableAt = State.Now() + call.State.Seed.GuildRejoinSeconds;
-			return Map("a", true, "b", new List<object> { Map("a", "guild_joinable_at", "b", player.GuildJoinableAt) });
+			return Map("a", true, "b", new List<object> { UpdateInfoShape("guild_joinable_at", player.GuildJoinableAt) });
 		}
 
 		// GuildMembersRequest: a Id. GuildMembersResponse: a Members.

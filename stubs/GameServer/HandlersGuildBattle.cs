@@ -308,7 +308,7 @@ namespace GameServer
 		}
 
 		static List<object> BattlePointUpdates(Seed seed, Player player) {
-			return new List<object> { Map("a", "battle_point", "b", player.BattlePoint), Map("a", "max_battle_point", "b", seed.GuildBattleConsts.MaxBattlePoint) };
+			return new List<object> { UpdateInfoShape("battle_point", player.BattlePoint), UpdateInfoShape("max_battle_point", seed.GuildBattleConsts.MaxBattlePoint) };
 		}
 
 		// BattleInformationsResponse: a BattleId, b EnemyGuild, c Guild, d Updates (BP), e UserInfo (the equipped ability).

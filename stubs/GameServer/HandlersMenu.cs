@@ -132,8 +132,8 @@ namespace GameServer
 				player.RealmUpdatableAt = State.Now() + call.State.Seed.RealmUpdateSeconds;
 			}
 			return Map("a", true, "b", new List<object> {
-				Map("a", "realm_id", "b", player.RealmId),
-				Map("a", "realm_updatable_at", "b", player.RealmUpdatableAt) });
+				UpdateInfoShape("realm_id", player.RealmId),
+				UpdateInfoShape("realm_updatable_at", player.RealmUpdatableAt) });
 		}
 
 		// UsePlayerItemRequest: a PlayerItemId. UsePlayerItemResponse: a Updates, b BeforeStamina. AP may go up to twice its maximum.
@@ -151,9 +151,9 @@ namespace GameServer
 			player.Stamina = Math.Min(before + Convert.ToInt32(State.Plain(item.Params["effect"])), player.MaxStamina * 2);
 			player.StaminaUpdatedAt = State.Now();
 			return Map("a", new List<object> {
-				Map("a", "stamina", "b", player.Stamina),
-				Map("a", "stamina_updated_at", "b", player.StaminaUpdatedAt),
-				Map("a", "items", "b", new List<object> { ItemShape(item) }) }, "b", before);
+				UpdateInfoShape("stamina", player.Stamina),
+				UpdateInfoShape("stamina_updated_at", player.StaminaUpdatedAt),
+				UpdateInfoShape("items", new List<object> { ItemShape(item) }) }, "b", before);
 		}
 
 		const int UnitItemTypeId = 15;

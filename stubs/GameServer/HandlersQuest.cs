@@ -219,13 +219,13 @@ namespace GameServer
 				"t", stage.Name,
 				"u", List(units, u => UnitShape(seed, u)),
 				"v", new List<object> {
-					Map("a", "coin", "b", player.Coin),
-					Map("a", "wallet", "b", WalletShape(player)),
-					Map("a", "exp", "b", player.Exp),
-					Map("a", "next_exp", "b", player.NextExp),
-					Map("a", "rank", "b", player.Rank),
-					Map("a", "max_stamina", "b", player.MaxStamina),
-					Map("a", "stamina", "b", player.Stamina) },
+					UpdateInfoShape("coin", player.Coin),
+					UpdateInfoShape("wallet", WalletShape(player)),
+					UpdateInfoShape("exp", player.Exp),
+					UpdateInfoShape("next_exp", player.NextExp),
+					UpdateInfoShape("rank", player.Rank),
+					UpdateInfoShape("max_stamina", player.MaxStamina),
+					UpdateInfoShape("stamina", player.Stamina) },
 				"w", userExp,
 				"aa", multiResult,
 				"af", new List<object> { StageShape(seed, stage) });
@@ -395,8 +395,8 @@ namespace GameServer
 
 		static List<object> StaminaUpdates(Player player) {
 			return new List<object> {
-				Map("a", "stamina", "b", player.Stamina),
-				Map("a", "stamina_updated_at", "b", player.StaminaUpdatedAt) };
+				UpdateInfoShape("stamina", player.Stamina),
+				UpdateInfoShape("stamina_updated_at", player.StaminaUpdatedAt) };
 		}
 	}
 }

@@ -15,10 +15,6 @@ namespace GameServer
 			return unit;
 		}
 
-		static Dictionary<string, object> UpdateInfoShape(string key, object value) {
-			return Map("a", key, "b", value);
-		}
-
 		static List<object> RequestList(Dictionary<string, object> request, string key) {
 			object value;
 			return request.TryGetValue(key, out value) && value is List<object> list ? list : new List<object>();
