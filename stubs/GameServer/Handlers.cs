@@ -88,7 +88,7 @@ namespace GameServer
 				"ae", p.NameUpdatableAt,
 				"am", p.MaxRegalia);
 			if (p.Degree != null) {
-				user["al"] = Map("a", p.Degree.AssetName, "b", p.Degree.Id, "c", p.Degree.Name);
+				user["al"] = DegreeShape(p.Degree);
 			}
 			var party = p.CurrentParty;
 			var leader = p.FindUnit(p.LeaderUnitId) ?? (party == null ? null : p.FindUnit(party.LeaderId));
@@ -125,6 +125,11 @@ namespace GameServer
 				"t", c.MypageBgmAssetName,
 				"u", c.MypageBgmId,
 				"v", c.BattleBgmId);
+		}
+
+		// API.DegreeResponse: a AssetName, b Id, c Name.
+		static Dictionary<string, object> DegreeShape(Degree d) {
+			return Map("a", d.AssetName, "b", d.Id, "c", d.Name);
 		}
 
 		// API.UpdateInfoResponse: a Key, b Value.

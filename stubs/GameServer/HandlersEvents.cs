@@ -129,7 +129,7 @@ namespace GameServer
 					"f", p.FindUnit(p.CurrentParty.LeaderId).MasterId,
 					"g", p.Rank,
 					"h", p.RealmId,
-					"i", DegreeShape(p));
+					"i", DegreeShape(p.Degree));
 			});
 		}
 

@@ -30,7 +30,7 @@ namespace GameServer
 				"m", p.RealmId,
 				"n", leader);
 			if (p.Degree != null) {
-				info["o"] = Map("a", p.Degree.AssetName, "b", p.Degree.Id, "c", p.Degree.Name);
+				info["o"] = DegreeShape(p.Degree);
 			}
 			return info;
 		}

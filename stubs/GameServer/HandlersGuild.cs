@@ -132,16 +132,12 @@ namespace GameServer
 				"i", p.Id,
 				"j", m.ContributionAmount,
 				"k", m.ContributionAmount,
-				"l", DegreeShape(p));
+				"l", DegreeShape(p.Degree));
 		}
 
 		static Dictionary<string, object> LeaderShape(Seed seed, Player p) {
 			var party = p.CurrentParty;
 			return UnitShape(seed, p.FindUnit(party.LeaderId));
-		}
-
-		static Dictionary<string, object> DegreeShape(Player p) {
-			return Map("a", p.Degree.AssetName, "b", p.Degree.Id, "c", p.Degree.Name);
 		}
 
 		// API.PlayerInformationResponse (no helper unit).
@@ -156,7 +152,7 @@ namespace GameServer
 				"k", p.PlayStyle,
 				"l", p.Rank,
 				"m", p.RealmId,
-				"o", DegreeShape(p));
+				"o", DegreeShape(p.Degree));
 			var guild = seed.GuildOf(p);
 			if (guild != null) {
 				shape["a"] = guild.Id;

@@ -58,11 +58,6 @@ namespace GameServer
 			return call.State.Seed.Degrees.Where(d => ids.Contains(d.Id));
 		}
 
-		// API.DegreeResponse: a AssetName, b Id, c Name.
-		static Dictionary<string, object> DegreeShape(Degree d) {
-			return Map("a", d.AssetName, "b", d.Id, "c", d.Name);
-		}
-
 		// SystemVoiceListResponse: a Voices (SystemVoiceResponse: a Id, b Name).
 		static Dictionary<string, object> SystemVoiceList(Call call, Dictionary<string, object> request) {
 			return Map("a", List(call.State.Seed.SystemVoices, v => Map("a", v.Id, "b", v.Name)));

@@ -68,7 +68,7 @@ namespace GameServer
 				"b", r.Id, "c", r.BattleSpeed, "d", r.FriendOnly, "e", r.GuildOnly, "f", r.PartyRecruit, "g", r.Password,
 				"h", r.PlayStyle, "i", 1 + r.GuestIds.Count, "j", r.QuestId, "k", r.MaxPlayerCount, "l", r.IsPrivate);
 			if (host.Degree != null) {
-				shape["m"] = DegreeShape(host);
+				shape["m"] = DegreeShape(host.Degree);
 			}
 			return shape;
 		}
@@ -88,7 +88,7 @@ namespace GameServer
 		static Dictionary<string, object> MultiUserShape(Call call, Player p, IEnumerable<Unit> units) {
 			var shape = Map("a", List(units, u => UnitShape(call.State.Seed, u)), "b", p.Id, "d", p.RealmId);
 			if (p.Degree != null) {
-				shape["e"] = DegreeShape(p);
+				shape["e"] = DegreeShape(p.Degree);
 			}
 			return shape;
 		}
