@@ -60,17 +60,20 @@ namespace Player
 			if (words.Length == 0) {
 				return true;
 			}
+			var path = words.Length > 1 ? words[1].Trim() : null;
 			switch (words[0]) {
 			case "show":
-				Console.Write(Show(words.Length > 1 ? Find(line.Substring(words[0].Length).Trim()) : null));
+				Console.Write(Show(path != null ? Find(path) : null));
 				break;
 			case "tap":
-				var tapped = Find(line.Substring(words[0].Length).Trim());
-				UICamera.lastWorldPosition = tapped != null ? tapped.transform.position : UICamera.lastWorldPosition;
-				Send(new[] { words[0], line.Substring(words[0].Length).Trim() }, 1, "OnClick", null);
+				var tapped = path != null ? Find(path) : null;
+				if (tapped != null) {
+					UICamera.lastWorldPosition = tapped.transform.position;
+				}
+				Send(tapped, path, "OnClick", null);
 				break;
 			case "send":
-				Send(words, 3, words.Length > 2 ? words[2] : null, words.Length > 3 ? words[3] : null);
+				Send(path != null ? Find(path) : null, path, words.Length > 2 ? words[2] : null, words.Length > 3 ? words[3] : null);
 				break;
 			case "wait":
 				Wait(words.Length > 1 ? float.Parse(words[1]) : 1f);
@@ -92,11 +95,10 @@ namespace Player
 			return true;
 		}
 
-		static void Send(string[] words, int count, string method, string arg)
+		static void Send(GameObject target, string path, string method, string arg)
 		{
-			var target = words.Length > 1 ? Find(words[1]) : null;
 			if (target == null || method == null) {
-				Console.WriteLine("not found: " + (words.Length > 1 ? words[1] : string.Empty));
+				Console.WriteLine("not found: " + path);
 				return;
 			}
 			if (arg == null) {
