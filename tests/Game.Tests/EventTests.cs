@@ -24,9 +24,8 @@ namespace Game.Tests
 		// A new player on the event list of the quest menu; then the event in that place of the list (by display order).
 		int OpenEvent(int index)
 		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnEventQuestClick", "wait 3");
+			game.StartNewPlayer();
+			Run("send Title/Game OnEventQuestClick", "wait 3");
 			var list = Program.Find(Select).transform;
 			var count = list.childCount;
 			list.GetChild(index).Find("uiButton").SendMessage("OnClick");
@@ -173,8 +172,7 @@ namespace Game.Tests
 		[Fact]
 		public void DeliveriesSpendPointsDrawTheLineupAndGiveBonusesWithTheirStory()
 		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			game.StartNewPlayer();
 			OpenFromNews(4);
 			Assert.Equal("隊商の荷を届けてほしい。", Label("Title/L4/Story/Window/Wood/Label"));
 			Run("tap Title/L4/Story", "wait 2", "tap Title/L4/Story", "wait 3", "tap " + HowToPlay, "wait 1");

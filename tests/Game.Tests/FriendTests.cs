@@ -54,12 +54,6 @@ namespace Game.Tests
 			Program.Wait(wait);
 		}
 
-		void StartNewPlayer()
-		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
-		}
-
 		void OpenFriendMenu(string list)
 		{
 			Run("send Title/Game OnFriendClick", "wait 3", "send Title/L2/FriendMenu " + list, "wait 3");
@@ -68,7 +62,7 @@ namespace Game.Tests
 		[Fact]
 		public void FriendListSortsByRankAndTheApplicationsClearTheBadge()
 		{
-			StartNewPlayer();
+			game.StartNewPlayer();
 			Assert.Equal(2, UserService.Instance.Badge.NewFriendApplicationCount);
 			OpenFriendMenu("OnListTap");
 			Assert.Subset(Names().ToHashSet(), new[] { "ケン", "キャロル" }.ToHashSet());
@@ -103,7 +97,7 @@ namespace Game.Tests
 		[Fact]
 		public void ApplicationsAreAcceptedOrRejectedAndFriendsRemovedFromTheirProfile()
 		{
-			StartNewPlayer();
+			game.StartNewPlayer();
 			OpenFriendMenu("OnPendingApplicationsTap");
 			TapItem("デイブ", "Accept/Button", 1);
 			Assert.Equal("デイブさんを\nフレンドに登録しますか？", Label("Popup/Window/Message"));
@@ -128,7 +122,7 @@ namespace Game.Tests
 		[Fact]
 		public void SearchFindsAPlayerByIdAndTheApplicationReachesThem()
 		{
-			StartNewPlayer();
+			game.StartNewPlayer();
 			OpenFriendMenu("OnSearchTap");
 			const string number = "Title/L2/FriendSearch/Tween/Text/FriendID/BG/Number";
 			Run("send " + number + " set_text 1234567", "send Title/L2/FriendSearch OnInputChanged");
@@ -155,7 +149,7 @@ namespace Game.Tests
 		// A new player who has seen the rooms' first-time tutorials, on the room list.
 		void OpenRoomList()
 		{
-			StartNewPlayer();
+			game.StartNewPlayer();
 			IndividualTutorialData.AchieveIndividualTutorial(IndividualTutorialData.HashKey.RoomTutorial);
 			IndividualTutorialData.AchieveIndividualTutorial(IndividualTutorialData.HashKey.LogTutorial);
 			Run("send Title/Game OnTopicListClick", "wait 3");
@@ -233,7 +227,7 @@ namespace Game.Tests
 			Run("tap Title/L5/StampPanel/Stamp/Stamp", "wait 3");
 			Assert.Contains("ゲスト:stamp", Chat(Room + "Chat/1"));
 
-			StartNewPlayer();
+			game.StartNewPlayer();
 			OpenUserChatRoom();
 			Assert.Equal("雑談", Label("Title/L2/UserChatRoomPanel/ChatRoom/Tab/Tab2/Label"));
 			var chat = Chat("Title/L2/UserChatRoomPanel/ChatRoom/Chat/2");
@@ -244,7 +238,7 @@ namespace Game.Tests
 		[Fact]
 		public void AFriendActionThatCannotBeDoneShowsWhy()
 		{
-			StartNewPlayer();
+			game.StartNewPlayer();
 			var cases = new[] {
 				new[] { "seedfriend0002", "apply", "すでにフレンドです。" },
 				new[] { "seedfriend0004", "apply", "すでにフレンド申請があります。" },
@@ -266,7 +260,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheChatRoomFetchesWhatOthersPostWhileItIsOpen()
 		{
-			StartNewPlayer();
+			game.StartNewPlayer();
 			OpenUserChatRoom();
 			Assert.DoesNotContain("エレン:[2D1E0F]今夜レイドに行きます[-]", Chat("Title/L2/UserChatRoomPanel/ChatRoom/Chat/3"));
 

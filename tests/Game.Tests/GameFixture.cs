@@ -59,6 +59,21 @@ namespace Game.Tests
 			Player.Program.LoadTitle();
 		}
 
+		/// <summary>A new player signed up and started, on the my page (or the tutorial's first step when the server starts players there).</summary>
+		public void StartNewPlayer()
+		{
+			Relaunch(false);
+			Ui.Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+		}
+
+		/// <summary>Marks every individual tutorial (the stills some pages show once) as seen on this device.</summary>
+		public static void SeeIndividualTutorials()
+		{
+			foreach (IndividualTutorialData.HashKey key in Enum.GetValues(typeof(IndividualTutorialData.HashKey))) {
+				IndividualTutorialData.AchieveIndividualTutorial(key);
+			}
+		}
+
 		public static void Wait(Promise promise, float seconds = 10)
 		{
 			var settled = false;

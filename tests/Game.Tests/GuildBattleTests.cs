@@ -47,9 +47,7 @@ namespace Game.Tests
 		{
 			game.Relaunch(false);
 			global::Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
-			foreach (IndividualTutorialData.HashKey key in Enum.GetValues(typeof(IndividualTutorialData.HashKey))) {
-				IndividualTutorialData.AchieveIndividualTutorial(key);
-			}
+			GameFixture.SeeIndividualTutorials();
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
 				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value " + code,
 				"send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",

@@ -62,9 +62,7 @@ namespace Game.Tests
 		{
 			game.Relaunch(false);
 			global::Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
-			foreach (IndividualTutorialData.HashKey key in Enum.GetValues(typeof(IndividualTutorialData.HashKey))) {
-				IndividualTutorialData.AchieveIndividualTutorial(key);
-			}
+			GameFixture.SeeIndividualTutorials();
 			Run("tap Popup/Window/CancelButton", "wait 5");
 			if (code != null) {
 				Run("send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",

@@ -30,9 +30,8 @@ namespace Game.Tests
 		// A new player on the other menu, then the route sent as its button would.
 		void OpenMenu(string route)
 		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnMenuTap", "wait 2");
+			game.StartNewPlayer();
+			Run("send Title/Game OnMenuTap", "wait 2");
 			if (route != null) {
 				Run("send " + Menu + " " + route, "wait 3");
 			}

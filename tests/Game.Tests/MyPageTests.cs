@@ -28,9 +28,7 @@ namespace Game.Tests
 		void OpenMyPage(Action prefabs = null)
 		{
 			game.Relaunch(false);
-			foreach (IndividualTutorialData.HashKey key in Enum.GetValues(typeof(IndividualTutorialData.HashKey))) {
-				IndividualTutorialData.AchieveIndividualTutorial(key);
-			}
+			GameFixture.SeeIndividualTutorials();
 			prefabs?.Invoke();
 			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			Assert.True(Active("Title/L5/LoginBonus/NormalLoginBonus"));

@@ -19,9 +19,8 @@ namespace Game.Tests
 
 		void OpenRegaliaList()
 		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory OnRegaliaClick", "wait 3");
+			game.StartNewPlayer();
+			Run("send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory OnRegaliaClick", "wait 3");
 		}
 
 		static UserService User

@@ -18,17 +18,10 @@ namespace Game.Tests
 
 		public StoryTests(GameFixture game) => this.game = game;
 
-		// A new player past the tutorial, on the my page.
-		void StartNewPlayer()
-		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
-		}
-
 		// A new player past the tutorial, in the archive from the other menu, down the list items named (chapter type, chapter, area).
 		void OpenArchive(params int[] items)
 		{
-			StartNewPlayer();
+			game.StartNewPlayer();
 			Run("send Title/Game OnMenuTap", "wait 3", "send Title/L2/OtherMenu OnStoryTap", "wait 5");
 			foreach (var item in items) {
 				Run("tap " + Grid + "/" + item, "wait 2");
@@ -101,7 +94,7 @@ namespace Game.Tests
 		public void IndividualTutorialShowsItsStillAndMessagesOnce()
 		{
 			const string Window = "Title/MessageWindow/Window(Clone)";
-			StartNewPlayer();
+			game.StartNewPlayer();
 			Run("send Title/Game OnRealmTap", "wait 3");
 			Assert.True(Active("Title/MessageWindow/stillSprite"));
 			Assert.False(Active(Window));
@@ -126,7 +119,7 @@ namespace Game.Tests
 		public void LoadingWithTipsShowsTheServersTipsInTurn()
 		{
 			const string Tips = "LoadingManager/TipsLoading(Clone)";
-			StartNewPlayer();
+			game.StartNewPlayer();
 			var titles = new string[4];
 			for (var i = 0; i < titles.Length; i++) {
 				LoadingManager.Instance.Show(LoadingType.Tips);

@@ -28,9 +28,8 @@ namespace Game.Tests
 		// A new player on the unit menu, then the menu's entry (OnUnitListClick, OnSellClick ...).
 		void OpenUnitMenu(string entry)
 		{
-			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
-				"send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory " + entry, "wait 3");
+			game.StartNewPlayer();
+			Run("send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory " + entry, "wait 3");
 		}
 
 		// The shown list's items in the order shown.
