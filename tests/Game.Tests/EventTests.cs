@@ -153,9 +153,9 @@ namespace Game.Tests
 		public void AnEndedRankingEventShowsTheResultOnceAndNoQuest()
 		{
 			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
-				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value AB12CD34EF", "send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
-				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
+			Run("tap Popup/Window/CancelButton", "wait 5");
+			TakeOver("AB12CD34EF", "kishi1234");
+			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			OpenFromNews(5);
 			Assert.Equal("2位入賞", Label("Title/L5/EventResultPopup/rankLabel"));
 			Assert.Equal("1,800pt", Label("Title/L5/EventResultPopup/pointLabel"));

@@ -137,11 +137,9 @@ namespace Game.Tests
 			Assert.Equal("申請を取り消す", Label(Buttons + "Delete/Label"));
 
 			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
-				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value FR33NK44AB",
-				"send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
-				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5",
-				"send Title/UI/TitleManager OnStartTap", "wait 5");
+			Run("tap Popup/Window/CancelButton", "wait 5");
+			TakeOver("FR33NK44AB", "kishi1234");
+			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			OpenFriendMenu("OnPendingApplicationsTap");
 			Assert.Contains("ゲスト", Names());
 		}

@@ -48,11 +48,9 @@ namespace Game.Tests
 			game.Relaunch(false);
 			global::Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
 			GameFixture.SeeIndividualTutorials();
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
-				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value " + code,
-				"send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
-				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5",
-				"send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnRealmTap", "wait 3");
+			Run("tap Popup/Window/CancelButton", "wait 5");
+			TakeOver(code, "kishi1234");
+			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnRealmTap", "wait 3");
 		}
 
 		void OpenMenu()

@@ -65,10 +65,8 @@ namespace Game.Tests
 			GameFixture.SeeIndividualTutorials();
 			Run("tap Popup/Window/CancelButton", "wait 5");
 			if (code != null) {
-				Run("send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
-					"send Title/UI/TakeOverPopup/Window/MigrationCode set_value " + code,
-					"send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
-					"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5");
+				TakeOver(code, "kishi1234");
+				Run("tap Popup/Window/OKButton", "wait 5");
 			}
 			Run("send Title/UI/TitleManager OnStartTap", "wait 5", "send Title/Game OnRealmTap", "wait 3");
 		}

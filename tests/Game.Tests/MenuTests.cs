@@ -136,10 +136,8 @@ namespace Game.Tests
 			Assert.True(Program.Find(Menu).activeInHierarchy);
 
 			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
-				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value " + code,
-				"send Title/UI/TakeOverPopup/Window/Password set_value abc123",
-				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3");
+			Run("tap Popup/Window/CancelButton", "wait 5");
+			TakeOver(code, "abc123");
 			Assert.Equal("引き継ぎ成功", Label("Popup/Window/Title"));
 			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			Assert.Equal(code, Account.Instance.MigrationCode);

@@ -70,11 +70,9 @@ namespace Game.Tests
 		public void HeaderCountsDownTheStaminaOfATiredPlayer()
 		{
 			game.Relaunch(false);
-			Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
-				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value AB12CD34EF",
-				"send Title/UI/TakeOverPopup/Window/Password set_value kishi1234",
-				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3", "tap Popup/Window/OKButton", "wait 5",
-				"send Title/UI/TitleManager OnStartTap", "wait 5", "touch", "wait 1");
+			Run("tap Popup/Window/CancelButton", "wait 5");
+			TakeOver("AB12CD34EF", "kishi1234");
+			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5", "touch", "wait 1");
 
 			Assert.Equal("60/80", Label(Header + "/Stamina/StaminaNumber"));
 			var rest = Label(Header + "/Stamina/Rest");

@@ -54,25 +54,17 @@ namespace Game.Tests
 			Assert.Equal("50", Label("Title/Game/headerObject/RightBG/LunaStone"));
 		}
 
-		void TakeOver(string password)
-		{
-			Run("send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
-				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value AB12CD34EF",
-				"send Title/UI/TakeOverPopup/Window/Password set_value " + password,
-				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3");
-		}
-
 		[Fact]
 		public void TakeOverMovesTheAccountAndAWrongPasswordFails()
 		{
 			SignUpNewPlayer();
 			var ownId = Account.Instance.Id;
-			TakeOver("wrong");
+			TakeOver("AB12CD34EF", "wrong");
 			Assert.Equal("引き継ぎコードまたはパスワードが正しくありません。", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 1");
 			Assert.Equal(ownId, Account.Instance.Id);
 
-			TakeOver("kishi1234");
+			TakeOver("AB12CD34EF", "kishi1234");
 			Assert.Equal("引き継ぎ成功", Label("Popup/Window/Title"));
 			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			Assert.NotEqual(ownId, Account.Instance.Id);

@@ -20,6 +20,15 @@ namespace Game.Tests
 			return go != null && go.activeInHierarchy;
 		}
 
+		// The title's take-over with a code and password, up to the server's answer.
+		public static void TakeOver(string code, string password)
+		{
+			Run("send Title/UI/TitleManager OnClickTakeOver", "tap Popup/Window/OKButton",
+				"send Title/UI/TakeOverPopup/Window/MigrationCode set_value " + code,
+				"send Title/UI/TakeOverPopup/Window/Password set_value " + password,
+				"tap Title/UI/TakeOverPopup/Window/OKButton", "wait 3");
+		}
+
 		public static void Run(params string[] lines)
 		{
 			foreach (var line in lines) {
