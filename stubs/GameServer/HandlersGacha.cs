@@ -219,14 +219,27 @@ namespace GameServer
 			return Map("a", true);
 		}
 
-		// PurchaseRequest: a DeviceTypeId, b Receipt (url-safe base64 of the store's purchase data: orderId, productId, developerPayload).
-		// PurchaseResponse: a AmountOfMonth, b Count, c Wallet, d LunaStones, e BuyableLoginBonusItem. A bad or used receipt answers 402.
+		// The store's public key: the store signs the purchase data of each receipt with the private key that only it holds.
+		static readonly string StorePublicKey = "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAp9ltQ4F6qbF6wx7WfzBlZErTFf9H0Lb8dbWQ0aFKZaSNvMkIh3LFXiFs0u7OwFuNs2WlYjvc2B00eWRSAhHu6WEmr9ZmrxULpKtYEt4nH+aybeb14sVh8BlnsOzraAmOBDuQD0YuNXcGt9cnhWnUnXoek/PUxD6tKKzr4n07gabqUZc2PblNE6iRxCSDIEK7C4wkst+BCYLt7Al3FAePrV8tHGDNbikFO8jIqfR/56Sd0PvHuQwCFbbEqKofv9ytAq6KGZS3LCBzfYfiiQWwKu71lkpk+s+kQqx+ruHpVOCRs/zy4pdEEMMl3j/N4/VgDOl/JL0h+fbaM9695dhevQIDAQAB";
+
+		// PurchaseRequest: a DeviceTypeId, b Receipt (url-safe base64 of the store's receipt: receipt, the purchase data with orderId,
+		// productId, developerPayload; signature, the store's SHA256withRSA signature of it).
+		// PurchaseResponse: a AmountOfMonth, b Count, c Wallet, d LunaStones, e BuyableLoginBonusItem. A bad, unsigned or used receipt answers 402.
 		static Dictionary<string, object> Purchase(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			string orderId, productId, payload;
 			try {
 				var base64 = (Str(request, "b") ?? string.Empty).Replace('-', '+').Replace('_', '/');
-				var json = System.Text.Json.JsonDocument.Parse(Convert.FromBase64String(base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '='))).RootElement;
+				var receipt = System.Text.Json.JsonDocument.Parse(Convert.FromBase64String(base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '='))).RootElement;
+				var data = System.Text.Encoding.UTF8.GetBytes(receipt.GetProperty("receipt").GetString());
+				using (var rsa = System.Security.Cryptography.RSA.Create()) {
+					rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(StorePublicKey), out _);
+					if (!rsa.VerifyData(data, Convert.FromBase64String(receipt.GetProperty("signature").GetString()),
+							System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1)) {
+						throw new FormatException();
+					}
+				}
+				var json = System.Text.Json.JsonDocument.Parse(data).RootElement;
 				orderId = json.GetProperty("orderId").GetString();
 				productId = json.GetProperty("productId").GetString();
 				payload = json.GetProperty("developerPayload").GetString();

@@ -206,7 +206,9 @@ namespace Game.Tests
 			const string product = "jp.co.beltedor.lunastone.50";
 			var util = Singleton<ConvertUtil>.Instance;
 			var payload = util.EncodeHMACSHA256(Account.Instance.Secret + "&" + Account.Instance.HashedId, product);
-			var receipt = util.EncodeUrlSafeBase64("{\"orderId\":\"GPA.1\",\"productId\":\"" + product + "\",\"developerPayload\":\"" + payload + "\"}");
+			string receipt = null;
+			AndroidJavaObject.PurchasableProductId = product;
+			GameObject.Find("App").GetComponent<PurchasePlugin>().Purchase(product, payload).Done(r => receipt = util.EncodeUrlSafeBase64(r));
 			Singleton<PrefsUtil>.Instance.Set("receipt", receipt);
 
 			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3");
@@ -222,6 +224,24 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "wait 1");
 			Assert.True(string.IsNullOrEmpty(Singleton<PrefsUtil>.Instance.GetString("receipt")));
 			Assert.Equal(100, Stones);
+		}
+
+		[Fact]
+		public void AReceiptSignedWithTheAccountSecretIsRefused()
+		{
+			OpenShopCategory();
+			const string product = "jp.co.beltedor.lunastone.320";
+			var util = Singleton<ConvertUtil>.Instance;
+			var key = Account.Instance.Secret + "&" + Account.Instance.HashedId;
+			var data = "{\"orderId\":\"GPA.1\",\"productId\":\"" + product + "\",\"developerPayload\":\"" + util.EncodeHMACSHA256(key, product) + "\"}";
+			Singleton<PrefsUtil>.Instance.Set("receipt", util.EncodeUrlSafeBase64("{\"receipt\":" + System.Text.Json.JsonSerializer.Serialize(data)
+				+ ",\"signature\":\"" + util.EncodeHMACSHA256(key, data) + "\"}"));
+
+			Run("send Title/L2/ShopCategoryPanel OnLunaStoneClick", "wait 3");
+			Assert.Equal("レシートが正しくありません。", Label("Popup/Window/Message"));
+			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.True(string.IsNullOrEmpty(Singleton<PrefsUtil>.Instance.GetString("receipt")));
+			Assert.Equal(50, Stones);
 		}
 
 		[Fact]
