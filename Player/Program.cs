@@ -19,6 +19,7 @@ namespace Player
 			if (args.Length > 1) {
 				Setting.Instance.ApiHost = args[1];
 				Setting.Instance.InformationHost = args[1];
+				Setting.Instance.AssetBundleHost = args[1];
 			}
 			LoadTitle();
 

@@ -40,6 +40,7 @@ namespace Game.Tests
 		{
 			Host.Start(DataPath, Path.Combine(RepositoryRoot, "001_Assets"), Path.Combine(RepositoryRoot, "002_Assets"));
 			Setting.Instance.ApiHost = "127.0.0.1:" + Server.Port;
+			Setting.Instance.AssetBundleHost = Setting.Instance.ApiHost;
 		}
 
 		/// <summary>Starts the program anew, as a relaunch would: engine, static singletons, saved data kept or not.</summary>
