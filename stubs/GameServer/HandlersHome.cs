@@ -22,13 +22,13 @@ namespace GameServer
 		}
 
 		// AssetInfosRequest: AssetBundleHost, DeviceTypeId. AssetInfosResponse: a Clear, b Infos, c Chksum, d FetchMasterList.
-		// The stand-in serves no asset bundles: the list is empty.
+		// The stand-in serves no asset bundles, only the master tables (HandlersMasters.cs).
 		static Dictionary<string, object> AssetInfos(Call call, Dictionary<string, object> request) {
 			return Map(
 				"a", false,
 				"b", new List<object>(),
 				"c", Crypto.Md5Hex(call.State.Seed.ServerVersion),
-				"d", new List<object>());
+				"d", Masters.Keys.Cast<object>().ToList());
 		}
 
 		// GuildStatusResponse: a Guild (absent without one), b SubscriptionGuildIds, c GuildJoinableAt.

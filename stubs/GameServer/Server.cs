@@ -98,17 +98,18 @@ namespace GameServer
 			string clientId = context.Request.Headers["X-Client-Id"] ?? string.Empty;
 			string signature = context.Request.Headers["X-Signature"];
 
-			string page = Handlers.InformationPage(state.Seed, path);
+			string page = Handlers.InformationPage(state.Seed, path) ?? Handlers.MasterTable(state.Seed, path);
+			bool api = path == "api" || path == "api/signup";
 			Dictionary<string, object> reply = null;
-			if (page == null) {
+			if (page == null && api) {
 				lock (gate) {
 					reply = Process(path, clientId, signature, body);
 				}
 			}
 
-			byte[] bytes = page != null ? Encoding.UTF8.GetBytes(page) : Wire.Encode(reply);
-			context.Response.StatusCode = 200;
-			context.Response.ContentType = page != null ? "text/html; charset=utf-8" : "application/x-msgpack";
+			byte[] bytes = page != null ? Encoding.UTF8.GetBytes(page) : Wire.Encode(reply ?? Error(404, "不明なリクエストです", "エラー"));
+			context.Response.StatusCode = page != null || api ? 200 : 404;
+			context.Response.ContentType = page == null ? "application/x-msgpack" : page.StartsWith("{") ? "application/json" : "text/html; charset=utf-8";
 			context.Response.ContentLength64 = bytes.Length;
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
@@ -116,10 +117,6 @@ namespace GameServer
 
 		Dictionary<string, object> Process(string path, string clientId, string signature, byte[] body) {
 			bool signUp = path == "api/signup";
-			if (!signUp && path != "api") {
-				return Error(404, "不明なリクエストです", "エラー");
-			}
-
 			Dictionary<string, object> batch;
 			try {
 				batch = Wire.Decode(body) as Dictionary<string, object>;

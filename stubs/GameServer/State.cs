@@ -275,6 +275,7 @@ namespace GameServer
 		public int Id;
 		public string Name;
 		public string Kana;
+		public string Description;
 		public int RarityId;
 		public int AttributeId;
 		public int TypeId;

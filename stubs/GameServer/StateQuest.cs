@@ -101,6 +101,7 @@ namespace GameServer
 	{
 		public int Id;
 		public string Name;
+		public string Description;
 		public int AttributeId;
 		public int SizeTypeId;
 		public int Hp;
@@ -175,6 +176,7 @@ namespace GameServer
 
 	public sealed class PlayCondition
 	{
+		public string Description;
 		public int ClearedArea;
 		public List<int> DayOfWeek;
 		public int UnlockItemId;
@@ -221,6 +223,7 @@ namespace GameServer
 	{
 		public int Id;
 		public string Name;
+		public string Description;
 		public int TargetId;
 		public int TimingId;
 		public int TypeId;

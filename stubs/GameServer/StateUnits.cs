@@ -130,6 +130,7 @@ namespace GameServer
 	{
 		public int Id;
 		public string Name;
+		public string Description;
 		public int TargetId;
 		public int TypeId;
 	}
