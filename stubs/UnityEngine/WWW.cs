@@ -67,5 +67,9 @@ namespace UnityEngine
 		public byte[] bytes {
 			get { return finished ? data : new byte[0]; }
 		}
+
+		public string text {
+			get { return System.Text.Encoding.UTF8.GetString(bytes); }
+		}
 	}
 }

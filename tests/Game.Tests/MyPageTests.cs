@@ -138,6 +138,7 @@ namespace Game.Tests
 			Run("send Title/Game OnMissionTap", "wait 2");
 			var progress = Program.Find(Missions + "/missionListView/grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "achievementLabel");
 			Assert.Equal(new[] { "達成度1/1", "達成度0/3" }, progress.Select(l => l.text));
+			Assert.Equal("ログインする", Label(Missions + "/missionListView/grid/itemPrefab(Clone)/descriptionLabel"));
 
 			Run("tap " + Missions + "/missionListView/grid/itemPrefab(Clone)/button", "wait 2");
 			Assert.Equal("ルナストーン×5", Label(Missions + "/MissionBonusItem/PopUp/GetItem/ItemName"));

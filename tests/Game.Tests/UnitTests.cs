@@ -60,6 +60,8 @@ namespace Game.Tests
 			const string name = "Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName";
 			Assert.Equal("見習い騎士ルカ", Label(name));
 			Assert.Equal("騎士の心得", Label("Title/L2/UnitDetail/DetailBottomAnchors/DetailBottomTween/FooterStatus/Content/SkillDetail/LeaderSkill/SkillLabel/SkillName"));
+			Assert.Equal("騎士を目指して修行中の少女。まだ剣の扱いはぎこちない。",
+				Label("Title/L2/UnitDetail/DetailBottomAnchors/DetailBottomTween/FooterStatus/Content/ProfileDetail/Scroll View/Grid/Label").Replace("\n", ""));
 		}
 
 		[Fact]

@@ -27,6 +27,7 @@ public class ResourceService : SingletonMonoBehaviour<ResourceService>
 		public AssetBundleRef Bundle;
 		public string MovieFileName;
 		public bool CacheOnly;
+		public string MasterPath;
 		public readonly AsyncSubject<UniRx.Unit> Completed = new AsyncSubject<UniRx.Unit>();
 	}
 
@@ -100,6 +101,12 @@ public class ResourceService : SingletonMonoBehaviour<ResourceService>
 	}
 
 	#region 準備
+	private void Awake()
+	{
+		API.Response.onWillFetchMaster = WillFetchMaster;
+		API.Response.onLoadFromMaster = LoadFromMaster;
+	}
+
 	public void PrepareMasterAssetPaths(API.AssetInfosResponse response)
 	{
 		masterAssetPaths = response.FetchMasterList == null
@@ -235,7 +242,19 @@ public class ResourceService : SingletonMonoBehaviour<ResourceService>
 	public void WillFetchMaster()
 	{
 		foreach (var path in masterAssetPaths) {
+			WillFetchMaster(path);
+		}
+	}
+
+	/// <summary>
+	/// マスターデータを一つ取得する (アセットバンドルに無ければアセットのホストから)
+	/// </summary>
+	public void WillFetchMaster(string path)
+	{
+		if (FindAssetBundle(path) != null) {
 			WillFetch(path, 0, false);
+		} else if (!masterTables.ContainsKey(AssetBundleUtil.AssetPathToKey(path))) {
+			Enqueue(new FetchTask { Key = "master:" + path, MasterPath = path });
 		}
 	}
 
@@ -363,6 +382,8 @@ public class ResourceService : SingletonMonoBehaviour<ResourceService>
 			IObservable<UniRx.Unit> work;
 			if (task.MovieFileName != null) {
 				work = Observable.FromCoroutine(() => DownloadMovie(task.MovieFileName));
+			} else if (task.MasterPath != null) {
+				work = Observable.FromCoroutine(() => DownloadMaster(task.MasterPath));
 			} else if (task.CacheOnly) {
 				work = Observable.FromCoroutine(() => DownloadToCache(task.Bundle));
 			} else {
@@ -440,6 +461,17 @@ public class ResourceService : SingletonMonoBehaviour<ResourceService>
 			yield break;
 		}
 		WriteCache(MovieDownloadTask.GetCachePath(fileName), www.bytes);
+	}
+
+	private IEnumerator DownloadMaster(string path)
+	{
+		var www = new WWW(string.Format("{0}://{1}/{2}", Setting.Instance.ApiProtocol, Setting.Instance.AssetBundleHost, path));
+		yield return www;
+		if (!string.IsNullOrEmpty(www.error)) {
+			Debug.LogError(string.Format("Master download failed: {0} ({1})", path, www.error));
+			yield break;
+		}
+		masterTables[AssetBundleUtil.AssetPathToKey(path)] = ParseMasterTable(www.text);
 	}
 
 	private static string CachePath(AssetBundleRef bundle)
@@ -617,7 +649,9 @@ public class ResourceService : SingletonMonoBehaviour<ResourceService>
 		if (!masterTables.TryGetValue(key, out table)) {
 			var textAsset = Load<TextAsset>(path);
 			table = ParseMasterTable(textAsset != null ? textAsset.text : null);
-			masterTables[key] = table;
+			if (table.Count > 0) {
+				masterTables[key] = table;
+			}
 		}
 		string value;
 		return table.TryGetValue(id.ToString(), out value) ? value : string.Empty;
