@@ -101,11 +101,14 @@ namespace Player
 				Console.WriteLine("not found: " + path);
 				return;
 			}
-			if (arg == null) {
-				target.SendMessage(method, SendMessageOptions.DontRequireReceiver);
-			} else {
-				target.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
-			}
+			// An argument naming an object inside the target by its path passes that object (made on a blank prefab as the
+			// prefab's own lookup makes it); the handler runs with that object's button, else the target's, as UIButton.current.
+			var inside = path.Trim('/') + "/";
+			var named = arg != null && arg.StartsWith(inside) ? target.transform.Find(arg.Substring(inside.Length)) : null;
+			var previous = UIButton.current;
+			UIButton.current = named != null ? named.GetComponent<UIButton>() : Get<UIButton>(target.transform);
+			target.SendMessage(method, named != null ? named.gameObject : (object)arg);
+			UIButton.current = previous;
 			Wait(0.5f);
 		}
 

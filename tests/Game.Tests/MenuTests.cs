@@ -143,20 +143,13 @@ namespace Game.Tests
 			Assert.Equal(code, Account.Instance.MigrationCode);
 		}
 	
-		// The realm carousel's right arrow, as the prefab wires it (the arrow passes itself).
-		static void NextRealm()
-		{
-			var panel = Program.Find("Title/L2/RealmSelectPanel");
-			panel.GetComponent<RealmSelectPage>().OnArrowClick(panel.transform.Find("RealmSelect/listArrow/arrowR").gameObject);
-		}
-
 		[Fact]
 		public void RealmChangesOnceThenWaits()
 		{
 			const string Realm = "Title/L2/RealmSelectPanel/RealmSelect/";
 			OpenMenu("OnChangeRealmTap");
 			Assert.Equal("現在、所属しています", Label(Realm + "Information"));
-			NextRealm();
+			Run("send Title/L2/RealmSelectPanel OnArrowClick " + Realm + "listArrow/arrowR");
 			Assert.Equal("スペアレルムに所属を移しますか？", Label(Realm + "Information"));
 			Run("send Title/L2/RealmSelectPanel OnExecuteButtonClick");
 			Assert.Equal("スペアレルムに変更します。よろしいですか？", Label("Popup/Window/Message"));
@@ -164,9 +157,8 @@ namespace Game.Tests
 			Assert.Equal(2, UserService.Instance.Player.RealmId);
 			Assert.True(Program.Find(Menu).activeInHierarchy);
 
-			Run("send " + Menu + " OnChangeRealmTap", "wait 3");
-			NextRealm();
-			Run("send Title/L2/RealmSelectPanel OnExecuteButtonClick", "tap Popup/Window/OKButton", "wait 3");
+			Run("send " + Menu + " OnChangeRealmTap", "wait 3", "send Title/L2/RealmSelectPanel OnArrowClick " + Realm + "listArrow/arrowR",
+				"send Title/L2/RealmSelectPanel OnExecuteButtonClick", "tap Popup/Window/OKButton", "wait 3");
 			Assert.Equal("レルムはしばらく変更できません。", Label("Popup/Window/Message"));
 			Assert.Equal(2, UserService.Instance.Player.RealmId);
 		}
@@ -237,9 +229,7 @@ namespace Game.Tests
 		{
 			const string Album = "Title/L2/PictureBookUnit";
 			OpenMenu(null);
-			var menuButton = Program.Find(Menu).transform.Find("list/PictorialBook").GetComponent<UIButton>();
-			EventDelegate.Set(menuButton.onClick, new EventDelegate(Program.Find(Menu).GetComponent<MenuPage>(), "OnAlbumTap"));
-			Run("tap " + Menu + "/list/PictorialBook", "wait 3", "send " + Album + " OnMonsterAlbumClick", "wait 3");
+			Run("send " + Menu + " OnAlbumTap " + Menu + "/list/PictorialBook", "wait 3", "send " + Album + " OnMonsterAlbumClick", "wait 3");
 			var grid = Program.Find(Album).transform.Find("Tween/Animation/Page1/Scroll View/Grid");
 			Assert.False(grid.Find("2002").GetComponent<UIButton>().isEnabled);
 			grid.Find("2001").SendMessage("OnClick");

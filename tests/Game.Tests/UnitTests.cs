@@ -138,16 +138,12 @@ namespace Game.Tests
 			Tap("u4");
 			const string page = "Title/L2/UnitEvolutionPanel";
 			const string footer = "Title/L3/FunctionFooter/Evolution";
-			var grid = Program.Find(page + "/UnitEvolution/Tween/Scroll View/Grid").transform;
-			grid.GetComponent<UICenterOnChild>().CenterOn(grid.Find("0"));
+			Assert.Equal("[8C8C8C]OK", Label(footer + "/OkButton/Label"));
+			Run("send " + page + " OnArrowClick " + page + "/UnitEvolution/Tween/listArrow/arrowL", "wait 1");
 			Assert.Equal("[46fda6]500", Label(footer + "/Cost/Number"));
 			Assert.Equal("OK", Label(footer + "/OkButton/Label"));
-			Program.Find(page).SendMessage("OnArrowClick", Program.Find(page + "/UnitEvolution/Tween/listArrow/arrowR"));
-			Run("wait 1");
-			Assert.Equal("[8C8C8C]OK", Label(footer + "/OkButton/Label"));
-			Program.Find(page).SendMessage("OnArrowClick", Program.Find(page + "/UnitEvolution/Tween/listArrow/arrowL"));
 
-			Run("wait 1", "tap " + footer + "/OkButton");
+			Run("tap " + footer + "/OkButton");
 			Assert.Equal("[fa5541]見習い騎士ルカ(0覚醒)[-]を進化させます\nよろしいですか？", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 5");
 			Assert.Equal(1102, User.UnitMap["u4"].MasterId);
