@@ -130,7 +130,8 @@ namespace Player
 			return null;
 		}
 
-		// Among children of the same name, the first that has the rest of the path; "name[n]" is the n-th of that name (from 0).
+		// Among children of the same name, the shown ones first, the first that has the rest of the path; "name[n]" is the n-th
+		// of that name (from 0), counting the shown ones first as show lists them.
 		static Transform Find(Transform node, string[] names, int i)
 		{
 			if (i == names.Length) {
@@ -142,9 +143,9 @@ namespace Player
 				nth = int.Parse(name.Substring(name.LastIndexOf('[') + 1).TrimEnd(']'));
 				name = name.Substring(0, name.LastIndexOf('['));
 			}
-			for (var c = 0; c < node.childCount; c++) {
-				var child = node.GetChild(c);
-				if (child.name != name) {
+			for (var c = 0; c < 2 * node.childCount; c++) {
+				var child = node.GetChild(c % node.childCount);
+				if (child.name != name || child.gameObject.activeSelf != c < node.childCount) {
 					continue;
 				}
 				if (nth > 0) {

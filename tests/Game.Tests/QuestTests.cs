@@ -230,8 +230,8 @@ namespace Game.Tests
 				"tap Title/L2/UnlockQuestAreaSelect" + Week + "/EventListItem(Clone)/uiButton", "wait 2");
 			Assert.Equal("現在銀の鍵を2個所持しています\n鍵を1個使用して\nクエストを解放しますか？\n挑戦可能時間：15分", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 3");
-			Assert.Equal(3, Program.Find("Title/L2/WeekQuestAreaSelect[1]" + Week).transform.childCount);
-			Assert.Equal("あと15分", Labels("Title/L2/WeekQuestAreaSelect[1]" + Week, "timeLabel")[0]);
+			Assert.Equal(3, Program.Find("Title/L2/WeekQuestAreaSelect" + Week).transform.childCount);
+			Assert.Equal("あと15分", Labels("Title/L2/WeekQuestAreaSelect" + Week, "timeLabel")[0]);
 			Assert.Equal(14, UserService.Instance.Player.UnlockQuestInformation.LastUnlockAreaId);
 		}
 
