@@ -271,27 +271,30 @@ namespace Game.Tests
 		[Fact]
 		public void LuckyBagIsBoughtWithStonesOnceAndItsTicketsAreGiven()
 		{
+			const string Row = "Title/L5/FukubukuroPopUp/Row";
 			OpenMyPage();
 			var bag = UserService.Instance.FukubukuroMap[1];
 			Assert.Equal(new[] { "チケット福袋", "プレミアム福袋" }, bag.ItemsMap.Values.Select(i => i.Name));
+			// The popup's prefab holds a row for each of the bag's items.
 			var popup = PopupComponent.PreparePopupPrefab<FukubukuroPopup>("Fukubukuro", "FukubukuroPopUp");
-			var row = Program.Find("Title/L5").transform.Find("Row").GetComponent<FukubukuroItemRow>();
-			row.Prepare(popup, bag.ItemsMap[11]);
-			Assert.Equal("25個で購入", Label("Title/L5/Row/purchaseButtonLabel"));
+			typeof(FukubukuroPopup).GetField("fukubukuroItemRows", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(popup, new[] { "Row1", "Row2" }.Select(row => popup.transform.Find(row).GetComponent<FukubukuroItemRow>()).ToList());
+			popup.Open(1);
+			Run("wait 1");
+			Assert.Equal("25個で購入", Label(Row + "1/purchaseButtonLabel"));
 
-			Run("tap Title/L5/Row/purchaseButton", "wait 1");
+			Run("tap " + Row + "1/purchaseButton", "wait 1");
 			Assert.Equal("チケット福袋を\n25個で購入します。\n\nよろしいですか？\n(現在の所持個数50個)[-]", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 2");
 			Assert.Equal("購入が完了しました。\nアイテムはプレゼントボックスに送られました。", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 1");
 			Assert.Equal(25, Stones);
-			Assert.False(bag.ItemsMap[11].Buyable);
+			Assert.False(Program.Find(Row + "1/purchaseButton").GetComponent<UIButton>().isEnabled);
 			Run("send Title/Game OnPresentClick", "wait 2");
 			Assert.Equal(new[] { 3, 1 }, UserService.Instance.Presents.Where(p => p.Message == "新春福袋のチケット福袋です。").Select(p => p.Count));
 			Run("send Title/L5/PresentPopUp OnClose", "wait 1");
 
-			row.Prepare(popup, bag.ItemsMap[12]);
-			Run("tap Title/L5/Row/purchaseButton", "wait 1", "tap Popup/Window/OKButton", "wait 1");
+			Run("tap " + Row + "2/purchaseButton", "wait 1", "tap Popup/Window/OKButton", "wait 1");
 			Assert.Equal("ルナストーンが不足しています\nショップへ行きますか？", Label("Title/L5/SelectPopup/PopUp/Text/ConfirmationText"));
 			Assert.Equal(25, Stones);
 		}
