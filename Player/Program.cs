@@ -102,11 +102,14 @@ namespace Player
 				Console.WriteLine("not found: " + path);
 				return;
 			}
-			if (arg == null) {
-				target.SendMessage(method, SendMessageOptions.DontRequireReceiver);
-			} else {
-				target.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
-			}
+			// An argument naming an object inside the target by its path passes that object (made on a blank prefab as the
+			// prefab's own lookup makes it); the handler runs with that object's button, else the target's, as UIButton.current.
+			var inside = path.Trim('/') + "/";
+			var named = arg != null && arg.StartsWith(inside) ? target.transform.Find(arg.Substring(inside.Length)) : null;
+			var previous = UIButton.current;
+			UIButton.current = named != null ? named.GetComponent<UIButton>() : Get<UIButton>(target.transform);
+			target.SendMessage(method, named != null ? named.gameObject : (object)arg);
+			UIButton.current = previous;
 			Wait(0.5f);
 		}
 
@@ -128,7 +131,8 @@ namespace Player
 			return null;
 		}
 
-		// Among children of the same name, the first that has the rest of the path; "name[n]" is the n-th of that name (from 0).
+		// Among children of the same name, the shown ones first, the first that has the rest of the path; "name[n]" is the n-th
+		// of that name (from 0), counting the shown ones first as show lists them.
 		static Transform Find(Transform node, string[] names, int i)
 		{
 			if (i == names.Length) {
@@ -140,9 +144,9 @@ namespace Player
 				nth = int.Parse(name.Substring(name.LastIndexOf('[') + 1).TrimEnd(']'));
 				name = name.Substring(0, name.LastIndexOf('['));
 			}
-			for (var c = 0; c < node.childCount; c++) {
-				var child = node.GetChild(c);
-				if (child.name != name) {
+			for (var c = 0; c < 2 * node.childCount; c++) {
+				var child = node.GetChild(c % node.childCount);
+				if (child.name != name || child.gameObject.activeSelf != c < node.childCount) {
 					continue;
 				}
 				if (nth > 0) {
