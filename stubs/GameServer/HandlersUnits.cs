@@ -45,7 +45,7 @@ namespace GameServer
 		static Dictionary<string, object> UnitMasterParts(UnitMaster m, Dictionary<string, object> shape) {
 			if (m.LeaderSkill != null) {
 				var s = m.LeaderSkill;
-				shape["q"] = Map("a", new Dictionary<string, object>(), "c", s.Id, "d", s.Name, "e", s.TargetId, "f", s.TypeId);
+				shape["q"] = Map("a", State.Plain(s.BaseParamMap), "c", s.Id, "d", s.Name, "e", s.TargetId, "f", s.TypeId);
 			}
 			shape["m"] = m.EquipableTypes.Cast<object>().ToList();
 			shape["u"] = m.MaxPartnerCount;

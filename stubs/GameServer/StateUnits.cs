@@ -132,6 +132,7 @@ namespace GameServer
 		public string Name;
 		public int TargetId;
 		public int TypeId;
+		public Dictionary<string, object> BaseParamMap;
 	}
 
 	public sealed class Evolution

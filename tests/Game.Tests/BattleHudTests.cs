@@ -127,7 +127,8 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		// ミナ (attack 350, the first to fill her gauge while the party waits) rains arrows on the slime (300 HP) with 120 % of her attack.
+		// ミナ (attack 350 and 45 % more from the leader skills, the first to fill her gauge while the party waits) rains arrows on the slime
+		// (300 HP) with 120 % of her attack.
 		public void AHeroWithAFullGaugeHitsWithItsSkill()
 		{
 			var battle = StartBattle(game);
@@ -140,7 +141,7 @@ namespace Game.Tests
 			Assert.Equal(archer.CurrentMaxSp, archer.CurrentSp);
 			Run("tap " + Footer + "turnOverlay/skillButton", "wait 8");
 			Assert.Equal(0, archer.CurrentSp);
-			Assert.Equal(300 - 179, slime.CurrentHp);
+			Assert.Equal(300 - 259, slime.CurrentHp);
 		}
 
 		// The hard 森の奥 opens with a spider (speed 130) whose fang poisons (ailment 1, for 3 turns, always hitting); poison takes 5 % of

@@ -137,9 +137,18 @@ namespace Game.Tests
 		{
 			var battle = StartBattle(game);
 			var leader = battle.HeroParty.Units[0];
-			Assert.Equal("剣士の心得 Lv1", leader.CommonStatusEffect.StatusEffectList.Single().Name);
-			Assert.Equal(360f, leader.CurrentAttack);
-			Assert.Equal(350f, battle.HeroParty.Units[1].CurrentAttack);
+			Assert.Equal(495f, leader.CurrentAttack);
+			Assert.Equal(507.5f, battle.HeroParty.Units[1].CurrentAttack);
+		}
+
+		// The leader's 剣士の構え reaches the whole party; the helper セシリア's 聖女の祈り only the allies of realm 1, which she is not.
+		[Fact]
+		public void ALeaderSkillReachesTheUnitsItsTargetTypeSelectsAndNotTheOthers()
+		{
+			var battle = StartBattle(game);
+			var skills = battle.HeroParty.AssignedUnits.Select(unit => string.Join(",", unit.CommonStatusEffect.StatusEffectList.Select(e => e.Name)));
+			Assert.Equal(new[] { "剣士の心得 Lv1,剣士の構え,聖女の祈り", "剣士の構え,聖女の祈り", "剣士の構え,聖女の祈り", "剣士の構え" }, skills);
+			Assert.Equal(1950f, battle.HeroParty.Companion.CurrentAttack);
 		}
 
 		static Ailment Effect(int id, int turn)

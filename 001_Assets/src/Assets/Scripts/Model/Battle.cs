@@ -54,6 +54,11 @@ public class Battle
         var heroParty = questProgressData.BuildHeroParty(this);
         AssignHeroParty(heroParty);
         questProgressData.ApplyCommonStatusEffect(this, heroParty);
+        foreach (var leaderSkill in heroParty.LeaderSkillList) {
+            foreach (var unit in BattleUnitUtil.SelectTargetUnitsForCommonEffect(heroParty.AssignedUnits, leaderSkill.TargetType, leaderSkill.ParamMap)) {
+                unit.PassiveStatusEffect.AddLeaderSkill(leaderSkill);
+            }
+        }
         foreach (var unit in heroParty.AssignedUnits) {
             unit.PassiveStatusEffect.PrepareCache();
             unit.CurrentHp = unit.GaugeHp = unit.CurrentMaxHp;
