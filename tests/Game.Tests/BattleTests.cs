@@ -52,7 +52,8 @@ namespace Game.Tests
 			Assert.Equal(books + 1, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
 		}
 
-		// The first battle of a new player: the leader (1200 HP, speed 100) against a slime (300 HP, speed 80).
+		// The first battle of a new player: the leader (1200 HP, speed 100) against a slime (300 HP, speed 80), with アリス's セシリア as the
+		// helper (聖女の慈愛: heals on fire allies 30 % more while she lives).
 		internal static Battle StartBattle(GameFixture game)
 		{
 			StartNewPlayer(game);
@@ -82,7 +83,7 @@ namespace Game.Tests
 			Assert.Equal(50, BattleUtil.ComputeFixedDamage(leader, slime, Param(BattleParamKey.DmgFixedValue, 50), null).Amount);
 			Assert.Equal(75, BattleUtil.ComputeDamagePerTargetMax(leader, slime, Param(BattleParamKey.DmgPerTargetMax, 0.25f), null).Amount);
 			Assert.Equal(60, BattleUtil.ComputeDamagePerTargetMax(leader, slime, Param(BattleParamKey.DmgPerTargetMax, 0.25f, BattleParamKey.DmgLimit, 60), null).Amount);
-			Assert.Equal(120, BattleUtil.ComputeHealPerMaxAmount(leader, 0.1f));
+			Assert.Equal(156, BattleUtil.ComputeHealPerMaxAmount(leader, 0.1f));
 			Assert.Equal(1, BattleUtil.ComputeHealPerMaxAmount(slime, 0f));
 			Assert.Equal(5000, BattleUtil.ComputeQuickActionWaitTime(leader));
 			Assert.Equal(6000, BattleUtil.ComputeQuickActionWaitTime(slime));

@@ -63,6 +63,8 @@ public class Battle
             unit.PassiveStatusEffect.PrepareCache();
             unit.CurrentHp = unit.GaugeHp = unit.CurrentMaxHp;
         }
+        heroParty.FieldStatusEffect.CacheStatusEffects(heroParty.AssignedUnits.SelectMany(unit => unit.PassiveStatusEffect.StatusEffectList).ToList());
+        heroParty.FieldStatusEffect.RefreshCache(true);
         UnitStore.SetHeroParty(heroParty);
 
         BuildWaves();
