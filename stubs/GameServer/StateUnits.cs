@@ -133,6 +133,7 @@ namespace GameServer
 		public string Description;
 		public int TargetId;
 		public int TypeId;
+		public Dictionary<string, object> BaseParamMap;
 	}
 
 	public sealed class Evolution

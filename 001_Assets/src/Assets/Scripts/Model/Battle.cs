@@ -54,10 +54,17 @@ public class Battle
         var heroParty = questProgressData.BuildHeroParty(this);
         AssignHeroParty(heroParty);
         questProgressData.ApplyCommonStatusEffect(this, heroParty);
+        foreach (var leaderSkill in heroParty.LeaderSkillList) {
+            foreach (var unit in BattleUnitUtil.SelectTargetUnitsForCommonEffect(heroParty.AssignedUnits, leaderSkill.TargetType, leaderSkill.ParamMap)) {
+                unit.PassiveStatusEffect.AddLeaderSkill(leaderSkill);
+            }
+        }
         foreach (var unit in heroParty.AssignedUnits) {
             unit.PassiveStatusEffect.PrepareCache();
             unit.CurrentHp = unit.GaugeHp = unit.CurrentMaxHp;
         }
+        heroParty.FieldStatusEffect.CacheStatusEffects(heroParty.AssignedUnits.SelectMany(unit => unit.PassiveStatusEffect.StatusEffectList).ToList());
+        heroParty.FieldStatusEffect.RefreshCache(true);
         UnitStore.SetHeroParty(heroParty);
 
         BuildWaves();
