@@ -75,4 +75,12 @@ public class PhotonManager : SingletonMonoBehaviour<PhotonManager>
 	{
 		leftRoomSubject.OnNext(UniRx.Unit.Default);
 	}
+
+	// バトル中のルームプロパティはバトルの値に流す.
+	void OnPhotonCustomRoomPropertiesChanged(ExitGames.Client.Photon.Hashtable propertiesThatChanged)
+	{
+		if (Battle.Instance != null) {
+			Battle.Instance.RoomPropertyDispatcher.Dispatch(propertiesThatChanged);
+		}
+	}
 }

@@ -94,12 +94,14 @@ namespace GameServer
 		}
 
 		// MultiQuestStartRequest: b QuestId, c UnitIds (each member's share of the six places in turn), d UserCount, e UserIds (the host
-		// first), f RoomId. The host's room starts; the quest starts as a solo one does (the host's AP, the waves), its session keeping
-		// the members for the result; each member comes with the units it brings.
+		// first), f RoomId. The host's room starts; the quest starts as a solo one does (the caller's AP, the waves), its session keeping
+		// the members for the result; each member comes with the units it brings. A guest of the room, once the host has started it,
+		// starts the host's battle (its enemies, fever and drops) in a session of its own.
 		// MultiQuestStartResponse: a Ailments, b BattleRegulation, c DropItems, d Enemies, e FeverMode, f MultiUsers, g QuestSessionId,
 		// h Story, i Updates, j Waves, m BattleStage.
 		static Dictionary<string, object> MultiQuestStart(Call call, Dictionary<string, object> request) {
-			var room = call.State.MultiRooms.FirstOrDefault(r => r.Id == Str(request, "f") && r.HostId == call.Player.Id && !r.Started);
+			var room = call.State.MultiRooms.FirstOrDefault(r => r.Id == Str(request, "f")
+				&& (r.HostId == call.Player.Id ? !r.Started : r.Started && r.GuestIds.Contains(call.Player.Id)));
 			var userIds = ((List<object>)request["e"]).Cast<string>().ToList();
 			if (room == null || room.QuestId != Int(request, "b")) {
 				throw new ApiError(404, "ルームが見つかりませんでした。");
@@ -108,9 +110,19 @@ namespace GameServer
 				throw new ApiError(400, "参加者がそろっていません。");
 			}
 			var solo = QuestStart(call, Map("b", 1, "h", room.QuestId));
-			room.Started = true;
 			var session = call.Player.QuestSessions.Last();
 			session.MemberIds = userIds.Where(id => id != call.Player.Id).ToList();
+			if (room.Started) {
+				foreach (var key in new[] { "b", "c", "d", "k", "n" }) {
+					solo[key] = room.Start[key];
+				}
+				session.Coin = room.Session.Coin;
+				session.Drops = room.Session.Drops;
+			} else {
+				room.Started = true;
+				room.Start = solo;
+				room.Session = session;
+			}
 			var members = userIds.Select(call.State.FindPlayer).Where(p => p != null).ToList();
 			var unitIds = ((List<object>)request["c"]).Cast<string>().ToList();
 			int perMember = unitIds.Count / room.MaxPlayerCount;

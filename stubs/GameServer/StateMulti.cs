@@ -1,4 +1,5 @@
-// Stand-in for the game server: multi rooms (the hosts' settings, found by the room list) and who played a multi quest together.
+// Stand-in for the game server: multi rooms (the hosts' settings, found by the room list; the battle the host started, for its guests)
+// and who played a multi quest together.
 using System.Collections.Generic;
 
 namespace GameServer
@@ -35,6 +36,8 @@ namespace GameServer
 		public string Version;
 		public bool Started;
 		public List<string> GuestIds = new List<string>();
+		public Dictionary<string, object> Start;
+		public QuestSession Session;
 	}
 
 	public sealed partial class Stage

@@ -1,11 +1,14 @@
+using System;
 using System.Collections.Generic;
+using ExitGames.Client.Photon;
 
 /// <summary>
-/// バトル中に使うルームプロパティをキーごとに束ねる.
+/// バトル中に使うルームプロパティをキーごとに束ねる. ルームのプロパティが変わると対応する値に流す.
 /// </summary>
 public class RoomPropertyDispatcher
 {
     readonly Dictionary<string, object> propertyMap = new Dictionary<string, object>();
+    readonly Dictionary<string, Action<Hashtable>> dispatchMap = new Dictionary<string, Action<Hashtable>>();
 
     public RoomCustomProperty<T> Register<T>(string key, T initialValue)
     {
@@ -16,6 +19,16 @@ public class RoomPropertyDispatcher
 
         var newProperty = new RoomCustomProperty<T>(key, initialValue);
         propertyMap.Add(key, newProperty);
+        dispatchMap.Add(key, properties => newProperty.SetValue(properties.GetValue(key, newProperty.Value)));
         return newProperty;
+    }
+
+    public void Dispatch(Hashtable propertiesThatChanged)
+    {
+        foreach (var dispatch in dispatchMap) {
+            if (propertiesThatChanged.ContainsKey(dispatch.Key)) {
+                dispatch.Value(propertiesThatChanged);
+            }
+        }
     }
 }

@@ -37,7 +37,7 @@ public class Battle
         QuestProgressData = questProgressData;
         RoomPropertyDispatcher = new RoomPropertyDispatcher();
         State = new ReactiveProperty<BattleState>(BattleState.Init);
-        Result = new ReactiveProperty<BattleResult>(BattleResult.None);
+        Result = RoomPropertyDispatcher.Register(BattleRoomProperty.BattleResult, BattleResult.None);
 
         PlayerList = questProgressData.BuildBattlePlayerList(this);
         Regulation = new BattleRegulation(this, questProgressData.BattleRegulation);
@@ -180,9 +180,14 @@ public class Battle
         State.Value = BattleState.Ready;
     }
 
+    // マルチではホストの結果をルームのプロパティで他のプレイヤーに伝える
     public void SetBattleResult(BattleResult result)
     {
         Result.Value = result;
+        if (IsMulti && IsMasterClient)
+        {
+            PhotonPropertyUtil.SetRoomCustomPropertyImmediate(BattleRoomProperty.BattleResult, (int)result);
+        }
     }
 
     public void SetBattleFlag(BattleFlag flag)

@@ -161,6 +161,9 @@ public class RoomDetailPage : ObservablePage {
 		}
 
 		RefreshView();
+		if (!RoomModel.IsHost) {
+			FetchPlayerUnits();
+		}
 	}
 
 	//-------------------------
@@ -191,6 +194,14 @@ public class RoomDetailPage : ObservablePage {
 	void OnPhotonCustomRoomPropertiesChanged(Hashtable propertiesThatChanged) {
 		if (RoomModel == null || !RoomModel.IsLocalUserJoined) return;
 		RefreshView();
+		if (RoomModel.IsHost) return;
+		// ゲストは並びに加わったプレイヤーのユニットを取り、ホストがクエストを始めたら続いて始める
+		if (RoomModel.PlayerOrderList.Any(userId => !RoomModel.PlayerUnitsMap.ContainsKey(userId))) {
+			FetchPlayerUnits();
+		}
+		if (propertiesThatChanged.GetValue(RoomPropertyKey.RoomState, (int)RoomState.Waiting) == (int)RoomState.Playing) {
+			StartQuest();
+		}
 	}
 
 	//-------------------------
@@ -290,10 +301,19 @@ public class RoomDetailPage : ObservablePage {
 			return;
 		}
 
+		StartQuest();
+	}
+
+	/// <summary>
+	/// クエストを始めてバトルへ. ホストが始めるとルームはバトル中になり、ゲストはそれを受けて始める.
+	/// </summary>
+	private void StartQuest() {
 		var request = RoomModel.CreateMultiQuestStartRequest();
 		request.StartWithAsObservable<API.MultiQuestStartResponse>()
 			.Subscribe(response => {
-				PhotonPropertyUtil.SetRoomCustomProperty(RoomPropertyKey.RoomState, (int)RoomState.Playing, true);
+				if (RoomModel.IsHost) {
+					PhotonPropertyUtil.SetRoomCustomProperty(RoomPropertyKey.RoomState, (int)RoomState.Playing, true);
+				}
 				RoomModel.RoomState = RoomState.Playing;
 
 				SingletonMonoBehaviour<UserService>.Instance.UpdateFromResponse(response.Updates);
