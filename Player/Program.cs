@@ -19,6 +19,7 @@ namespace Player
 			if (args.Length > 1) {
 				Setting.Instance.ApiHost = args[1];
 				Setting.Instance.InformationHost = args[1];
+				Setting.Instance.PhotonHost = args[1];
 			}
 			LoadTitle();
 
@@ -28,6 +29,8 @@ namespace Player
 					break;
 				}
 			}
+			// The program's end destroys its objects, as the engine's quit does.
+			Host.Reset();
 			return 0;
 		}
 

@@ -115,6 +115,9 @@ namespace GameServer
 		}
 
 		Dictionary<string, object> Process(string path, string clientId, string signature, byte[] body) {
+			if (path == "photon") {
+				return Handlers.Photon(state, Wire.Decode(body) as Dictionary<string, object>);
+			}
 			bool signUp = path == "api/signup";
 			if (!signUp && path != "api") {
 				return Error(404, "不明なリクエストです", "エラー");

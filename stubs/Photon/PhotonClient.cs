@@ -1,155 +1,115 @@
-// Stand-in for the Photon cloud and its client connections: the rooms live in this process; each client keeps its own copy of
-// its room and players, and what one member sends (properties, RPCs) reaches the others serialized by Protocol, a frame later.
+// Stand-in for the Photon cloud connection of this process: the cloud is held by the server stand-in (stubs/GameServer, /photon at
+// PhotonNetwork.PhotonServerSettings.ServerAddress), where the clients of several processes meet. Each operation is posted there;
+// properties and RPC arguments travel serialized by Protocol, and what the other members sent reaches this client a frame later,
+// when the frame loop fetches it, as do its own callbacks.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using ExitGames.Client.Photon;
+using MessagePack;
 using UnityEngine;
 
-public sealed class PhotonClient
+internal sealed class PhotonClient
 {
-	internal sealed class CloudRoom
-	{
-		public string Name;
-		public byte MaxPlayers;
-		public Hashtable Properties = new Hashtable();
-		public readonly List<PhotonClient> Members = new List<PhotonClient>();
-		public int LastActor;
-	}
-
-	static readonly List<CloudRoom> rooms = new List<CloudRoom>();
-	static PhotonClient current;
+	static readonly HttpClient http = new HttpClient();
 
 	/// <summary>The game's own client: its callbacks go to the scene's objects.</summary>
 	public static readonly PhotonClient Game = new PhotonClient();
 
+	readonly string id = Guid.NewGuid().ToString("N");
 	readonly Queue<Action> inbox = new Queue<Action>();
 	internal readonly List<PhotonPlayer> Players = new List<PhotonPlayer>();
-	internal CloudRoom CloudRoomJoined;
 	internal Room Room;
 	internal bool Connected;
 	internal PhotonPlayer Player;
 
-	/// <summary>What reached a client other than the game's: callback or RPC name and its argument(s).</summary>
-	public readonly List<KeyValuePair<string, object>> Received = new List<KeyValuePair<string, object>>();
-
-	public PhotonClient()
+	PhotonClient()
 	{
 		Player = new PhotonPlayer(this, 1, null);
 	}
 
-	internal static PhotonClient Current {
-		get { return current ?? Game; }
+	internal static void Callback(string methodName, object value)
+	{
+		PhotonNetwork.SendMonoMessage(methodName, value);
 	}
 
-	/// <summary>PhotonNetwork speaks for this client until the result is disposed.</summary>
-	public IDisposable Use()
+	// One operation at the cloud and its answer.
+	Dictionary<object, object> Post(string op, params object[] pairs)
 	{
-		var previous = current;
-		current = this;
-		return new Restore(() => current = previous);
-	}
-
-	sealed class Restore : IDisposable
-	{
-		readonly Action action;
-
-		public Restore(Action action)
-		{
-			this.action = action;
+		var request = new Dictionary<string, object> { { "op", op }, { "client", id } };
+		for (int i = 0; i < pairs.Length; i += 2) {
+			request[(string)pairs[i]] = pairs[i + 1];
 		}
-
-		public void Dispose()
-		{
-			action();
+		var message = new HttpRequestMessage(HttpMethod.Post, "http://" + PhotonNetwork.PhotonServerSettings.ServerAddress + "/photon") {
+			Content = new ByteArrayContent(MessagePackSerializer.Serialize<object>(request)),
+		};
+		using (HttpResponseMessage response = http.Send(message)) {
+			return (Dictionary<object, object>)MessagePackSerializer.Deserialize<object>(response.Content.ReadAsStream());
 		}
 	}
 
-	internal void Callback(string methodName, object value)
+	internal RoomInfo[] ListRooms()
 	{
-		if (this == Game) {
-			PhotonNetwork.SendMonoMessage(methodName, value);
-		} else {
-			Received.Add(new KeyValuePair<string, object>(methodName, value));
-		}
-	}
-
-	// ---- the cloud side ----
-
-	internal static RoomInfo[] ListRooms()
-	{
-		return rooms.Select(r => new RoomInfo(r.Name) { maxPlayers = r.MaxPlayers, count = r.Members.Count }).ToArray();
+		return ((object[])Post("list")["rooms"]).Cast<Dictionary<object, object>>()
+			.Select(r => new RoomInfo((string)r["name"]) { maxPlayers = Convert.ToByte(r["max"]), count = Convert.ToInt32(r["count"]) }).ToArray();
 	}
 
 	internal bool Create(string name, RoomOptions options)
 	{
-		if (!Connected || CloudRoomJoined != null || rooms.Any(r => r.Name == name)) {
+		if (!Connected || Room != null) {
 			return false;
 		}
-		var room = new CloudRoom { Name = name, MaxPlayers = options != null ? options.maxPlayers : (byte)0 };
-		if (options != null && options.customRoomProperties != null) {
-			room.Properties = Copy(options.customRoomProperties);
+		var properties = options != null && options.customRoomProperties != null ? options.customRoomProperties : new Hashtable();
+		var answer = Post("create", "room", name, "max", options != null ? options.maxPlayers : 0, "roomProps", Protocol.Serialize(Copy(properties)),
+			"name", Player.name, "props", Protocol.Serialize(Player.customProperties));
+		if (!answer.ContainsKey("actor")) {
+			return false;
 		}
-		rooms.Add(room);
-		Enter(room);
 		Later(() => Callback("OnCreatedRoom", null));
+		Enter(name, answer);
 		return true;
 	}
 
 	internal bool Join(string name)
 	{
-		var room = rooms.FirstOrDefault(r => r.Name == name);
-		if (!Connected || CloudRoomJoined != null || room == null || (room.MaxPlayers > 0 && room.Members.Count >= room.MaxPlayers)) {
+		var answer = Connected && Room == null ? Post("join", "room", name, "name", Player.name, "props", Protocol.Serialize(Player.customProperties)) : null;
+		if (answer == null || !answer.ContainsKey("actor")) {
 			Later(() => Callback("OnPhotonJoinRoomFailed", null));
 			return false;
 		}
-		Enter(room);
+		Enter(name, answer);
 		return true;
 	}
 
-	void Enter(CloudRoom room)
+	void Enter(string name, Dictionary<object, object> answer)
 	{
-		CloudRoomJoined = room;
-		Player = new PhotonPlayer(this, ++room.LastActor, Player.name);
-		Room = new Room(room.Name, room.MaxPlayers, Copy(room.Properties));
+		Room = new Room(name, Convert.ToByte(answer["max"]), Merged(answer["props"]));
+		Player = new PhotonPlayer(this, Convert.ToInt32(answer["actor"]), Player.name, Player.customProperties);
 		Players.Clear();
-		foreach (PhotonClient member in room.Members) {
-			Players.Add(new PhotonPlayer(this, member.Player.ID, member.Player.name, Copy(member.Player.customProperties)));
+		foreach (Dictionary<object, object> member in (object[])answer["members"]) {
+			Players.Add(new PhotonPlayer(this, Convert.ToInt32(member["actor"]), (string)member["name"], Merged(member["props"])));
 		}
 		Players.Add(Player);
-		room.Members.Add(this);
-		int actor = Player.ID;
-		string name = Player.name;
-		byte[] properties = Protocol.Serialize(Copy(Player.customProperties));
-		ToOthers(other => {
-			var joined = new PhotonPlayer(other, actor, name, (Hashtable)Protocol.Deserialize(properties));
-			other.Players.Add(joined);
-			other.Callback("OnPhotonPlayerConnected", joined);
-		});
 		Later(() => Callback("OnJoinedRoom", null));
+	}
+
+	// A table from the changes made to it, in turn.
+	static Hashtable Merged(object changes)
+	{
+		var table = new Hashtable();
+		foreach (byte[] change in (object[])changes) {
+			table.Merge((Hashtable)Protocol.Deserialize(change));
+		}
+		return table;
 	}
 
 	internal bool Leave()
 	{
-		var room = CloudRoomJoined;
-		if (room == null) {
+		if (Room == null) {
 			return false;
 		}
-		room.Members.Remove(this);
-		if (room.Members.Count == 0) {
-			rooms.Remove(room);
-		}
-		int actor = Player.ID;
-		foreach (PhotonClient other in room.Members) {
-			other.Later(() => {
-				PhotonPlayer left = other.Find(actor);
-				if (left != null) {
-					other.Players.Remove(left);
-					other.Callback("OnPhotonPlayerDisconnected", left);
-				}
-			});
-		}
-		CloudRoomJoined = null;
+		Post("leave");
 		Room = null;
 		Players.Clear();
 		Player = new PhotonPlayer(this, 1, Player.name, Player.customProperties);
@@ -167,6 +127,11 @@ public sealed class PhotonClient
 		}
 	}
 
+	internal void Kick(int actor)
+	{
+		Post("kick", "target", actor);
+	}
+
 	internal PhotonPlayer Find(int actor)
 	{
 		return Players.FirstOrDefault(p => p.ID == actor);
@@ -176,13 +141,8 @@ public sealed class PhotonClient
 	{
 		byte[] data = Protocol.Serialize(Copy(changes));
 		Room.customProperties.Merge((Hashtable)Protocol.Deserialize(data));
-		CloudRoomJoined.Properties.Merge((Hashtable)Protocol.Deserialize(data));
 		Callback("OnPhotonCustomRoomPropertiesChanged", changes);
-		ToOthers(other => {
-			var received = (Hashtable)Protocol.Deserialize(data);
-			other.Room.customProperties.Merge(received);
-			other.Callback("OnPhotonCustomRoomPropertiesChanged", received);
-		});
+		Post("room", "props", data);
 	}
 
 	internal void SetPlayerProperties(PhotonPlayer player, Hashtable changes)
@@ -190,71 +150,59 @@ public sealed class PhotonClient
 		byte[] data = Protocol.Serialize(Copy(changes));
 		player.customProperties.Merge((Hashtable)Protocol.Deserialize(data));
 		Callback("OnPhotonPlayerPropertiesChanged", new object[] { player, changes });
-		int actor = player.ID;
-		ToOthers(other => {
-			PhotonPlayer copy = other.Find(actor);
-			if (copy != null) {
-				var received = (Hashtable)Protocol.Deserialize(data);
-				copy.customProperties.Merge(received);
-				other.Callback("OnPhotonPlayerPropertiesChanged", new object[] { copy, received });
-			}
-		});
+		Post("player", "actor", player.ID, "props", data);
 	}
 
-	// An RPC to other members: the parameters travel serialized and run on the view when they arrive (for a client other
-	// than the game's, they are recorded under the method's name).
-	internal void SendRpc(PhotonView view, string methodName, object[] parameters, Func<PhotonClient, bool> isTarget)
+	// An RPC to the other members (target: one actor, or 0 for all), run on the view of the same place in their scenes.
+	internal void SendRpc(PhotonView view, string methodName, object[] parameters, int target)
 	{
-		byte[] data = Protocol.Serialize(parameters ?? new object[0]);
-		int actor = Player.ID;
-		ToOthers(other => {
-			if (!isTarget(other)) {
-				return;
+		Post("rpc", "target", target, "data", Protocol.Serialize(new object[] { view.Path, methodName, parameters ?? new object[0] }));
+	}
+
+	void Receive(Dictionary<object, object> received)
+	{
+		int actor = received.ContainsKey("actor") ? Convert.ToInt32(received["actor"]) : 0;
+		PhotonPlayer sender = Find(actor);	// the sender, or the player whose properties changed
+		switch ((string)received["event"]) {
+		case "join":
+			var joined = new PhotonPlayer(this, actor, (string)received["name"], Merged(received["props"]));
+			Players.Add(joined);
+			Callback("OnPhotonPlayerConnected", joined);
+			break;
+		case "leave":
+			if (Players.Remove(sender)) {
+				Callback("OnPhotonPlayerDisconnected", sender);
 			}
-			var received = (object[])Protocol.Deserialize(data);
-			if (other == Game) {
-				view.Execute(methodName, received, other.Find(actor));
+			break;
+		case "room":
+			var changes = (Hashtable)Protocol.Deserialize((byte[])received["props"]);
+			Room.customProperties.Merge(changes);
+			Callback("OnPhotonCustomRoomPropertiesChanged", changes);
+			break;
+		case "player":
+			var playerChanges = (Hashtable)Protocol.Deserialize((byte[])received["props"]);
+			if (sender != null) {
+				sender.customProperties.Merge(playerChanges);
+				Callback("OnPhotonPlayerPropertiesChanged", new object[] { sender, playerChanges });
+			}
+			break;
+		case "rpc":
+			var rpc = (object[])Protocol.Deserialize((byte[])received["data"]);
+			PhotonView view = PhotonView.Find((string)rpc[0]);
+			if (view == null) {
+				Debug.LogError("RPC " + rpc[1] + ": no PhotonView at " + rpc[0]);
 			} else {
-				other.Received.Add(new KeyValuePair<string, object>(methodName, received));
+				view.Execute((string)rpc[1], (object[])rpc[2], sender);
 			}
-		});
-	}
-
-	void ToOthers(Action<PhotonClient> deliver)
-	{
-		foreach (PhotonClient other in CloudRoomJoined.Members.Where(m => m != this)) {
-			PhotonClient target = other;
-			other.Later(() => {
-				if (target.CloudRoomJoined != null) {
-					deliver(target);
-				}
-			});
+			break;
+		case "kick":
+			Leave();
+			Callback("OnLeftRoom", null);
+			break;
 		}
 	}
 
-	internal void Later(Action action)
-	{
-		inbox.Enqueue(action);
-		PhotonHandler.Ensure();
-	}
-
-	internal static void ServiceAll()
-	{
-		foreach (PhotonClient client in rooms.SelectMany(r => r.Members).Concat(new[] { Game }).Distinct().ToList()) {
-			client.Service();
-		}
-	}
-
-	/// <summary>Runs what has reached this client (the frame loop does it for every client).</summary>
-	public void Service()
-	{
-		using (Use()) {
-			while (inbox.Count > 0) {
-				inbox.Dequeue()();
-			}
-		}
-	}
-
+	// A plain table of the same entries (the game's own Hashtable types travel as one).
 	static Hashtable Copy(Hashtable table)
 	{
 		var copy = new Hashtable();
@@ -263,9 +211,31 @@ public sealed class PhotonClient
 		}
 		return copy;
 	}
+
+	internal void Later(Action action)
+	{
+		inbox.Enqueue(action);
+		PhotonHandler.Ensure();
+	}
+
+	/// <summary>Runs this client's own callbacks and what reached it from the cloud (the frame loop does it each frame).</summary>
+	internal void Service()
+	{
+		while (inbox.Count > 0) {
+			inbox.Dequeue()();
+		}
+		if (Room == null) {
+			return;
+		}
+		foreach (Dictionary<object, object> received in (object[])Post("poll")["events"]) {
+			if (Room != null) {
+				Receive(received);
+			}
+		}
+	}
 }
 
-/// <summary>Runs the clients' received events each frame, as PUN's PhotonHandler does; leaving the program leaves the room.</summary>
+/// <summary>Runs the client's received events each frame, as PUN's PhotonHandler does; leaving the program leaves the room.</summary>
 public class PhotonHandler : UnityEngine.MonoBehaviour
 {
 	static PhotonHandler instance;
@@ -281,7 +251,7 @@ public class PhotonHandler : UnityEngine.MonoBehaviour
 
 	void Update()
 	{
-		PhotonClient.ServiceAll();
+		PhotonClient.Game.Service();
 	}
 
 	void OnDestroy()

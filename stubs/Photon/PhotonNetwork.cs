@@ -1,4 +1,5 @@
-// Stand-in for Photon PUN: PhotonNetwork, speaking for the current PhotonClient (the game's, or one a test uses) of the in-process cloud.
+// Stand-in for Photon PUN: PhotonNetwork, speaking for this process's PhotonClient of the cloud that the server stand-in holds;
+// ServerSettings (the PhotonServerSettings asset) with the cloud's address.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,8 +9,10 @@ public static class PhotonNetwork
 {
 	public static HashSet<GameObject> SendMonoMessageTargets;
 
+	public static readonly ServerSettings PhotonServerSettings = new ServerSettings();
+
 	static PhotonClient client {
-		get { return PhotonClient.Current; }
+		get { return PhotonClient.Game; }
 	}
 
 	public static PhotonPlayer player {
@@ -47,9 +50,8 @@ public static class PhotonNetwork
 
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
-		var connecting = client;
-		connecting.Connected = true;
-		connecting.Later(() => connecting.Callback("OnJoinedLobby", null));
+		client.Connected = true;
+		client.Later(() => PhotonClient.Callback("OnJoinedLobby", null));
 		return true;
 	}
 
@@ -70,18 +72,17 @@ public static class PhotonNetwork
 
 	public static bool LeaveRoom()
 	{
-		var leaving = client;
-		if (!leaving.Leave()) {
+		if (!client.Leave()) {
 			return false;
 		}
-		leaving.Later(() => leaving.Callback("OnLeftRoom", null));
+		client.Later(() => PhotonClient.Callback("OnLeftRoom", null));
 		return true;
 	}
 
 	// The cloud's rooms, for a connected client outside a room.
 	public static RoomInfo[] GetRoomList()
 	{
-		return client.Connected && client.Room == null ? PhotonClient.ListRooms() : new RoomInfo[0];
+		return client.Connected && client.Room == null ? client.ListRooms() : new RoomInfo[0];
 	}
 
 	public static void SendOutgoingCommands()
@@ -95,8 +96,7 @@ public static class PhotonNetwork
 			Debug.LogError("CloseConnection: no remote player to close");
 			return false;
 		}
-		PhotonClient kicked = client.CloudRoomJoined.Members.FirstOrDefault(m => m.Player.ID == kickPlayer.ID);
-		kicked.Later(() => { kicked.Leave(); kicked.Callback("OnLeftRoom", null); });
+		client.Kick(kickPlayer.ID);
 		return true;
 	}
 
@@ -129,6 +129,11 @@ public static class PhotonNetwork
 			}
 		}
 	}
+}
+
+public class ServerSettings
+{
+	public string ServerAddress;
 }
 
 public enum DisconnectCause

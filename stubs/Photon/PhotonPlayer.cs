@@ -37,7 +37,7 @@ public class PhotonPlayer
 		}
 		if (client.Room == null) {
 			properties.Merge(propertiesToSet);
-			client.Callback("OnPhotonPlayerPropertiesChanged", new object[] { this, propertiesToSet });
+			PhotonClient.Callback("OnPhotonPlayerPropertiesChanged", new object[] { this, propertiesToSet });
 			return;
 		}
 		client.SetPlayerProperties(this, propertiesToSet);

@@ -1,5 +1,7 @@
-// Stand-in for Photon PUN: PhotonView RPCs (run at once on this client for targets that include it, sent to the room's other members), PunRPC, PhotonTargets, PhotonMessageInfo, PhotonStream.
+// Stand-in for Photon PUN: PhotonView RPCs (run at once on this client for targets that include it, sent to the room's other members,
+// who run them on the view at the same place in their scenes), PunRPC, PhotonTargets, PhotonMessageInfo, PhotonStream.
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
@@ -12,7 +14,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 			Execute(methodName, parameters, PhotonNetwork.player);
 		}
 		if (PhotonNetwork.inRoom) {
-			PhotonClient.Current.SendRpc(this, methodName, parameters, other => true);
+			PhotonClient.Game.SendRpc(this, methodName, parameters, 0);
 		}
 	}
 
@@ -25,8 +27,25 @@ public class PhotonView : UnityEngine.MonoBehaviour
 		if (targetPlayer.isLocal) {
 			Execute(methodName, parameters, PhotonNetwork.player);
 		} else if (PhotonNetwork.inRoom) {
-			PhotonClient.Current.SendRpc(this, methodName, parameters, other => other.Player.ID == targetPlayer.ID);
+			PhotonClient.Game.SendRpc(this, methodName, parameters, targetPlayer.ID);
 		}
+	}
+
+	// The view's place in its scene, the same for the view of each member.
+	internal string Path {
+		get { return PathOf(transform); }
+	}
+
+	static string PathOf(Transform node)
+	{
+		return node.parent == null ? node.name : PathOf(node.parent) + "/" + node.name;
+	}
+
+	// The view at that place (the scene's Photon behaviours have theirs, whether they used it yet or not).
+	internal static PhotonView Find(string path)
+	{
+		Photon.MonoBehaviour owner = FindObjectsOfType<Photon.MonoBehaviour>().FirstOrDefault(behaviour => PathOf(behaviour.transform) == path);
+		return owner != null ? owner.photonView : null;
 	}
 
 	internal void Execute(string methodName, object[] parameters, PhotonPlayer sender)

@@ -36,7 +36,7 @@ public class Room : RoomInfo
 	public void SetCustomProperties(Hashtable propertiesToSet)
 	{
 		if (propertiesToSet != null && PhotonNetwork.room == this) {
-			PhotonClient.Current.SetRoomProperties(propertiesToSet);
+			PhotonClient.Game.SetRoomProperties(propertiesToSet);
 		}
 	}
 }

@@ -16,6 +16,7 @@ public class Setting : Singleton<Setting> {
 	public string HelpSiteURL { get; set; }
 	public string HelpOtherURL { get; set; }
 	public string PhotonClientVersion { get; set; }
+	public string PhotonHost { get; set; }
 	public string MATAdvertiserId { get; set; }
 	public string MATConversionKey { get; set; }
 
@@ -35,6 +36,7 @@ public class Setting : Singleton<Setting> {
 		HelpSiteURL         = yaml.Get("HelpSiteURL", string.Empty);
 		HelpOtherURL        = yaml.Get("HelpOtherURL", string.Empty);
 		PhotonClientVersion = yaml.Get("PhotonClientVersion", string.Empty);
+		PhotonHost          = yaml.Get("PhotonHost", string.Empty);
 		MATAdvertiserId     = yaml.Get("MATAdvertiserId", string.Empty);
 		MATConversionKey    = yaml.Get("MATConversionKey", string.Empty);
 	}

@@ -84,6 +84,7 @@ public class RoomDetailPage : ObservablePage {
 	private System.Collections.IEnumerator EnterRoomAsCoroutine() {
 		PhotonNetwork.player.name = RoomModel.LocalUserId;
 		if (!PhotonNetwork.connected) {
+			PhotonNetwork.PhotonServerSettings.ServerAddress = Setting.Instance.PhotonHost;
 			PhotonNetwork.ConnectUsingSettings(Setting.Instance.PhotonClientVersion);
 		}
 
