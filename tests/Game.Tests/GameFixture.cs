@@ -38,8 +38,14 @@ namespace Game.Tests
 
 		public void Reset()
 		{
-			Host.Start(DataPath, Path.Combine(RepositoryRoot, "001_Assets"), Path.Combine(RepositoryRoot, "002_Assets"));
-			Setting.Instance.ApiHost = "127.0.0.1:" + Server.Port;
+			Reset(DataPath, Server.Port);
+		}
+
+		/// <summary>The engine on that data folder, the game's settings pointing at the server on that port.</summary>
+		public static void Reset(string dataPath, int port)
+		{
+			Host.Start(dataPath, Path.Combine(RepositoryRoot, "001_Assets"), Path.Combine(RepositoryRoot, "002_Assets"));
+			Setting.Instance.ApiHost = Setting.Instance.PhotonHost = "127.0.0.1:" + port;
 		}
 
 		/// <summary>Starts the program anew, as a relaunch would: engine, static singletons, saved data kept or not.</summary>

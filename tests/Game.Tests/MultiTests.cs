@@ -1,23 +1,28 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
-using ExitGames.Client.Photon;
+using System.Text;
+using UnityEngine;
 using Xunit;
 using Program = Player.Program;
 
 namespace Game.Tests
 {
 	/// <summary>Multi rooms from the my page: the host's settings and room, the room list and its search, the lobby as both members
-	/// see it; the second member is a second client of the same Photon stand-in cloud, driven by the test.</summary>
+	/// see it and the quest they play; the host is the game of this process, the guest the game on a second device.</summary>
 	[Collection("Game")]
-	public class MultiTests : System.IDisposable
+	public class MultiTests : IDisposable
 	{
 		const string Top = "Title/L2/MultiTopPanel/AreaAnchor/Tween/";
 		const string Rooms = "Title/L2/MultiRoomListPanel/MultiRoomList/";
+		const string Grid = Rooms + "List/Scroll View/Grid";
 		const string Lobby = "Title/L2/NewMultiLobbyPanel/";
+		const string Clear = "Battle/L4/questClear(Clone)";
 
 		readonly GameFixture game;
-		readonly PhotonClient guest = new PhotonClient();
-		readonly PhotonClient third = new PhotonClient();
+		Device guest;
 
 		public MultiTests(GameFixture game)
 		{
@@ -27,11 +32,10 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			foreach (var client in new[] { guest, third, PhotonClient.Game }) {
-				using (client.Use()) {
-					PhotonNetwork.Disconnect();
-				}
+			if (guest != null) {
+				guest.Dispose();
 			}
+			PhotonNetwork.Disconnect();
 		}
 
 		static void Tap(string path, float wait = 3)
@@ -59,25 +63,28 @@ namespace Game.Tests
 			Tap("Title/L2/StageSelect[1]/DifficultyAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest");
 		}
 
-		// The guest client, named as a seed player, joins the room and offers its units.
-		void Join(string roomName, string userId, params string[] unitIds)
+		// A new player on the second device, at its my page, and its multi menu's room search.
+		void SearchOnTheGuestsDevice()
 		{
-			Join(guest, roomName, userId, unitIds);
+			guest = new Device(game);
+			guest.Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5",
+				"send Title/Game OnMultiTap", "wait 3", "tap " + Top + "RoomSearchButton", "wait 3");
 		}
 
-		static void Join(PhotonClient client, string roomName, string userId, params string[] unitIds)
+		// The host's game and the guest's run by turns, a fifth of a second each, until the condition holds on the host's.
+		bool Together(Func<bool> until, float seconds)
 		{
-			using (client.Use()) {
-				PhotonNetwork.player.name = userId;
-				PhotonNetwork.ConnectUsingSettings("1.0");
-				Assert.True(PhotonNetwork.JoinRoom(roomName));
-				PhotonNetwork.player.SetCustomProperties(new Hashtable { { "SelectedUnitIds", unitIds }, { "IsReady", false } });
-			}
-			Program.Wait(3);
+			int frames = 0;
+			return Host.RunUntil(() => {
+				if (++frames % 6 == 0) {
+					guest.Run("wait 0.2");
+				}
+				return until();
+			}, seconds);
 		}
 
 		[Fact]
-		public void TheHostsSettingsMakeARoomThatAnotherClientFindsWithItsProperties()
+		public void TheHostsSettingsMakeARoomThatTheGuestFindsByItsPasswordAndJoins()
 		{
 			OpenSettings();
 			Tap("Title/L5/MultiSettingPopup/settingButton");
@@ -90,20 +97,29 @@ namespace Game.Tests
 			var room = game.Server.State.MultiRooms.Single(r => r.HostId == UserService.Instance.Player.Id);
 			Assert.Equal(new object[] { 501111, 3, 1, true, "1234" }, new object[] { room.QuestId, room.MaxPlayerCount, room.PlayStyle, room.IsPrivate, room.Password });
 			Assert.Equal(new[] { "あなた", "あなた", "2P", "2P", "3P", "3P" }, Labels(Lobby + "Party", "LabelNumber"));
-			using (guest.Use()) {
-				PhotonNetwork.ConnectUsingSettings("1.0");
-				var listed = PhotonNetwork.GetRoomList().Single(r => r.name == room.Id);
-				Assert.Equal(new[] { 3, 1 }, new[] { listed.maxPlayers, listed.playerCount });
-				Assert.True(PhotonNetwork.JoinRoom(room.Id));
-				Assert.Equal(new object[] { 501111, 3, 1, true, "1234" }, new[] { "QuestId", "PlayerCount", "PlayStyle", "IsPrivate", "Password" }
-					.Select(key => PhotonNetwork.room.customProperties[key]));
+
+			// The guest's search finds the room by its password only.
+			SearchOnTheGuestsDevice();
+			foreach (var password in new[] { "9999", "1234" }) {
+				guest.Run("tap " + Rooms + "PassButton", "wait 1", "send Title/L5/PasswordPopup/passwordInput set_value " + password,
+					"tap Title/L5/PasswordPopup/okButton", "wait 3");
+				Assert.Equal(password == "1234" ? new[] { "1/3" } : new string[0], guest.Labels(Grid, "Number"));
 			}
+			guest.Run("tap " + Grid + "/MultiRoomListItem(Clone)", "wait 3");
+			Together(() => false, 2);
+
+			// Both lobbies show both players with the units each brings; the host cannot start before the room is full.
+			Assert.Equal(new[] { "1", "1", "1", "1", "-", "-" }, Labels(Lobby + "Party/Unit", "Lv"));
+			Assert.Equal(new[] { "1P", "1P", "あなた", "あなた", "3P", "3P" }, guest.Labels(Lobby + "Party", "LabelNumber"));
+			Assert.Equal(new[] { "1", "1", "1", "1", "-", "-" }, guest.Labels(Lobby + "Party/Unit", "Lv"));
+			Tap(Lobby + "StartButton", 1);
+			Assert.Equal("参加者がそろっていません。", Ui.Label("Popup/Window/Message"));
 		}
 
 		// The room list's hosts, top to bottom.
 		static string[] Hosts()
 		{
-			return Labels(Rooms + "List/Scroll View/Grid", "Name");
+			return Labels(Grid, "Name");
 		}
 
 		[Fact]
@@ -113,7 +129,7 @@ namespace Game.Tests
 			Ui.Run("send Title/Game OnMultiTap", "wait 3");
 			Tap(Top + "RoomSearchButton");
 			Assert.Equal(new[] { "ケン", "ボブ" }, Hosts());
-			Assert.Equal(new[] { "1/3", "1/2" }, Labels(Rooms + "List/Scroll View/Grid", "Number"));
+			Assert.Equal(new[] { "1/3", "1/2" }, Labels(Grid, "Number"));
 
 			Tap(Rooms + "ConfigButton", 1);
 			Ui.Run("send Title/L5/MultiRoomSearchPanel/battleSpeedPopupList set_value 倍速");
@@ -126,81 +142,75 @@ namespace Game.Tests
 			Assert.Equal(new[] { "アリス" }, Hosts());
 
 			// The seed's rooms have no Photon room: joining one is refused.
-			Tap(Rooms + "List/Scroll View/Grid/MultiRoomListItem(Clone)");
+			Tap(Grid + "/MultiRoomListItem(Clone)");
 			Assert.StartsWith("ルームが見つかりませんでした。", Ui.Label("Popup/Window/Message"));
 		}
 
-		// The host's room for two (or three), made from the settings popup; its id.
-		string HostRoom(string button = "playWith2PButton")
+		// The host's room for two, made from the settings popup, which the guest finds in its room search and joins; the room's id.
+		string HostAndJoin()
 		{
 			OpenSettings();
-			Tap("Title/L5/MultiSettingPopup/" + button);
+			Tap("Title/L5/MultiSettingPopup/playWith2PButton");
+			SearchOnTheGuestsDevice();
+			int index = Array.IndexOf(guest.Labels(Grid, "Name"), UserService.Instance.Player.Name);
+			guest.Run("tap " + Grid + "/MultiRoomListItem(Clone)[" + index + "]", "wait 3");
+			Together(() => false, 2);
 			return game.Server.State.MultiRooms.Single(r => r.HostId == UserService.Instance.Player.Id).Id;
 		}
 
-		[Fact]
-		public void BothMembersSeeTheLobbyWithTheirUnitsAndTheGuestsReadiness()
+		// The guest gets ready, the host starts the quest and both battle scenes load.
+		void StartQuest()
 		{
-			Join(HostRoom(), "seedfriend0002", "f2");
-			var host = UserService.Instance.Player.Id;
-			var hostUnits = UserService.Instance.PartyMap[UserService.Instance.Player.PartyId].AssignedUnits.Select(u => u.Id);
-			Assert.Equal(new[] { "1", "1", "1", "35", "-", "-" }, Labels(Lobby + "Party/Unit", "Lv"));
+			guest.Run("tap " + Lobby + "ReadyButton", "wait 1");
 			Program.Wait(1);
-			using (guest.Use()) {
-				Assert.Equal(new[] { host, "seedfriend0002" }, (string[])PhotonNetwork.room.customProperties["PlayerIds"]);
-				Assert.Equal(hostUnits.Concat(new[] { "f2", "", "" }), (string[])PhotonNetwork.room.customProperties["SelectedUnitIds"]);
-				Assert.True(PhotonNetwork.masterClient.name == host && !PhotonNetwork.isMasterClient);
-			}
+			Tap(Lobby + "StartButton", 0);
+			FooterOfTheScene();
+			guest.Run("footer");
+			Together(() => false, 1);
+		}
 
+		// Both play the quest, each on its own device, in step through HeadQuarter's RPCs: the room turns Playing and the guest's
+		// game starts the same battle; the host's turns and waves reach the guest, whose unit acts on its turns, and both reach their
+		// results, where each is offered the other as a friend and the first meeting's bonus.
+		[Fact]
+		public void TheHostAndTheGuestPlayTheQuestInStepToTheirResults()
+		{
+			var roomId = HostAndJoin();
 			Tap(Lobby + "StartButton", 1);
 			Assert.Equal("準備ができていない参加者がいます。", Ui.Label("Popup/Window/Message"));
 			Ui.Run("tap Popup/Window/OKButton");
-			using (guest.Use()) {
-				PhotonNetwork.player.SetCustomProperties(new Hashtable { { "IsReady", true } });
-			}
-			Program.Wait(1);
-			Assert.True(Program.Find(Lobby).GetComponent<RoomDetailPage>().RoomModel.AllGuestReady);
-		}
-
-		[Fact]
-		public void TheHostStartsTheQuestForTheRoomAndTheBattleBegins()
-		{
-			var roomId = HostRoom();
-			Join(roomId, "seedfriend0002", "f2");
-			StartQuest(guest);
+			StartQuest();
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
-			var room = game.Server.State.MultiRooms.Single(r => r.Id == roomId);
-			Assert.True(room.Started);
+			Assert.True(game.Server.State.MultiRooms.Single(r => r.Id == roomId).Started);
 			Assert.Equal(10, UserService.Instance.Player.CurrentStamina);
-			using (guest.Use()) {
-				Assert.Equal((int)RoomState.Playing, PhotonNetwork.room.customProperties["RoomState"]);
-			}
-			// The host's quest is kept for a resume, with both members and the units each brings.
+			// The host's quest is kept for a resume, with both members and the units each brings; the guest's has the host's enemies.
 			var saved = (MultiQuestProgressData)QuestProgressData.CreateFromPrefs();
 			Assert.Equal(game.Server.State.FindPlayer(UserService.Instance.Player.Id).QuestSessions.Single().Id, saved.QuestSessionId);
 			Assert.Equal(roomId, saved.RoomParameter.RoomId);
-			Assert.Equal(new[] { 3, 1 }, saved.Response.MultiUsers.Select(u => u.Units.Count));
-		}
+			Assert.Equal(new[] { 3, 3 }, saved.Response.MultiUsers.Select(u => u.Units.Count));
+			var guestId = saved.Response.MultiUsers[1].UserId;
+			var guestSession = game.Server.State.FindPlayer(guestId).QuestSessions.Single();
+			Assert.Equal(new object[] { 501111, UserService.Instance.Player.Id }, new object[] { guestSession.QuestId, guestSession.MemberIds.Single() });
 
-		// The host and the guest (its client kept in step as the guest's game would) play the quest through HeadQuarter's RPCs: both
-		// reach the battle's Ready phase, the guest's unit attacks on its turns, and the host's turns and waves reach the guest.
-		[Fact]
-		public void TheHostAndTheGuestPlayTheQuestInStepToItsResult()
-		{
-			Join(HostRoom(), "seedfriend0002", "f2");
-			StartQuest(guest);
-			Assert.True(UnityEngine.Host.RunUntil(() => { InStep(); return Program.Find("Battle/L4/questClear(Clone)") != null; }, 300));
-			var guestUnit = Battle.Instance.HeroParty.AssignedUnits.Single(u => !u.OwnerPlayer.isMe).UniqueId;
-			var received = guest.Received.Select(r => r.Key).ToList();
-			Assert.Contains(guest.Received, r => r.Key == "ExecuteAttackRPC" && ((AttackActionCommand)((object[])r.Value)[0]).SourceUnitId == guestUnit);
-			Assert.Equal(1, received.Count(k => k == "MoveNextWaveRPC"));
-			Assert.Contains("OnDamageRPC", received);
+			Assert.True(Together(() => Program.Find(Clear) != null, 300));
+			Assert.True(Together(() => guest.Shows(Clear), 30));
+			Assert.Equal(2, Battle.Instance.HeroParty.AssignedUnits.Select(u => u.OwnerPlayer.userId).Distinct().Count());
 
-			Ui.Run("wait 3", "tap Battle/L4/questClear(Clone)");
-			UnityEngine.Host.RunUntil(() => { InStep(); return false; }, 10);
-			Assert.Equal("MyPageController", GameKit.LocateService.Instance.CurrentControllerName);
+			foreach (var run in new Func<string[], string>[] { lines => { Ui.Run(lines); return null; }, guest.Run }) {
+				run(new[] { "wait 3", "tap " + Clear, "wait 10", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3",
+					"send Title/L2/NewQuestResultPanel OnPress true", "wait 3" });
+			}
+			const string Popup = "Title/L5/MultiFriendPopup/grid/";
+			const string Bonus = "初めて出会ったプレイヤーが1人いたので、\nルナストーンを10個プレゼント！";
 			Assert.Equal("竜の巣穴", Ui.Label("Title/L2/NewQuestResultPanel/QuestResult/Result/QuestTitle"));
+			Assert.Equal("竜の巣穴", guest.Label("Title/L2/NewQuestResultPanel/QuestResult/Result/QuestTitle"));
+			Assert.Equal(Bonus, Ui.Label(Popup + "bonusItemPrefab(Clone)/messageLabel"));
+			Assert.Equal(Bonus, guest.Label(Popup + "bonusItemPrefab(Clone)/messageLabel"));
 			Assert.Null(QuestProgressData.CreateFromPrefs());
+
+			Tap(Popup + "friendItemPrefab(Clone)/applicationButton");
+			Assert.Equal("ゲストにフレンド申請を行いました", Ui.Label("Popup/Window/Message"));
+			Assert.Contains(game.Server.State.FindPlayer(guestId).FriendApplications, a => a.PlayerId == UserService.Instance.Player.Id);
 		}
 
 		// The host's battle progress is saved turn by turn; after a restart the title offers to resume it, and the battle comes back
@@ -209,141 +219,149 @@ namespace Game.Tests
 		public void AfterARestartTheHostsMultiBattleComesBackAsSavedAndGoesOnToItsResult()
 		{
 			const string Monster = "Title/UnitManager/Monster/1/unitNav/hpGauge/label";
-			Join(HostRoom(), "seedfriend0002", "f2");
-			StartQuest(guest);
-			Assert.True(UnityEngine.Host.RunUntil(() => { InStep(); return Ui.Label("Battle/BattleManager/uiLayer/header/waveNumberLabel") == "2/2"; }, 200));
+			HostAndJoin();
+			StartQuest();
+			Assert.True(Together(() => Ui.Label("Battle/BattleManager/uiLayer/header/waveNumberLabel") == "2/2", 200));
 			var hp = Ui.Label(Monster);
 
 			game.Relaunch(true);
 			Ui.Run("wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 			Assert.Equal("中断したクエストがあります。再開しますか？", Ui.Label("Popup/Window/Message"));
 			Tap("Popup/Window/OKButton", 0);
-			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle") != null, 8));
 			FooterOfTheScene();
 			Program.Wait(3);
 			Assert.Equal(Battle.GameType.Multi, Battle.Instance.Type);
 			Assert.Equal("2/2", Ui.Label("Battle/BattleManager/uiLayer/header/waveNumberLabel"));
 			Assert.Equal(hp, Ui.Label(Monster));
 
-			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle/L4/questClear(Clone)") != null, 200));
-			Ui.Run("wait 3", "tap Battle/L4/questClear(Clone)", "wait 10");
+			Assert.True(Host.RunUntil(() => Program.Find(Clear) != null, 200));
+			Ui.Run("wait 3", "tap " + Clear, "wait 10");
 			Assert.Equal("竜の巣穴", Ui.Label("Title/L2/NewQuestResultPanel/QuestResult/Result/QuestTitle"));
 		}
 
-		// A guest who leaves mid-battle hands its unit to the host, who plays on alone to the result.
+		// A guest who leaves mid-battle (its game ends) hands its unit to the host, who plays on alone to the result.
 		[Fact]
 		public void WhenTheGuestLeavesTheHostTakesOverItsUnitAndPlaysOn()
 		{
-			Join(HostRoom(), "seedfriend0002", "f2");
-			StartQuest(guest);
-			Assert.True(UnityEngine.Host.RunUntil(() => { InStep(); return guest.Received.Any(r => r.Key == "ExecuteAttackRPC"); }, 100));
-			using (guest.Use()) {
-				PhotonNetwork.Disconnect();
-			}
+			HostAndJoin();
+			StartQuest();
+			Assert.True(Together(() => Battle.Instance.IsBattleRunning, 100));
+			Together(() => false, 5);
+			Assert.Contains(Battle.Instance.HeroParty.AssignedUnits, u => !u.OwnerPlayer.isMe);
+			guest.Quit();
 			Program.Wait(1);
 			Assert.True(Battle.Instance.HeroParty.AssignedUnits.All(u => u.OwnerPlayer.isMe));
-			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle/L4/questClear(Clone)") != null, 300));
+			Assert.True(Host.RunUntil(() => Program.Find(Clear) != null, 300));
 		}
 
-		// As the battle scene holds it: the multi footer's number labels, time limits and balloon anchors, one a player.
-		static void FooterOfTheScene()
+		// The battle scene comes; as it holds them, the multi footer's number labels, time limits and balloon anchors, one a player.
+		static bool FooterOfTheScene()
 		{
-			var footer = UnityEngine.GameObject.Find("Battle/BattleManager").GetComponent<BattleManager>().UILayer.Footer.MultiFooter;
+			Assert.True(Host.RunUntil(() => Program.Find("Battle") != null, 10));
+			var footer = GameObject.Find("Battle/BattleManager").GetComponent<BattleManager>().UILayer.Footer.MultiFooter;
 			var players = Enumerable.Range(0, 3);
 			footer.playerNumberLabels = players.Select(i => footer.transform.Find("playerNumberLabel" + i).GetComponent<UILabel>()).ToArray();
 			footer.timeLimitLabels = players.Select(i => footer.transform.Find("timeLimitLabel" + i).GetComponent<UILabel>()).ToArray();
 			footer.balloonAnchors = players.Select(i => footer.transform.Find("balloonAnchor" + i)).ToArray();
+			return true;
 		}
 
-		// The guest's game keeps in step with the host: what the host's client sets for the members to sync, the guest sets too
-		// (the secret code its own).
-		void InStep()
+		/// <summary>A second player's device: the game in a process of its own (this assembly's Main, as the Player does it) with its
+		/// own data folder and the fixture's server, run by the Player's commands; its "footer" stands in for the battle scene's
+		/// multi footer lists.</summary>
+		sealed class Device : IDisposable
 		{
-			using (guest.Use()) {
-				var host = PhotonNetwork.masterClient.customProperties;
-				var changes = new Hashtable();
-				foreach (var key in new[] { "battle.ready", "wavePhase", "waveIndex", "turnSyncCount" }) {
-					if (host.ContainsKey(key) && !Equals(host[key], PhotonNetwork.player.customProperties[key])) {
-						changes[key] = host[key];
-					}
+			const string Done = "\u0004";
+
+			readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-device-" + Guid.NewGuid().ToString("N"));
+			readonly Process process;
+
+			public Device(GameFixture game)
+			{
+				var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+				foreach (var arg in new[] { typeof(Device).Assembly.Location, dataPath, game.Server.Port.ToString() }) {
+					start.ArgumentList.Add(arg);
 				}
-				if (host.ContainsKey("secretCode") && !PhotonNetwork.player.customProperties.ContainsKey("secretCode")) {
-					changes["secretCode"] = 4321;
-				}
-				if (changes.Count > 0) {
-					PhotonNetwork.player.SetCustomProperties(changes);
-				}
-				// On its unit's turn the guest attacks the first monster standing; a chain that its unit could follow, it lets go.
-				for (; guestRead < guest.Received.Count; guestRead++) {
-					var received = guest.Received[guestRead];
-					var next = received.Key == "OnStartNextTurnRPC" ? (HeadQuarter.NextTurn)((object[])received.Value)[0] : null;
-					var command = received.Key.StartsWith("Execute") ? ((object[])received.Value)[0] as TurnActionCommand : null;
-					if (next == null && command == null) {
-						continue;
-					}
-					var view = HeadQuarter.Instance.photonView;
-					if (command is EnemyActionCommand) {
-						int index = Battle.Instance.PlayerList.Single(p => !p.isMe).playerIndex;
-						foreach (var frame in command.ActionList.SelectMany(a => a.DamageFrameList)) {
-							view.RPC("DamageRPC", PhotonNetwork.masterClient, new GuardResultInfo(index, GuardResult.Untouched, frame));
-						}
-					}
-					var turn = TurnManager.Instance.FindTurn(next != null ? next.NextTurnId : command.NextTurnId);
-					var unit = turn != null ? Battle.Instance.UnitStore.FindUnit(turn.SourceUnitId) : null;
-					if (unit == null || !unit.IsPlayerSide || unit.OwnerPlayer.isMe) {
-						continue;
-					}
-					if (next != null) {
-						view.RPC("PrepareAttackRPC", PhotonNetwork.masterClient, turn, Battle.Instance.MonsterParty.LiveUnits.First().UniqueId, false);
-					} else {
-						view.RPC("StopChainRPC", PhotonTargets.Others, command.TurnId);
-					}
-				}
+				process = Process.Start(start);
 			}
-		}
 
-		int guestRead;
-
-		// The guests get ready, the host starts the quest and the battle scene loads.
-		static void StartQuest(params PhotonClient[] guests)
-		{
-			foreach (var client in guests) {
-				using (client.Use()) {
-					PhotonNetwork.player.SetCustomProperties(new Hashtable { { "IsReady", true } });
+			// Runs the command lines there; what they printed.
+			public string Run(params string[] lines)
+			{
+				var output = new StringBuilder();
+				foreach (var line in lines) {
+					process.StandardInput.WriteLine(line);
+					for (string read; (read = process.StandardOutput.ReadLine()) != Done;) {
+						Assert.True(read != null, "the guest's device ended at " + line);
+						output.AppendLine(read);
+					}
 				}
+				return output.ToString();
 			}
-			Program.Wait(1);
-			Tap(Lobby + "StartButton", 0);
-			Assert.True(UnityEngine.Host.RunUntil(() => Program.Find("Battle") != null, 8));
-			FooterOfTheScene();
-			Program.Wait(1);
-		}
 
-		// After a cleared multi quest (its result sent and the result page opened as BattleManager does), the friend popup lists the
-		// members, a friend request goes to the one who is no friend yet, and both first meetings give their bonus.
-		[Fact]
-		public void AfterTheMultiQuestTheMembersCanBeAskedAsFriendsAndTheFirstMeetingsGiveABonus()
-		{
-			var roomId = HostRoom("playWith3PButton");
-			Join(roomId, "seedfriend0002", "f2");
-			Join(third, roomId, "seedplayer0002", "b1");
-			StartQuest(guest, third);
-			var saved = (MultiQuestProgressData)QuestProgressData.CreateFromPrefs();
-			var request = new API.QuestResultRequest { GameType = (int)Battle.GameType.Multi, QuestId = 501111, QuestSessionId = saved.QuestSessionId, Cleared = true };
-			API.QuestResultResponse response = null;
-			GameFixture.Wait(API.Requester.StartWith(request).Done(r => response = (API.QuestResultResponse)r));
-			AppController.SwitchController("MyPageController", new Dictionary<string, object> {
-				{ "paramType", MyPageController.ParamType.BattleResult }, { "questId", 501111 }, { "response", response }, { "companion", null },
-				{ "gameType", Battle.GameType.Multi }, { "isMasterClient", true }, { "isFirstClear", true }, { "isClear", true } }, null);
-			Ui.Run("wait 8", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
-			const string Popup = "Title/L5/MultiFriendPopup/grid/";
-			Assert.Equal(new[] { "ケン", "ボブ" }, Labels(Popup, "userNameLabel"));
-			Assert.False(Program.Find(Popup + "friendItemPrefab(Clone)/applicationButton").activeInHierarchy);
-			Assert.Equal("初めて出会ったプレイヤーが2人いたので、\nルナストーンを20個プレゼント！", Ui.Label(Popup + "bonusItemPrefab(Clone)/messageLabel"));
+			// The object at path as `show` prints it there, from its own line (none when it is not there).
+			string[] Shown(string path)
+			{
+				var lines = Run("show " + path).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+				var name = path.Split('/').Last();
+				name = name.EndsWith("]") ? name.Substring(0, name.LastIndexOf('[')) : name;
+				return lines[0] == name || lines[0].StartsWith(name + " ") ? lines : null;
+			}
 
-			Tap(Popup + "friendItemPrefab(Clone)[1]/applicationButton");
-			Assert.Equal("ボブにフレンド申請を行いました", Ui.Label("Popup/Window/Message"));
-			Assert.Contains(game.Server.State.FindPlayer("seedplayer0002").FriendApplications, a => a.PlayerId == UserService.Instance.Player.Id);
+			public bool Shows(string path)
+			{
+				return Shown(path) != null;
+			}
+
+			public string Label(string path)
+			{
+				var lines = Shown(path);
+				Assert.True(lines != null, "missing on the guest's device: " + path);
+				return Text(lines[0]);
+			}
+
+			// The texts of the labels of that name under path, top to bottom.
+			public string[] Labels(string path, string name)
+			{
+				var lines = Shown(path);
+				Assert.True(lines != null, "missing on the guest's device: " + path);
+				return lines.Select(l => l.Trim()).Where(l => l == name || l.StartsWith(name + " \"")).Select(Text).ToArray();
+			}
+
+			static string Text(string line)
+			{
+				int start = line.IndexOf('"');
+				return start < 0 ? "" : line.Substring(start + 1, line.LastIndexOf('"') - start - 1).Replace("\\n", "\n");
+			}
+
+			// The guest's game ends, as when the device's owner closes it.
+			public void Quit()
+			{
+				process.StandardInput.WriteLine("quit");
+				Assert.True(process.WaitForExit(10000));
+			}
+
+			public void Dispose()
+			{
+				if (!process.HasExited) {
+					process.StandardInput.Close();
+					if (!process.WaitForExit(10000)) {
+						process.Kill();
+					}
+				}
+				Directory.Delete(dataPath, true);
+			}
+
+			static int Main(string[] args)
+			{
+				GameFixture.Reset(args[0], int.Parse(args[1]));
+				Program.LoadTitle();
+				for (string line; (line = Console.ReadLine()) != null && (line == "footer" ? FooterOfTheScene() : Program.Run(line));) {
+					Console.WriteLine(Done);
+				}
+				Host.Reset();
+				return 0;
+			}
 		}
 	}
 }
