@@ -20,6 +20,7 @@ namespace Player
 				Setting.Instance.ApiHost = args[1];
 				Setting.Instance.InformationHost = args[1];
 				Setting.Instance.AssetBundleHost = args[1];
+				Setting.Instance.PhotonHost = args[1];
 			}
 			LoadTitle();
 
@@ -29,6 +30,8 @@ namespace Player
 					break;
 				}
 			}
+			// The program's end destroys its objects, as the engine's quit does.
+			Host.Reset();
 			return 0;
 		}
 

@@ -116,6 +116,9 @@ namespace GameServer
 		}
 
 		Dictionary<string, object> Process(string path, string clientId, string signature, byte[] body) {
+			if (path == "photon") {
+				return Handlers.Photon(state, Wire.Decode(body) as Dictionary<string, object>);
+			}
 			bool signUp = path == "api/signup";
 			Dictionary<string, object> batch;
 			try {
