@@ -99,7 +99,7 @@ namespace GameServer
 			string signature = context.Request.Headers["X-Signature"];
 
 			string page = Handlers.InformationPage(state.Seed, path) ?? Handlers.MasterTable(state.Seed, path);
-			bool api = path == "api" || path == "api/signup";
+			bool api = path == "api" || path == "api/signup" || path == "photon";
 			Dictionary<string, object> reply = null;
 			if (page == null && api) {
 				lock (gate) {
