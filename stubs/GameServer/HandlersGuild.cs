@@ -87,8 +87,9 @@ namespace GameServer
 			return Map("a", GuildShape(call.State.Seed, guild), "b", List(guild.Members, m => GuildMemberShape(call.State.Seed, m)));
 		}
 
-		// API.GuildResponse.
+		// API.GuildResponse (o, p: the current and longest win streak of its battles).
 		static Dictionary<string, object> GuildShape(Seed seed, Guild g) {
+			var streaks = WinStreaks(seed, g.Id);
 			var shape = Map(
 				"a", List(g.Facilities, f => GuildFacilityShape(seed, f)),
 				"b", g.Id,
@@ -103,8 +104,8 @@ namespace GameServer
 				"k", g.Recruiting,
 				"l", g.NameUpdatableAt,
 				"n", g.Rating,
-				"o", 0,
-				"p", 0);
+				"o", streaks[0],
+				"p", streaks[1]);
 			if (g.RankName != null) {
 				shape["m"] = g.RankName;
 			}

@@ -6,19 +6,20 @@ namespace GameServer
 {
 	static partial class Handlers
 	{
-		// The guild battle of the caller's guild, or null when its guild has none; its clock starts at the first question.
+		// The guild battle of the caller's guild, or null when its guild has none; its clock starts at the first question, a second
+		// back: the game's clock, set from the server's whole seconds, may still read the second before.
 		static GuildBattleMatch OwnGuildBattle(Call call, Guild guild) {
 			var match = call.State.Seed.GuildBattle;
 			if (match == null || !match.Involves(guild.Id)) {
 				return null;
 			}
 			if (match.BeginAt == 0) {
-				match.BeginAt = State.Now();
+				match.BeginAt = State.Now() - 1;
 			}
 			return match;
 		}
 
-		// API.GuildBattleFieldResponse, seen from the guild given.
+		// API.GuildBattleFieldResponse, seen from the guild given (with the enemy's games and wins from its history).
 		static Dictionary<string, object> GuildBattleFieldShape(Seed seed, GuildBattleMatch m, Guild guild) {
 			var enemy = EnemyOf(seed, m, guild);
 			var now = State.Now();
@@ -27,9 +28,9 @@ namespace GameServer
 				"b", m.BattleEndAt,
 				"c", m.BeginAt,
 				"d", m.EndAt,
-				"e", 0,
+				"e", seed.GuildBattleHistories.Count(h => h.GuildId == enemy.Id),
 				"f", GuildShape(seed, enemy),
-				"g", 0,
+				"g", seed.GuildBattleHistories.Count(h => h.GuildId == enemy.Id && h.Result == 1),
 				"h", m.Id,
 				"i", now < m.EndAt,
 				"j", now >= m.EndAt,
@@ -89,11 +90,7 @@ namespace GameServer
 			var guild = OwnGuild(call, out self);
 			var seed = call.State.Seed;
 			var history = seed.GuildBattleHistories.Where(h => h.GuildId == guild.Id).ToList();
-			int streak = 0, longest = 0;
-			foreach (var h in history) {
-				streak = h.Result == 1 ? streak + 1 : 0;
-				longest = System.Math.Max(longest, streak);
-			}
+			var streaks = WinStreaks(seed, guild.Id);
 			history.Reverse();
 			return Map(
 				"a", history.Count(h => h.Result == 3),
@@ -105,8 +102,18 @@ namespace GameServer
 				"f", guild.Rank,
 				"g", guild.RankName ?? string.Empty,
 				"h", history.Count(h => h.Result == 1),
-				"i", streak,
-				"j", longest);
+				"i", streaks[0],
+				"j", streaks[1]);
+		}
+
+		// The guild's current and longest win streak in its battles (the history oldest first).
+		static int[] WinStreaks(Seed seed, int guildId) {
+			int streak = 0, longest = 0;
+			foreach (var h in seed.GuildBattleHistories.Where(h => h.GuildId == guildId)) {
+				streak = h.Result == 1 ? streak + 1 : 0;
+				longest = System.Math.Max(longest, streak);
+			}
+			return new[] { streak, longest };
 		}
 
 		// GuildBattleBonusListResponse: the seed's reward tables (bonuses by rank and result, weekly, win streak).

@@ -164,6 +164,8 @@ namespace Game.Tests
 			const string popup = "Title/L5/EnemyGuildInfoPopUp/PopUp/";
 			Assert.Equal("紅蓮の牙", Label(popup + "Name/Label"));
 			Assert.Equal("ガロ", Label(popup + "Master/Value/Label"));
+			Assert.Equal("5", Label(popup + "TotalGames/Value/Label"));
+			Assert.Equal("4 (2連勝中)", Label(popup + "WinGames/Value/Label"));
 
 			BattleBeginsIn(-60);
 			OpenGuild();
