@@ -175,7 +175,7 @@ namespace GameServer
 				"ab", 0));
 		}
 
-		// API.UnitMasterDataResponse (optional BaseEffect "k" and LeaderSkill "q" left out).
+		// API.UnitMasterDataResponse (the optional BaseEffect "k" and LeaderSkill "q" in UnitMasterParts).
 		static Dictionary<string, object> UnitMasterShape(UnitMaster m) {
 			return UnitMasterParts(m, Map(
 				"a", List(m.Abilities, AbilityShape),

@@ -178,6 +178,12 @@ namespace GameServer
 			return Map("a", List(new[] { "guild_battle_party_id" }, k => Map("a", k, "b", primary)));
 		}
 
+		// API.GuildBattleBaseEffectResponse, the effect itself its one effect at level 1 (API.BaseEffectResponse).
+		static Dictionary<string, object> BaseEffectShape(GuildBattleBaseEffect e) {
+			return Map("a", e.Description, "b", e.Id, "c", e.MaxVal, "d", e.MinVal, "e", e.Name, "f", e.SimpleName, "g", e.TypeId,
+				"h", List(new[] { e }, x => Map("a", x.Description, "b", 1, "c", x.MaxVal, "d", x.MinVal, "e", x.Name, "f", x.TypeId)));
+		}
+
 		// API.GuildArtResponse; the base's effect follows its number.
 		static Dictionary<string, object> GuildArtShape(Seed seed, GuildArt art) {
 			var owner = seed.FindGuildPlayer(art.UserId);
@@ -187,8 +193,7 @@ namespace GameServer
 			return Map(
 				"a", unit.Atk,
 				"b", unit.AwakeCount,
-				"c", Map("a", e.Description, "b", e.Id, "c", e.MaxVal, "d", e.MinVal, "e", e.Name, "f", e.SimpleName, "g", e.TypeId,
-					"h", List(new[] { e }, x => Map("a", x.Description, "b", 1, "c", x.MaxVal, "d", x.MinVal, "e", x.Name, "f", x.TypeId))),
+				"c", BaseEffectShape(e),
 				"d", art.BaseId,
 				"e", art.CreatedAt,
 				"f", art.GuildId,

@@ -47,6 +47,9 @@ namespace GameServer
 				var s = m.LeaderSkill;
 				shape["q"] = Map("a", new Dictionary<string, object>(), "c", s.Id, "d", s.Name, "e", s.TargetId, "f", s.TypeId);
 			}
+			if (m.BaseEffect != null) {
+				shape["k"] = BaseEffectShape(m.BaseEffect);
+			}
 			shape["m"] = m.EquipableTypes.Cast<object>().ToList();
 			shape["u"] = m.MaxPartnerCount;
 			shape["ad"] = m.StoryId;

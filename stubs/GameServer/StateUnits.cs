@@ -124,6 +124,8 @@ namespace GameServer
 		public int StoryId;
 		public List<int> EquipableTypes = new List<int>();
 		public List<Evolution> Evolutions = new List<Evolution>();
+		// An art's (species 2) effect on the guild-battle base it defends.
+		public GuildBattleBaseEffect BaseEffect;
 	}
 
 	public sealed class LeaderSkill

@@ -92,7 +92,7 @@ namespace Game.Tests
 			OpenMenu();
 			Run("send " + Menu + " OnArtTap", "wait 3");
 			const string arts = "Title/L2/GuildBattleArtEdit/ArtEditPanel/Scroll View/Content/ArtInfo/ArtList/";
-			Assert.Equal("剣士レオン", Label(arts + "1/nameLabel"));
+			Assert.Equal("槍使いエド", Label(arts + "1/nameLabel"));
 			Assert.Equal("ローラン", Label(arts + "1/ownerLabel"));
 			Assert.Equal("未設定", Label(arts + "2/nameLabel"));
 
@@ -101,8 +101,14 @@ namespace Game.Tests
 			Program.Find("Title/L2/UnitList/grid").transform.GetChild(1).gameObject.SendMessage("OnClick");
 			Run("wait 3");
 			Assert.Equal("セレナ", Label(arts + "2/ownerLabel"));
-			Assert.Equal("剣士レオン", Label(arts + "1/nameLabel"));
+			Assert.Equal("槍使いエド", Label(arts + "1/nameLabel"));
 			Assert.Equal(2, Seed.GuildArts.Single(a => a.UserId == "guild0004").BaseId);
+
+			// The shared arts list shows each art with its master's base effect.
+			Run("send Title/L2/GuildBattleArtEdit OnSharedArtListTap", "wait 3");
+			const string shared = "Title/L2/SharedArtListPanel/SharedArtList/Scroll View/grid";
+			Assert.Equal(new[] { "槍使いエド", "弓使いミナ" }, QuestTests.Labels(shared, "CharacterName"));
+			Assert.Equal(new[] { "拠点A", "拠点B" }, QuestTests.Labels(shared, "Label"));
 		}
 
 		[Fact]
@@ -257,7 +263,7 @@ namespace Game.Tests
 			DetailPopup();
 			Run("tap " + Layer + "footer/detailButton", "wait 3");
 			const string popup = "Title/L5/BattleDetailPopup/";
-			Assert.Equal("剣士レオン", Label(popup + "areaInfo/A/unitNameLabel"));
+			Assert.Equal("弓使いミナ", Label(popup + "areaInfo/A/unitNameLabel"));
 			Assert.Equal("GP 1500", Label(popup + "areaInfo/B/gpLabel"));
 			Run("tap " + popup + "partyInfoTabButton", "wait 1");
 			Assert.Equal("Lv37", Label(popup + "partyInfo/0/levelLabel"));
@@ -279,12 +285,12 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "wait 5");
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(4, Master.BattlePoint);
-			// The enemy guild's 剣士レオン (3000 HP) defends base A.
+			// The enemy guild's 弓使いミナ (3000 HP) defends base A.
 			Assert.Equal(3000, BattleManager.Instance.Battle.MonsterParty.Units[0].CurrentMaxHp);
 
 			Run("tap Battle/BattleManager/uiLayer/header/autoButton/button", "wait 90", "tap Battle/L4/BattleClear(Clone)", "wait 10");
 			const string page = "Title/L2/GuildBattleQuestResultPanel/";
-			Assert.Equal("拠点A 剣士レオン", Label(page + "titleLabel"));
+			Assert.Equal("拠点A 弓使いミナ", Label(page + "titleLabel"));
 			Assert.Equal("（防衛Lv.1／0覚醒／スタンダード）", Label(page + "baseInformationLabel"));
 			Assert.Equal("100", Label(page + "guildPointTotalValueLabel"));
 			Assert.Equal(1300, Seed.GuildBattle.Gp[0]);
