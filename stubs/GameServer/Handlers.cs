@@ -86,6 +86,7 @@ namespace GameServer
 				"ac", 0,
 				"ad", 0,
 				"ae", p.NameUpdatableAt,
+				"ah", p.ContributionAmount,
 				"am", p.MaxRegalia);
 			if (p.Degree != null) {
 				user["al"] = DegreeShape(p.Degree);
