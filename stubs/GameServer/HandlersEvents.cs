@@ -40,8 +40,8 @@ namespace GameServer
 		}
 
 		// The event part of a cleared quest's result: a quest of an open event's chapter earns ten points
-		// for each AP it cost, any other quest the running delivery event's delivery items (its top's quest button opens the quest map);
-		// point bonuses passed go to the present box.
+		// for each AP it cost, any other quest but a score stage's (whose result shows its score) the running delivery event's delivery
+		// items (its top's quest button opens the quest map); point bonuses passed go to the present box.
 		// QuestResultResponse z EventPointResult (a AcquirePoint, b BasePoint, c EventId, d FeverRate, e PointBonuses, f RankingPoint,
 		// g RareRate, h MultiRate), ab DeliveryEventPointResult (a AcquirePoint, b EventId, c PartyUnits, d DeliveryItemId,
 		// e DeliveryItemName, f DeliveryItemUnitName, g BasePoint, h FeverRate, i RareRate, j SpecialRate); the party units (d Rate, e UserUnit) are the current party's.
@@ -51,7 +51,8 @@ namespace GameServer
 			var area = stage == null ? null : player.Areas.FirstOrDefault(a => a.Id == stage.AreaId);
 			int now = State.Now();
 			var running = call.State.Seed.Events.Where(ev => ev.BeginAt <= now && now < ev.EndAt).ToList();
-			var e = area == null ? null : running.FirstOrDefault(ev => ev.ChapterId == area.ChapterId) ?? running.FirstOrDefault(ev => ev.Type == "delivery");
+			var e = area == null ? null : running.FirstOrDefault(ev => ev.ChapterId == area.ChapterId)
+				?? (stage.ScoreBonuses.Count > 0 ? null : running.FirstOrDefault(ev => ev.Type == "delivery"));
 			if (e == null) {
 				return;
 			}

@@ -104,19 +104,22 @@ namespace GameServer
 					"h", o.Name)));
 		}
 
-		// DropItemResponse: a ChildMasterId, b Count, c DisplayRarityId, d Id, e Name, f ParentId (the enemy), g TypeId, i Params.
+		// DropItemResponse: a ChildMasterId, b Count, c DisplayRarityId, d Id, e Name, f ParentId (the enemy), g TypeId, i Params,
+		// j UseItemList (an item: the result's item list), k UseUnitList (a unit: the result's arts).
 		static Dictionary<string, object> DropShape(Drop d, int enemyId) {
-			return Map("a", d.ItemId, "b", d.Count, "c", 1, "d", d.ItemId, "e", d.Name, "f", enemyId, "g", d.TypeId, "i", State.Plain(d.Params));
+			return Map("a", d.ItemId, "b", d.Count, "c", 1, "d", d.ItemId, "e", d.Name, "f", enemyId, "g", d.TypeId, "i", State.Plain(d.Params),
+				"j", d.TypeId != UnitItemTypeId, "k", d.TypeId == UnitItemTypeId);
 		}
 
 		// QuestResultRequest: b Cleared, d MaxCombo, e QuestId, f QuestSessionId, g CompanionId. QuestResultResponse: a AchievedAreaClearBonusIds,
 		// b AchievementPersent, c AreaId, d AreaTitle, e Coin, f ComboBonus, g DropItems, h Exp, i FirstGetIds, j Items, k MaxFriends, l MaxStaminas
-		// (now and after each rank-up), n NewUnits, q NextExps (now and after each rank-up), t Title, u UpdatedUnits (the party's, with
-		// the exp they got), v Updates, w UserExp (before the gain), aa MultiResult (the helper, whether a friend request can go
-		// to them, luna stones for a first meeting), af UpdatedStages.
+		// (now and after each rank-up), n NewUnits (units dropped), o NextArea, p NextChapter, q NextExps (now and after each rank-up), r NextStage,
+		// t Title, u UpdatedUnits (the party's, with the exp they got), v Updates, w UserExp (before the gain), aa MultiResult (the helper, whether
+		// a friend request can go to them, luna stones for a first meeting), ae Score (a score stage's), af UpdatedStages.
 		// A retire or a loss only ends the session. A clear gives the quest's and the enemies' coins with the combo bonus (2% a combo
 		// up to 50), the drops, the player's and the party's exp, the area's clear bonuses (stones or coins) that its achievement
-		// reaches, and marks the difficulty cleared.
+		// reaches and a score stage's bonuses that the score reaches for the first time, marks the difficulty cleared and opens what
+		// the stage's clear opens (the seed's openings: a chapter, its area and stage, the main story going on there).
 		static Dictionary<string, object> QuestResult(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var seed = call.State.Seed;
@@ -132,10 +135,18 @@ namespace GameServer
 				return Map("c", area.Id, "d", area.Name, "g", new List<object>(), "j", List(player.Items, ItemShape), "n", new List<object>(), "u", new List<object>());
 			}
 			var battle = seed.QuestBattles.First(b => b.QuestId == questId);
+			var measured = Measured(request);
+			int score = measured[0] + 100 * measured[1];
+			Dictionary<string, object> scoreShape = null;
 			if (stage.ScoreBonuses.Count > 0) {
-				object data;
-				var score = request.TryGetValue("j", out data) ? data as Dictionary<string, object> : null;
-				stage.BestScore = Math.Max(stage.BestScore, score == null ? 0 : Int(score, "damage_total") + 100 * Int(score, "combo_max"));
+				int best = stage.BestScore;
+				stage.BestScore = Math.Max(best, score);
+				var reached = stage.ScoreBonuses.Where(b => best < b.Point && b.Point <= score).ToList();
+				reached.ForEach(b => GiveBonus(player, b.ItemTypeId, b.Count));
+				scoreShape = QuestScoreShape(measured, best, score, 0, Map("a", State.Now() + 60, "b", stage.BestScore,
+					"c", call.State.ScoreRanking(stage.Id).ToList().IndexOf(player) + 1), new List<object>());
+				scoreShape["e"] = List(reached, ScoreBonusShape);
+				scoreShape["f"] = stage.ScoreBonuses.Where(b => b.Point <= score).OrderByDescending(b => b.Point).Select(b => b.Rank).FirstOrDefault() ?? string.Empty;
 			}
 			stage.StatusMap[stage.Quests.First(q => q.Id == questId).DifficultTypeId.ToString()] = 2;
 			stage.Status = Math.Max(stage.Status, 2);
@@ -143,11 +154,14 @@ namespace GameServer
 			area.AchievementPersent = 100 * areaStages.Count(s => s.Status >= 2) / areaStages.Count;
 			foreach (var bonus in area.ClearBonuses.Where(b => b.Percentage <= area.AchievementPersent && !area.AchievedClearBonusIds.Contains(b.Id))) {
 				area.AchievedClearBonusIds.Add(bonus.Id);
-				if (bonus.ItemTypeId == 1) {
-					player.FreeStone += bonus.Count;
-				} else {
-					player.Coin += bonus.Count;
-				}
+				GiveBonus(player, bonus.ItemTypeId, bonus.Count);
+			}
+			var opening = State.Copy(seed.Openings.FirstOrDefault(o => o.StageId == stage.Id && !player.Areas.Any(a => a.Id == o.Area.Id)));
+			if (opening != null) {
+				player.Chapters.Add(opening.Chapter);
+				player.Areas.Add(opening.Area);
+				player.Stages.Add(opening.Stage);
+				player.MainStoryAreaId = opening.Area.Id;
 			}
 
 			int maxCombo = Int(request, "d");
@@ -174,9 +188,14 @@ namespace GameServer
 			}
 			var firstGetIds = session.Drops.Where(d => !player.Items.Any(i => i.Type == d.Drop.Type && i.Id == d.Drop.ItemId && i.Count > 0))
 				.Select(d => (object)d.Drop.ItemId).Distinct().ToList();
+			var newUnits = new List<Unit>();
 			foreach (var dropped in session.Drops) {
 				var d = dropped.Drop;
-				player.GiveItem(d.Type, d.ItemId, d.Name, d.Params, d.Count);
+				if (d.TypeId == UnitItemTypeId) {
+					newUnits.Add(player.GiveUnit(seed.UnitMaster(d.ItemId)));
+				} else {
+					player.GiveItem(d.Type, d.ItemId, d.Name, d.Params, d.Count);
+				}
 			}
 			var helpers = new[] { call.State.FindPlayer(Str(request, "g")) }.Concat(session.MemberIds.Select(call.State.FindPlayer)).Where(p => p != null && p != player).ToList();
 			var firstMet = helpers.Where(p => !player.MetPlayerIds.Contains(p.Id)).ToList();
@@ -214,7 +233,7 @@ namespace GameServer
 				"j", List(player.Items, ItemShape),
 				"k", maxFriends,
 				"l", maxStaminas,
-				"n", new List<object>(),
+				"n", List(newUnits, u => UnitShape(seed, u)),
 				"q", nextExps,
 				"t", stage.Name,
 				"u", List(units, u => UnitShape(seed, u)),
@@ -225,12 +244,54 @@ namespace GameServer
 					UpdateInfoShape("next_exp", player.NextExp),
 					UpdateInfoShape("rank", player.Rank),
 					UpdateInfoShape("max_stamina", player.MaxStamina),
-					UpdateInfoShape("stamina", player.Stamina) },
+					UpdateInfoShape("stamina", player.Stamina),
+					UpdateInfoShape("main_story_area_id", player.MainStoryAreaId) },
 				"w", userExp,
 				"aa", multiResult,
 				"af", new List<object> { StageShape(seed, stage) });
+			if (opening != null) {
+				result["o"] = AreaShape(opening.Area);
+				result["p"] = ChapterShape(opening.Chapter);
+				result["r"] = StageShape(seed, opening.Stage);
+			}
+			if (scoreShape != null) {
+				result["ae"] = scoreShape;
+			}
 			EventQuestResult(call, questId, result);
 			return result;
+		}
+
+		// A bonus of luna stones (item type 1) or else zeru.
+		static void GiveBonus(Player player, int itemTypeId, int count) {
+			if (itemTypeId == 1) {
+				player.FreeStone += count;
+			} else {
+				player.Coin += count;
+			}
+		}
+
+		// The battle's measurement sent with its result (QuestResultRequest j): the total damage and the longest combo.
+		static int[] Measured(Dictionary<string, object> request) {
+			object data;
+			var measured = request.TryGetValue("j", out data) ? data as Dictionary<string, object> : null;
+			return measured == null ? new[] { 0, 0 } : new[] { Int(measured, "damage_total"), Int(measured, "combo_max") };
+		}
+
+		// QuestScoreResponse of a score (the total damage and 100 a combo of the longest, times the special bonuses' rates): a BasicBonuses
+		// (a Name, b PointText, c ValueText), b BestPoint (before this quest), c EventId, d RankingPoint, e ScoreBonuses (reached now), f ScoreRank,
+		// g SpecialBonuses (a Name, b PointText), h TotalPoint.
+		static Dictionary<string, object> QuestScoreShape(int[] measured, int best, int total, int eventId, Dictionary<string, object> rankingPoint, List<object> specials) {
+			return Map(
+				"a", new List<object> {
+					Map("a", "総ダメージ", "b", measured[0].ToString("N0") + "pt", "c", measured[0].ToString("N0")),
+					Map("a", "最大コンボ", "b", (100 * measured[1]).ToString("N0") + "pt", "c", measured[1].ToString("N0") + "コンボ") },
+				"b", best,
+				"c", eventId,
+				"d", rankingPoint,
+				"e", new List<object>(),
+				"f", string.Empty,
+				"g", specials,
+				"h", total);
 		}
 
 		// QuestInfosRequest: a DifficultTypeId (0: every difficulty), b StageId. QuestInfosResponse: a QuestInfos (QuestInfoQuestResponse:
@@ -310,12 +371,16 @@ namespace GameServer
 			if (stage == null) {
 				throw new ApiError(404, "このステージは選べません。");
 			}
-			return Map("a", List(stage.ScoreBonuses, b => Map(
+			return Map("a", List(stage.ScoreBonuses, ScoreBonusShape));
+		}
+
+		static Dictionary<string, object> ScoreBonusShape(ScoreBonus b) {
+			return Map(
 				"a", b.Count,
 				"b", b.Id,
 				"c", Map("a", b.ItemId, "b", b.ItemId, "c", b.ItemName, "d", b.ItemTypeId),
 				"d", b.Point.ToString("N0") + "pt以上",
-				"e", b.Rank)));
+				"e", b.Rank);
 		}
 
 		// UseUnlockQuestItemRequest: a AreaId. UseUnlockQuestItemResponse: a LastQuestUnlockedAt, b LastUnlockAreaId, c Updates,

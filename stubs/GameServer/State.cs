@@ -82,7 +82,7 @@ namespace GameServer
 
 		// A fresh player copied from the seed's template.
 		public Player NewPlayer() {
-			var player = JsonSerializer.Deserialize<Player>(JsonSerializer.Serialize(Seed.NewPlayer, Json), Json);
+			var player = Copy(Seed.NewPlayer);
 			lastNumber++;
 			player.Id = Guid.NewGuid().ToString("N");
 			player.Number = lastNumber.ToString("D8");
@@ -93,6 +93,11 @@ namespace GameServer
 			}
 			players.Add(player);
 			return player;
+		}
+
+		// A copy of a seed's template (null for null).
+		public static T Copy<T>(T value) {
+			return JsonSerializer.Deserialize<T>(JsonSerializer.Serialize(value, Json), Json);
 		}
 
 		// Gives the player to the client id with a new secret; the player's former client id stops working.

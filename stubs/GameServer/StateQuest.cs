@@ -26,6 +26,7 @@ namespace GameServer
 		public List<AilmentMaster> Ailments;
 		public List<QuestCampaign> QuestCampaigns = new List<QuestCampaign>();
 		public List<QuestBattle> QuestBattles;
+		public List<Opening> Openings = new List<Opening>();
 		public Dictionary<string, float> GuardThresholds = new Dictionary<string, float>();
 		public Dictionary<string, float> GuardDamageCutRates = new Dictionary<string, float>();
 
@@ -122,6 +123,15 @@ namespace GameServer
 		public int AtkReach;
 		public List<float> AtkRates;
 		public List<Dictionary<string, object>> BaseParamMap;
+	}
+
+	// A chapter with its area and stage that the first clear of a stage opens.
+	public sealed class Opening
+	{
+		public int StageId;
+		public Chapter Chapter;
+		public Area Area;
+		public Stage Stage;
 	}
 
 	// What the quest's enemies dropped (decided at the start) and the coins they carry, given at a clear.

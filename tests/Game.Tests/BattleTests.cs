@@ -20,7 +20,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AutoPlaysTheQuestToItsResultWithCoinsRankUpHelperAndAreaBonus()
+		public void AutoPlaysTheQuestToItsResultWithCoinsRankUpDropHelperScoreAndBonuses()
 		{
 			StartNewPlayer(game);
 			var books = UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1);
@@ -42,11 +42,19 @@ namespace Game.Tests
 
 			Assert.Equal("Rank1→[00FF00]2", Label("Title/L5/rankUpPrefab(Clone)/Text/Rank"));
 			Run("send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
+			Assert.Equal("x1", Label(Result + "Item/Grid/DropItemPart(Clone)/countLabel"));
+			Run("send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
 			Assert.Equal("アリス", Label("Title/L5/MultiFriendPopup/grid/friendItemPrefab(Clone)/userNameLabel"));
-			Run("tap Title/L5/MultiFriendPopup/okButton", "wait 3", "tap " + Result + "Button/EndButton", "wait 5");
+			Run("tap Title/L5/MultiFriendPopup/okButton", "wait 3");
+			// The score (damage and 100 a combo) passes the stage's 1,500pt bonus of 1,000 zeru.
+			var score = int.Parse(Label("Title/L5/QuestScorePopup/totalPointLabel").TrimEnd('t', 'p'), System.Globalization.NumberStyles.AllowThousands);
+			Assert.InRange(score, 1500, 2999);
+			Assert.Equal("ゼル×1000", Label("Title/L5/QuestScorePopup/bonusAnimationPrefab(Clone)/PopUp/GetItem/ItemName"));
+			Run("tap Title/L5/QuestScorePopup/okButton", "wait 3", "tap " + Result + "Button/EndButton", "wait 5");
 
 			Assert.Equal("2", Label("Title/Game/headerObject/Rank/Number"));
-			Assert.Equal((1000 + coin + 500).ToString("N0"), Label("Title/Game/headerObject/RightBG/Mira"));
+			Assert.Equal((1000 + coin + 500 + 1000).ToString("N0"), Label("Title/Game/headerObject/RightBG/Mira"));
+			Assert.Equal(score, UserService.Instance.StageMap[2].BestScore);
 			Assert.Equal("達成率 50%", Label("Title/L2/StageSelect/AreaInformationAnchor/achievementLabel"));
 			Assert.Equal("60", Label("Title/Game/headerObject/RightBG/LunaStone"));
 			Assert.Equal(books + 1, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));

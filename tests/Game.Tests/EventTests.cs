@@ -116,9 +116,11 @@ namespace Game.Tests
 			OpenFromNews(4);
 			Run("tap Title/L4/Story", "wait 2", "tap Title/L4/Story", "wait 3", "tap " + HowToPlay, "wait 1", "send " + Caravan + " OnClickQuest", "wait 3",
 				"tap Title/L2/MainStoryChapterAreaSelect/AreaAnchor/Tween/Chapter1/Areas/1/button", "wait 3",
-				"tap Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest", "wait 3");
+				"tap Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)[1]/Quest", "wait 3");
 			QuestTests.OpenHelpers(0);
-			Run("tap " + QuestTests.Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8");
+			// 森の入口, not a score stage (whose result shows its score): its story first, then the battle.
+			Run("tap " + QuestTests.Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8",
+				"tap Title/L4/Story", "wait 2", "tap Title/L4/Story", "wait 8");
 			// The delivery's story made a Title/L4, the L4 that the clear's animation finds first.
 			PlayToTheEventPopup("Title/L4");
 			const string Popup = "Title/L5/CaravanEventQuestResultPopup/";

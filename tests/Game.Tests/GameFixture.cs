@@ -28,12 +28,19 @@ namespace Game.Tests
 
 		public GameFixture()
 		{
-			Server = new GameServer.Server();
-			Server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Finished;
-			Server.Start();
+			Server = StartServer();
 			DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
 			Reset();
+		}
+
+		/// <summary>A server stand-in started on a free port, its new players past the tutorial (a test's own, whose seed it may change).</summary>
+		public static GameServer.Server StartServer()
+		{
+			var server = new GameServer.Server();
+			server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Finished;
+			server.Start();
+			return server;
 		}
 
 		public void Reset()

@@ -251,6 +251,42 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ClearingTheFirstChaptersLastStageOpensTheSecondChapter()
+		{
+			const string Attack = "Battle/BattleManager/uiLayer/footer/turnOverlay/attackButton";
+			using var server = GameFixture.StartServer();
+			game.Relaunch(false);
+			global::Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
+			UnityEngine.Random.InitState(1);
+			Run("tap Popup/Window/CancelButton", "wait 5");
+			TakeOver("AB12CD34EF", "kishi1234");
+			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5", "touch", "wait 1",
+				"send Title/Game OnQuestTap", "wait 3", "tap " + Areas + "2/button", "wait 3", "tap " + Stages + "/QuestListItem(Clone)/Quest", "wait 3");
+			OpenHelpers(0);
+			// アリス fights 湖の祠 by attacks, her auto battle turned off as it comes.
+			const string Auto = "Battle/BattleManager/uiLayer/header/autoButton/button";
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick");
+			for (int i = 0; i < 100 && Program.Find(Auto) == null; i++) {
+				Run("wait 0.1");
+			}
+			Run("wait 0.5", "tap " + Auto, "wait 8");
+			Assert.False(BattleManager.Instance.Battle.Timer.IsAuto);
+			for (int i = 0; i < 100 && Program.Find("Battle/L4/questClear(Clone)") == null; i++) {
+				Run("tap " + Attack, "wait 3");
+			}
+			Run("tap Battle/L4/questClear(Clone)", "wait 10", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3",
+				"send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3",
+				"tap Title/L5/MultiFriendPopup/okButton", "wait 3", "tap Title/L5/CaravanEventQuestResultPopup/okButton", "wait 1",
+				"tap Title/L2/NewQuestResultPanel/QuestResult/Button/EndButton", "wait 8");
+
+			const string Select = "Title/L2/MainStoryChapterAreaSelect/";
+			Assert.Equal("3風の谷", Label(Select + "AreaAnchor/Tween/Chapter2/Areas/1/nameLabel"));
+			Assert.True(Active(Select + "ChapterSelect/Arrow/ArrowR"));
+			Assert.Equal(3, UserService.Instance.Player.MainStoryAreaId);
+			Assert.Equal(new[] { 4 }, UserService.Instance.StageMap.Values.Where(s => s.Master.AreaId == 3).Select(s => s.Id));
+		}
+
+		[Fact]
 		public void ATrialTowerQuestOffersItsNpcHelpersAndStarts()
 		{
 			StartNewPlayer(game);
