@@ -15,21 +15,24 @@ namespace GameServer
 			return e;
 		}
 
-		// API.RankingPointResponse: a NextRequestAt, b Point, c Rank, d IsPercentile, e NextBorderPoint (to the next bonus range above),
-		// f Percentile, g TierId, h TierName (the bonus range the rank is in).
+		// API.RankingPointResponse: a NextRequestAt, b Point, c Rank, d IsPercentile (the bonus range is one of percents), e NextBorderPoint
+		// (to the next bonus range above), f Percentile (the rank's place in the ranking, in percent), g TierId, h TierName (the bonus range the rank is in).
 		static Dictionary<string, object> RankingPointShape(Event e, Player player) {
 			int rank = e.RankOf(player);
-			var range = rank > 0 ? e.RangeOf(rank) : null;
-			var upper = range == null ? e.RankingBonusRanges.LastOrDefault() : e.RankingBonusRanges.LastOrDefault(r => r.MaxRank < range.MinRank);
 			var ranking = e.Ranking();
-			int border = upper != null && upper.MaxRank <= ranking.Count ? ranking[upper.MaxRank - 1].Value + 1 - e.PointOf(player) : 0;
+			float percentile = rank > 0 ? 100f * rank / ranking.Count : 0f;
+			var range = rank > 0 ? e.RangeOf(rank, percentile) : null;
+			int index = range == null ? e.RankingBonusRanges.Count : e.RankingBonusRanges.IndexOf(range);
+			var upper = index > 0 ? e.RankingBonusRanges[index - 1] : null;
+			int borderRank = upper == null ? 0 : upper.MaxRank > 0 ? upper.MaxRank : (int)(upper.MaxPercent * ranking.Count / 100f);
+			int border = borderRank > 0 && borderRank <= ranking.Count ? ranking[borderRank - 1].Value + 1 - e.PointOf(player) : 0;
 			return Map(
 				"a", State.Now() + 60,
 				"b", e.PointOf(player),
 				"c", rank,
-				"d", false,
+				"d", range != null && range.MaxRank == 0,
 				"e", border,
-				"f", 0f,
+				"f", percentile,
 				"g", range == null ? 0 : range.TierId,
 				"h", range == null ? null : range.TierName);
 		}
@@ -39,13 +42,16 @@ namespace GameServer
 			return RankingPointShape(EventOf(call, request), call.Player);
 		}
 
-		// The event part of a cleared quest's result: a quest of an open event's chapter earns ten points
-		// for each AP it cost, any other quest but a score stage's (whose result shows its score) the running delivery event's delivery
-		// items (its top's quest button opens the quest map); point bonuses passed go to the present box.
+		// The event part of a cleared quest's result: a quest of an open event's chapter earns ten points for each AP it cost, any other
+		// quest but a score stage's (whose result shows its score) the running delivery event's delivery items (its top's quest button
+		// opens the quest map), times the event's rate for the quest's fever and the pickup rate (one, and each party unit's extra as the
+		// event's pickup: 2倍 adds one); a score-ranking event takes the quest's score at those rates and keeps the best. Point bonuses
+		// passed go to the present box.
 		// QuestResultResponse z EventPointResult (a AcquirePoint, b BasePoint, c EventId, d FeverRate, e PointBonuses, f RankingPoint,
 		// g RareRate, h MultiRate), ab DeliveryEventPointResult (a AcquirePoint, b EventId, c PartyUnits, d DeliveryItemId,
-		// e DeliveryItemName, f DeliveryItemUnitName, g BasePoint, h FeverRate, i RareRate, j SpecialRate); the party units (d Rate, e UserUnit) are the current party's.
-		static void EventQuestResult(Call call, int questId, Dictionary<string, object> result) {
+		// e DeliveryItemName, f DeliveryItemUnitName, g BasePoint, h FeverRate, i RareRate, j SpecialRate); the party units (d Rate, e UserUnit)
+		// are the current party's; ae Score (of a score-ranking event, its special bonuses the rates).
+		static void EventQuestResult(Call call, int questId, Dictionary<string, object> result, int fever, int[] measured) {
 			var player = call.Player;
 			var stage = player.Stages.FirstOrDefault(s => s.Quests.Any(q => q.Id == questId));
 			var area = stage == null ? null : player.Areas.FirstOrDefault(a => a.Id == stage.AreaId);
@@ -56,23 +62,41 @@ namespace GameServer
 			if (e == null) {
 				return;
 			}
-			int point = stage.Quests.First(q => q.Id == questId).Cost * 10;
+			int basePoint = stage.Quests.First(q => q.Id == questId).Cost * 10;
+			var party = player.CurrentParty;
+			var units = new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null).ToList();
+			float feverRate = e.FeverRates[fever], rareRate = 1f + units.Sum(u => e.PickupRateOf(u.MasterId));
+			int point = (int)(basePoint * feverRate * rareRate);
 			if (e.Type == "delivery") {
 				int had;
 				player.DeliveryPoints.TryGetValue(e.EventId, out had);
 				player.DeliveryPoints[e.EventId] = had + point;
-				var party = player.CurrentParty;
-				var units = new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null);
-				result["ab"] = Map("a", point, "b", e.EventId, "c", List(units, u => Map("d", 0f, "e", UnitShape(call.State.Seed, u))), "d", e.DeliveryItemId, "e", e.DeliveryItemName, "f", e.DeliveryItemUnitName,
-					"g", point, "h", 1f, "i", 1f, "j", 1f);
+				result["ab"] = Map("a", point, "b", e.EventId, "c", List(units, u => Map("d", e.PickupRateOf(u.MasterId), "e", UnitShape(call.State.Seed, u))), "d", e.DeliveryItemId, "e", e.DeliveryItemName, "f", e.DeliveryItemUnitName,
+					"g", basePoint, "h", feverRate, "i", rareRate, "j", 1f);
 				return;
 			}
 			int before = e.PointOf(player);
-			e.Points[player.Id] = before + point;
-			var passed = e.PointBonuses.Where(b => b.NecessaryPoint > before && b.NecessaryPoint <= before + point).ToList();
+			bool score = e.Type == "score_ranking";
+			if (score) {
+				point = (int)((measured[0] + 100 * measured[1]) * feverRate * rareRate);
+			}
+			int after = score ? Math.Max(before, point) : before + point;
+			e.Points[player.Id] = after;
+			var passed = e.PointBonuses.Where(b => b.NecessaryPoint > before && b.NecessaryPoint <= after).ToList();
 			passed.ForEach(b => player.Presents.Add(PresentOf(b, string.Format("{0}のポイント報酬です。", e.Name))));
-			result["z"] = Map("a", point, "b", point, "c", e.EventId, "d", 1f, "e", List(passed, b => EventBonusShape(e, b)),
-				"f", RankingPointShape(e, player), "g", 1f, "h", 0f);
+			if (score) {
+				var specials = new List<object>();
+				if (rareRate > 1f) {
+					specials.Add(Map("a", "ピックアップボーナス", "b", "×" + rareRate.ToString("0.0")));
+				}
+				if (feverRate > 1f) {
+					specials.Add(Map("a", "フィーバーボーナス", "b", "×" + feverRate.ToString("0.0")));
+				}
+				result["ae"] = QuestScoreShape(measured, before, point, e.EventId, RankingPointShape(e, player), specials);
+				return;
+			}
+			result["z"] = Map("a", point, "b", basePoint, "c", e.EventId, "d", feverRate, "e", List(passed, b => EventBonusShape(e, b)),
+				"f", RankingPointShape(e, player), "g", rareRate, "h", 0f);
 		}
 
 		// API.PointBonusResponse: a ChildMasterId, b Count, c EventId, d ItemId, e ItemTypeId, f Name, g NecessaryPoint, h Type, i Id, j Round, k Params, l ListVisible.
@@ -103,9 +127,9 @@ namespace GameServer
 		static Dictionary<string, object> EventRankingBonusRanges(Call call, Dictionary<string, object> request) {
 			return Map("a", List(EventOf(call, request).RankingBonusRanges, r => Map(
 				"a", List(r.Items, item => Map("a", item.ItemCount, "b", ItemMasterShape(item))),
-				"b", 0f,
+				"b", r.MaxPercent,
 				"c", r.MaxRank,
-				"d", 0f,
+				"d", r.MinPercent,
 				"e", r.MinRank,
 				"f", r.TierId,
 				"g", r.TierName)));

@@ -35,6 +35,7 @@ namespace GameServer
 
 			double feverDice = Dice.NextDouble();
 			int fever = feverDice < battle.SuperFeverRate ? 2 : feverDice < battle.SuperFeverRate + battle.FeverRate ? 1 : 0;
+			session.Fever = fever;
 			var enemies = new List<object>();
 			var waves = new List<object>();
 			foreach (var wave in battle.Waves) {
@@ -257,7 +258,7 @@ namespace GameServer
 			if (scoreShape != null) {
 				result["ae"] = scoreShape;
 			}
-			EventQuestResult(call, questId, result);
+			EventQuestResult(call, questId, result, session.Fever, measured);
 			return result;
 		}
 

@@ -18,6 +18,8 @@ namespace GameServer
 		public List<EventBonus> PointBonuses = new List<EventBonus>();
 		public List<RankingBonusRange> RankingBonusRanges = new List<RankingBonusRange>();
 		public List<PickupBonus> PickupBonuses = new List<PickupBonus>();
+		// The points' rate by the quest's fever mode (none, fever, super fever).
+		public List<float> FeverRates = new List<float> { 1f, 1f, 1f };
 		// Points of the players taking part (player id → points); the seed's rivals start with theirs.
 		public Dictionary<string, int> Points = new Dictionary<string, int>();
 
@@ -48,8 +50,15 @@ namespace GameServer
 			return index < 0 ? 0 : index + 1;
 		}
 
-		public RankingBonusRange RangeOf(int rank) {
-			return RankingBonusRanges.FirstOrDefault(r => r.MinRank <= rank && rank <= r.MaxRank);
+		// The bonus range of the rank, or of its percentile for a range of percents (its ranks 0).
+		public RankingBonusRange RangeOf(int rank, float percentile) {
+			return RankingBonusRanges.FirstOrDefault(r => r.MaxRank > 0 ? r.MinRank <= rank && rank <= r.MaxRank : r.MinPercent <= percentile && percentile <= r.MaxPercent);
+		}
+
+		// The extra rate that a unit of the master brings to the points as the event's pickup (its rate less one; none: 0).
+		public float PickupRateOf(int masterId) {
+			var pickup = PickupBonuses.FirstOrDefault(p => p.UnitMasterId == masterId && p.Rate > 0f);
+			return pickup == null ? 0f : pickup.Rate - 1f;
 		}
 	}
 
@@ -72,6 +81,8 @@ namespace GameServer
 	{
 		public int MinRank;
 		public int MaxRank;
+		public float MinPercent;
+		public float MaxPercent;
 		public int TierId;
 		public string TierName;
 		public List<Reward> Items = new List<Reward>();
@@ -80,6 +91,8 @@ namespace GameServer
 	public sealed class PickupBonus
 	{
 		public int UnitMasterId;
+		// The points' rate with the unit in the party (0: a bonus of another kind).
+		public float Rate;
 		public string Description;
 	}
 

@@ -134,9 +134,10 @@ namespace GameServer
 		public Stage Stage;
 	}
 
-	// What the quest's enemies dropped (decided at the start) and the coins they carry, given at a clear.
+	// What the quest's enemies dropped (decided at the start) and the coins they carry, given at a clear; its fever mode.
 	public sealed partial class QuestSession
 	{
+		public int Fever;
 		public int Coin;
 		public List<DroppedItem> Drops = new List<DroppedItem>();
 	}

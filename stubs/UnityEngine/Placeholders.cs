@@ -64,12 +64,18 @@ namespace UnityEngine
 			Fill(c, c.GetType(), c.transform, 0);
 		}
 
+		// A placeholder asset (no object to hold children): its empty lists and arrays become empty ones.
+		internal static void Fill(ScriptableObject asset)
+		{
+			Fill(asset, asset.GetType(), null, 0);
+		}
+
 		static void Fill(object target, Type type, Transform parent, int depth)
 		{
 			foreach (FieldInfo f in SerializedFields(type)) {
 				Type ft = f.FieldType;
 				object current = f.GetValue(target);
-				if (ft.IsValueType && IsSerializableClass(ft) && depth < 5) {
+				if (ft.IsValueType && IsSerializableClass(ft) && depth < 5 && parent != null) {
 					Fill(current, ft, Create(f.Name, parent).transform, depth + 1);
 					f.SetValue(target, current);
 					continue;
@@ -86,7 +92,7 @@ namespace UnityEngine
 					continue;
 				}
 				if (IsSerializableClass(ft)) {
-					if (depth < 5) {
+					if (depth < 5 && parent != null) {
 						object nested = Activator.CreateInstance(ft);
 						f.SetValue(target, nested);
 						Fill(nested, ft, Create(f.Name, parent).transform, depth + 1);
@@ -94,7 +100,7 @@ namespace UnityEngine
 					continue;
 				}
 				bool isObject = ft == typeof(GameObject) || ft == typeof(Transform) || CanAdd(ft);
-				if (!isObject || (CanAdd(ft) && InChain(parent, ft))) {
+				if (!isObject || parent == null || (CanAdd(ft) && InChain(parent, ft))) {
 					continue;
 				}
 				Component above = CanAdd(ft) ? Above(parent.parentTransform, ft) : null;

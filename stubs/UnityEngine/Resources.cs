@@ -94,6 +94,9 @@ namespace UnityEngine
 			} else if (!type.IsAbstract) {
 				asset = (Object)Activator.CreateInstance(type, true);
 				asset.name = LastName(path);
+				if (asset is ScriptableObject) {
+					Placeholders.Fill((ScriptableObject)asset);
+				}
 			}
 			if (asset != null) {
 				cache[key] = asset;

@@ -16,15 +16,16 @@ namespace Game.Tests
 		const string RankingList = Ranking + "/rankingList/rankingScrollView/table";
 		const string Caravan = "Title/L2/CaravanEventTopPanel";
 		const string HowToPlay = "Title/L5/EventHowToPlayPopup/okButton";
+		const string Areas = "Title/L2/StageSelect/EventChapterListAnchor/Tween/Scroll View/grid";
 
 		readonly GameFixture game;
 
 		public EventTests(GameFixture game) => this.game = game;
 
-		// A new player on the event list of the quest menu; then the event in that place of the list (by display order).
-		int OpenEvent(int index)
+		// A new player on the event list of the quest menu (of the fixture's server or the one given); then the event in that place of the list (by display order).
+		int OpenEvent(int index, GameServer.Server server = null)
 		{
-			game.StartNewPlayer();
+			game.StartNewPlayer(server);
 			Run("send Title/Game OnEventQuestClick", "wait 3");
 			var list = Program.Find(Select).transform;
 			var count = list.childCount;
@@ -77,7 +78,6 @@ namespace Game.Tests
 			OpenEvent(1);
 			Assert.Equal("ミラ×2000", Label("Title/L2/NormalEventTopPanel/scoreSummary/nextBonusLabel"));
 			Run("tap " + HowToPlay, "wait 1", "send Title/L2/NormalEventTopPanel OnClickQuest", "wait 3");
-			const string Areas = "Title/L2/StageSelect/EventChapterListAnchor/Tween/Scroll View/grid";
 			Assert.Equal(new[] { "祭典祭りの広場", "収穫実りの森" }, Column(Areas, "nameLabel"));
 
 			Run("tap " + Areas + "/1/button", "wait 3",
@@ -99,6 +99,64 @@ namespace Game.Tests
 			Assert.False(Active("Title/L5/EventQuestResultPopup"));
 			Assert.True(Active("Title/L2/StageSelect/StageListAnchor"));
 			Assert.Equal(50, UserService.Instance.GetEventById(2).UserData.Point);
+		}
+
+		// From an event's top (through its area list when it has several) to the battle of a quest of its first area, the difficulty by its place.
+		static void StartEventQuest(string top, bool areas, int difficulty)
+		{
+			Run("tap " + HowToPlay, "wait 1", "send " + top + " OnClickQuest", "wait 3");
+			if (areas) {
+				Run("tap " + Areas + "/1/button", "wait 3");
+			}
+			Run("tap Title/L2/StageSelect/StageListAnchor/Tween/Scroll View/grid/QuestListItem(Clone)/Quest", "wait 3");
+			QuestTests.OpenHelpers(difficulty);
+			Run("tap " + QuestTests.Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick", "wait 8");
+		}
+
+		[Fact]
+		public void ARankingEventQuestCountsThePartysPickupUnitsAndTheFever()
+		{
+			using var server = GameFixture.StartServer();
+			OpenEvent(0, server);
+			// 決闘の丘's expert quest (10 AP) always fevers; the party's 剣士レオン (2倍) and 盾騎士ガルド (1.5倍) are the event's pickups.
+			StartEventQuest(Top, true, 1);
+			PlayToTheEventPopup("Battle/L4");
+			const string Popup = "Title/L5/EventQuestResultPopup/";
+			Assert.Equal("100pt", Label(Popup + "basePointLabel"));
+			Assert.Equal("×1.5", Label(Popup + "feverRateLabel"));
+			Assert.Equal("×2.5", Label(Popup + "rareRateLabel"));
+			Assert.Equal("375pt", Label(Popup + "acquirePointLabel"));
+		}
+
+		[Fact]
+		public void AScoreRankingQuestKeepsTheBestScoreAndTheTopShowsThePercentile()
+		{
+			const string ScoreTop = "Title/L2/ScoreRankingEventTopPanel";
+			using var server = GameFixture.StartServer();
+			OpenEvent(2, server);
+			StartEventQuest(ScoreTop, false, 0);
+			PlayToTheEventPopup("Battle/L4");
+			// The score (damage and 100 a combo) times the pickup 弓使いミナ's 1.2 is the event's points.
+			const string Popup = "Title/L5/QuestScorePopup/";
+			Assert.Equal(new[] { "ピックアップボーナス" }, QuestTests.Labels(Popup + "specialBonusGrid", "nameLabel"));
+			var best = UserService.Instance.GetEventById(3).UserData.Point;
+			Assert.Equal(best.ToString("N0") + "pt", Label(Popup + "totalPointLabel"));
+			Run("tap " + Popup + "okButton", "wait 1", "tap Title/L2/NewQuestResultPanel/QuestResult/Button/EndButton", "wait 5",
+				"send Title/Game OnBackTap", "wait 3");
+			Assert.Equal("上位100％", Label(ScoreTop + "/distributionView/rankLabel"));
+
+			// A lower score is not kept.
+			var start = QuestStartHelper.CreateRequest((int)Battle.GameType.Solo, 103111, 1, null);
+			API.QuestStartResponse started = null;
+			GameFixture.Wait(API.Requester.StartWith(start).Done(r => started = (API.QuestStartResponse)r));
+			var request = new API.QuestResultRequest { GameType = (int)Battle.GameType.Solo, QuestId = 103111, QuestSessionId = started.QuestSessionId, Cleared = true };
+			request.ScoreData["damage_total"] = 100;
+			request.ScoreData["combo_max"] = 1;
+			API.QuestResultResponse result = null;
+			GameFixture.Wait(API.Requester.StartWith(request).Done(r => result = (API.QuestResultResponse)r));
+			Assert.Equal(240, result.Score.TotalPoint);
+			Assert.Equal(best, result.Score.BestPoint);
+			Assert.Equal(best, result.Score.RankingPoint.Point);
 		}
 
 		// The auto battle to its clear, then the quest result's pages and the friend popup, up to the event's own popup.

@@ -66,10 +66,14 @@ namespace Game.Tests
 			Player.Program.LoadTitle();
 		}
 
-		/// <summary>A new player signed up and started, on the my page (or the tutorial's first step when the server starts players there).</summary>
-		public void StartNewPlayer()
+		/// <summary>A new player signed up and started, on the my page (or the tutorial's first step when the server starts players there),
+		/// on the fixture's server or the one given.</summary>
+		public void StartNewPlayer(GameServer.Server server = null)
 		{
 			Relaunch(false);
+			if (server != null) {
+				Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
+			}
 			Ui.Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 		}
 

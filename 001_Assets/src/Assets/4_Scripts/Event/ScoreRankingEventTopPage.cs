@@ -15,6 +15,9 @@ public class ScoreRankingEventTopPage : EventTopPage<ScoreRankingEvent>
 	private EventRankingSummary rankingSummary;
 
 	[SerializeField]
+	private EventRankingDistributionView distributionView;
+
+	[SerializeField]
 	private UIButton questButton;
 
 	[SerializeField]
@@ -37,6 +40,7 @@ public class ScoreRankingEventTopPage : EventTopPage<ScoreRankingEvent>
 	public static IObservable<ScoreRankingEventTopPage> CreatePage(EventContext context, GameObject parentObject)
 	{
 		return context.FetchUserStatus()
+			.SelectMany(_ => context.FetchRankingBonuses())
 			.SelectMany(_ => GoToNextPage<ScoreRankingEventTopPage>("Event/Prefabs", "ScoreRankingEventTopPanel", parentObject))
 			.Do(page => page.Prepare(context as ScoreRankingEvent));
 	}
@@ -54,12 +58,15 @@ public class ScoreRankingEventTopPage : EventTopPage<ScoreRankingEvent>
 			SingletonMonoBehaviour<ResourceService>.Instance.WillFetch(AssetPath.GetQuestStageSelectArea(base.Context.ChapterId));
 			API.PointBonusResponse nextPointBonus = base.Context.GetNextPointBonus();
 			Item.WillFetchAssetBundle((ItemType)nextPointBonus.ItemTypeId, nextPointBonus.ChildMasterId, nextPointBonus.Params);
+			distributionView.Initialize(base.Context);
+			distributionView.WillFetchAssetBundles();
 		});
 		OnActivateAsObservable().Subscribe(delegate
 		{
 			information.Prepare(base.Context);
 			rankingSummary.Prepare(base.Context);
 			scoreSummary.Prepare(base.Context);
+			distributionView.Prepare();
 			questButton.SetEnabled(base.Context.State == EventContext.EventState.Open);
 			cautionLabel.text = base.Context.Caution;
 		});
@@ -74,6 +81,10 @@ public class ScoreRankingEventTopPage : EventTopPage<ScoreRankingEvent>
 			{
 				StartCoroutine(EventResultPopup.WaitForPopupClose(base.Context));
 			}
+		});
+		OnTeardownAsObservable().Subscribe(delegate
+		{
+			distributionView.Teardown();
 		});
 	}
 
