@@ -86,6 +86,7 @@ namespace GameServer
 				"ac", 0,
 				"ad", 0,
 				"ae", p.NameUpdatableAt,
+				"ah", p.ContributionAmount,
 				"am", p.MaxRegalia);
 			if (p.Degree != null) {
 				user["al"] = DegreeShape(p.Degree);
@@ -175,7 +176,7 @@ namespace GameServer
 				"ab", 0));
 		}
 
-		// API.UnitMasterDataResponse (optional BaseEffect "k" and LeaderSkill "q" left out).
+		// API.UnitMasterDataResponse (the optional BaseEffect "k" and LeaderSkill "q" in UnitMasterParts).
 		static Dictionary<string, object> UnitMasterShape(UnitMaster m) {
 			return UnitMasterParts(m, Map(
 				"a", List(m.Abilities, AbilityShape),

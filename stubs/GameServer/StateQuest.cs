@@ -26,6 +26,7 @@ namespace GameServer
 		public List<AilmentMaster> Ailments;
 		public List<QuestCampaign> QuestCampaigns = new List<QuestCampaign>();
 		public List<QuestBattle> QuestBattles;
+		public List<Opening> Openings = new List<Opening>();
 		public Dictionary<string, float> GuardThresholds = new Dictionary<string, float>();
 		public Dictionary<string, float> GuardDamageCutRates = new Dictionary<string, float>();
 
@@ -125,9 +126,19 @@ namespace GameServer
 		public List<Dictionary<string, object>> BaseParamMap;
 	}
 
-	// What the quest's enemies dropped (decided at the start) and the coins they carry, given at a clear.
+	// A chapter with its area and stage that the first clear of a stage opens.
+	public sealed class Opening
+	{
+		public int StageId;
+		public Chapter Chapter;
+		public Area Area;
+		public Stage Stage;
+	}
+
+	// What the quest's enemies dropped (decided at the start) and the coins they carry, given at a clear; its fever mode.
 	public sealed partial class QuestSession
 	{
+		public int Fever;
 		public int Coin;
 		public List<DroppedItem> Drops = new List<DroppedItem>();
 	}

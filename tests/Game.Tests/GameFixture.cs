@@ -28,12 +28,19 @@ namespace Game.Tests
 
 		public GameFixture()
 		{
-			Server = new GameServer.Server();
-			Server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Finished;
-			Server.Start();
+			Server = StartServer();
 			DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
 			Reset();
+		}
+
+		/// <summary>A server stand-in started on a free port, its new players past the tutorial (a test's own, whose seed it may change).</summary>
+		public static GameServer.Server StartServer()
+		{
+			var server = new GameServer.Server();
+			server.State.Seed.NewPlayer.TutorialStep = (int)TutorialStep.Finished;
+			server.Start();
+			return server;
 		}
 
 		public void Reset()
@@ -65,10 +72,14 @@ namespace Game.Tests
 			Player.Program.LoadTitle();
 		}
 
-		/// <summary>A new player signed up and started, on the my page (or the tutorial's first step when the server starts players there).</summary>
-		public void StartNewPlayer()
+		/// <summary>A new player signed up and started, on the my page (or the tutorial's first step when the server starts players there),
+		/// on the fixture's server or the one given.</summary>
+		public void StartNewPlayer(GameServer.Server server = null)
 		{
 			Relaunch(false);
+			if (server != null) {
+				Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
+			}
 			Ui.Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 		}
 
