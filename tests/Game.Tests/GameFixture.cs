@@ -78,7 +78,7 @@ namespace Game.Tests
 		{
 			Relaunch(false);
 			if (server != null) {
-				Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
+				Setting.Instance.ApiHost = Setting.Instance.PhotonHost = Setting.Instance.AssetBundleHost = "127.0.0.1:" + server.Port;
 			}
 			Ui.Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 		}
