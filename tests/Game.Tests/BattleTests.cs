@@ -46,9 +46,9 @@ namespace Game.Tests
 			Run("send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
 			Assert.Equal("アリス", Label("Title/L5/MultiFriendPopup/grid/friendItemPrefab(Clone)/userNameLabel"));
 			Run("tap Title/L5/MultiFriendPopup/okButton", "wait 3");
-			// The score (damage and 100 a combo) passes the stage's 1,500pt bonus of 1,000 zeru.
+			// The score (damage, at least the enemies' 900 HP, and 100 a combo) passes the stage's 1,000pt bonus of 1,000 zeru.
 			var score = int.Parse(Label("Title/L5/QuestScorePopup/totalPointLabel").TrimEnd('t', 'p'), System.Globalization.NumberStyles.AllowThousands);
-			Assert.InRange(score, 1500, 2999);
+			Assert.InRange(score, 1000, 4999);
 			Assert.Equal("ゼル×1000", Label("Title/L5/QuestScorePopup/bonusAnimationPrefab(Clone)/PopUp/GetItem/ItemName"));
 			Run("tap Title/L5/QuestScorePopup/okButton", "wait 3", "tap " + Result + "Button/EndButton", "wait 5");
 

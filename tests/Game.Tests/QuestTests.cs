@@ -215,7 +215,7 @@ namespace Game.Tests
 			Assert.Equal("ボブ", Label(Panel + "rankingList/rankingScrollView/table/0000/nameLabel"));
 			Assert.Equal("2,400pt", Label(Panel + "rankingList/rankingScrollView/table/0000/pointLabel"));
 			Assert.Equal(new[] { "ルナストーンx5", "ゼルx1,000" }, Labels(Panel + "bonusList/scrollView/table", "itemLabel"));
-			Assert.Equal(new[] { "3,000pt以上", "1,500pt以上" }, Labels(Panel + "bonusList/scrollView/table", "pointLabel"));
+			Assert.Equal(new[] { "5,000pt以上", "1,000pt以上" }, Labels(Panel + "bonusList/scrollView/table", "pointLabel"));
 		}
 
 		[Fact]
