@@ -137,6 +137,11 @@ namespace GameServer
 			return Map("a", key, "b", value);
 		}
 
+		// The "items" update: the held items that a request changed (their counts now).
+		static Dictionary<string, object> ItemsUpdateShape(IEnumerable<Item> items) {
+			return UpdateInfoShape("items", List(items, ItemShape));
+		}
+
 		// API.WalletResponse: FreeCount, PayCount.
 		static Dictionary<string, object> WalletShape(Player p) {
 			return Map("a", p.FreeStone, "b", p.PayStone);

@@ -148,7 +148,7 @@ namespace GameServer
 			return Map("a", new List<object> {
 				UpdateInfoShape("stamina", player.Stamina),
 				UpdateInfoShape("stamina_updated_at", player.StaminaUpdatedAt),
-				UpdateInfoShape("items", new List<object> { ItemShape(item) }) }, "b", before);
+				ItemsUpdateShape(new[] { item }) }, "b", before);
 		}
 
 		const int UnitItemTypeId = 15;

@@ -334,7 +334,7 @@ namespace GameServer
 			key.Count -= condition.UnlockItemCount;
 			player.LastUnlockAreaId = area.Id;
 			player.LastQuestUnlockedAt = State.Now();
-			return Map("a", player.LastQuestUnlockedAt, "b", area.Id, "c", new List<object>(), "d", State.Plain(key.Params)["available_minute"]);
+			return Map("a", player.LastQuestUnlockedAt, "b", area.Id, "c", new List<object> { ItemsUpdateShape(new[] { key }) }, "d", State.Plain(key.Params)["available_minute"]);
 		}
 
 		// QuestCampaignResponse: a BeginAt, b EndAt, c Name, d TargetQuestType, e TypeId.

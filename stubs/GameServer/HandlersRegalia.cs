@@ -110,7 +110,7 @@ namespace GameServer
 				"a", materials.Select(r => (object)r.Id).ToList(),
 				"b", 1,
 				"c", new List<object> { RegaliaShape(seed, target, player.Wearer(target)) },
-				"d", new List<object> { UpdateInfoShape("coin", player.Coin) });
+				"d", new List<object> { UpdateInfoShape("coin", player.Coin), ItemsUpdateShape(items.Select(i => i.Item)) });
 		}
 
 		// RegaliaEquipRequest: a RegaliaIds (one per slot, null for none), b UnitId. RegaliaEquipResponse: a UpdateRegalias, b UpdateUnits.
@@ -142,7 +142,7 @@ namespace GameServer
 				"b", List(units, u => UnitShape(seed, u)));
 		}
 
-		// RegaliaUnlockRequest: a UnitId. RegaliaUnlockResponse: a UpdateUnits. One more slot for a release item of the unit's rarity.
+		// RegaliaUnlockRequest: a UnitId. RegaliaUnlockResponse: a UpdateUnits, b Updates. One more slot for a release item of the unit's rarity.
 		static Dictionary<string, object> RegaliaUnlock(Call call, Dictionary<string, object> request) {
 			var unit = UnitOf(call, Str(request, "a"));
 			var rarity = call.State.Seed.UnitMaster(unit.MasterId).RarityId;
@@ -155,7 +155,7 @@ namespace GameServer
 			}
 			item.Count--;
 			unit.RegaliaSlots.Add(null);
-			return Map("a", new List<object> { UnitShape(call.State.Seed, unit) });
+			return Map("a", new List<object> { UnitShape(call.State.Seed, unit) }, "b", new List<object> { ItemsUpdateShape(new[] { item }) });
 		}
 
 		// RegaliaSellRequest: a RegaliaIds. RegaliaSellResponse: a Coin (gained), b RemoveRegaliaIds, c Updates.

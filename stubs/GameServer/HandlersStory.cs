@@ -27,7 +27,7 @@ namespace GameServer
 			}
 			item.Count -= story.UnlockCount;
 			player.UnlockedStoryIds.Add(story.Id);
-			return Map("a", ArchivedStories(call), "b", new List<object>());
+			return Map("a", ArchivedStories(call), "b", new List<object> { ItemsUpdateShape(new[] { item }) });
 		}
 
 		// ReadStoryRequest: a StoryId. ReadStoryResponse: a Story.

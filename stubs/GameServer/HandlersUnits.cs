@@ -119,7 +119,7 @@ namespace GameServer
 			}
 			unit.AwakeCount++;
 			unit.AwakeCountByItem++;
-			return Map("a", new List<object>(), "b", UnitShape(call.State.Seed, unit));
+			return Map("a", new List<object> { ItemsUpdateShape(new[] { call.Player.ItemOf("unit_exceed_limit_item", Int(request, "b")) }) }, "b", UnitShape(call.State.Seed, unit));
 		}
 
 		// WatchedUnitNewBadgeRequest: a UnitIds. Response: a UpdateUnits (badges off).
@@ -215,7 +215,7 @@ namespace GameServer
 				"a", UnitShape(call.State.Seed, unit),
 				"d", List(player.Parties, PartyShape),
 				"g", new List<object>(),
-				"h", new List<object> { UpdateInfoShape("coin", player.Coin) });
+				"h", new List<object> { UpdateInfoShape("coin", player.Coin), ItemsUpdateShape(evolution.Items.Select(i => player.ItemOf("evolution_material", i.Id))) });
 		}
 
 		// FetchPartiesRequest: a CachedPartyIds. FetchPartiesResponse: a Parties, b Units (their members).

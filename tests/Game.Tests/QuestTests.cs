@@ -233,6 +233,7 @@ namespace Game.Tests
 			Assert.Equal(3, Program.Find("Title/L2/WeekQuestAreaSelect[1]" + Week).transform.childCount);
 			Assert.Equal("あと15分", Labels("Title/L2/WeekQuestAreaSelect[1]" + Week, "timeLabel")[0]);
 			Assert.Equal(14, UserService.Instance.Player.UnlockQuestInformation.LastUnlockAreaId);
+			Assert.Equal(1, UserService.Instance.GetItemCount(ItemType.UnlockQuestItem, 1));
 		}
 
 		[Fact]

@@ -96,6 +96,7 @@ namespace Game.Tests
 			Assert.Equal(3, User.RegaliaMap["r2"].Level);
 			Assert.False(User.RegaliaMap.ContainsKey("r1"));
 			Assert.Equal(200, User.Player.Coin);
+			Assert.Equal("2", stones.transform.Find("numberLabel").GetComponent<UILabel>().text);
 
 			Program.Find(page + "regaliaList/grid").GetComponentsInChildren<RegaliaListRow>().First(r => r.target.Id == "r3").SendMessage("OnClick");
 			stones.transform.Find("plusButton").SendMessage("OnClick");
@@ -144,8 +145,7 @@ namespace Game.Tests
 
 			Run("tap Popup/Window/OKButton", "wait 1");
 			Tap(slots + "Regalia2");
-			Run("tap Popup/Window/OKButton", "wait 2");
-			Assert.Equal("解放アイテムが足りません。", Label("Popup/Window/Message"));
+			Assert.Equal("解放の証（★★★）を\n所持していません", Label("Popup/Window/Message"));
 			Assert.Equal(1, User.UnitMap["u6"].MaxRegaliaCount);
 		}
 

@@ -75,6 +75,7 @@ namespace Game.Tests
 			Assert.Equal("今日はお休み！", Label(Story + "/Window/Wood/Label"));
 			Assert.False(Active(Grid + "/5/lockSprite"));
 			Assert.True(Active(Grid + "/6/lockSprite"));
+			Assert.Equal(0, UserService.Instance.GetItemCount(ItemType.UnlockStoryItem, 1));
 
 			// The next story in the list is still locked: it is not offered to read on.
 			Run("tap " + Story, "wait 1");

@@ -152,6 +152,7 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "wait 5");
 			Assert.Equal(1102, User.UnitMap["u4"].MasterId);
 			Assert.Equal(500, User.Player.Coin);
+			Assert.Equal(1, User.GetItemCount(ItemType.EvolutionMaterial, 1));
 		}
 
 		[Fact]
@@ -296,7 +297,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AwakeningSpendsTheBookAndASecondTryWithoutOneFails()
+		public void AwakeningSpendsTheBookAndWithoutOneATapShowsTheUnit()
 		{
 			OpenUnitMenu("OnUnitListClick");
 			var book = User.ItemList.OfType<UnitExceedLimitItem>().First();
@@ -306,10 +307,11 @@ namespace Game.Tests
 			Assert.Equal("見習い騎士ルカを覚醒させますか？", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 3");
 			Assert.Equal(1, User.UnitMap["u4"].AwakeCount);
+			Assert.Equal(0, User.GetItemCount(book));
 
 			Tap("u6");
-			Run("tap Popup/Window/OKButton", "wait 2");
-			Assert.Equal("覚醒の書が足りません。", Label("Popup/Window/Message"));
+			Assert.False(Popup.Instance.IsOpen);
+			Assert.Equal("見習い騎士ルカ", Label("Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName"));
 			Assert.Equal(0, User.UnitMap["u6"].AwakeCount);
 		}
 

@@ -24,7 +24,7 @@ public partial class UserService {
 	}
 
 	/// <summary>
-	/// 増減したアイテム (数が 0 になったものも残す)
+	/// 増減したアイテム (数が 0 になったものも残す。持っているものは数を書き換え、それを持つ画面にも反映される)
 	/// </summary>
 	public void UpdateItemsFromResponses(List<API.ItemResponse> responses) {
 		if (responses == null) {
@@ -32,7 +32,13 @@ public partial class UserService {
 		}
 		foreach (var response in responses) {
 			var item = Item.Create(response);
-			ItemMap[item.SeqId] = item;
+			Item held;
+			if (ItemMap.TryGetValue(item.SeqId, out held)) {
+				held.Count = item.Count;
+				held.UsedCount = item.UsedCount;
+			} else {
+				ItemMap[item.SeqId] = item;
+			}
 		}
 	}
 
