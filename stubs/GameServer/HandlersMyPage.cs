@@ -285,7 +285,7 @@ namespace GameServer
 
 		// API.UpdateInfoResponse list: the player's values that these rewards change.
 		static List<object> UpdatesShape(Player p) {
-			return new List<object> { UpdateInfoShape("coin", p.Coin), UpdateInfoShape("free_gacha_point", p.FreeGachaPoint) };
+			return new List<object> { UpdateInfoShape("coin", p.Coin), UpdateInfoShape("free_gacha_point", p.FreeGachaPoint), UpdateInfoShape("wallet", WalletShape(p)) };
 		}
 	}
 }

@@ -58,7 +58,10 @@ namespace GameServer
 			return Map("a", List(call.Player.MarkBelongings().Units, u => UnitShape(call.State.Seed, u)));
 		}
 
-		// SellUnitsRequest: a UnitIds. SellUnitsResponse: b SellUnitIds, c SellingPrice, d Updates.
+		const int RealmMedalId = 2;
+
+		// SellUnitsRequest: a UnitIds. SellUnitsResponse: b SellUnitIds, c SellingPrice, d Updates (coin, and the realm medals:
+		// (rarity - 2) × (awakenings + 1) a unit of ★3 and up).
 		static Dictionary<string, object> SellUnits(Call call, Dictionary<string, object> request) {
 			var player = call.Player;
 			var units = RequestList(request, "a").Select(id => UnitOf(call, id as string)).Distinct().ToList();
@@ -75,9 +78,14 @@ namespace GameServer
 				var master = call.State.Seed.UnitMaster(u.MasterId);
 				return u.Level * master.RarityId * 100 + master.AddSellPrice;
 			});
+			var medals = units.Sum(u => Math.Max(call.State.Seed.UnitMaster(u.MasterId).RarityId - 2, 0) * (u.AwakeCount + 1));
 			player.Units.RemoveAll(units.Contains);
 			player.Coin += price;
-			return Map("b", units.Select(u => (object)u.Id).ToList(), "c", price, "d", new List<object> { UpdateInfoShape("coin", player.Coin) });
+			var updates = new List<object> { UpdateInfoShape("coin", player.Coin) };
+			if (medals > 0) {
+				updates.Add(ItemsUpdateShape(new[] { player.GiveItem("exchangeable_item", RealmMedalId, "レルムメダル", new Dictionary<string, object>(), medals) }));
+			}
+			return Map("b", units.Select(u => (object)u.Id).ToList(), "c", price, "d", updates);
 		}
 
 		// UpdatePlayerUnitRequest: a Type (1 leader, 2 helper), b UnitId. UpdatePlayerUnitResponse: a HelperUnit, b LeaderUnit.

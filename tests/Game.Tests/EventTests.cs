@@ -188,6 +188,7 @@ namespace Game.Tests
 			Assert.Equal("3/6", Label(Caravan + "/scoreSummary/countLabel"));
 			Assert.Equal("弓使いミナ×1", Label(Caravan + "/bonusSummary/nextBonusItemNameLabel"));
 			Assert.Equal("1,500", Label("Title/Game/headerObject/RightBG/Mira"));
+			Assert.Equal("56", Label("Title/Game/headerObject/RightBG/LunaStone"));
 			Assert.False(Program.Find(Caravan + "/bonusSummary/singleDeliveryButton").GetComponent<UIButton>().isEnabled);
 
 			Run("tap " + Caravan + "/information/gachaDetailButton", "wait 3");

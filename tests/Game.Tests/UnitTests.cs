@@ -76,11 +76,12 @@ namespace Game.Tests
 			Assert.Equal("1,300", Label(footer + "/Amount/Number"));
 
 			Run("tap " + footer + "/OK");
-			Assert.Contains("1,300ゼル", Label("Popup/Window/Message"));
+			Assert.Contains("1,300ゼルとメダル2枚", Label("Popup/Window/Message"));
 			Assert.Contains("★3以上のユニットが含まれています。", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 2");
 
 			Assert.Equal(2300, User.Player.Coin);
+			Assert.Equal(62, User.Player.MedalCount);
 			Assert.Equal("4/100", Label(List + "/countLabel"));
 			Assert.DoesNotContain(Items(), i => i.unit.Id == "u5" || i.unit.Id == "u6");
 			Assert.Equal("0 / 10", Label(footer + "/Pick/Number"));
