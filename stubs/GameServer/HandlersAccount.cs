@@ -118,6 +118,7 @@ namespace GameServer
 				"n", List(seed.Gachas, g => g.Id),
 				"o", false);
 			FriendBadge(player, badge);
+			GuildBadge(seed, player, badge);
 
 			var notifications = new List<object>();
 			if (player.Stamina < player.MaxStamina) {

@@ -54,11 +54,11 @@ namespace GameServer
 			badge["h"] = player.FriendApplications.Count(a => a.AppliedAt > player.FriendApplicationCheckedAt);
 		}
 
-		// FriendsRequest: a Count. FriendsResponse: a Friends (FriendResponse: a HelpedAt, b PlayerInformation).
+		// FriendsRequest: a Count. FriendsResponse: a Friends (FriendResponse: a HelpedAt (0: never), b PlayerInformation).
 		static Dictionary<string, object> Friends(Call call, Dictionary<string, object> request) {
 			int count = Int(request, "a");
 			var friends = call.State.FriendsOf(call.Player);
-			return Map("a", List(count > 0 ? friends.Take(count) : friends, f => Map("a", 0, "b", PlayerInformationShape(call.State.Seed, f))));
+			return Map("a", List(count > 0 ? friends.Take(count) : friends, f => Map("a", call.Player.HelpedAts.GetValueOrDefault(f.Id), "b", PlayerInformationShape(call.State.Seed, f))));
 		}
 
 		// FriendPendingApplicationsResponse: a PendingApplications (FriendApplicationResponse: a AppliedAt, b PlayerInformation).

@@ -79,6 +79,19 @@ namespace GameServer
 			return seed.Guilds.SelectMany(g => g.Subscriptions.Concat(g.Scouts)).Select(r => r.Id).DefaultIfEmpty(0).Max() + 1;
 		}
 
+		// The guild part of the common badge (BadgeResponse c, d, e, i, j, k): the invitations to the player, the members who joined
+		// the player's guild and its join applications (for a master or sub-master) since the player last listed them.
+		static void GuildBadge(Seed seed, Player player, Dictionary<string, object> badge) {
+			var guild = seed.GuildOf(player);
+			var self = guild == null ? null : guild.Member(player.Id);
+			badge["c"] = player.GuildInvitationCheckedAt;
+			badge["d"] = player.GuildMemberCheckedAt;
+			badge["e"] = player.GuildSubscriptionCheckedAt;
+			badge["i"] = seed.Guilds.Sum(g => g.Scouts.Count(s => s.UserId == player.Id && s.RequestedAt > player.GuildInvitationCheckedAt));
+			badge["j"] = guild == null ? 0 : guild.Members.Count(m => m != self && m.JoinedAt > player.GuildMemberCheckedAt);
+			badge["k"] = self == null || self.Role < GuildRole.SubMaster ? 0 : guild.Subscriptions.Count(s => s.RequestedAt > player.GuildSubscriptionCheckedAt);
+		}
+
 		static Dictionary<string, object> GuildListShape(Call call, IEnumerable<Guild> guilds) {
 			return Map("a", List(guilds, g => GuildShape(call.State.Seed, g)));
 		}
@@ -260,7 +273,7 @@ namespace GameServer
 			if (guild.Subscriptions.Any(s => s.UserId == player.Id)) {
 				throw new ApiError(400, "既に加入を申請しています");
 			}
-			guild.Subscriptions.Add(new GuildRequest { Id = NextRequestId(call.State.Seed), UserId = player.Id });
+			guild.Subscriptions.Add(new GuildRequest { Id = NextRequestId(call.State.Seed), UserId = player.Id, RequestedAt = State.Now() });
 			return Map("a", true);
 		}
 
@@ -295,6 +308,7 @@ namespace GameServer
 		static Dictionary<string, object> GuildInvitationList(Call call, Dictionary<string, object> request) {
 			var player = GuildCaller(call);
 			var seed = call.State.Seed;
+			player.GuildInvitationCheckedAt = State.Now();
 			return Map("a", seed.Guilds.SelectMany(g => g.Scouts.Where(s => s.UserId == player.Id)
 				.Select(s => (object)Map("a", GuildShape(seed, g), "b", s.Id))).ToList());
 		}
@@ -362,10 +376,14 @@ namespace GameServer
 			return Map("a", true, "b", new List<object> { UpdateInfoShape("guild_joinable_at", player.GuildJoinableAt) });
 		}
 
-		// GuildMembersRequest: a Id. GuildMembersResponse: a Members.
+		// GuildMembersRequest: a Id. GuildMembersResponse: a Members. Listing the own guild's sees its new members.
 		static Dictionary<string, object> GuildMembers(Call call, Dictionary<string, object> request) {
-			GuildCaller(call);
-			return Map("a", List(FindGuild(call, Int(request, "a")).Members, m => GuildMemberShape(call.State.Seed, m)));
+			var player = GuildCaller(call);
+			var guild = FindGuild(call, Int(request, "a"));
+			if (guild == call.State.Seed.GuildOf(player)) {
+				player.GuildMemberCheckedAt = State.Now();
+			}
+			return Map("a", List(guild.Members, m => GuildMemberShape(call.State.Seed, m)));
 		}
 
 		// GuildChangeMasterRequest: a UserId. GuildChangeMasterResponse: a Guild, b Members. The old master becomes a member.
@@ -409,6 +427,7 @@ namespace GameServer
 		static Dictionary<string, object> GuildSubscriptionList(Call call, Dictionary<string, object> request) {
 			var guild = OwnGuild(call, GuildRole.SubMaster);
 			var seed = call.State.Seed;
+			call.Player.GuildSubscriptionCheckedAt = State.Now();
 			return Map("a", List(guild.Subscriptions, s => Map("a", s.Id, "b", GuildPlayerShape(seed, seed.FindGuildPlayer(s.UserId)))));
 		}
 
@@ -497,7 +516,7 @@ namespace GameServer
 			if (guild.Scouts.Any(s => s.UserId == target.Id)) {
 				throw new ApiError(400, "このプレイヤーは既にスカウトしています");
 			}
-			guild.Scouts.Add(new GuildRequest { Id = NextRequestId(seed), UserId = target.Id });
+			guild.Scouts.Add(new GuildRequest { Id = NextRequestId(seed), UserId = target.Id, RequestedAt = State.Now() });
 			return Map("a", true);
 		}
 

@@ -9,7 +9,7 @@ namespace GameServer
 	{
 		static readonly Random Dice = new Random();
 
-		// QuestStartRequest: b GameType, h QuestId (companions and party are the client's business here).
+		// QuestStartRequest: a CompanionIds (a friend among them has helped now), b GameType, h QuestId (the party is the client's business here).
 		// QuestStartResponse: a Ailments, b DropItems, c Enemies, d FeverMode, e HelpedAt, f MultiUsers, h QuestSessionId,
 		// j Updates, k Waves, l BattleRegulation (the guard's windows and damage cuts by result), n BattleStage. The AP is halved
 		// by a running campaign for the chapter's type. The fever mode (super fever 2, fever 1, none 0) is cast by the quest's
@@ -32,6 +32,9 @@ namespace GameServer
 			var session = new QuestSession { Id = Guid.NewGuid().ToString("N"), QuestId = questId, GameType = Int(request, "b") };
 			player.QuestSessions.RemoveAll(s => s.GameType == session.GameType);
 			player.QuestSessions.Add(session);
+			foreach (var friend in call.State.FriendsOf(player).Where(f => RequestList(request, "a").Contains(f.Id))) {
+				player.HelpedAts[friend.Id] = State.Now();
+			}
 
 			double feverDice = Dice.NextDouble();
 			int fever = feverDice < battle.SuperFeverRate ? 2 : feverDice < battle.SuperFeverRate + battle.FeverRate ? 1 : 0;

@@ -64,6 +64,8 @@ namespace GameServer
 		public List<string> FriendIds = new List<string>();
 		public List<FriendApplication> FriendApplications = new List<FriendApplication>();
 		public int FriendApplicationCheckedAt;
+		// When the player last started a quest with each friend as its helper (friend id -> time).
+		public Dictionary<string, int> HelpedAts = new Dictionary<string, int>();
 	}
 
 	public sealed class FriendApplication

@@ -41,6 +41,10 @@ namespace GameServer
 		public int ContributionAmount;
 		public int PlayStyle;
 		public bool WaitingScout;
+		// When the player last listed the invitations, the guild's members and its join applications (the badges count what came after).
+		public int GuildInvitationCheckedAt;
+		public int GuildMemberCheckedAt;
+		public int GuildSubscriptionCheckedAt;
 	}
 
 	public sealed class Guild
@@ -104,6 +108,7 @@ namespace GameServer
 	{
 		public int Id;
 		public string UserId;
+		public int RequestedAt;
 	}
 
 	public sealed class GuildFacilityMaster

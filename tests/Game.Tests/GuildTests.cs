@@ -124,6 +124,7 @@ namespace Game.Tests
 		public void InvitationsAreDeclinedOrAccepted()
 		{
 			OpenGuild(Solo);
+			Assert.Equal("2", Label(Select + "/GuildSelect/List/Scroll View/Grid/4/Button/CommonBadge/Badge/Label"));
 			Run("send " + Select + " OnGuildScoutListTap", "wait 3");
 			Assert.Equal(new[] { "星屑の旅団", "紅蓮の牙" }, Texts(Invitations, "GuildName"));
 

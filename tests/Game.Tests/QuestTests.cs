@@ -89,6 +89,8 @@ namespace Game.Tests
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(15, UserService.Instance.Player.CurrentStamina);
 			Assert.Equal(11, UserService.Instance.ChallengingQuest.questId);
+			GameFixture.Wait(UserService.Instance.PrepareFriends());
+			Assert.Equal(System.DateTime.Today, UserService.Instance.Friends.First(f => f.Name == "アリス").HelpedAt.Date);
 		}
 
 		// Sends one request of the game's API and waits for the answer.
