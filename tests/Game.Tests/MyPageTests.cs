@@ -105,7 +105,7 @@ namespace Game.Tests
 		public void PresentsAreReceivedOneOrAllAndLeaveTheBox()
 		{
 			OpenMyPage();
-			Assert.Equal("4", Label(Home + "/Present/CommonBadge/Badge/Label"));
+			Assert.Equal("5", Label(Home + "/Present/CommonBadge/Badge/Label"));
 			Run("send Title/Game OnPresentClick", "wait 2");
 			var titles = Program.Find(Presents + "/grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "TitleLabel").Select(l => l.text);
 			Assert.Equal(new[] { "ミラ x 1,000", "聖女セシリア x 1", "コールチケット x 2", "ルナストーン x 50", "ミラ x 5,000" }, titles);
@@ -128,6 +128,7 @@ namespace Game.Tests
 			Assert.Equal(5, Program.Find(Presents + "/grid").transform.childCount);
 			Run("back", "wait 1");
 			Assert.False(Active(Presents));
+			Assert.False(Active(Home + "/Present/CommonBadge"));
 		}
 	
 		[Fact]

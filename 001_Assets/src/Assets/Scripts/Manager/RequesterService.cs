@@ -1,15 +1,27 @@
+using System;
 using System.Collections.Generic;
-using Promises;
 
 /// <summary>
 /// 通信の共通リクエストを管理する
 /// </summary>
 public class RequesterService : SingletonMonoBehaviour<RequesterService> {
 	public class CommonRequest {
+		private readonly List<Action<API.Response>> callbacks = new List<Action<API.Response>>();
+
 		public API.Request Request { get; set; }
-		public Deferred<API.Response> Deferred { get; set; }
 		public bool IsOnce { get; set; }
-		public bool IsAnswered { get; set; }
+
+		/// <summary>
+		/// 返答のたびに呼ぶ
+		/// </summary>
+		public CommonRequest Done(Action<API.Response> callback) {
+			callbacks.Add(callback);
+			return this;
+		}
+
+		public void Answer(API.Response response) {
+			callbacks.ForEach(callback => callback(response));
+		}
 	}
 
 	private readonly List<CommonRequest> commonRequests = new List<CommonRequest>();
@@ -17,15 +29,14 @@ public class RequesterService : SingletonMonoBehaviour<RequesterService> {
 	/// <summary>
 	/// 通信のたびに同送するリクエストを登録する (同じエンドポイントは置き換え)
 	/// </summary>
-	public Promise<API.Response> RegisterCommonRequest(API.Request request, bool isOnce = false) {
+	public CommonRequest RegisterCommonRequest(API.Request request, bool isOnce = false) {
 		commonRequests.RemoveAll(common => common.Request.Endpoint == request.Endpoint);
 		var commonRequest = new CommonRequest {
 			Request  = request,
-			Deferred = new Deferred<API.Response>(),
 			IsOnce   = isOnce
 		};
 		commonRequests.Add(commonRequest);
-		return commonRequest.Deferred.Promise();
+		return commonRequest;
 	}
 
 	public List<CommonRequest> CommonRequests {
@@ -36,14 +47,8 @@ public class RequesterService : SingletonMonoBehaviour<RequesterService> {
 		if (commonRequest.IsOnce) {
 			commonRequests.Remove(commonRequest);
 		}
-		if (commonRequest.IsAnswered) {
-			return;
-		}
-		commonRequest.IsAnswered = true;
-		if (response is API.ErrorResponse) {
-			commonRequest.Deferred.Reject(response);
-		} else {
-			commonRequest.Deferred.Resolve(response);
+		if (!(response is API.ErrorResponse)) {
+			commonRequest.Answer(response);
 		}
 	}
 }
