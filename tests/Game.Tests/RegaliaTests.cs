@@ -144,6 +144,7 @@ namespace Game.Tests
 			Assert.Equal(1, User.UnitMap["u6"].MaxRegaliaCount);
 
 			Run("tap Popup/Window/OKButton", "wait 1");
+			Assert.Equal("未装備", Label(slots + "Regalia1/titleLabel"));
 			Tap(slots + "Regalia2");
 			Assert.Equal("解放の証（★★★）を\n所持していません", Label("Popup/Window/Message"));
 			Assert.Equal(1, User.UnitMap["u6"].MaxRegaliaCount);

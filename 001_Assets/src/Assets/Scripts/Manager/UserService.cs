@@ -217,7 +217,12 @@ public partial class UserService : SingletonMonoBehaviour<UserService> {
 			return;
 		}
 		foreach (var response in responses) {
-			UnitMap[response.Id] = Hero.Create(response);
+			Unit unit;
+			if (UnitMap.TryGetValue(response.Id, out unit)) {
+				unit.CopyFrom(Hero.Create(response));
+			} else {
+				UnitMap[response.Id] = Hero.Create(response);
+			}
 		}
 		RelinkUnits();
 	}

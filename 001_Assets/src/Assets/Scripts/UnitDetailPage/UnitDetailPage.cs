@@ -25,15 +25,6 @@ public class UnitDetailPage : UnitDetailPageBase {
         Prepare(unit, DetailType.Normal);
     }
 
-    protected override void OnResume()
-    {
-        Unit updated;
-        if (SingletonMonoBehaviour<UserService>.Instance.UnitMap.TryGetValue(unit.Id, out updated))
-        {
-            unit = updated;
-        }
-    }
-
     public void LongTapPrepare(Unit unit, bool isEditable = false)
     {
         this.isEditable = isEditable;

@@ -215,6 +215,14 @@ public class Unit
 	public Unit(Unit unit)
 		: this()
 	{
+		CopyFrom(unit);
+	}
+
+	/// <summary>
+	/// 別のユニットの内容にする(このユニットを持つ画面にもそのまま反映される).
+	/// </summary>
+	public void CopyFrom(Unit unit)
+	{
 		Id = unit.Id;
 		Type = unit.Type;
 		Status = unit.Status;
@@ -263,6 +271,7 @@ public class Unit
 		DefenceBonus = unit.DefenceBonus;
 		DropItem = unit.DropItem;
 		IsShowRareEffect = unit.IsShowRareEffect;
+		regalias = null;
 	}
 
 	void ApplyParameter(Parameter parameter)
