@@ -89,6 +89,8 @@ namespace Game.Tests
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.Equal(15, UserService.Instance.Player.CurrentStamina);
 			Assert.Equal(11, UserService.Instance.ChallengingQuest.questId);
+			GameFixture.Wait(UserService.Instance.PrepareFriends());
+			Assert.Equal(System.DateTime.Today, UserService.Instance.Friends.First(f => f.Name == "アリス").HelpedAt.Date);
 		}
 
 		// Sends one request of the game's API and waits for the answer.
@@ -233,6 +235,7 @@ namespace Game.Tests
 			Assert.Equal(3, Program.Find("Title/L2/WeekQuestAreaSelect" + Week).transform.childCount);
 			Assert.Equal("あと15分", Labels("Title/L2/WeekQuestAreaSelect" + Week, "timeLabel")[0]);
 			Assert.Equal(14, UserService.Instance.Player.UnlockQuestInformation.LastUnlockAreaId);
+			Assert.Equal(1, UserService.Instance.GetItemCount(ItemType.UnlockQuestItem, 1));
 		}
 
 		[Fact]

@@ -78,11 +78,12 @@ namespace Game.Tests
 			Assert.Equal("1,300", Label(footer + "/Amount/Number"));
 
 			Run("tap " + footer + "/OK");
-			Assert.Contains("1,300ゼル", Label("Popup/Window/Message"));
+			Assert.Contains("1,300ゼルとメダル2枚", Label("Popup/Window/Message"));
 			Assert.Contains("★3以上のユニットが含まれています。", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 2");
 
 			Assert.Equal(2300, User.Player.Coin);
+			Assert.Equal(62, User.Player.MedalCount);
 			Assert.Equal("4/100", Label(List + "/countLabel"));
 			Assert.DoesNotContain(Items(), i => i.unit.Id == "u5" || i.unit.Id == "u6");
 			Assert.Equal("0 / 10", Label(footer + "/Pick/Number"));
@@ -150,6 +151,7 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "wait 5");
 			Assert.Equal(1102, User.UnitMap["u4"].MasterId);
 			Assert.Equal(500, User.Player.Coin);
+			Assert.Equal(1, User.GetItemCount(ItemType.EvolutionMaterial, 1));
 		}
 
 		[Fact]
@@ -294,7 +296,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AwakeningSpendsTheBookAndASecondTryWithoutOneFails()
+		public void AwakeningSpendsTheBookAndWithoutOneATapShowsTheUnit()
 		{
 			OpenUnitMenu("OnUnitListClick");
 			var book = User.ItemList.OfType<UnitExceedLimitItem>().First();
@@ -304,10 +306,11 @@ namespace Game.Tests
 			Assert.Equal("見習い騎士ルカを覚醒させますか？", Label("Popup/Window/Message"));
 			Run("tap Popup/Window/OKButton", "wait 3");
 			Assert.Equal(1, User.UnitMap["u4"].AwakeCount);
+			Assert.Equal(0, User.GetItemCount(book));
 
 			Tap("u6");
-			Run("tap Popup/Window/OKButton", "wait 2");
-			Assert.Equal("覚醒の書が足りません。", Label("Popup/Window/Message"));
+			Assert.False(Popup.Instance.IsOpen);
+			Assert.Equal("見習い騎士ルカ", Label("Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName"));
 			Assert.Equal(0, User.UnitMap["u6"].AwakeCount);
 		}
 
