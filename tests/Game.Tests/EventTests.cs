@@ -69,6 +69,11 @@ namespace Game.Tests
 
 			Run("tap " + RankingList + "/0001/button", "wait 3");
 			Assert.Equal("リオ", Label("Title/L2/PlayerInformationPanel/PlayerInformation/RightCategory/FriendDetail/Name/Text"));
+
+			// Back to the top, then the rankings again: their first page anew.
+			Run("back", "back", "tap " + Top + "/rankingSummary/rankingButton", "wait 3");
+			Assert.Equal(new[] { "ケン", "キャロル", "デイブ", "エレン", "ローラン" }, Column(RankingList, "nameLabel"));
+			Assert.Equal("未参加", Label(Ranking + "/selfRankingItem/rankingLabel"));
 		}
 
 		[Fact]

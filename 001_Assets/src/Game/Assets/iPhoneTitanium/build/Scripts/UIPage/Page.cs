@@ -599,6 +599,7 @@ public class Page : MonoBehaviour
     {
         var previous = current;
         current = this;
+        IsBackTransition = false;
         gameObject.SetActive(true);
 
         if (previous != null && previous != this && !previous.gameObject.activeSelf && !stack.Contains(previous))
