@@ -104,6 +104,8 @@ namespace Game.Tests
 			Assert.False(Active("Title/L5/EventQuestResultPopup"));
 			Assert.True(Active("Title/L2/StageSelect/StageListAnchor"));
 			Assert.Equal(50, UserService.Instance.GetEventById(2).UserData.Point);
+			Run("back", "wait 2");
+			Assert.Equal(new[] { "祭典祭りの広場", "収穫実りの森" }, Column(Areas, "nameLabel"));
 		}
 
 		// The auto battle to its clear, then the quest result's pages and the friend popup, up to the event's own popup.

@@ -608,11 +608,16 @@ public class Page : MonoBehaviour
         }
     }
 
+    // 同じオブジェクトの別のページが表示中・履歴にあれば、オブジェクトは残す
     public void Disable()
     {
-        gameObject.SetActive(false);
+        var pages = GetComponents<Page>();
+        if (!pages.Any(page => page != this && page == current))
+        {
+            gameObject.SetActive(false);
+        }
 
-        if (current != this && !stack.Contains(this))
+        if (!pages.Any(page => page == current || stack.Contains(page)))
         {
             Destroy(gameObject);
         }
