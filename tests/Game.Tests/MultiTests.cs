@@ -128,6 +128,7 @@ namespace Game.Tests
 			// The seed's rooms have no Photon room: joining one is refused.
 			Tap(Rooms + "List/Scroll View/Grid/MultiRoomListItem(Clone)");
 			Assert.StartsWith("ルームが見つかりませんでした。", Ui.Label("Popup/Window/Message"));
+			Assert.False(Ui.Active(Lobby));
 		}
 
 		// The host's room for two (or three), made from the settings popup; its id.

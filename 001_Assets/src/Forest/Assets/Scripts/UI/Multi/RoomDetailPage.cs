@@ -82,6 +82,9 @@ public class RoomDetailPage : ObservablePage {
 	}
 
 	private System.Collections.IEnumerator EnterRoomAsCoroutine() {
+		// 入れずに戻る時にロビーから戻れるよう、ロビーが表示中のページになるのを待つ
+		yield return null;
+
 		PhotonNetwork.player.name = RoomModel.LocalUserId;
 		if (!PhotonNetwork.connected) {
 			PhotonNetwork.ConnectUsingSettings(Setting.Instance.PhotonClientVersion);
