@@ -239,19 +239,24 @@ namespace Game.Tests
 			OpenMenu(null);
 			var menuButton = Program.Find(Menu).transform.Find("list/PictorialBook").GetComponent<UIButton>();
 			EventDelegate.Set(menuButton.onClick, new EventDelegate(Program.Find(Menu).GetComponent<MenuPage>(), "OnAlbumTap"));
-			Run("tap " + Menu + "/list/PictorialBook", "wait 3", "send " + Album + " OnMonsterAlbumClick", "wait 3");
+			Run("tap " + Menu + "/list/PictorialBook", "wait 3", "send " + Album + " OnUnitAlbumClick", "wait 3");
 			var grid = Program.Find(Album).transform.Find("Tween/Animation/Page1/Scroll View/Grid");
+			Assert.Equal(game.Server.State.Seed.UnitMasters.Count, grid.childCount);
+			Assert.True(grid.Find("1001").GetComponent<UIButton>().isEnabled);
+			Assert.False(grid.Find("1004").GetComponent<UIButton>().isEnabled);
+			Assert.Equal("No." + (game.Server.State.Seed.UnitMasters.Count(m => m.Id < 1004) + 1).ToString("D3"), grid.Find("1004/Number").GetComponent<UILabel>().text);
+			grid.Find("1001").SendMessage("OnClick");
+			Run("wait 3");
+			Assert.Equal("剣士レオン", Label("Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName"));
+
+			// The monster album after the unit album: its own title, list and detail.
+			Run("send Title/Game OnBackTap", "wait 3", "send Title/Game OnBackTap", "wait 3", "send " + Album + " OnMonsterAlbumClick", "wait 3");
+			Assert.Equal("モンスター図鑑", Label("Title/L3/SubHeaderPanel/SubHeader/Label"));
 			Assert.False(grid.Find("2002").GetComponent<UIButton>().isEnabled);
 			grid.Find("2001").SendMessage("OnClick");
 			Run("wait 3");
 			Assert.Equal("スライム", Label("Title/L2/EnemyDetail/Tween/Detail/Name"));
 			Assert.Equal("No.001", Label("Title/L2/EnemyDetail/Tween/Detail/Number"));
-
-			Run("send Title/Game OnBackTap", "wait 3", "send Title/Game OnBackTap", "wait 3", "send " + Album + " OnUnitAlbumClick", "wait 3");
-			Assert.Equal(game.Server.State.Seed.UnitMasters.Count, grid.childCount);
-			Assert.True(grid.Find("1001").GetComponent<UIButton>().isEnabled);
-			Assert.False(grid.Find("1004").GetComponent<UIButton>().isEnabled);
-			Assert.Equal("No." + (game.Server.State.Seed.UnitMasters.Count(m => m.Id < 1004) + 1).ToString("D3"), grid.Find("1004/Number").GetComponent<UILabel>().text);
 		}
 	
 		[Fact]

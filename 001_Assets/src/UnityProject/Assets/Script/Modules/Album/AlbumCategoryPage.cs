@@ -67,7 +67,7 @@ public class AlbumCategoryPage : AlbumPageBase
 		Page.stack.Push(this);
 		Teardown();
 		Album.ContentType contentType = Album.ContentType.Unit;
-		GetComponent<UnitAlbumPage>().Prepare(contentType);
+		GetComponent<AlbumPage>().Prepare(contentType);
 	}
 
 	public void OnMonsterAlbumClick()

@@ -93,13 +93,19 @@ public class AlbumPage : AlbumPageBase
 	}
 
 	/// <summary>
-	/// 項目が押された時(手に入れた項目だけ)。モンスターは詳細ページを開く
+	/// 項目が押された時(手に入れた項目だけ)。ユニット・モンスターの詳細ページを開く
 	/// </summary>
 	public virtual void OnListItemClick(GameObject listItemObject)
 	{
 		Page.stack.Push(Page.current);
 		Teardown();
 		var anchor = new Page.Anchor(0, 0, 0, 0);
+		if (contentType == Album.ContentType.Unit)
+		{
+			var unit = album.Contents.Find(content => content.Id == int.Parse(listItemObject.name)).AlbumUnit;
+			Page.PreparePrefab("Units/Prefabs", "UnitDetail", Page.manager.L2Object, anchor, false).GetComponent<UnitDetailPage>().PrepareAlbum(unit, GetUnlockedUnitList());
+			return;
+		}
 		var detailTransform = Page.PreparePrefab("OtherMenu/Prefabs/PictureBook/Enemy", "EnemyDetail", Page.manager.L2Object, anchor, false);
 		detailTransform.GetComponent<MonsterDetailPage>().PrepareAlbum(int.Parse(listItemObject.name));
 	}
