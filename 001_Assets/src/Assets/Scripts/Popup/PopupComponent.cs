@@ -95,9 +95,14 @@ public class PopupComponent : MonoBehaviour {
 		return deferred;
 	}
 
-	public void Close() {
+	/// <summary>
+	/// 閉じる。閉じ終わるとPromiseが解決する
+	/// </summary>
+	public Promise Close() {
+		var deferred = new Deferred();
 		if (!IsOpen) {
-			return;
+			deferred.Resolve();
+			return deferred;
 		}
 		IsOpen = false;
 		UnregisterBackKey();
@@ -111,6 +116,8 @@ public class PopupComponent : MonoBehaviour {
 		if (onClose != null) {
 			onClose.OnNext(UniRx.Unit.Default);
 		}
+		deferred.Resolve();
+		return deferred;
 	}
 
 	/// <summary>

@@ -28,8 +28,8 @@ public class RegaliaSelectPopup : PopupComponent
 
 	protected override void PrepareOnce()
 	{
-		cancelButton.SetOnClick(Close);
-		SetBackKey(Close);
+		cancelButton.SetOnClick(() => Close());
+		SetBackKey(() => Close());
 
 		OnPrepareAsObservable().Subscribe(_ => {
 			messageLabel.text = string.Format("{0}を装備する枠を選んでください", regalia.TitleLabel());

@@ -212,9 +212,10 @@ public class StartDashAchievementPopup : PopupComponent
 		{
 			yield return new WaitForSeconds(OPEN_REVIEW_POPUP_INTERVAL);
 			SoundEffect.PlaySE(SingletonMonoBehaviour<AudioService>.Instance, SoundEffect.Key.Cancel);
-			Close();
-			var reviewPopup = PreparePopupPrefab<ReviewPopup>("Common/Prefabs", "ReviewPopup");
-			reviewPopup.Open();
+			Close().Done(() => {
+				var reviewPopup = PreparePopupPrefab<ReviewPopup>("Common/Prefabs", "ReviewPopup");
+				reviewPopup.Open();
+			});
 		}
 		
 		InvisibleOverlay.Instance.Hide();
