@@ -12,7 +12,7 @@ public class GuildBattleController : AppController
 
 	public GuildBattleManager Manager {
 		get {
-			if(manager == null) manager = GameObject.Find("/GuildBattle/GuildBattleManager").GetComponent<GuildBattleManager>();
+			if(manager == null) manager = SingletonMonoBehaviour<GuildBattleManager>.Instance;
 			return manager;
 		}
 	}
@@ -22,6 +22,8 @@ public class GuildBattleController : AppController
 		SingletonMonoBehaviour<PerformanceService>.Instance.WasteEnergy(this);
 		SingletonMonoBehaviour<ResourceService>.Instance.AddLoadLevel(ResourceLoadLevel.GuildBattle);
 		SceneManager.LoadScene("GuildBattle", LoadSceneMode.Additive);
+		// 読み込んだシーンにGuildBattleManagerを置く(Managerはシングルトンとして見つける)
+		Observable.NextFrame().Subscribe(_ => GameObject.Find("/GuildBattle/GuildBattleManager").GetComponent<GuildBattleManager>());
 
 		completion.Invoke(true);
 	}
