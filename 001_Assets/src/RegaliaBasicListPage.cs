@@ -47,7 +47,7 @@ public class RegaliaBasicListPage : ObservablePage
 
 			RegaliaSortPopup.FilterSetting.Load();
 			this.sortSetting.Load();
-			((Page)this).UseSortButton(this.sortSetting.SortByLabel, OnClickSort);
+			Page.SortButtonLabel.text = this.sortSetting.SortByLabel;
             this.regalias = SingletonMonoBehaviour<UserService>.Instance.RegaliaMap.Values
                 .Where(regalia => this.builder.IsVisible(regalia) && this.builder.IsFiltered(regalia))
                 .ToList();
@@ -151,7 +151,7 @@ public class RegaliaBasicListPage : ObservablePage
 
 	void SortItemList()
 	{
-		((Page)this).UseSortButton(this.sortSetting.SortByLabel, OnClickSort);
+		Page.SortButtonLabel.text = this.sortSetting.SortByLabel;
 		this.itemPool.ItemList.Sort((a, b) => { return this.sortSetting.Compare(a.target, b.target); } );
 		this.UpdateItemList();
 	}

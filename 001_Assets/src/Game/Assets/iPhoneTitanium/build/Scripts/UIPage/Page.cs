@@ -42,6 +42,9 @@ public class Page : MonoBehaviour
 
     private static int lastQuestChapterId = 1;
 
+    // 並び替えボタンのラベルが今どのページの文字か(ページが直接書いた文字はそのページの間残す)
+    private static Page sortLabelPage;
+
     public enum HeaderPosition
     {
         Visible,
@@ -934,6 +937,11 @@ public class Page : MonoBehaviour
     {
         sortButtonText = text;
         this.onSortButtonClick = onSortButtonClick;
+        if (manager != null)
+        {
+            SortButtonLabel.text = text ?? string.Empty;
+            sortLabelPage = this;
+        }
         UpdateNavigationPanelsIfCurrent();
     }
 
@@ -1047,7 +1055,11 @@ public class Page : MonoBehaviour
             SortButton.gameObject.SetActive(onSortButtonClick != null);
             if (onSortButtonClick != null)
             {
-                SortButtonLabel.text = sortButtonText ?? string.Empty;
+                if (sortLabelPage != this)
+                {
+                    SortButtonLabel.text = sortButtonText ?? string.Empty;
+                    sortLabelPage = this;
+                }
                 var onSort = onSortButtonClick;
                 EventDelegate.Set(SortButton.onClick, () => onSort());
             }
