@@ -35,7 +35,7 @@ public class DataDownloadPage : ObservablePage
 				foreach (var charactorId in MAIN_CHARACTOR_ILLUST_IDS)
 				{
 					SingletonMonoBehaviour<ResourceService>.Instance.WillFetch(
-						Unit.GetIllustAssetBundlePath(UnitType.Hero, int.Parse(charactorId))
+						Unit.GetIllustAssetBundlePath(UnitType.Hero, charactorId)
 					);
 				}
 			});
@@ -70,7 +70,7 @@ public class DataDownloadPage : ObservablePage
 		{
 			this.sprites[i].sprite2D =
 				SingletonMonoBehaviour<ResourceService>.Instance.LoadSprite(
-					Unit.GetIllustAssetBundlePath(UnitType.Hero, int.Parse(MAIN_CHARACTOR_ILLUST_IDS[i]))
+					Unit.GetIllustAssetBundlePath(UnitType.Hero, MAIN_CHARACTOR_ILLUST_IDS[i])
 				);
 		}
 	}

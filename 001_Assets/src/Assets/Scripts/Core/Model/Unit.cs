@@ -906,6 +906,11 @@ public class Unit
 
 	public static string GetIllustAssetBundlePath(UnitType type, int masterId)
 	{
+		return GetIllustAssetBundlePath(type, masterId.ToString());
+	}
+
+	public static string GetIllustAssetBundlePath(UnitType type, string masterId)
+	{
 		return string.Format("{0}/Illust/{1}", GetAssetFolder(type), masterId).ToLower();
 	}
 
