@@ -188,6 +188,20 @@ namespace Game.Tests
 			Assert.Equal(new[] { "雑談ルーム", "剣士レオンの部屋", "王国の広場" }, new[] { 3, 4, 5 }.Select(i => rooms[i].Topic.Name));
 			Assert.Equal(new[] { true, false, false }, new[] { 3, 4, 5 }.Select(i => rooms[i].IsMute));
 		}
+
+		[Fact]
+		public void ARoomOpenedUnderTheRoomsGuideLeavesNoWindowOnceItIsTapped()
+		{
+			game.StartNewPlayer();
+			// None of the individual tutorials seen on this device (other tests mark them in the process's default map).
+			PrefsUtil.Instance.Set("IndividualTutorialData", new System.Collections.Generic.Dictionary<string, bool>());
+			Run("send Title/Game OnTopicListClick", "wait 3");
+			Assert.Equal("ルームでは他のプレイヤーと話せるよ。", Label("Title/MessageWindow/Window(Clone)/messageLabel"));
+			OpenRoom(0);
+			Run("send Title/MessageWindow OnTap", "send Title/MessageWindow OnTap", "wait 1");
+			Assert.Null(Program.Find("Title/MessageWindow/Window(Clone)"));
+			Assert.True(IndividualTutorialData.IsAchieved(IndividualTutorialData.HashKey.LogTutorial));
+		}
 	
 		// The my page's chat room (its log button); the room panel's prefab starts on its first tab.
 		static void OpenUserChatRoom()

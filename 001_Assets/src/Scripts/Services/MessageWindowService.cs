@@ -85,6 +85,10 @@ public class MessageWindowService : SingletonMonoBehaviour<MessageWindowService>
   }
 
   public IObservable<UniRx.Unit> Play(List<API.SimpleMessageParagraphResponse> paragraphs, MessageWindowPosition position) {
+    // wait for the shown message to end.
+    if (this.window != null) {
+      return Observable.EveryUpdate().First(_ => this.window == null).SelectMany(_ => this.Play(paragraphs, position));
+    }
     return Observable.Create<UniRx.Unit>((observer) => {
       // create window instance.
       var obj = NGUITools.AddChild(this.gameObject, this.WindowPrefab);
