@@ -70,6 +70,11 @@ namespace Game.Tests
 
 			Run("tap " + RankingList + "/0001/button", "wait 3");
 			Assert.Equal("リオ", Label("Title/L2/PlayerInformationPanel/PlayerInformation/RightCategory/FriendDetail/Name/Text"));
+
+			// Back to the top, then the rankings again: their first page anew.
+			Run("back", "back", "tap " + Top + "/rankingSummary/rankingButton", "wait 3");
+			Assert.Equal(new[] { "ケン", "キャロル", "デイブ", "エレン", "ローラン" }, Column(RankingList, "nameLabel"));
+			Assert.Equal("未参加", Label(Ranking + "/selfRankingItem/rankingLabel"));
 		}
 
 		[Fact]
@@ -99,6 +104,8 @@ namespace Game.Tests
 			Assert.False(Active("Title/L5/EventQuestResultPopup"));
 			Assert.True(Active("Title/L2/StageSelect/StageListAnchor"));
 			Assert.Equal(50, UserService.Instance.GetEventById(2).UserData.Point);
+			Run("back", "wait 2");
+			Assert.Equal(new[] { "祭典祭りの広場", "収穫実りの森" }, Column(Areas, "nameLabel"));
 		}
 
 		// From an event's top (through its area list when it has several) to the battle of a quest of its first area, the difficulty by its place.

@@ -144,6 +144,7 @@ namespace Game.Tests
 			// The seed's rooms have no Photon room: joining one is refused.
 			Tap(Grid + "/MultiRoomListItem(Clone)");
 			Assert.StartsWith("ルームが見つかりませんでした。", Ui.Label("Popup/Window/Message"));
+			Assert.False(Ui.Active(Lobby));
 		}
 
 		// The host's room for two, made from the settings popup, which the guest finds in its room search and joins; the room's id.

@@ -42,6 +42,9 @@ public class Page : MonoBehaviour
 
     private static int lastQuestChapterId = 1;
 
+    // 並び替えボタンのラベルが今どのページの文字か(ページが直接書いた文字はそのページの間残す)
+    private static Page sortLabelPage;
+
     public enum HeaderPosition
     {
         Visible,
@@ -599,6 +602,7 @@ public class Page : MonoBehaviour
     {
         var previous = current;
         current = this;
+        IsBackTransition = false;
         gameObject.SetActive(true);
 
         if (previous != null && previous != this && !previous.gameObject.activeSelf && !stack.Contains(previous))
@@ -607,11 +611,16 @@ public class Page : MonoBehaviour
         }
     }
 
+    // 同じオブジェクトの別のページが表示中・履歴にあれば、オブジェクトは残す
     public void Disable()
     {
-        gameObject.SetActive(false);
+        var pages = GetComponents<Page>();
+        if (!pages.Any(page => page != this && page == current))
+        {
+            gameObject.SetActive(false);
+        }
 
-        if (current != this && !stack.Contains(this))
+        if (!pages.Any(page => page == current || stack.Contains(page)))
         {
             Destroy(gameObject);
         }
@@ -928,6 +937,11 @@ public class Page : MonoBehaviour
     {
         sortButtonText = text;
         this.onSortButtonClick = onSortButtonClick;
+        if (manager != null)
+        {
+            SortButtonLabel.text = text ?? string.Empty;
+            sortLabelPage = this;
+        }
         UpdateNavigationPanelsIfCurrent();
     }
 
@@ -1041,7 +1055,11 @@ public class Page : MonoBehaviour
             SortButton.gameObject.SetActive(onSortButtonClick != null);
             if (onSortButtonClick != null)
             {
-                SortButtonLabel.text = sortButtonText ?? string.Empty;
+                if (sortLabelPage != this)
+                {
+                    SortButtonLabel.text = sortButtonText ?? string.Empty;
+                    sortLabelPage = this;
+                }
                 var onSort = onSortButtonClick;
                 EventDelegate.Set(SortButton.onClick, () => onSort());
             }
