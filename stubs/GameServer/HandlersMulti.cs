@@ -98,7 +98,7 @@ namespace GameServer
 		// the members for the result; each member comes with the units it brings. A guest of the room, once the host has started it,
 		// starts the host's battle (its enemies, fever and drops) in a session of its own.
 		// MultiQuestStartResponse: a Ailments, b BattleRegulation, c DropItems, d Enemies, e FeverMode, f MultiUsers, g QuestSessionId,
-		// h Story, i Updates, j Waves, m BattleStage.
+		// h Story, i Updates, j Waves, k SecretCode (the session's, which its members share and send back with the result), m BattleStage.
 		static Dictionary<string, object> MultiQuestStart(Call call, Dictionary<string, object> request) {
 			var room = call.State.MultiRooms.FirstOrDefault(r => r.Id == Str(request, "f")
 				&& (r.HostId == call.Player.Id ? !r.Started : r.Started && r.GuestIds.Contains(call.Player.Id)));
@@ -112,6 +112,7 @@ namespace GameServer
 			var solo = QuestStart(call, Map("b", 1, "h", room.QuestId));
 			var session = call.Player.QuestSessions.Last();
 			session.MemberIds = userIds.Where(id => id != call.Player.Id).ToList();
+			session.SecretCode = Dice.Next(1, 10000);
 			if (room.Started) {
 				foreach (var key in new[] { "b", "c", "d", "k", "n" }) {
 					solo[key] = room.Start[key];
@@ -127,7 +128,7 @@ namespace GameServer
 			var unitIds = ((List<object>)request["c"]).Cast<string>().ToList();
 			int perMember = unitIds.Count / room.MaxPlayerCount;
 			var response = Map("a", solo["a"], "b", solo["l"], "c", solo["b"], "d", solo["c"], "e", solo["d"],
-				"f", members.Select((p, i) => (object)MultiUserShape(call, p, unitIds.Skip(i * perMember).Take(perMember).Select(p.FindUnit).Where(u => u != null))).ToList(), "g", solo["h"], "i", solo["j"], "j", solo["k"], "k", 0, "m", solo["n"]);
+				"f", members.Select((p, i) => (object)MultiUserShape(call, p, unitIds.Skip(i * perMember).Take(perMember).Select(p.FindUnit).Where(u => u != null))).ToList(), "g", solo["h"], "i", solo["j"], "j", solo["k"], "k", session.SecretCode, "m", solo["n"]);
 			if (solo.ContainsKey("i")) {
 				response["h"] = solo["i"];
 			}

@@ -115,7 +115,8 @@ namespace GameServer
 				"j", d.TypeId != UnitItemTypeId, "k", d.TypeId == UnitItemTypeId);
 		}
 
-		// QuestResultRequest: b Cleared, d MaxCombo, e QuestId, f QuestSessionId, g CompanionId. QuestResultResponse: a AchievedAreaClearBonusIds,
+		// QuestResultRequest: b Cleared, d MaxCombo, e QuestId, f QuestSessionId, g CompanionId, i SecretCodes (a multi session's members',
+		// its own among them). QuestResultResponse: a AchievedAreaClearBonusIds,
 		// b AchievementPersent, c AreaId, d AreaTitle, e Coin, f ComboBonus, g DropItems, h Exp, i FirstGetIds, j Items, k MaxFriends, l MaxStaminas
 		// (now and after each rank-up), n NewUnits (units dropped), o NextArea, p NextChapter, q NextExps (now and after each rank-up), r NextStage,
 		// t Title, u UpdatedUnits (the party's, with the exp they got), v Updates, w UserExp (before the gain), aa MultiResult (the helper, whether
@@ -129,7 +130,9 @@ namespace GameServer
 			var seed = call.State.Seed;
 			int questId = Int(request, "e");
 			var session = player.QuestSessions.FirstOrDefault(s => s.Id == Str(request, "f") && s.QuestId == questId);
-			if (session == null) {
+			object codes;
+			if (session == null || session.MemberIds.Count > 0
+				&& !(request.TryGetValue("i", out codes) && ((List<object>)codes).Select(Convert.ToInt32).Contains(session.SecretCode))) {
 				throw new ApiError(404, "このクエストの結果は受け付けられません。");
 			}
 			player.QuestSessions.Remove(session);

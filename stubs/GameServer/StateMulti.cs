@@ -48,5 +48,6 @@ namespace GameServer
 	public sealed partial class QuestSession
 	{
 		public List<string> MemberIds = new List<string>();
+		public int SecretCode;
 	}
 }
