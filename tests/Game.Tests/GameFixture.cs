@@ -55,8 +55,9 @@ namespace Game.Tests
 			Setting.Instance.ApiHost = Setting.Instance.PhotonHost = Setting.Instance.AssetBundleHost = "127.0.0.1:" + port;
 		}
 
-		/// <summary>Starts the program anew, as a relaunch would: engine, static singletons, saved data kept or not.</summary>
-		public void Relaunch(bool keepData)
+		/// <summary>Starts the program anew, as a relaunch would: engine, static singletons, saved data kept or not; pointing at the
+		/// fixture's server or the one given.</summary>
+		public void Relaunch(bool keepData, GameServer.Server server = null)
 		{
 			if (!keepData) {
 				Directory.Delete(DataPath, true);
@@ -68,7 +69,7 @@ namespace Game.Tests
 					baseType.GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 				}
 			}
-			Reset();
+			Reset(DataPath, (server ?? Server).Port);
 			Player.Program.LoadTitle();
 		}
 
@@ -76,10 +77,7 @@ namespace Game.Tests
 		/// on the fixture's server or the one given.</summary>
 		public void StartNewPlayer(GameServer.Server server = null)
 		{
-			Relaunch(false);
-			if (server != null) {
-				Setting.Instance.ApiHost = Setting.Instance.PhotonHost = Setting.Instance.AssetBundleHost = "127.0.0.1:" + server.Port;
-			}
+			Relaunch(false, server);
 			Ui.Run("tap Popup/Window/CancelButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5");
 		}
 

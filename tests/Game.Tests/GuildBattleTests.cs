@@ -45,8 +45,7 @@ namespace Game.Tests
 		// Takes over a seed account of the guild 暁の騎士団 and opens the guild's home.
 		void OpenGuild(string code = "GUILDMAST1")
 		{
-			game.Relaunch(false);
-			global::Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
+			game.Relaunch(false, server);
 			GameFixture.SeeIndividualTutorials();
 			Run("tap Popup/Window/CancelButton", "wait 5");
 			TakeOver(code, "kishi1234");

@@ -60,8 +60,7 @@ namespace Game.Tests
 		// Signs up on this test's server, takes over a seed account when given, and opens the guild from the my page.
 		void OpenGuild(string code = null)
 		{
-			game.Relaunch(false);
-			global::Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
+			game.Relaunch(false, server);
 			GameFixture.SeeIndividualTutorials();
 			Run("tap Popup/Window/CancelButton", "wait 5");
 			if (code != null) {

@@ -258,8 +258,7 @@ namespace Game.Tests
 		{
 			const string Attack = "Battle/BattleManager/uiLayer/footer/turnOverlay/attackButton";
 			using var server = GameFixture.StartServer();
-			game.Relaunch(false);
-			global::Setting.Instance.ApiHost = "127.0.0.1:" + server.Port;
+			game.Relaunch(false, server);
 			UnityEngine.Random.InitState(1);
 			Run("tap Popup/Window/CancelButton", "wait 5");
 			TakeOver("AB12CD34EF", "kishi1234");
