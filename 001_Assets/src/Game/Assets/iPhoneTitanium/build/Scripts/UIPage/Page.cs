@@ -373,7 +373,8 @@ public class Page : MonoBehaviour
                     Destroy(stacked.gameObject);
                 }
             }
-            if (previous != null && previous != page)
+            // 自分で閉じ終えたページ(結果画面の終了など)は閉じ直さない
+            if (previous != null && previous != page && previous.gameObject.activeSelf)
             {
                 previous.Teardown();
             }
