@@ -118,6 +118,7 @@ namespace GameServer
 					solo[key] = room.Start[key];
 				}
 				session.Coin = room.Session.Coin;
+				session.Fever = room.Session.Fever;
 				session.Drops = room.Session.Drops;
 			} else {
 				room.Started = true;
