@@ -33,6 +33,7 @@ namespace GameServer
 			state.lastNumber = state.Seed.FirstPlayerNumber;
 			foreach (var account in state.Seed.Accounts) {
 				account.Player.StaminaUpdatedAt = Now();
+				state.GiveMultiQuests(account.Player);
 				state.players.Add(account.Player);
 				state.clients[account.ClientId] = new Client { Id = account.ClientId, Secret = account.Secret, Player = account.Player };
 			}

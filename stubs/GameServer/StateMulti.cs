@@ -1,6 +1,7 @@
 // Stand-in for the game server: multi rooms (the hosts' settings, found by the room list; the battle the host started, for its guests)
-// and who played a multi quest together.
+// and who played a multi quest together; the seed's players hold the multi quests.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GameServer
 {
@@ -8,6 +9,16 @@ namespace GameServer
 	{
 		List<MultiRoom> multiRooms;
 		public int LastMultiRoomNumber;
+
+		// The multi chapters that new players hold (type 5), with their areas and stages, for a seed player who lacks them.
+		void GiveMultiQuests(Player player) {
+			foreach (var chapter in Seed.NewPlayer.Chapters.Where(c => c.Type == 5 && !player.Chapters.Any(held => held.Id == c.Id))) {
+				var areas = Seed.NewPlayer.Areas.Where(a => a.ChapterId == chapter.Id).ToList();
+				player.Chapters.Add(Copy(chapter));
+				player.Areas.AddRange(areas.Select(Copy));
+				player.Stages.AddRange(Seed.NewPlayer.Stages.Where(s => areas.Any(a => a.Id == s.AreaId)).Select(Copy));
+			}
+		}
 
 		// The rooms open now, from the seed's rooms on first use.
 		public List<MultiRoom> MultiRooms {
