@@ -167,9 +167,13 @@ public class Battle
 
     public RoomPropertyDispatcher RoomPropertyDispatcher { get; private set; }
 
+    // オート・倍速の設定はソロだけ(マルチには切り替えボタンがなく、制限時間で行動する)
     public void ApplyConfigration()
     {
-        Timer.ApplyUserConfigration();
+        if (IsSolo)
+        {
+            Timer.ApplyUserConfigration();
+        }
     }
 
     public void Start()
