@@ -147,6 +147,22 @@ namespace Game.Tests
 			Assert.False(Ui.Active(Lobby));
 		}
 
+		// A seed player, taken over (アリス, who hosts a seed room), has the multi areas and finds the other seed players' rooms.
+		[Fact]
+		public void ASeedPlayerHasTheMultiAreasAndFindsTheSeedRooms()
+		{
+			game.Server.State.MultiRooms.RemoveAll(r => !r.Id.StartsWith("seedroom"));
+			game.Relaunch(false);
+			Ui.Run("tap Popup/Window/CancelButton", "wait 5");
+			Ui.TakeOver("AB12CD34EF", "kishi1234");
+			Ui.Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5", "touch", "wait 1",
+				"send Title/Game OnMultiTap", "wait 3");
+			Assert.Equal(new[] { "竜の巣", "氷の洞窟" }, Labels(Top + "Scroll View/grid", "TitleLabel"));
+			Tap(Top + "RoomSearchButton");
+			Assert.Equal(new[] { "ケン", "ボブ" }, Hosts());
+			Assert.Equal(new[] { "竜の巣穴", "氷の回廊" }, Labels(Grid, "QuestName"));
+		}
+
 		// The host's room for two, made from the settings popup, which the guest finds in its room search and joins; the room's id.
 		string HostAndJoin()
 		{
@@ -159,28 +175,44 @@ namespace Game.Tests
 			return game.Server.State.MultiRooms.Single(r => r.HostId == UserService.Instance.Player.Id).Id;
 		}
 
-		// The guest gets ready, the host starts the quest and both battle scenes load.
-		void StartQuest()
+		// The guest gets ready, the host starts the quest and both battle scenes load; what is done after the host's start, before the guest's.
+		void StartQuest(Action beforeTheGuestsStart = null)
 		{
 			guest.Run("tap " + Lobby + "ReadyButton", "wait 1");
 			Program.Wait(1);
 			Tap(Lobby + "StartButton", 0);
 			FooterOfTheScene();
+			if (beforeTheGuestsStart != null) {
+				beforeTheGuestsStart();
+			}
 			guest.Run("footer");
 			Together(() => false, 1);
 		}
 
 		// Both play the quest, each on its own device, in step through HeadQuarter's RPCs: the room turns Playing and the guest's
-		// game starts the same battle; the host's turns and waves reach the guest, whose unit acts on its turns, and both reach their
-		// results, where each is offered the other as a friend and the first meeting's bonus.
+		// game starts the same battle, with the host's fever; the host's turns and waves reach the guest, whose unit acts on its turns,
+		// and both reach their results, where each is offered the other as a friend and the first meeting's bonus, and end at the multi top.
 		[Fact]
 		public void TheHostAndTheGuestPlayTheQuestInStepToTheirResults()
 		{
-			var roomId = HostAndJoin();
+			// The guest is set to auto battle, which a multi battle leaves to the turns' time limit.
+			game.Server.State.Seed.NewPlayer.Configuration.AutoBattle = true;
+			string roomId;
+			try {
+				roomId = HostAndJoin();
+			} finally {
+				game.Server.State.Seed.NewPlayer.Configuration.AutoBattle = false;
+			}
 			Tap(Lobby + "StartButton", 1);
 			Assert.Equal("準備ができていない参加者がいます。", Ui.Label("Popup/Window/Message"));
 			Ui.Run("tap Popup/Window/OKButton");
-			StartQuest();
+			var battle = game.Server.State.Seed.QuestBattles.Single(b => b.QuestId == 501111);
+			battle.FeverRate = 1;
+			try {
+				StartQuest(() => battle.FeverRate = 0);
+			} finally {
+				battle.FeverRate = 0;
+			}
 			Assert.Equal("BattleController", GameKit.LocateService.Instance.CurrentControllerName);
 			Assert.True(game.Server.State.MultiRooms.Single(r => r.Id == roomId).Started);
 			Assert.Equal(10, UserService.Instance.Player.CurrentStamina);
@@ -191,11 +223,12 @@ namespace Game.Tests
 			Assert.Equal(new[] { 3, 3 }, saved.Response.MultiUsers.Select(u => u.Units.Count));
 			var guestId = saved.Response.MultiUsers[1].UserId;
 			var guestSession = game.Server.State.FindPlayer(guestId).QuestSessions.Single();
-			Assert.Equal(new object[] { 501111, UserService.Instance.Player.Id }, new object[] { guestSession.QuestId, guestSession.MemberIds.Single() });
+			Assert.Equal(new object[] { 501111, UserService.Instance.Player.Id, 1 }, new object[] { guestSession.QuestId, guestSession.MemberIds.Single(), guestSession.Fever });
 
 			Assert.True(Together(() => Program.Find(Clear) != null, 300));
 			Assert.True(Together(() => guest.Shows(Clear), 30));
-			Assert.Equal(2, Battle.Instance.HeroParty.AssignedUnits.Select(u => u.OwnerPlayer.userId).Distinct().Count());
+			var guestUnit = Battle.Instance.HeroParty.AssignedUnits.First(u => !u.OwnerPlayer.isMe);
+			Assert.True(Battle.Instance.MeasurementStore.GetPlayerScore(guestUnit.OwnerPlayerIndex).damageTotal > 0);
 
 			foreach (var run in new Func<string[], string>[] { lines => { Ui.Run(lines); return null; }, guest.Run }) {
 				run(new[] { "wait 3", "tap " + Clear, "wait 10", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3",
@@ -212,6 +245,19 @@ namespace Game.Tests
 			Tap(Popup + "friendItemPrefab(Clone)/applicationButton");
 			Assert.Equal("ゲストにフレンド申請を行いました", Ui.Label("Popup/Window/Message"));
 			Assert.Contains(game.Server.State.FindPlayer(guestId).FriendApplications, a => a.PlayerId == UserService.Instance.Player.Id);
+
+			// Each side's end button leads to the multi top; the guest's rewards reached the server, and its header shows them.
+			Ui.Run("tap Popup/Window/OKButton");
+			foreach (var run in new Func<string[], string>[] { lines => { Ui.Run(lines); return null; }, guest.Run }) {
+				run(new[] { "tap Title/L5/MultiFriendPopup/okButton", "wait 3", "tap Title/L5/CaravanEventQuestResultPopup/okButton", "wait 3",
+					"tap Title/L2/NewQuestResultPanel/QuestResult/Button/EndButton", "wait 5" });
+			}
+			Assert.True(Ui.Active("Title/L2/MultiTopPanel"));
+			Assert.True(guest.Shows("Title/L2/MultiTopPanel"));
+			var server = game.Server.State.FindPlayer(guestId);
+			Assert.Equal(new object[] { 2, true, 60 }, new object[] { server.Rank, server.Coin > 1000, server.FreeStone + server.PayStone });
+			Assert.Equal(new[] { server.Rank.ToString(), server.Coin.ToString("N0"), (server.FreeStone + server.PayStone).ToString() },
+				new[] { "Title/Game/headerObject/Rank/Number", "Title/Game/headerObject/RightBG/Mira", "Title/Game/headerObject/RightBG/LunaStone" }.Select(guest.Label));
 		}
 
 		// The host's battle progress is saved turn by turn; after a restart the title offers to resume it, and the battle comes back
