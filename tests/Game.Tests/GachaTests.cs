@@ -127,6 +127,11 @@ namespace Game.Tests
 			Assert.Equal(1, UserService.Instance.ItemMap[Item.GetSeqId(ItemType.GachaTicket, 2)].Count);
 			var name = Label("Title/L2/UnitDetail/DetailTopAnchors/DetailTopTween/CharacterName/CharacterName");
 			Assert.Contains(name, new[] { "魔導士ルカ", "槍兵ジン", "聖女セシリア", "竜騎士アルマ" });
+			// The detail is built to its end: the leader skill and the profile of the unit drawn.
+			var master = UserService.Instance.UnitMap.Values.First(u => u.Master.Name == name).Master;
+			const string Bottom = "Title/L2/UnitDetail/DetailBottomAnchors/DetailBottomTween/FooterStatus/Content/";
+			Assert.Equal(master.LeaderSkillResponse.Name, Label(Bottom + "SkillDetail/LeaderSkill/SkillLabel/SkillName"));
+			Assert.NotEmpty(Label(Bottom + "ProfileDetail/Scroll View/Grid/Label"));
 		}
 
 		[Fact]
