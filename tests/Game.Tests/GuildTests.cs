@@ -181,6 +181,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTrainingRoomTakesContributionPointsToItsNextLevel()
+		{
+			OpenGuild(Master);
+			Run("send " + Category + " OnTrainingRoomTap", "wait 2");
+			Assert.Equal("28,000貢献pt", Label(Installation + "installationStatusTransform/Slider/Number"));
+			Run(Enumerable.Repeat("tap " + Installation + "invest10000Button", 2).Concat(Enumerable.Repeat("tap " + Installation + "invest1000Button", 8)).ToArray());
+			Assert.Equal("訓練所 Lv.2[23FFAAFF]+1[-]", Label(Installation + "titleLabel"));
+			Run("tap " + Installation + "okButton", "wait 3");
+			Assert.Equal(new[] { "訓練所 Lv.3", "獲得GP ＋15.00 %", "2,000" }, new[] { "titleLabel", "installationStatusTransform/BG/Status",
+				"investCountTransform/Gold" }.Select(path => Label(Installation + path)));
+			Assert.Equal(3, UserService.Instance.Guild.FacilityMap[GuildFacility.Type.TrainingRoom].CurrentLevel);
+		}
+
+		[Fact]
 		public void AMemberLeavesAndWaitsBeforeJoiningAgainButTheMasterMayNotLeaveMembersBehind()
 		{
 			OpenGuild(Master);
