@@ -50,8 +50,8 @@ namespace GameServer
 		// QuestResultResponse z EventPointResult (a AcquirePoint, b BasePoint, c EventId, d FeverRate, e PointBonuses, f RankingPoint,
 		// g RareRate, h MultiRate), ab DeliveryEventPointResult (a AcquirePoint, b EventId, c PartyUnits, d DeliveryItemId,
 		// e DeliveryItemName, f DeliveryItemUnitName, g BasePoint, h FeverRate, i RareRate, j SpecialRate); the party units (d Rate, e UserUnit)
-		// are the current party's; ae Score (of a score-ranking event, its special bonuses the rates).
-		static void EventQuestResult(Call call, int questId, Dictionary<string, object> result, int fever, int[] measured) {
+		// are the party played's; ae Score (of a score-ranking event, its special bonuses the rates).
+		static void EventQuestResult(Call call, int questId, Dictionary<string, object> result, QuestSession session, int[] measured) {
 			var player = call.Player;
 			var stage = player.Stages.FirstOrDefault(s => s.Quests.Any(q => q.Id == questId));
 			var area = stage == null ? null : player.Areas.FirstOrDefault(a => a.Id == stage.AreaId);
@@ -63,9 +63,9 @@ namespace GameServer
 				return;
 			}
 			int basePoint = stage.Quests.First(q => q.Id == questId).Cost * 10;
-			var party = player.CurrentParty;
+			var party = player.PartyOf(session);
 			var units = new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null).ToList();
-			float feverRate = e.FeverRates[fever], rareRate = 1f + units.Sum(u => e.PickupRateOf(u.MasterId));
+			float feverRate = e.FeverRates[session.Fever], rareRate = 1f + units.Sum(u => e.PickupRateOf(u.MasterId));
 			int point = (int)(basePoint * feverRate * rareRate);
 			if (e.Type == "delivery") {
 				int had;

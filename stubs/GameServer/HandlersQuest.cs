@@ -9,7 +9,7 @@ namespace GameServer
 	{
 		static readonly Random Dice = new Random();
 
-		// QuestStartRequest: a CompanionIds (a friend among them has helped now), b GameType, h QuestId (the party is the client's business here).
+		// QuestStartRequest: a CompanionIds (a friend among them has helped now), b GameType, g PartyId (the party played, kept for the result), h QuestId.
 		// QuestStartResponse: a Ailments, b DropItems, c Enemies, d FeverMode, e HelpedAt, f MultiUsers, h QuestSessionId,
 		// j Updates, k Waves, l BattleRegulation (the guard's windows and damage cuts by result), n BattleStage. The AP is halved
 		// by a running campaign for the chapter's type. The fever mode (super fever 2, fever 1, none 0) is cast by the quest's
@@ -29,7 +29,7 @@ namespace GameServer
 			bool half = chapter != null && seed.QuestCampaigns.Any(c => c.TypeId == 1 && c.IsRunning(State.Now()) && c.TargetQuestTypes.Contains(chapter.Type));
 			SpendStamina(seed, player, half ? (quest.Cost + 1) / 2 : quest.Cost);
 
-			var session = new QuestSession { Id = Guid.NewGuid().ToString("N"), QuestId = questId, GameType = Int(request, "b") };
+			var session = new QuestSession { Id = Guid.NewGuid().ToString("N"), QuestId = questId, GameType = Int(request, "b"), PartyId = Int(request, "g") };
 			player.QuestSessions.RemoveAll(s => s.GameType == session.GameType);
 			player.QuestSessions.Add(session);
 			foreach (var friend in call.State.FriendsOf(player).Where(f => RequestList(request, "a").Contains(f.Id))) {
@@ -214,7 +214,7 @@ namespace GameServer
 				"b", firstMet.Count,
 				"c", List(helpers, p => PlayerInformationShape(seed, p)),
 				"d", helpers.Where(p => !player.FriendIds.Contains(p.Id)).Select(p => (object)p.Id).ToList());
-			var party = player.CurrentParty;
+			var party = player.PartyOf(session);
 			var units = new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null).ToList();
 			foreach (var unit in units) {
 				var master = seed.UnitMaster(unit.MasterId);
@@ -264,7 +264,7 @@ namespace GameServer
 			if (scoreShape != null) {
 				result["ae"] = scoreShape;
 			}
-			EventQuestResult(call, questId, result, session.Fever, measured);
+			EventQuestResult(call, questId, result, session, measured);
 			return result;
 		}
 

@@ -138,6 +138,7 @@ namespace GameServer
 	// What the quest's enemies dropped (decided at the start) and the coins they carry, given at a clear; its fever mode.
 	public sealed partial class QuestSession
 	{
+		public int PartyId;
 		public int Fever;
 		public int Coin;
 		public List<DroppedItem> Drops = new List<DroppedItem>();
@@ -217,6 +218,11 @@ namespace GameServer
 
 		public Unit Leader {
 			get { return CurrentParty == null ? null : FindUnit(CurrentParty.LeaderId); }
+		}
+
+		// The party that a quest session plays: the one chosen at its start, else the current one.
+		public Party PartyOf(QuestSession session) {
+			return Parties.FirstOrDefault(p => p.Id == session.PartyId) ?? CurrentParty;
 		}
 	}
 
