@@ -60,7 +60,7 @@ namespace Player
 
 		public static bool Run(string line)
 		{
-			var words = line.Split(new[] { ' ' }, line.StartsWith("send") ? 4 : 2, StringSplitOptions.RemoveEmptyEntries);
+			var words = line.StartsWith("send") ? SendWords(line) : line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) {
 				return true;
 			}
@@ -99,16 +99,31 @@ namespace Player
 			return true;
 		}
 
+		// send's words: a path may hold spaces (the longest start of the line that names an object), then the method and its argument.
+		static string[] SendWords(string line)
+		{
+			var rest = line.Substring(4).Trim();
+			for (var end = rest.LastIndexOf(' '); end > rest.IndexOf(' '); end = rest.LastIndexOf(' ', end - 1)) {
+				var path = rest.Substring(0, end);
+				if (Find(path) != null) {
+					var after = rest.Substring(end + 1).Split(new[] { ' ' }, 2);
+					return after.Length > 1 ? new[] { "send", path, after[0], after[1] } : new[] { "send", path, after[0] };
+				}
+			}
+			return line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+		}
+
 		static void Send(GameObject target, string path, string method, string arg)
 		{
 			if (target == null || method == null) {
 				Console.WriteLine("not found: " + path);
 				return;
 			}
-			// An argument naming an object inside the target by its path passes that object (made on a blank prefab as the
-			// prefab's own lookup makes it); the handler runs with that object's button, else the target's, as UIButton.current.
+			// An argument naming an object inside the target by its path (name[n] as in show's order) passes that object (made on a
+			// blank prefab as the prefab's own lookup makes it); the handler runs with that object's button, else the target's, as UIButton.current.
 			var inside = path.Trim('/') + "/";
-			var named = arg != null && arg.StartsWith(inside) ? target.transform.Find(arg.Substring(inside.Length)) : null;
+			var inner = arg != null && arg.StartsWith(inside) ? arg.Substring(inside.Length) : null;
+			var named = inner != null ? Find(target.transform, inner.Split('/'), 0) ?? target.transform.Find(inner) : null;
 			var previous = UIButton.current;
 			UIButton.current = named != null ? named.GetComponent<UIButton>() : Get<UIButton>(target.transform);
 			target.SendMessage(method, named != null ? named.gameObject : (object)arg);

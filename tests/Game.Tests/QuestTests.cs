@@ -265,9 +265,11 @@ namespace Game.Tests
 			Run("tap Popup/Window/OKButton", "wait 5", "send Title/UI/TitleManager OnStartTap", "wait 5", "touch", "wait 1",
 				"send Title/Game OnQuestTap", "wait 3", "tap " + Areas + "2/button", "wait 3", "tap " + Stages + "/QuestListItem(Clone)/Quest", "wait 3");
 			OpenHelpers(0);
-			// アリス fights 湖の祠 by attacks, her auto battle turned off as it comes.
+			// アリス fights 湖の祠 with パーティ2 by attacks, her auto battle turned off as it comes.
 			const string Auto = "Battle/BattleManager/uiLayer/header/autoButton/button";
-			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send Title/L2/PartySelect OnQuestStartClick");
+			const string Carousel = "Title/L2/PartySelect/tween/partyList/Scroll View/Carousel";
+			Run("tap " + Helpers + "/FriendSelectItem(Clone)/Friend", "wait 3", "send " + Carousel + " CenterOnImmediately " + Carousel + "/PartySelectItem(Clone)[1]",
+				"send Title/L2/PartySelect OnQuestStartClick");
 			for (int i = 0; i < 100 && Program.Find(Auto) == null; i++) {
 				Run("wait 0.1");
 			}
@@ -286,6 +288,9 @@ namespace Game.Tests
 			Assert.True(Active(Select + "ChapterSelect/Arrow/ArrowR"));
 			Assert.Equal(3, UserService.Instance.Player.MainStoryAreaId);
 			Assert.Equal(new[] { 4 }, UserService.Instance.StageMap.Values.Where(s => s.Master.AreaId == 3).Select(s => s.Id));
+			// The experience went to the party played (s2 and s4), not to パーティ1.
+			int exp = server.State.Seed.QuestBattles.Single(b => b.QuestId == 3).UnitExp;
+			Assert.Equal(new[] { 52000, 31000 + exp, 27000, 6000 + exp }, server.State.FindPlayer("seedplayer0001").Units.Take(4).Select(u => u.TotalExp));
 		}
 
 		[Fact]
