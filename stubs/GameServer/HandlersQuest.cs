@@ -193,7 +193,8 @@ namespace GameServer
 				maxStaminas.Add(player.MaxStamina);
 				maxFriends.Add(player.MaxFriend);
 			}
-			var firstGetIds = session.Drops.Where(d => !player.Items.Any(i => i.Type == d.Drop.Type && i.Id == d.Drop.ItemId && i.Count > 0))
+			var firstGetIds = session.Drops.Where(d => d.Drop.TypeId == UnitItemTypeId ? !player.Units.Any(u => u.MasterId == d.Drop.ItemId)
+				: !player.Items.Any(i => i.Type == d.Drop.Type && i.Id == d.Drop.ItemId && i.Count > 0))
 				.Select(d => (object)d.Drop.ItemId).Distinct().ToList();
 			var newUnits = new List<Unit>();
 			foreach (var dropped in session.Drops) {

@@ -43,7 +43,11 @@ namespace Game.Tests
 			Assert.Equal("Rank1→[00FF00]2", Label("Title/L5/rankUpPrefab(Clone)/Text/Rank"));
 			Run("send Title/L2/NewQuestResultPanel OnPress true", "wait 3", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
 			Assert.Equal("x1", Label(Result + "Item/Grid/DropItemPart(Clone)/countLabel"));
+			// The boss's unit, new to the player, on the art page, which waits for a touch.
 			Run("send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
+			var art = Program.Find(Result + "Art/1").GetComponent<DropArtPart>();
+			Assert.Equal(new object[] { "1301", "x1", true }, new object[] { art.artSprite.sprite.name, art.countLabel.text, art.newSprite.gameObject.activeSelf });
+			Run("touch", "wait 3");
 			Assert.Equal("アリス", Label("Title/L5/MultiFriendPopup/grid/friendItemPrefab(Clone)/userNameLabel"));
 			Run("tap Title/L5/MultiFriendPopup/okButton", "wait 3");
 			// The score (damage, at least the enemies' 900 HP, and 100 a combo) passes the stage's 1,000pt bonus of 1,000 zeru.
@@ -58,6 +62,9 @@ namespace Game.Tests
 			Assert.Equal("達成率 50%", Label("Title/L2/StageSelect/AreaInformationAnchor/achievementLabel"));
 			Assert.Equal("60", Label("Title/Game/headerObject/RightBG/LunaStone"));
 			Assert.Equal(books + 1, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
+			Run("send Title/Game OnUnitTap", "wait 3", "send Title/L2/UnitCategory OnUnitListClick", "wait 3");
+			Assert.Equal("7/100", Label("Title/L2/UnitList/countLabel"));
+			Assert.Contains(Program.Find("Title/L2/UnitList/grid").GetComponentsInChildren<UnitListItem>(), i => i.unit.Master.Name == "槍使いエド");
 		}
 
 		// The first battle of a new player: the leader (1200 HP, speed 100) against a slime (300 HP, speed 80), with アリス's セシリア as the

@@ -179,7 +179,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { 1, 3, 0 }, Counts(Info + "Scroll View/InfoDetail"));
 
 			Run("tap " + Info + "Tab/0", "wait 2");
-			Assert.Equal(new[] { 1, 1, 1 }, Counts(Info + "Scroll View/InfoDetail"));
+			Assert.Equal(new[] { 1, 1, 2 }, Counts(Info + "Scroll View/InfoDetail"));
 		}
 
 		// Bosses, monsters and items listed in the quest info.
