@@ -63,8 +63,7 @@ namespace GameServer
 				return;
 			}
 			int basePoint = stage.Quests.First(q => q.Id == questId).Cost * 10;
-			var party = player.PartyOf(session);
-			var units = new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null).ToList();
+			var units = player.UnitsOf(player.PartyOf(session));
 			float feverRate = e.FeverRates[session.Fever], rareRate = 1f + units.Sum(u => e.PickupRateOf(u.MasterId));
 			int point = (int)(basePoint * feverRate * rareRate);
 			if (e.Type == "delivery") {

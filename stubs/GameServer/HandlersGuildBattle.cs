@@ -452,7 +452,7 @@ namespace GameServer
 				"f", new List<object>(),
 				"g", GuildBattlePartyShape(party),
 				"h", player.GuildBattleSession.Id,
-				"i", List(new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null), u => UnitShape(seed, u)),
+				"i", List(player.UnitsOf(party), u => UnitShape(seed, u)),
 				"j", BattlePointUpdates(seed, player),
 				"k", new List<object> { Map("a", new List<object>(), "b", 2, "c", new List<object> { Map("a", 0, "b", 1, "c", enemy.PositionId) }) });
 		}
@@ -554,7 +554,7 @@ namespace GameServer
 						"g", shape["d"], "h", 2, "i", 0f, "j", shape["f"], "k", unit == null ? string.Empty : seed.UnitMaster(unit.MasterId).Name);
 				}),
 				"b", GuildBattlePartyShape(party),
-				"c", List(new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null), u => UnitShape(seed, u)));
+				"c", List(player.UnitsOf(party), u => UnitShape(seed, u)));
 		}
 
 		// GuildBattleAbilityItemsResponse: a GuildAbilities (the masters, gauge and value by level).

@@ -215,8 +215,7 @@ namespace GameServer
 				"b", firstMet.Count,
 				"c", List(helpers, p => PlayerInformationShape(seed, p)),
 				"d", helpers.Where(p => !player.FriendIds.Contains(p.Id)).Select(p => (object)p.Id).ToList());
-			var party = player.PartyOf(session);
-			var units = new[] { party.LeaderId }.Concat(party.MemberIds).Select(player.FindUnit).Where(u => u != null).ToList();
+			var units = player.UnitsOf(player.PartyOf(session));
 			foreach (var unit in units) {
 				var master = seed.UnitMaster(unit.MasterId);
 				unit.TotalExp += battle.UnitExp;

@@ -224,6 +224,11 @@ namespace GameServer
 		public Party PartyOf(QuestSession session) {
 			return Parties.FirstOrDefault(p => p.Id == session.PartyId) ?? CurrentParty;
 		}
+
+		// A party's units that the player holds, the leader first.
+		public List<Unit> UnitsOf(Party party) {
+			return new[] { party.LeaderId }.Concat(party.MemberIds).Select(FindUnit).Where(u => u != null).ToList();
+		}
 	}
 
 	// How a unit attacks in battle: near (1) or far (2), its reach, and the rate of each hit (one full hit when not given).
