@@ -71,6 +71,13 @@ namespace Game.Tests
 				"send Title/Game OnMultiTap", "wait 3", "tap " + Top + "RoomSearchButton", "wait 3");
 		}
 
+		// The same command lines on the host's device, then on the guest's.
+		void OnBoth(params string[] lines)
+		{
+			Ui.Run(lines);
+			guest.Run(lines);
+		}
+
 		// The host's game and the guest's run by turns, a fifth of a second each, until the condition holds on the host's.
 		bool Together(Func<bool> until, float seconds)
 		{
@@ -230,10 +237,8 @@ namespace Game.Tests
 			var guestUnit = Battle.Instance.HeroParty.AssignedUnits.First(u => !u.OwnerPlayer.isMe);
 			Assert.True(Battle.Instance.MeasurementStore.GetPlayerScore(guestUnit.OwnerPlayerIndex).damageTotal > 0);
 
-			foreach (var run in new Func<string[], string>[] { lines => { Ui.Run(lines); return null; }, guest.Run }) {
-				run(new[] { "wait 3", "tap " + Clear, "wait 10", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3",
-					"send Title/L2/NewQuestResultPanel OnPress true", "wait 3" });
-			}
+			OnBoth("wait 3", "tap " + Clear, "wait 10", "send Title/L2/NewQuestResultPanel OnPress true", "wait 3",
+				"send Title/L2/NewQuestResultPanel OnPress true", "wait 3");
 			const string Popup = "Title/L5/MultiFriendPopup/grid/";
 			const string Bonus = "初めて出会ったプレイヤーが1人いたので、\nルナストーンを10個プレゼント！";
 			Assert.Equal("竜の巣穴", Ui.Label("Title/L2/NewQuestResultPanel/QuestResult/Result/QuestTitle"));
@@ -248,10 +253,8 @@ namespace Game.Tests
 
 			// Each side's end button leads to the multi top; the guest's rewards reached the server, and its header shows them.
 			Ui.Run("tap Popup/Window/OKButton");
-			foreach (var run in new Func<string[], string>[] { lines => { Ui.Run(lines); return null; }, guest.Run }) {
-				run(new[] { "tap Title/L5/MultiFriendPopup/okButton", "wait 3", "tap Title/L5/CaravanEventQuestResultPopup/okButton", "wait 3",
-					"tap Title/L2/NewQuestResultPanel/QuestResult/Button/EndButton", "wait 5" });
-			}
+			OnBoth("tap Title/L5/MultiFriendPopup/okButton", "wait 3", "tap Title/L5/CaravanEventQuestResultPopup/okButton", "wait 3",
+				"tap Title/L2/NewQuestResultPanel/QuestResult/Button/EndButton", "wait 5");
 			Assert.True(Ui.Active("Title/L2/MultiTopPanel"));
 			Assert.True(guest.Shows("Title/L2/MultiTopPanel"));
 			var server = game.Server.State.FindPlayer(guestId);
