@@ -63,6 +63,7 @@ public class RoomPartyListItem : MultiRoomController
 		public RoomModel RoomModel { get; private set; }
 		public int PartyIndex { get; private set; }
 		public Unit Unit { get; private set; }
+		private System.IDisposable clickSubscription;
 
 		private void Awake()
 		{
@@ -83,6 +84,8 @@ public class RoomPartyListItem : MultiRoomController
 		public void SetUnit(Unit unit)
 		{
 			Unit = unit;
+			if (clickSubscription != null) clickSubscription.Dispose();
+			clickSubscription = null;
 			string iconPath = unit.IsDummy ? EMPTY_ICON_PATH : unit.IconPath;
 			iconSprite.sprite2D = ResourceService.Instance.LoadSprite(iconPath);
 			levelLabel.text = unit.LevelText;
@@ -98,7 +101,7 @@ public class RoomPartyListItem : MultiRoomController
 				// ユニットあり
 				emptyObject.SetActive(false);
 				selectButton.isEnabled = true;
-				selectButton.OnClickAsObservable().Subscribe(_ =>
+				clickSubscription = selectButton.OnClickAsObservable().Subscribe(_ =>
 				{
 					// もうストップ
 					if (!RoomModel.IsHost && RoomModel.IsReady) return;
