@@ -50,6 +50,7 @@ public class SoloMultiSwitch : MonoBehaviour
 
 	public void SetPosition(Position position, bool isForce = false)
 	{
+		if (IsMoving && !isForce) return;
 		Vector3 pos = Vector3.zero;
 		if (position == Position.Solo)
 		{
