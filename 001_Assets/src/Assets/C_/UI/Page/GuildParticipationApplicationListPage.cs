@@ -41,8 +41,9 @@ public class GuildParticipationApplicationListPage : ObservablePage
     {
         scrollViewTransform = transform.Find("GuildParticipationApplicationList/Scroll View");
         gridTransform = scrollViewTransform.Find("grid");
-        foreach (Transform obj in gridTransform)
+        for (var i = gridTransform.childCount - 1; i >= 0; i--)
         {
+            var obj = gridTransform.GetChild(i);
             if (obj != null)
             {
                 DestroyImmediate(obj.gameObject);
