@@ -31,7 +31,7 @@ namespace Photon
 
         public static object DeserializeCustomType<T>(StreamBuffer inStream, short length) where T : ICustomType, new()
         {
-            var customType = new T();
+            ICustomType customType = new T();
             lock (buffer)
             {
                 buffer.Reset();
