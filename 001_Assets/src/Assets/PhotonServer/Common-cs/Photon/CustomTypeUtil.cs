@@ -82,7 +82,7 @@ namespace Photon
         // Enum
         public static void SerializeEnum<TEnum>(TEnum enumValue, byte[] bytes, ref int offset)
         {
-            var result = (short)Enum.ToObject(typeof(TEnum), enumValue);
+            var result = Convert.ToInt16(enumValue);
             Protocol.Serialize(result, bytes, ref offset);
         }
 
@@ -90,7 +90,7 @@ namespace Photon
         {
             short result;
             Protocol.Deserialize(out result, bytes, ref offset);
-            enumValue = (TEnum)(object)result;
+            enumValue = (TEnum)Enum.ToObject(typeof(TEnum), result);
         }
 
         #region Dispatch by type
