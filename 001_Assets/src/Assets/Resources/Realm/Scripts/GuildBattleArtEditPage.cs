@@ -210,6 +210,7 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 			.Fail(() =>
 			{
 				isEdited = false;
+				DestoryArtListButton();
 				Prepare();
 			});
 		}
