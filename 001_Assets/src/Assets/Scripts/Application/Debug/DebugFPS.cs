@@ -15,6 +15,7 @@ public class DebugFPS : MonoBehaviour
     private Vector2[] uvs = new Vector2[MAX_FRAME * 4];
     private int[] tris = new int[MAX_FRAME * 6];
     private float beforeTime = 0;
+    private Mesh panelMesh;
 
     void Awake()
     {
@@ -73,7 +74,8 @@ public class DebugFPS : MonoBehaviour
             PushVert(i - 1, v);
         }
 
-        meshFilter.mesh = new Mesh();
+        if (panelMesh == null) panelMesh = new Mesh();
+        meshFilter.mesh = panelMesh;
         Mesh m = meshFilter.sharedMesh;
 
         m.name = "CustomPanel";
