@@ -194,7 +194,7 @@ public class BattleFader : MonoBehaviour
                 }
 
                 float t = Mathf.Clamp01(this.deltaTime / this.duration);
-                Color color = this.toColor;
+                Color color = (this.state == FadeState.FadeIn) ? this.fromColor : this.toColor;
                 color.a = Mathf.Lerp(this.fromColor.a, this.toColor.a, t);
 
                 return color;
