@@ -194,6 +194,7 @@ public class MeasurementStore : BattleStoreBase
             sphereUseCount = buffer.ReadShort();
 
             var playerCount = buffer.ReadShort();
+            players.Clear();
             for (var i = 0; i < playerCount; i++)
             {
                 var player = new PlayerScore();
