@@ -90,6 +90,7 @@ public class ChainReticleEffect : MonoBehaviour
 
 	private string animationName;
 	private float animationStartTime;
+	private CompositeDisposable playDisposables = new CompositeDisposable();
 	#endregion
 
 	#region Public Methods
@@ -115,7 +116,8 @@ public class ChainReticleEffect : MonoBehaviour
 			{
 				PlayCore( t );
 			})
-			.AddTo(this);
+			.AddTo(this)
+			.AddTo(this.playDisposables);
 	}
 
 	public void Play( ChainReticleType type, float chainHitTime )
@@ -142,6 +144,7 @@ public class ChainReticleEffect : MonoBehaviour
 	/// </summary>
 	public void Stop()
 	{
+		this.playDisposables.Clear();
 		this.animationName = String.Empty;
 		this.animationStartTime = 0;
 	}
