@@ -101,6 +101,7 @@ public class CharacterAnimation : MonoBehaviour
 	bool isUI;
 	bool isLocked;
 	Coroutine motionCoroutine;
+	Deferred motionDeferred;
 	Camera targetCamera;
 	Color overlayColor = Color.clear;
 	Dressup dressupHelper;
@@ -283,6 +284,7 @@ public class CharacterAnimation : MonoBehaviour
 			FireHits(frameData, 0, onHit);
 			return deferred.Resolve();
 		}
+		motionDeferred = deferred;
 		motionCoroutine = StartCoroutine(PlayOnetimeCoroutine(frameData, onHit, deferred));
 		return deferred;
 	}
@@ -301,6 +303,7 @@ public class CharacterAnimation : MonoBehaviour
 		}
 		FireHits(frameData, hitIndex, onHit);
 		motionCoroutine = null;
+		motionDeferred = null;
 		deferred.Resolve();
 	}
 
@@ -320,6 +323,11 @@ public class CharacterAnimation : MonoBehaviour
 		if (motionCoroutine != null) {
 			StopCoroutine(motionCoroutine);
 			motionCoroutine = null;
+			var stoppedDeferred = motionDeferred;
+			motionDeferred = null;
+			if (stoppedDeferred != null) {
+				stoppedDeferred.Resolve();
+			}
 		}
 	}
 
