@@ -52,7 +52,7 @@ public class CharacterModel : MonoBehaviour
 		get
 		{
 			var size = Collider.size;
-			var scale = transform.localScale;
+			var scale = transform.lossyScale;
 			return new Bounds(CenterPosition, new Vector3(size.x * Mathf.Abs(scale.x), size.y * Mathf.Abs(scale.y), 0f));
 		}
 	}
