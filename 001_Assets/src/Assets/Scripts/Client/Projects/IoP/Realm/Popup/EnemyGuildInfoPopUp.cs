@@ -14,6 +14,10 @@ public class EnemyGuildInfoPopUp : PopupComponent
 	public Promises.Promise Open(GuildBattleField editGuildBatleField)
 	{
 		this.editGuildBatleField = editGuildBatleField;
+		if (this.isPrepared)
+		{
+			this.SetInfo(this.transform.Find("PopUp"));
+		}
 		return this.Open();
 	}
 
@@ -23,6 +27,21 @@ public class EnemyGuildInfoPopUp : PopupComponent
 
 		var popup = popupTransform.Find("Center").GetComponent<UIButton>();
 		var detail = popupTransform.Find("Button").GetComponent<UIButton>();
+		this.SetInfo(popupTransform);
+
+		popup.OnClickAsObservable().Subscribe(_ =>
+		{
+			this.Close();
+		});
+
+		detail.OnClickAsObservable().Subscribe(_ =>
+		{
+			this.GoToGuildDetail();
+		});
+	}
+
+	private void SetInfo(Transform popupTransform)
+	{
 		var guildName= popupTransform.Find("Name/Label").GetComponent<UILabel>();
 		var rank= popupTransform.Find("Rank/Value/Label").GetComponent<UILabel>();
 		var master = popupTransform.Find("Master/Value/Label").GetComponent<UILabel>();
@@ -53,16 +72,6 @@ public class EnemyGuildInfoPopUp : PopupComponent
 		level.text = unit.LevelText;
 		var awake = listitem.Find("Awake").GetComponent<UILabel>();
 		Unit.SetAwakeLabel(unit, awake);
-
-		popup.OnClickAsObservable().Subscribe(_ =>
-		{
-			this.Close();
-		});
-
-		detail.OnClickAsObservable().Subscribe(_ =>
-		{
-			this.GoToGuildDetail();
-		});
 
 		SingletonMonoBehaviour<ResourceService>.Instance.WillFetch("sprites/common/realmicon");
 		SingletonMonoBehaviour<ResourceService>.Instance.Fetch().Done(() =>
