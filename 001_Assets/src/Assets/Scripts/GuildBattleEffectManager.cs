@@ -135,8 +135,13 @@ public class GuildBattleEffectManager : GuildBattleMonoBehaviour {
   /// </summary>
   IEnumerator StartEffectsCoroutine() {
     GuildBattleEffectsData effectsData = SingletonMonoBehaviour<GuildBattle>.Instance.Fetch.Effects.Clone();
-    if (mainCoroutine != null) {
-      yield return mainCoroutine;
+    Coroutine waiting = mainCoroutine;
+    while (waiting != null) {
+      yield return waiting;
+      if (mainCoroutine == waiting) {
+        break;
+      }
+      waiting = mainCoroutine;
     }
     StopEffectsCoroutine();
     mainCoroutine = StartCoroutine(EffectsCoroutine(effectsData));
