@@ -293,7 +293,8 @@ public class ChatRoomPageBase : ObservablePage
 
     foreach (var id in localObjectNames) {
 
-      var item = listItemMap[id];
+      ChatRoomItem item;
+      if (!listItemMap.TryGetValue(id, out item)) continue;
       listItemMap.Remove(id);
 
       item.Teardown();
