@@ -93,7 +93,7 @@ public class FukubukuroDetailPopup : PopupComponent {
 
 	private static void ClearChildren(Transform parent)
 	{
-		foreach (Transform child in parent) {
+		foreach (Transform child in parent.Cast<Transform>().ToList()) {
 			NGUITools.Destroy(child.gameObject);
 		}
 	}
