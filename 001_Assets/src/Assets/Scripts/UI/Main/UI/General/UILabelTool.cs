@@ -43,6 +43,9 @@ public static class UILabelTool {
 						}
 					}
 				}
+				if( oldText.Length > line.Length ) {
+					oldText = oldText.Remove( 0, line.Length ).Trim();
+				}
 				if( i != 0 ) {
 					if( ! string.IsNullOrEmpty( nextLine ) ) {
 						line			= nextLine + line;
@@ -61,9 +64,6 @@ public static class UILabelTool {
 						isChangedLine	= false;
 					}
 				}
-			}
-			if( oldText.Length > line.Length ) {
-				oldText = oldText.Remove( 0, line.Length ).Trim();
 			}
 		}
 		if( ! string.IsNullOrEmpty( nextLine ) ) {
