@@ -123,12 +123,14 @@ public class UnitEvolutionPage : Page
 
         if (disableSlideOut)
         {
+            TeardownCarousel();
             Disable();
         }
         else
         {
             SlideOutAll().Done(() =>
             {
+                TeardownCarousel();
                 Disable();
             });
         }
