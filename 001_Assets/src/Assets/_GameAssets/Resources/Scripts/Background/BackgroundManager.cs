@@ -39,7 +39,7 @@ public class BackgroundManager : SingletonMonoBehaviour<BackgroundManager> {
 	public void Show(string backgroundName = null, bool willBlur = false, bool opaque = true, bool isInterlockedCamera = false,
 		float scale = 98f) {
 
-		SetActive(true);
+		SetActive(true, isInterlockedCamera);
 		if (string.IsNullOrEmpty(backgroundName)) {
 			return;
 		}
