@@ -155,6 +155,7 @@ public class BrowserEngine : MonoBehaviour
 			state = State.Done;
 			webView.Show();
 		} else {
+			state = State.Done;
 			Debug.Log("Something wrong in webview loading: " + errorMessage);
 			InvokeCompletion();
 		}
