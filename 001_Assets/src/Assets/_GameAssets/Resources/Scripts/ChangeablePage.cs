@@ -38,7 +38,7 @@ public class ChangeablePage: Page {
 			var anchor = new Page.Anchor (0, 193, 0, -193);
 			var transform = PreparePrefab ("Units/Prefabs", "UnitList", manager.L2Object, anchor);
 			var page = transform.GetComponent<UnitListPage> ();
-			page.Prepare (UnitListPage.Action.PARTNER, null);
+			page.Prepare (action, null);
 		});
 	}
 
