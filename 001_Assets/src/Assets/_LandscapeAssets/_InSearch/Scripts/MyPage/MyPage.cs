@@ -519,6 +519,7 @@ public class MyPage : Page {
     LoginBonusType bonusType = item.Campaign.BonusType;
     switch (item.Campaign.BonusType) {
     case LoginBonusType.Normal:
+    case LoginBonusType.Period:
     case LoginBonusType.Special:
       Invoke("PlaySoundEffectStamp", 0.4f);
       yield return StartCoroutine(StartLoginBonusPopupAnimation(item, LoginBonusTransformDictionary[bonusType]));
