@@ -197,6 +197,7 @@ public class FriendSelectPage : Page {
 					.Add(guestsRequest)
 					.Done((_res) => {
 						UserService.Instance.AddGuestsFromResponse(_res as API.GuestsResponse);
+						guestList = FilterGuests();
 					})
 					.Fail((_res) => {
 						Debug.Log((_res as API.ErrorResponse).Message);
@@ -209,6 +210,8 @@ public class FriendSelectPage : Page {
 			else {
 				deferred.Resolve();
 			}
+		}).Fail((API.Response res) => {
+			deferred.Resolve();
 		});
 		requester.Start();
 		return deferred;
