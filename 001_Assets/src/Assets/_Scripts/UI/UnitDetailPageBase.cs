@@ -569,7 +569,7 @@ public class UnitDetailPageBase : ChangeablePage
 
 		bool isExistAbility = unit.Master.AbilityResponseList.Count > 0;
 
-		GameObject abilityMessageObject = abilityObject.transform.Find("Message").gameObject;
+		GameObject abilityMessageObject = this.abilityObject.transform.Find("Message").gameObject;
 		abilityMessageObject.SetActive(!isExistAbility);
 		
 		// ProfileDetail
