@@ -12,6 +12,7 @@ public class TipService : SingletonMonoBehaviour<TipService>
     public void PrepareTips(API.ReadTipsResponse response)
     {
         Tips = new List<Tip>(response.Tips.Count);
+        nextTipIndex = 0;
         foreach (var tipResponse in response.Tips)
         {
             Tips.Add(new Tip(tipResponse));
