@@ -754,7 +754,7 @@ public class MyPageManager : MonoBehaviour
         else
         {
             // MyPageで戻る場合も表示させる
-            if (Page.current == mypage || SingletonMonoBehaviour<LocateService>.Instance.CurrentControllerName == "RegistController")
+            if (Page.current is MyPage || SingletonMonoBehaviour<LocateService>.Instance.CurrentControllerName == "RegistController")
             {
                 Initializer.ConfirmApplicationQuit();
             }
