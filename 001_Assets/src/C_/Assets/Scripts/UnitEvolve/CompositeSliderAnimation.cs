@@ -123,6 +123,7 @@ public class CompositeSliderAnimation : MonoBehaviour
         var components = gameObject.GetComponents<iTween>();
         foreach(var component in components)
         {
+            component.enabled = false;
             UnityEngine.Object.Destroy(component);
         }
 
@@ -130,6 +131,10 @@ public class CompositeSliderAnimation : MonoBehaviour
         {
             deferred.Reject();
         }
+
+        currentLevel = compositedLevel;
+        currentSliderValue = compositedSliderValue;
+        this.uiSlider.value = compositedSliderValue;
     }
 
 
