@@ -149,6 +149,7 @@ public class UnitCompositionPage : Page
         {
             if (row != null)
             {
+                row.transform.parent = null;
                 Destroy(row.gameObject);
             }
         }
