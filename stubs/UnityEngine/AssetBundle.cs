@@ -3,6 +3,11 @@ namespace UnityEngine
 {
 	public class AssetBundle : Object
 	{
+		public static AssetBundle LoadFromFile(string path)
+		{
+			return System.IO.File.Exists(path) ? new AssetBundle() : null;
+		}
+
 		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name)
 		{
 			return new AssetBundleRequest { allAssets = new Object[] { Resources.Load(name) } };

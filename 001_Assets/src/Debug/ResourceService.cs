@@ -427,7 +427,7 @@ public class ResourceService : SingletonMonoBehaviour<ResourceService>
 		yield return StartCoroutine(DownloadToCache(bundle));
 
 		if (IsCached(bundle)) {
-			var assetBundle = new AssetBundle();
+			var assetBundle = AssetBundle.LoadFromFile(CachePath(bundle));
 			assetBundle.name = bundle.Name;
 			var loaded = new Subject<AssetBundleRef>();
 			yield return StartCoroutine(bundle.SetLoadedAssetBundle(loaded, assetBundle, level));
