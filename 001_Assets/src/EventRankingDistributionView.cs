@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class EventRankingDistributionView : MonoBehaviour {
@@ -26,6 +27,7 @@ public class EventRankingDistributionView : MonoBehaviour {
 
 	RankingDistributionData data;
 	bool isPrepared;
+	readonly List<GameObject> arrowObjects = new List<GameObject>();
 
 	public void Initialize(EventContext context) {
 		Context = context;
@@ -53,6 +55,10 @@ public class EventRankingDistributionView : MonoBehaviour {
 	}
 
 	public void Teardown() {
+		foreach(var arrowObject in arrowObjects) {
+			Destroy(arrowObject);
+		}
+		arrowObjects.Clear();
 		data = null;
 		isPrepared = false;
 	}
@@ -97,6 +103,7 @@ public class EventRankingDistributionView : MonoBehaviour {
 			var pos = data.arrowPositions[i];
 
 			var arrowGO = NGUITools.AddChild(arrowsTransform.gameObject, arrowPrefab);
+			arrowObjects.Add(arrowGO);
 
 			// 位置をセット
 			arrowGO.transform.localPosition = pos;
