@@ -48,6 +48,10 @@ public static class PhotonNetwork
 		get { return client.Connected; }
 	}
 
+	public static bool insideLobby {
+		get { return client.Connected && client.Room == null; }
+	}
+
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
 		client.Connected = true;

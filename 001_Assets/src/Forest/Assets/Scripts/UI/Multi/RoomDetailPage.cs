@@ -18,6 +18,7 @@ public class RoomDetailPage : ObservablePage {
 
 	private CompositeDisposable eventResources;
 	private RoomParameter parameter;
+	private bool isJoinFailed;
 
 	public RoomModel RoomModel { get; private set; }
 
@@ -86,9 +87,13 @@ public class RoomDetailPage : ObservablePage {
 		yield return null;
 
 		PhotonNetwork.player.name = RoomModel.LocalUserId;
+		isJoinFailed = false;
 		if (!PhotonNetwork.connected) {
 			PhotonNetwork.PhotonServerSettings.ServerAddress = Setting.Instance.PhotonHost;
 			PhotonNetwork.ConnectUsingSettings(Setting.Instance.PhotonClientVersion);
+		}
+		while (!PhotonNetwork.insideLobby && !isJoinFailed) {
+			yield return null;
 		}
 
 		if (RoomModel.IsHost) {
@@ -119,6 +124,11 @@ public class RoomDetailPage : ObservablePage {
 		}
 
 		while (!PhotonNetwork.inRoom) {
+			if (isJoinFailed) {
+				Popup.Instance.Message("ルームが見つかりませんでした。\n解散したか、満員になった可能性があります。");
+				Page.GoBackPage();
+				yield break;
+			}
 			yield return null;
 		}
 
@@ -173,6 +183,14 @@ public class RoomDetailPage : ObservablePage {
 	//-------------------------
 	// Photonからの通知
 	//-------------------------
+
+	void OnFailedToConnectToPhoton(DisconnectCause cause) {
+		isJoinFailed = true;
+	}
+
+	void OnPhotonJoinRoomFailed(object[] codeAndMsg) {
+		isJoinFailed = true;
+	}
 
 	void OnPhotonPlayerConnected(PhotonPlayer player) {
 		if (RoomModel == null || !RoomModel.IsHost) return;
