@@ -53,7 +53,9 @@ public class RoomListItem : MonoBehaviour {
 		lockObject.SetActive(param.IsPrivate);
 
 		// クエスト名
-		if (multiRoom.Stage.Area.Chapter.IsMainStory) {
+		if (multiRoom.Stage == null) {
+			questNameLabel.text = string.Empty;
+		} else if (multiRoom.Stage.Area.Chapter.IsMainStory) {
 			var order = multiRoom.Stage.Area.Master.DisplayOrder;
 			var seq = multiRoom.Stage.Master.Id - multiRoom.Stage.Area.FirstStage.Id + 1;
 			questNameLabel.text = string.Format("{0}章 {1}-{2} {3}", multiRoom.Stage.Area.ChapterId, order, seq, multiRoom.Stage.Master.Name);
@@ -62,11 +64,15 @@ public class RoomListItem : MonoBehaviour {
 		}
 
 		// 属性
-		var attribute = Unit.Attribute.Find(multiRoom.Stage.Master.BossAttributeId);
-		attributeSprite.spriteName = attribute.SpriteName;
+		if (multiRoom.Stage != null) {
+			var attribute = Unit.Attribute.Find(multiRoom.Stage.Master.BossAttributeId);
+			attributeSprite.spriteName = attribute.SpriteName;
+		}
 
 		// 難易度
-		difficultySprite.spriteName = Stage.DifficultySprite((Stage.Difficulty)multiRoom.Quest.DifficultTypeId);
+		if (multiRoom.Quest != null) {
+			difficultySprite.spriteName = Stage.DifficultySprite((Stage.Difficulty)multiRoom.Quest.DifficultTypeId);
+		}
 
 		// 戦闘速度
 		battleSpeedLabel.text = RoomParameter.BATTLE_SPEED_MAP[param.BattleSpeed];
