@@ -105,6 +105,8 @@ public class ObservablePage : Page
                     {
                         onSlideInAll.OnNext(UniRx.Unit.Default);
                     }
+
+                    SingletonMonoBehaviour<PerformanceService>.Instance.RestituteEnergy(this);
                 }
                 else
                 {
