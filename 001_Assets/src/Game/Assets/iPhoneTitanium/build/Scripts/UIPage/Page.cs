@@ -565,6 +565,7 @@ public class Page : MonoBehaviour
     /// </summary>
     public virtual void Resume()
     {
+        StopAllTweens();
         OnResume();
         Prepare();
     }
