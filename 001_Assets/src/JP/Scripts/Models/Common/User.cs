@@ -698,7 +698,7 @@ public class User
 			Stamina = Mathf.Min(CurrentStamina + MaxStamina, MaxStamina * 2);
 			break;
 		case CureType.LunaStone:
-			Stamina += MaxStamina;
+			Stamina = CurrentStamina + MaxStamina;
 			break;
 		}
 		StaminaUpdatedAt = TimeTools.NowServerTime;
