@@ -84,6 +84,7 @@ public class LazyLoadSprite : MonoBehaviour
         }
 
         state = State.Loading;
+        Dispose();
         // すでにロードされていればActive中ならすぐにOnLoadが走る。そうでなければ走らない。
         var isAlreadyLoaded = ResourceService.Instance.IsLoaded<Texture2D>(assetPath);
         if (isAlreadyLoaded)
