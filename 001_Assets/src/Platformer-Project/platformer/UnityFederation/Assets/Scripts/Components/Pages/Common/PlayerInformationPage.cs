@@ -33,6 +33,8 @@ public class PlayerInformationPage : ObservablePage
     protected System.Action noOnClick;
     protected System.Action applyOnClick;
 
+    private bool isEditPopupPrepared;
+
     private class PageInformationStack {
         public PlayerDetail detail;
         public bool isShowGuildDetailButton;
@@ -267,6 +269,11 @@ public class PlayerInformationPage : ObservablePage
                     updateLabel();
                 });
         };
+
+        if (isEditPopupPrepared) {
+            return;
+        }
+        isEditPopupPrepared = true;
 
         var nameEditPopup = PopupComponent.PreparePopupPrefab<PlayerInformationNamePopup>("Common/Prefabs", "PlayerNameEditPopup");
         var messageEditPopup = PopupComponent.PreparePopupPrefab<PlayerInformationMessagePopup>("Common/Prefabs", "PlayerMessageEditPopup");
