@@ -93,7 +93,7 @@ public class GuildBattleController : AppController
 		Manager.StartSubscribeUpdateUIWhenFetchBattle();
 
 		//通信を一度受けるまで待つ
-		yield return SingletonMonoBehaviour<GuildBattleService>.Instance.OnFirstFetchAsObservable();
+		yield return SingletonMonoBehaviour<GuildBattleService>.Instance.OnFirstFetchAsObservable().First().ToYieldInstruction();
 
 		//UIの準備まで待つ
 		while(true)
