@@ -32,6 +32,7 @@ public class ReviewPopup : PopupComponent
     private void ShowStore()
     {
         Application.OpenURL(Setting.Instance.StoreURL);
+        Page.manager.EnableAllButtons();
         Close();
     }
 }
