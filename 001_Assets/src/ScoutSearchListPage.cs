@@ -46,7 +46,8 @@ public class ScoutSearchListPage : ObservablePage
 		var scrollViewTransform = this.transform.Find("ScoutSearchList/Scroll View");
 		var gridTransform = scrollViewTransform.Find("grid");
 
-		foreach (Transform transform in gridTransform) {
+		for (int i = gridTransform.childCount - 1; i >= 0; i--) {
+			Transform transform = gridTransform.GetChild(i);
 			if (transform != null) {
 				DestroyImmediate(transform.gameObject);
 			}
