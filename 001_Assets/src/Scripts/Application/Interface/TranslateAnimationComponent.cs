@@ -34,8 +34,7 @@ public class TranslateAnimationComponent : MonoBehaviour
     private void FixedUpdate() {
         var ratio = this.timeDelta / this.Duration;
         this.gameObject.transform.localPosition = Vector3.Lerp(this.from, this.to, ratio);
-        this.timeDelta += Time.deltaTime;
-        this.timeDelta *= SPEED;
+        this.timeDelta += Time.deltaTime * SPEED;
     }
 
     #endregion Methods (Private)
