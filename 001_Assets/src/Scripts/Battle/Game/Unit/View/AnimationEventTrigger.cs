@@ -13,6 +13,7 @@ public class AnimationEventTrigger : MonoBehaviour
 
 	Animator animator;
 	int watchingStateHash = -1;
+	float lastNormalizedTime;
 	bool isFinishNotified = true;
 
 	public Animator Animator
@@ -49,11 +50,12 @@ public class AnimationEventTrigger : MonoBehaviour
 			return;
 		}
 		var stateInfo = Animator.GetCurrentAnimatorStateInfo(0);
-		if (stateInfo.shortNameHash != watchingStateHash) {
+		if (stateInfo.shortNameHash != watchingStateHash || stateInfo.normalizedTime < lastNormalizedTime) {
 			watchingStateHash = stateInfo.shortNameHash;
 			isFinishNotified = false;
 			OnAnimationStart();
 		}
+		lastNormalizedTime = stateInfo.normalizedTime;
 		if (!isFinishNotified && stateInfo.normalizedTime >= 1f) {
 			OnAnimationFinish();
 		}
