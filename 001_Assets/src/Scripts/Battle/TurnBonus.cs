@@ -92,7 +92,7 @@ public class TurnBonus : ScriptableObject {
 				bonusWeight += item.pinchRate;
 			}
 			if ( deadUnitCount > 0 && item.deadRateList.Count > 0 ) {
-				bonusWeight += item.deadRateList[deadUnitCount - 1];
+				bonusWeight += item.deadRateList[Mathf.Min(deadUnitCount, item.deadRateList.Count) - 1];
 			}
 			turnBonusWeightMap.Add(item.type, Mathf.CeilToInt(bonusWeight * fraction));
 		}
