@@ -1093,6 +1093,8 @@ public class EventContext
             DeliverySummary.DeliveryItemId = response.DeliveryItemId;
             DeliverySummary.DeliveryItemName = response.DeliveryItemName;
             DeliverySummary.DeliveryitemUnitName = response.DeliveryItemUnitName;
+            DeliverySummary.NavigatorList.Clear();
+            DeliverySummary.EventStoryList.Clear();
 
             foreach (API.NavigatorResponse navRes in response.Navigators)
             {
