@@ -64,7 +64,7 @@ public class Party
 	{
 		this.Units = new List<Unit>(party.Count);
 		foreach (var currnetUnit in party.Units) {
-			if (party.Leader == currnetUnit) {
+			if (this.Leader == null && party.Leader == currnetUnit) {
 				AddLeader(currnetUnit);
 			} else {
 				Add(currnetUnit);
@@ -112,6 +112,9 @@ public class Party
 			var currentUnit = this.Units[index];
 			this.Units[index] = unit;
 			this.Units[createdIndex] = currentUnit;
+			if (createdIndex == 0) {
+				this.SetLeader(currentUnit);
+			}
 		}
 	}
 
