@@ -316,7 +316,7 @@ public abstract class PartyGeneric<TUnit> where TUnit : BattleUnit
 		}
 
 		// なければ適当
-		return this.Units.Last(unit => unit.IsDying);
+		return this.Units.Last();
 	}
 
 	// 1人サンプル（使用不可死亡）
@@ -328,7 +328,7 @@ public abstract class PartyGeneric<TUnit> where TUnit : BattleUnit
 		}
 
 		// なければ適当
-		return this.Units.Last(unit => unit.IsDying);
+		return this.Units.Last();
 	}
 
 	// 属性が一致する生存ユニット
