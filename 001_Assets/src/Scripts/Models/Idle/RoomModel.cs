@@ -312,7 +312,7 @@ public class RoomModel
         foreach(var userId in PlayerOrderList)
         {   
             PhotonPlayer player = PhotonManager.Instance.FindPhotonPlayer(userId);
-            var playerUnitIds = player.customProperties.GetValue<string[]>("SelectedUnitIds");
+            var playerUnitIds = player.customProperties.GetValue<string[]>("SelectedUnitIds", BLANK_SELECTED_UNIT_IDS);
 
             for(var i = 0; i < MaxUnitCount; i++)
             {
