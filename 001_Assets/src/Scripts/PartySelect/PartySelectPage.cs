@@ -82,6 +82,7 @@ public class PartySelectPage : PartySelectPageBase
         FetchParties().Done(() =>
         {
             this.PrepareCache();
+            this.loopableCarousel.onCurrentItemChanged -= this.OnCenter;
             this.loopableCarousel.onCurrentItemChanged += this.OnCenter;
             this.PreparePart();
             this.PrepareTitle();
