@@ -205,13 +205,20 @@ public class QuestResultPage : Page
     public override void Teardown()
     {
         // TOPでレスポンスの結果を反映
-        SingletonMonoBehaviour<UserService>.Instance.UpdateFromResponse(response.Updates);
+        if (response != null)
+        {
+            SingletonMonoBehaviour<UserService>.Instance.UpdateFromResponse(response.Updates);
+        }
 
         TouchDisable();
         SlideOutAll().Done(() =>
         {
             Disable();
             manager.EnableAllButtons();
+            if (response == null)
+            {
+                return;
+            }
 
             var gameType = this.gameType;
             var areaId = AreaId;
