@@ -906,7 +906,7 @@ public class BattleUnit : Unit
         public void SetHp(int hp)
         {
             Hp = hp;
-            if (BeforeHp > 0)
+            if (BeforeHp > 0 && hp <= 0)
             {
                 IsDead = true;
             }
