@@ -26,11 +26,11 @@ public class FooterNavManager : BattleMonoBehaviour
 
 	public void Activate ()
 	{
-		heroNavList.Do (nav => nav.Deactivate ());
+		heroNavList.Do (nav => nav.Activate ());
 	}
 
 	public void Deactivate ()
 	{
-		heroNavList.Do (nav => nav.UpdateStatus ());
+		heroNavList.Do (nav => nav.Deactivate ());
 	}
 }
