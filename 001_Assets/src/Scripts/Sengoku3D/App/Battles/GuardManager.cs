@@ -206,7 +206,7 @@ public class GuardManager : BattleMonoBehaviour
 			var guardFrame = guardFrameList [i];
 			var checkResult = guardFrame.CheckResult ();
 			if (checkResult == GuardResult.None)
-				return ( null );
+				break;
 
 			guardFrameList [i] = null;
 			ComputeGuardFrame (guardFrame, ref result);
