@@ -106,7 +106,7 @@ public class MessageWindowService : SingletonMonoBehaviour<MessageWindowService>
       // fetch resource's assets.
       return this.WillFetchAssets()
         .SelectMany(_ => Observable.FromCoroutine(this.PlayMessageCoroutine))
-        .DoOnTerminate(() => {
+        .Finally(() => {
         // reset performance.
         this.Teardown();
       })
