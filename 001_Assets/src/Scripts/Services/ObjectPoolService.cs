@@ -73,7 +73,7 @@ public class ObjectPoolService : SingletonMonoBehaviour<ObjectPoolService> {
       }
 
       for (var i = this.objectList.Count; i < this.preloadAmount; ++i) {
-        this.CreatePoolHandler();
+        this.CreatePoolHandler().gameObject.SetActive(false);
       }
     }
 
@@ -98,6 +98,7 @@ public class ObjectPoolService : SingletonMonoBehaviour<ObjectPoolService> {
         return null;
       }
       go.transform.SetParent(parent);
+      go.SetActive(true);
       return go;
     }
 
