@@ -219,7 +219,7 @@ public class ItemTradeItem : MonoBehaviour
         this.clearBottomY = panel.worldCorners[0].y;
 
         // 主ボタン
-        if (itemTrade.TradeLimitCount > 0)
+        if (itemTrade.TradeLimitCount != 0)
         {
             this.SetButton(this.transform.Find("Button/Primary"),
                 itemTrade.PrimaryTradeItem, itemTrade.PrimaryTradeItemCount);
