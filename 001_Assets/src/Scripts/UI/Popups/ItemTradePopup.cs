@@ -316,10 +316,10 @@ public class ItemTradePopup : PopupComponent
             unitSpeedLabel.text = unitMaster.Speed.ToString();
 
             // レアリティ（ユニットの場合）
-            for (int i = 1; i <= unitMaster.RarityId; i++)
+            for (int i = 1; i <= 6; i++)
             {
                 Transform starTransform = unitRarityTransform.Find(i.ToString());
-                starTransform.gameObject.SetActive(true);
+                starTransform.gameObject.SetActive(i <= unitMaster.RarityId);
             }
         }
         else
