@@ -40,7 +40,12 @@ namespace Story
         public void Prepare(BalloonModel balloon)
         {
             // balloonのデータが準備できていなかったら何も表示しない
-            if (string.IsNullOrEmpty(balloon.text)) return;
+            if (string.IsNullOrEmpty(balloon.text))
+            {
+                if (!isTypewriterFinished) currentTypeWriter.Finish();
+                gameObject.SetActive(false);
+                return;
+            }
 
             // 描き途中なら文をスキップさせる
             if (!isTypewriterFinished) currentTypeWriter.Finish();
