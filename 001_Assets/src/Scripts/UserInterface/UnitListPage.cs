@@ -848,7 +848,7 @@ public class UnitListPage : UnitListPageBase
             RemoveRegalia();
             return;
         }
-        else if (IsEditMode && IsSingleEditMode)
+        else if ((IsEditMode || IsGuildBattlePartyEditMode) && IsSingleEditMode)
         {
             RemovePartyUnit();
         }
@@ -1122,6 +1122,9 @@ public class UnitListPage : UnitListPageBase
         var partyIndex = change.partyIndex;
 
         party.Remove (partyIndex);
+
+        PartyEditPage.isEdited = true;
+        PartyEditPage.willSave = true;
     }
 
     void ChangeGuildBaseArt(Unit unit)
