@@ -6,6 +6,8 @@ public class SharedArtListItem : MonoBehaviour
 {
 	private bool isPrepared;
 
+	private IDisposable clickSubscription;
+
 	private Transform memberTransform;
 
 	private Transform memberStatusTransform;
@@ -30,7 +32,11 @@ public class SharedArtListItem : MonoBehaviour
 		}
 
 		var button = this.memberTransform.GetComponent<UIButton>();
-		button.OnClickAsObservable().Subscribe(_ => {
+		if (this.clickSubscription != null)
+		{
+			this.clickSubscription.Dispose();
+		}
+		this.clickSubscription = button.OnClickAsObservable().Subscribe(_ => {
 			PrepareUnitDetailPage(artUnit);
 		});
 
