@@ -35,6 +35,10 @@ public class AlbumCategoryPage : AlbumPageBase
 						SingletonMonoBehaviour<PerformanceService>.Instance.RestituteEnergy(this);
 					});
 				}
+				else
+				{
+					SingletonMonoBehaviour<PerformanceService>.Instance.RestituteEnergy(this);
+				}
 			});
 		});
 	}
