@@ -220,6 +220,7 @@ public class AlbumPage : AlbumPageBase
 		var popupTransform = FilterPopupTransform;
 		for (int block = 0; block < PictureBookFilter.Count; block++)
 		{
+			popupTransform.Find(string.Format("PopUp/Filter/{0}", block)).gameObject.SetActive(true);
 			if (contentType == Album.ContentType.Monster && block != PictureBookFilter.Attribute)
 			{
 				popupTransform.Find(string.Format("PopUp/Filter/{0}", block)).gameObject.SetActive(false);
