@@ -350,7 +350,7 @@ public class QuestInfoPopup : PopupComponent {
 
 			GameObject listItem;
 
-			if (rewardItem.ItemMaster.TypeId == (int)ItemType.Regalia) {
+			if (rewardItem.ItemMaster.TypeId == (int)ItemType.Regalia && rewardItem.QualityTypeId != 0) {
 				//Regalia
 				listItem = NGUITools.AddChild (itemsTransform.gameObject, itemItemPrefab);
 				var star = listItem.transform.Find ("Rare");
