@@ -167,15 +167,14 @@ public static class BattleUtil
 
 		damage.IsUseKeyFrameEffect = true;
         damageFrame.AddDamage(damage);
-        ComputePostDamageParam(command.Snapshot, sourceUnit, damageFrame, damage, param, ref damageArgs);
-
         if (damage.IsMiss == false)
         {
+            ComputePostDamageParam(command.Snapshot, sourceUnit, damageFrame, damage, param, ref damageArgs);
             damageArgs.hitCount += 1;
             targetUnit.computeData.damageHitCount++;
         }
 
-        if (param.HasAilment())
+        if (param.HasAilment() && damage.IsMiss == false)
         {
             Ailment ailment = JudgeAilment(sourceUnit, targetUnit, param, damageArgs.chainCount);
             if (ailment != null)
