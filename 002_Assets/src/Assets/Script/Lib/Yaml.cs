@@ -99,7 +99,7 @@ public class Yaml {
         if( string.IsNullOrEmpty( result ) ) {
             return defaultValue;
         }
-        return float.Parse( result );
+        return float.Parse( result, System.Globalization.CultureInfo.InvariantCulture );
     }
 
     public bool GetBool( string key, bool defaultValue = false ) {
