@@ -57,8 +57,9 @@ public class GuildInvitationListPageBase : ObservablePage
   void PrepareList()
   {
     // 再生成の場合は、アイテム削除
-    foreach (Transform child in gridTransform)
+    for (var i = gridTransform.childCount - 1; i >= 0; i--)
     {
+      var child = gridTransform.GetChild(i);
       if (child != null)
       {
         DestroyImmediate(child.gameObject);
