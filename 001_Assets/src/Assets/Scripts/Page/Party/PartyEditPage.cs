@@ -74,6 +74,7 @@ public class PartyEditPage : PartySelectPageBase
       UseBackground("MyPage/UnitBG");
       FetchParties().Done(()=> {
           PrepareCache();
+          carousel.onCurrentItemChanged -= OnCenter;
           carousel.onCurrentItemChanged += OnCenter;
           PreparePart();
           if (!IsPrepared) {
