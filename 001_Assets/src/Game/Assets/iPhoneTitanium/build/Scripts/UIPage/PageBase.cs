@@ -62,6 +62,7 @@ public abstract class PageBase : Page
 
     public sealed override void Resume()
     {
+        StopAllTweens();
         Observable.FromCoroutine(() => PrepareCoroutine(OnResume))
             .Subscribe()
             .AddTo(teardownDisposable);
