@@ -94,7 +94,7 @@ public static class BattleUnitExtensions {
 			return willLiveUnits.Last();
 		}
 		
-		return source.Last(unit => unit.IsDying);
+		return source.Last();
 	}
 
 	/// <summary>
@@ -115,7 +115,7 @@ public static class BattleUnitExtensions {
 		if (unitCount > 0) {
 			return units.ElementAt(UnityEngine.Random.Range(0, unitCount));
 		}
-		return source.Last(unit => unit.IsDying);
+		return source.LastOrDefault(unit => unit.IsDying) ?? source.Last();
 	}
 	
 	/// <summary>
