@@ -95,6 +95,8 @@ public class ArchivedStoryPage : ArchivedStoryPageBase
 						FadeIn().Done(() => {
 							SingletonMonoBehaviour<PerformanceService>.Instance.RestituteEnergy(this);
 						});
+					} else {
+						SingletonMonoBehaviour<PerformanceService>.Instance.RestituteEnergy(this);
 					}
 				});
 			});
