@@ -80,7 +80,7 @@ namespace Player
 				Send(path != null ? Find(path) : null, path, words.Length > 2 ? words[2] : null, words.Length > 3 ? words[3] : null);
 				break;
 			case "wait":
-				Wait(words.Length > 1 ? float.Parse(words[1]) : 1f);
+				Wait(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f);
 				break;
 			case "touch":
 				Host.Touch();
