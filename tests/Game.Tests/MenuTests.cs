@@ -50,6 +50,10 @@ namespace Game.Tests
 				Run("send Title/Game OnBackTap", "wait 3");
 				Assert.True(Program.Find(Menu).activeInHierarchy, "back from " + words[1]);
 			}
+			// Back before the menu's slide-out (0.25 s) ends: sent directly, as the Player's send waits 0.5 s after.
+			Program.Find(Menu).SendMessage("OnOptionTap");
+			Run("wait 0.1", "send Title/Game OnBackTap", "wait 3");
+			Assert.True(Program.Find(Menu).activeInHierarchy, "back before the menu's slide-out ends");
 
 			Run("send " + Menu + " OnRuleTap");
 			Assert.Equal("利用規約", Label("Title/UI/TermsOfServicePopup/Window/Title"));
@@ -222,6 +226,31 @@ namespace Game.Tests
 			Assert.Equal("0", Label("Title/L2/NewMedalPanel/MedalCategory/Tween/Medal1/Number"));
 			Assert.Equal(books + 8, UserService.Instance.GetItemCount(ItemType.UnitCompositeMaterial, 1));
 			Assert.False(grid.GetChild(0).Find("Primary").GetComponent<UIButton>().isEnabled);
+		}
+	
+		[Fact]
+		public void TradeGivesAUnitWithoutALimitForMedals()
+		{
+			var trade = game.Server.State.Seed.ItemTrades.Single(t => t.Id == 1);
+			trade.TradeLimitCount = -1;
+			try {
+				OpenMenu("OnItemTradeTap");
+				var unit = Program.Find("Title/L2/NewMedalPanel/MedalCategory/Tween").transform.Find("Category/1/Scroll View/Grid").GetChild(0);
+				Assert.Equal("聖女セシリア", unit.Find("Name").GetComponent<UILabel>().text);
+				var button = unit.Find("Button/Primary");
+				Assert.True(button.GetComponent<UIButton>().isEnabled);
+
+				button.SendMessage("OnClick");
+				Run("tap Title/L5/ItemTradePopup/okButton");
+				Assert.Equal("聖女セシリアを\nレルムメダル50枚で\n交換しますか？", Label("Popup/Window/Message"));
+				Run("tap Popup/Window/OKButton", "wait 2");
+				Assert.Equal("聖女セシリア×1を受け取りました。", Label("Popup/Window/Message"));
+				Run("tap Popup/Window/OKButton", "wait 1");
+				Assert.Equal("10", Label("Title/L2/NewMedalPanel/MedalCategory/Tween/Medal1/Number"));
+				Assert.Contains(game.Server.State.FindPlayer(UserService.Instance.Player.Id).Units, u => u.MasterId == 1004);
+			} finally {
+				trade.TradeLimitCount = 1;
+			}
 		}
 	
 		[Fact]
