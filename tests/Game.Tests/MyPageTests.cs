@@ -64,6 +64,10 @@ namespace Game.Tests
 			Assert.True(Active("Title/L3/SubFooterPanel/SubFooter/BackButtonAnchor/BackButton"));
 			Run("send Title/Game OnBackTap", "wait 2");
 			Assert.IsType<MyPage>(Page.current);
+
+			Run("send Title/Game OnFriendClick", "wait 2", "send Title/Game OnHomeTap", "wait 2", "back");
+			Assert.True(Active("Popup/Window/Message"));
+			Assert.Equal("アプリケーションを終了しますか？", Label("Popup/Window/Message"));
 		}
 
 		[Fact]
@@ -196,6 +200,9 @@ namespace Game.Tests
 			Run("tap Title/L5/ReviewPopup/PopUp/OK", "wait 1");
 			Assert.Equal(Setting.Instance.StoreURL, Application.LastOpenedURL);
 			Assert.False(Active("Title/L5/ReviewPopup"));
+			Assert.NotEmpty(Page.manager.footerButtons);
+			Assert.All(Page.manager.footerButtons, b => Assert.True(b.isEnabled, b.name));
+			Assert.True(Page.manager.menuButton.isEnabled);
 			Run("send Title/Game OnPresentClick", "wait 2");
 			Assert.Equal(4, UserService.Instance.Presents.Count(p => p.Message.StartsWith("スタートダッシュミッション")));
 		}
