@@ -126,6 +126,26 @@ namespace Game.Tests
 			Assert.Equal("30", Label(party + "Unit/1/Status/Lv"));
 			Run("send Title/Game OnBackTap", "wait 3");
 			Assert.Equal(new[] { "g2" }, Master.GuildBattleParties[0].MemberIds);
+
+			// The unit list's remove icon takes the unit out of its slot again.
+			Run("send " + Menu + " OnUnitTap", "wait 3", "tap " + party + "Unit/1", "wait 3", "tap Title/L2/UnitList/grid/UnitListRemoveIcon(Clone)", "wait 2",
+				"send Title/Game OnBackTap", "wait 3");
+			Assert.Empty(Master.GuildBattleParties[0].MemberIds);
+		}
+
+		[Fact]
+		public void PartyEditPutsTheLeaderIntoAnotherSlotAndSavesTheNewLeader()
+		{
+			Master.GuildBattleParties.Add(new GameServer.Party { Id = 1, LeaderId = "g1", MemberIds = new System.Collections.Generic.List<string> { "g2" } });
+			OpenMenu();
+			const string party = "Title/L2/GuildBattlePartyEditPage/PartyPanel/Tween/EditPanel/Scroll View/Grid/1/";
+			Run("send " + Menu + " OnUnitTap", "wait 3", "tap " + party + "Unit/1", "wait 3");
+			Program.Find("Title/L2/UnitList/grid").GetComponentsInChildren<UnitListItem>().First(i => i.unit.Id == "g1").SendMessage("OnClick");
+			Run("wait 2");
+			Assert.Equal("30", Label(party + "Unit/0/Status/Lv"));
+			Run("send Title/Game OnBackTap", "wait 3");
+			Assert.Equal("g2", Master.GuildBattleParties[0].LeaderId);
+			Assert.Equal(new[] { "g1" }, Master.GuildBattleParties[0].MemberIds);
 		}
 
 		[Fact]
