@@ -168,6 +168,18 @@ namespace Game.Tests
 			Tap(Top + "RoomSearchButton");
 			Assert.Equal(new[] { "ケン", "ボブ" }, Hosts());
 			Assert.Equal(new[] { "竜の巣穴", "氷の回廊" }, Labels(Grid, "QuestName"));
+
+			// A room of a quest in none of this player's maps is listed too, with no quest name.
+			var unknown = new GameServer.MultiRoom { Id = "unknownroom", HostId = "seedfriend0003", QuestId = 999999, MaxPlayerCount = 2, PlayStyle = 1,
+				PartyRecruit = 1, BattleSpeed = 1, Password = "", Version = "1.0" };
+			game.Server.State.MultiRooms.Add(unknown);
+			try {
+				Tap("Title/L3/SubHeaderPanel/SubHeader/UpdateButton");
+			} finally {
+				game.Server.State.MultiRooms.Remove(unknown);
+			}
+			Assert.Equal(new[] { "ケン", "ボブ", "キャロル" }, Hosts());
+			Assert.Equal(new[] { "竜の巣穴", "氷の回廊", "" }, Labels(Grid, "QuestName"));
 		}
 
 		// The host's room for two, made from the settings popup, which the guest finds in its room search and joins; the room's id.

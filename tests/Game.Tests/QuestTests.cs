@@ -180,6 +180,19 @@ namespace Game.Tests
 
 			Run("tap " + Info + "Tab/0", "wait 2");
 			Assert.Equal(new[] { 1, 1, 2 }, Counts(Info + "Scroll View/InfoDetail"));
+
+			// 森の入口's slime drops a regalia (the quest info gives it no quality): listed beside the book.
+			var slime = game.Server.State.Seed.QuestBattles.Single(b => b.QuestId == 1).Waves[0].Enemies[0];
+			slime.Drop = new GameServer.Drop { Type = "regalia", TypeId = (int)ItemType.Regalia, ItemId = 1, Name = "騎士の剣", Count = 1,
+				Params = new System.Collections.Generic.Dictionary<string, object> { ["type_id"] = 1 } };
+			try {
+				Run("tap " + Info + "Close", "wait 1", "send Title/Game OnQuestTap", "wait 3", "tap " + Areas + "1/button", "wait 3",
+					"tap " + Stages + "/QuestListItem(Clone)[1]/Quest", "wait 3", "tap " + Difficulties + "/QuestListItem(Clone)/Quest/InfoButton", "wait 3");
+			} finally {
+				slime.Drop = null;
+			}
+			Assert.Equal("森の入口", Label(Info + "StageName"));
+			Assert.Equal(new[] { 1, 1, 2 }, Counts(Info + "Scroll View/InfoDetail"));
 		}
 
 		// Bosses, monsters and items listed in the quest info.
