@@ -7,10 +7,11 @@ namespace UnityEngine
 {
 	internal static class Placeholders
 	{
+		// A running tween (iTween) is added by its start, never held by a prefab.
 		internal static bool CanAdd(Type type)
 		{
 			return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface
-				&& !type.ContainsGenericParameters && type != typeof(Transform);
+				&& !type.ContainsGenericParameters && type != typeof(Transform) && type != typeof(iTween);
 		}
 
 		// A placeholder GameObject in the active scene, or an asset (in no scene) when asset is true.
