@@ -525,8 +525,6 @@ public class ChapterAreaSelectPage : Page
         panelFlickComponent.threshold = 0.1f;
         panelFlickComponent.onFlick = direction =>
         {
-            toggleEnableRotateCircle(false);
-
             if (!IsDialEnabled)
             {
                 return;
@@ -537,6 +535,8 @@ public class ChapterAreaSelectPage : Page
             {
                 return;
             }
+
+            toggleEnableRotateCircle(false);
 
             currentChapterIndex = FindAreaIndexBy(direction);
             chapterId = currentChapterIndex + 1;

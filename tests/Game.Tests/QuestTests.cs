@@ -304,6 +304,12 @@ namespace Game.Tests
 			// The experience went to the party played (s2 and s4), not to パーティ1.
 			int exp = server.State.Seed.QuestBattles.Single(b => b.QuestId == 3).UnitExp;
 			Assert.Equal(new[] { 52000, 31000 + exp, 27000, 6000 + exp }, server.State.FindPlayer("seedplayer0001").Units.Take(4).Select(u => u.TotalExp));
+
+			// An arrow tapped while the dial turns back after a touch that was no flick is let go; the arrows turn the dial after it.
+			Program.Find(Select + "ChapterSelect/Footer/Panel").GetComponent<FlickComponent>().onRelease(false);
+			Program.Find(Select + "ChapterSelect/Arrow/ArrowR").SendMessage("OnClick");
+			Run("wait 1", "tap " + Select + "ChapterSelect/Arrow/ArrowR", "wait 2");
+			Assert.Equal(1, Program.Find(Select.TrimEnd('/')).GetComponent<ChapterAreaSelectPage>().chapterId);
 		}
 
 		[Fact]
