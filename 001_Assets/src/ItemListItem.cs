@@ -100,6 +100,12 @@ public class ItemListItem : UnityEngine.MonoBehaviour
 		case ItemType.UnlockStoryItem:
 			PrepareStoryPage();
 			break;
+		case ItemType.RegaliaCompositeMaterial:
+			PrepareRegaliaListPage(RegaliaListPage.ListCategory.Composite);
+			break;
+		case ItemType.RegaliaEvolutionMaterial:
+			PrepareRegaliaListPage(RegaliaListPage.ListCategory.Evolution);
+			break;
 		}
 	}
 
@@ -121,6 +127,13 @@ public class ItemListItem : UnityEngine.MonoBehaviour
 		UnityEngine.Transform pageTransform = Page.PreparePrefab("Units/Prefabs", "UnitList", Page.manager.L2Object, anchor, false);
 		UnitListPage page = pageTransform.GetComponent<UnitListPage>();
 		page.Prepare(action, (Item)null);
+	}
+
+	private void PrepareRegaliaListPage(RegaliaListPage.ListCategory category)
+	{
+		Page.stack.Push(Page.current);
+		Page.current.Teardown();
+		RegaliaListPage.Show(category);
 	}
 
 	private void PrepareAwakeListPage(Item item)

@@ -194,6 +194,20 @@ namespace Game.Tests
 		}
 	
 		[Fact]
+		public void ARegaliaMaterialsUseButtonOpensTheRegaliaCompositeList()
+		{
+			OpenMenu("OnItemListTap");
+			Run("tap Title/L2/ItemListCategoryPanel/ItemListCategory/Item", "wait 3", "tap Title/L2/ItemListPanel/ItemList/Tab/1", "wait 1");
+			var grid = Program.Find("Title/L2/ItemListPanel/ItemList/List/1").transform.Find("Scroll View/grid");
+			var stone = grid.Cast<Transform>().Single(t => t.Find("TitleLabel").GetComponent<UILabel>().text == "強化石");
+			stone.Find("ButtonON/Button").SendMessage("OnClick");
+			Run("wait 3");
+			Assert.True(Active("Title/L2/RegaliaListPanel/compositeList"));
+			Run("send Title/Game OnBackTap", "wait 3");
+			Assert.True(Active("Title/L2/ItemListPanel"));
+		}
+	
+		[Fact]
 		public void TradeSpendsMedalsForLimitedAndUnlimitedGoods()
 		{
 			const string Popup = "Title/L5/ItemTradePopup/";
