@@ -410,7 +410,7 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 
 	private void PrepareSelectedArtList()
 	{
-		int height = 0;
+		float height = 0f;
 		Transform baseTrasform = selectedArtInfoTransform.Find("ArtList");
 		float artInfoHeight = ArtSelectPrefab.GetComponent<BoxCollider>().size.y;
 		for (int i = 0; i < maxSelectedArt; i++)
@@ -449,6 +449,8 @@ public class GuildBattleArtEditPage : GuildBattleArtEditPageBase
 					SetSelectedArtChangeButton(item.GetComponent<UIButton>(), null, i);
 				}
 			}
+
+			height += -artInfoHeight;
 		}
 
 		overlaySelectedArtInfoTransform.gameObject.SetActive(!SingletonMonoBehaviour<UserService>.Instance.Guild.IsGuildBattleEdit);
