@@ -504,13 +504,12 @@ public class Guild
 
         req.Add(apireq).Done((res) =>
         {
-            promise.Resolve();
-
             var response = res as API.GuildSubscriptionWithoutAuthResponse;
             var guild = new Guild(response.Guild);
 
             SingletonMonoBehaviour<UserService>.Instance.Guild = guild;
             SingletonMonoBehaviour<UserService>.Instance.Player.GuildJoinableAt = response.GuildJoinableAt;
+            promise.Resolve();
             Page.manager.PrepareGuildCategoryPage();
         })
         .Fail(() =>
